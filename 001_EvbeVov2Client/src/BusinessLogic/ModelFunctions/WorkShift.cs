@@ -1,0 +1,11 @@
+using System;
+using Caliburn.Micro;
+
+
+namespace EvbeVo.v2.Client.BusinessLogic.ModelFunctions
+{
+    [Obsolete]
+	public class WorkShift
+    {
+	}
+}

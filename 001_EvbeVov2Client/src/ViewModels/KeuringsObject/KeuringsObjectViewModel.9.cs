@@ -1,0 +1,32 @@
+using System.CodeDom.Compiler;
+using System.Reactive.Linq;
+using EvbeVo.v2.Client.Android;
+using EvbeVo.v2.Client.BusinessLogic;
+using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.Constants;
+using EvbeVo.v2.Client.Controls.KeuringsObject;
+using EvbeVo.v2.Client.DomainServices.KeuringsObject;
+using EvbeVo.v2.Client.Interfaces.Services;
+using EvbeVo.v2.Client.Views.Device;
+using EvbeVo.v2.Client.Views.KeuringsObject;
+using EvbeVo.v2.Shared;
+using EvbeVo.v2.Shared.Constants;
+using EvbeVo.v2.Shared.KeuringObject;
+using EvbeVo.v2.Shared.Messages;
+using EvbeVo.v2.Shared.Models.KeuringsObject;
+using EvbeVo.v2.Shared.Ressources;
+using Caliburn.Micro.Xamarin.Forms;
+using Newtonsoft.Json;
+using NLog;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.SfTreeView.XForms;
+using Xamarin.Forms;
+using ZXing;
+using Device = Xamarin.Forms.Device;
+
+namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
+{
+    public partial class KeuringsObjectViewModel : CYSANOValidatingScreen, IIsSingleton
+    {
+    }
+}

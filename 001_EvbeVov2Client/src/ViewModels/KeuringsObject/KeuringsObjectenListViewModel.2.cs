@@ -1,0 +1,696 @@
+using EvbeVo.v2.Client.BusinessLogic;
+using EvbeVo.v2.Client.Domain.Commands;
+using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Model;
+using EvbeVo.v2.Client.Domain.Services.Interfaces;
+using EvbeVo.v2.Client.Extensions.Keuringsobjecten.Extensions;
+using EvbeVo.v2.Client.Localization;
+using EvbeVo.v2.Client.Shared.Common.Commands;
+using EvbeVo.v2.Client.ViewModels.Messages;
+using EvbeVo.v2.Shared.Common.Enums;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
+{
+    public partial class KeuringsObjectenListViewModel : CYSANOScreen
+    {
+        public ICommand ReloadAllCommand
+        {
+            get => ius;
+            set
+            {
+                if (Equals(ius, value)) return;
+
+                ius = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public ICommand InspectionObjectTappedCommand { get; }
+        public ICommand InspectionObjectChangedCommand { get; }
+        public ICommand SubInspectionObjectChangedCommand { get; }
+        public ICommand SearchCommand { get; }
+
+        /// <summary>
+        /// Always the opposite of ShowChildObjects. Its change is raised from that setter.
+        /// </summary>
+        public bool ShowMainObjects => !ShowChildObjects;
+
+        public bool ShowChildObjects
+        {
+            get => iut;
+            set
+            {
+                if (iut == value)
+                    return;
+
+                iut = value;
+                OnPropertyChanged(nameof(ShowMainObjects));
+                OnPropertyChanged(nameof(ShowChildObjects));
+            }
+        }
+
+        public KeuringsObjectListItem SelectedInspectionObject
+        {
+            get => iuu;
+            set
+            {
+                if (Equals(iuu, value)) return;
+
+                iuu = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public KeuringsObjectListItem SelectedSubInspectionObject
+        {
+            get => iuv;
+            set
+            {
+                if (Equals(iuv, value)) return;
+
+                iuv = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public ObservableCollection<KeuringsObjectListItem> InspectionObjectSource
+        {
+            get => iuw;
+            private set
+            {
+                if (Equals(iuw, value)) return;
+
+                iuw = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public ObservableCollection<KeuringsObjectListItem> InspectionChildObjectSource { get; }
+
+        public Expression<Func<KeuringsObjectListItem, bool>> ActiveStateFilter
+        {
+            get => iux;
+            private set
+            {
+                if (Equals(iux, value)) return;
+
+                iux = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public Expression<Func<KeuringsObjectListItem, bool>> SearchFilterExpression
+        {
+            get => iuy;
+            private set
+            {
+                if (Equals(iuy, value)) return;
+
+                iuy = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public Expression<Func<KeuringsObjectListItem, bool>> ServiceOrderFilterExpression
+        {
+            get => iuz;
+            private set
+            {
+                if (Equals(iuz, value)) return;
+
+                iuz = value;
+                OnPropertyChanged();
+            }
+        }
+
+        private AnnotationMaps SelectedAnnotationMap
+        {
+            get => iva;
+            set
+            {
+                if (Equals(iva, value)) return;
+
+                iva = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public async Task LoadAsync()
+        {
+            await LoadCurrentServiceOrder();
+        }
+
+        /// <summary>
+        /// A KeuringsObject with a Parentid is added through AddNewSubInspectionObject; one without
+        /// goes through AddNewMainInspectionObject.
+        /// </summary>
+        public Task<KeuringsObjectListItem> AddNewInspectionObject(Domain.Entities.KeuringsObject inspectionObject)
+        {
+            if (inspectionObject.Parentid != null)
+                return AddNewSubInspectionObject(inspectionObject);
+
+            return AddNewMainInspectionObject(inspectionObject);
+        }
+
+        private async Task<KeuringsObjectListItem> AddNewMainInspectionObject(Domain.Entities.KeuringsObject inspectionObject)
+        {
+            var subInspectionObjectCategories = await mInspectionObjectService.GetSubObjectCategories();
+
+            var newInspectionObjectListItem = new KeuringsObjectListItem(inspectionObject, mCurrentServiceorder.ServiceOrderId, mInspectionObjectService, mInspectionResultService, subInspectionObjectCategories, await mInspectionObjectService.ShowAmountOfObject());
+
+            // A new object starts with empty results, repair statuses and choice lists, and null
+            // photos, so it has no last result yet.
+            newInspectionObjectListItem.Initialize(new List<KeuringsResultaat>(), new List<ReparatieStatus>(), new List<Keuzelijst>(), null);
+
+            // First throws when no listed object has the new object's Parentid as its id.
+            InspectionObjectSource.First(i => i.KeuringsObject.KeuringsObjectId == inspectionObject.Parentid)
+                .SubInspectionObjects
+                .Add(newInspectionObjectListItem);
+
+            // Both collections can be bound to the view, so the visible child list is changed on
+            // the main thread.
+            await MainThread.InvokeOnMainThreadAsync(() =>
+            {
+                InspectionChildObjectSource.Add(newInspectionObjectListItem);
+            });
+
+            return newInspectionObjectListItem;
+        }
+
+        private async Task<KeuringsObjectListItem> AddNewSubInspectionObject(Domain.Entities.KeuringsObject inspectionObject)
+        {
+            var subInspectionObjectCategories = await mInspectionObjectService.GetSubObjectCategories();
+
+            var newInspectionObjectListItem = new KeuringsObjectListItem(inspectionObject, mCurrentServiceorder.ServiceOrderId, mInspectionObjectService, mInspectionResultService, subInspectionObjectCategories, await mInspectionObjectService.ShowAmountOfObject());
+
+            newInspectionObjectListItem.Initialize(new List<KeuringsResultaat>(), new List<ReparatieStatus>(), new List<Keuzelijst>(), null);
+
+            InspectionObjectSource.First(i => i.KeuringsObject.KeuringsObjectId == inspectionObject.Parentid)
+                .SubInspectionObjects
+                .Add(newInspectionObjectListItem);
+
+            await MainThread.InvokeOnMainThreadAsync(() =>
+            {
+                InspectionChildObjectSource.Add(newInspectionObjectListItem);
+            });
+
+            return newInspectionObjectListItem;
+        }
+
+        /// <summary>
+        /// Ids that are not in the main list are ignored without an error.
+        /// </summary>
+        public async Task ReloadItem(Guid id)
+        {
+            var item = InspectionObjectSource.FirstOrDefault(i => i.KeuringsObject.KeuringsObjectId == id);
+
+            if (item != null)
+            {
+                await ReloadItem(item);
+            }
+        }
+
+        /// <summary>
+        /// For a sub-object, the parent's children are shown first, because the sub-object is
+        /// looked up in the child list. Both lookups use First and throw when the id is not listed.
+        /// </summary>
+        public void SetSelectedItem(Domain.Entities.KeuringsObject inspectionObject)
+        {
+            KeuringsObjectListItem selectedItem;
+            if (inspectionObject.Parentid == null)
+            {
+                // This is a Main Inspection Object!! Find this item
+                selectedItem = InspectionObjectSource.First(i => i.KeuringsObject.KeuringsObjectId == inspectionObject.KeuringsObjectId);
+            }
+            else
+            {
+                // This is a Sub Inspection Object!! Find the Main Inspection Object first
+                var parent = InspectionObjectSource.First(i =>
+                    i.KeuringsObject.KeuringsObjectId == inspectionObject.Parentid);
+
+                ShowChildren(parent);
+
+                // Go look for the Sub Inspection Object
+                selectedItem = InspectionChildObjectSource.First(i => i.KeuringsObject.KeuringsObjectId == inspectionObject.KeuringsObjectId);
+            }
+
+            // Keeps the item so it can be used after the screen is shown again.
+            mSelectedItem = selectedItem;
+
+            ScrollToItem(selectedItem);
+        }
+
+        public void DoNotShowMenuOnActivate()
+        {
+            mDoNotShowMenuOnActivate = true;
+        }
+
+        private async Task LoadCurrentServiceOrder()
+        {
+            var serviceOrder = await mServiceOrderService.GetByIdAsync(StateManager.CurrentServiceOrder,
+                    i => i.Relatie, i => i.InspectionObjectCategories, i => i.PartsRequests);
+
+            mCurrentServiceorder = serviceOrder;
+            // The order may be null here, because of the null-conditional access; the next line
+            // would then throw.
+            ServiceOrderType = mCurrentServiceorder?.TypeBon;
+            KlantNaam = mCurrentServiceorder.Relatie?.Naam;
+        }
+
+        private async Task ReloadItem(KeuringsObjectListItem item)
+        {
+            try
+            {
+                IsRefreshing = true;
+                
+                await item.ReloadAsync();
+
+                // Rebuilds the child list so the reloaded item's sub-objects show up while the
+                // child view is open.
+                if (ShowChildObjects)
+                {
+                    ShowChildren(item);
+                }
+
+                // Leaves the screen once the last result of every listed object belongs to the
+                // current order. An empty list also passes this check.
+                if (mOpenOrderWhenAllObjectsInspected)
+                {
+                    if (InspectionObjectSource.All(x => x.LastKeuringsResultaat?.ServiceOrderId == StateManager.CurrentServiceOrder))
+                    {
+                        // All objects in this order are inspected, so move back to the previous screen.. which should be the order details..
+                        await Navigator.GoBackAsync(withAnimation: true);
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.WriteError(e);
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
+        }
+
+        private async Task ReloadAll()
+        {
+            // When search-driven loading is on, a reload keeps the last search expression.
+            // Otherwise all objects are loaded without a search.
+            if (mLoadObjectsOnSearch && mLoadOnSearchExpression != null)
+            {
+                await ReloadObjects(mLoadOnSearchExpression);
+            }
+            else
+            {
+                await ReloadObjects();
+            }
+        }
+
+        private bool mLoadObjectsOnSearch => Preferences.Get("LoadObjectsOnSearch", false);
+
+        private Expression<Func<Domain.Entities.KeuringsObject, bool>> mLoadOnSearchExpression
+        {
+            get => mLoadOnSearchExpressionBackingField;
+            // Setting a new expression starts a reload that is not awaited, so the setter returns
+            // before the objects are loaded. Assigning an equal expression does nothing.
+            set
+            {
+                if (Equals(mLoadOnSearchExpression, value)) return;
+
+                mLoadOnSearchExpressionBackingField = value;
+                ReloadObjects(value).ConfigureAwait(false);
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Builds the search expression only when the LoadObjectsOnSearch preference is on. Text
+        /// that parses as an integer also matches on Bouwjaar; for example, "1998" matches objects
+        /// built in 1998 as well as numbers containing "1998".
+        /// </summary>
+        private void ReloadObjects(string searchQuery)
+        {
+            if (!mLoadObjectsOnSearch)
+                return;
+
+            var bouwjaar = int.TryParse(searchQuery, out var year) ? year : (int?)null;
+            // Only Nummmer is lowercased before the match. The other fields are matched against
+            // the lowercased query as they are, so for them the result depends on the letter case
+            // of the stored data.
+            var query = searchQuery.ToLower();
+
+            // Without a current relation the id is Guid.Empty, so the search only finds objects
+            // stored with that id.
+            var relationId = StateManager.CurrentRelatie ?? Guid.Empty;
+            Expression<Func<Domain.Entities.KeuringsObject, bool>> filterExpression =
+                i => i.Actief && i.RelatieId == relationId
+                    && (i.Nummmer.ToLower().Contains(query)
+                        || (bouwjaar != null && i.Bouwjaar == bouwjaar)
+                        || i.Lokatiepad.Contains(query)
+                        || i.RijksTypeKeurnummer.Contains(query)
+                        || i.KlantReferentie.Contains(query));
+
+            mLoadOnSearchExpression = filterExpression;
+        }
+
+        private async Task ReloadObjects(
+            Expression<Func<Domain.Entities.KeuringsObject, bool>> filterExpression = null,
+            bool colorCoded = false)
+        {
+            try
+            {
+                IsRefreshing = true;
+
+                // The whole load runs on a thread-pool thread. Only the collection fill goes
+                // through MainThread, because bound collections must be changed on the UI thread.
+                await Task.Run(async () =>
+                {
+                    var timer = new TraceTimer(
+                        $"Keuringsobjectenlijst [CurrentServiceOrder: {StateManager.CurrentServiceOrder}] [ ServiceOrderType: {ServiceOrderType}] [ ServiceOrderFilterActive: {ServiceOrderFilterActive}]");
+
+                    // These expressions are joined with Combine() and sent as Expressions. The
+                    // ModelFilterPair list below repeats the first two rules and is sent
+                    // separately as Filter, so both carry the active (or colour-coded) and
+                    // not-deleted conditions.
+                    var filterParts = new List<Expression<Func<Domain.Entities.KeuringsObject, bool>>>
+                    {
+                        l => colorCoded ? l.ColorCoded : l.Actief,
+                        l => !l.Verwijderd
+                    };
+
+                    var filterPart = new List<ModelFilterPair<Domain.Entities.KeuringsObject>>()
+                    {
+                        ModelFilterPair<Domain.Entities.KeuringsObject>.Constant(l => colorCoded ? l.ColorCoded : l.Actief),
+                        ModelFilterPair<Domain.Entities.KeuringsObject>.Constant(l => !l.Verwijderd),
+                    };
+
+                    // The relation rule is skipped when the order has an empty relation id, so
+                    // such an order lists objects of every relation.
+                    if (mCurrentServiceorder.RelatieId != Guid.Empty)
+                    {
+                        filterParts.Add(l => l.RelatieId == mCurrentServiceorder.RelatieId);
+                    }
+
+                    // AANV orders only show objects marked PlanMee; a null PlanMee counts as not
+                    // planned.
+                    if (ServiceOrderType == PlanType.AANV)
+                    {
+                        filterParts.Add(l => l.PlanMee ?? false);
+                    }
+
+                    if (filterExpression != null)
+                    {
+                        filterParts.Add(filterExpression);
+                    }
+
+                    timer.MeasureInterval("Filterexpressies combinen");
+
+                    var builder = new ModelFilter<Domain.Entities.KeuringsObject>();
+                   
+                    foreach (var filter1 in filterPart)
+                    {
+                        builder = builder.Combine(filter1, QuerySetOperators.AndAlso);
+                    }
+
+                    var inspectionObjects = await mInspectionObjectService.GetInspectionObjects(new GetObjectsParams<Domain.Entities.KeuringsObject>()
+                    {
+                        Filter = builder,
+                        Expressions = new[]
+                        {
+                            filterParts.Combine()
+                        }
+                    });
+
+
+                    // When the first query finds nothing, it runs again with a narrower set of
+                    // rules: only active objects of this relation, plus the PlanMee rule for AANV
+                    // orders. The deleted-flag rule, the caller's search expression and the
+                    // ModelFilter builder are not applied on this second pass.
+                    if (inspectionObjects is { Count: 0 })
+                    {
+                        filterParts.Clear();
+                        filterParts.Add(l => l.Actief);
+                        filterParts.Add(l => l.RelatieId == mCurrentServiceorder.RelatieId);
+
+                        if (ServiceOrderType == PlanType.AANV)
+                        {
+                            filterParts.Add(l => l.PlanMee ?? false);
+                        }
+
+                        var actualFilter = filterParts.Combine();
+
+                        inspectionObjects = await mInspectionObjectService.GetInspectionObjects(new GetObjectsParams<Domain.Entities.KeuringsObject>()
+                        {
+                            Expressions = new[] { actualFilter }
+                        });
+                    }
+
+
+                    timer.MeasureInterval("KeuringsObjecten ophalen");
+
+                    // Each group is reduced to its first element, so only one result per group
+                    // reaches the list items. Which one depends on how GetInspectionResultsGrouped
+                    // orders each group. The null-forgiving Value throws when no service order is
+                    // set; the catch below then shows the load-failure alert.
+                    var inspectionResults = (await mInspectionResultService.GetInspectionResultsGrouped(StateManager.CurrentServiceOrder!.Value))
+                        .Select(i => i.First())
+                        .ToList();
+                    var repairStatuses = await mInspectionResultService.GetReparatieStatuses();
+                    var nvtValues = await mInspectionResultService.GetNvtForm();
+                    var photos = await mInspectionResultService.GetPhotos(StateManager.CurrentServiceOrder!.Value);
+
+                    timer.MeasureInterval("Data voor inlezen van laatste keuringsresultaten ophalen");
+
+                    var subInspectionObjectCategories = await mInspectionObjectService.GetSubObjectCategories();
+                    var serviceOrder = mCurrentServiceorder;
+
+                    var keuringsObjecten = inspectionObjects.ToList();
+
+                    // Loads the other in-progress orders of the same customer, leaving out this
+                    // one, so each list item can be told about them in Initialize.
+                    var restantOrders = await mServiceOrderService.GetByQueryWithSpAsync(x => x.ServiceOrderStatus == ServiceOrderStatus.InBehandeling && x.RelatieId == mCurrentServiceorder.RelatieId && x.ServiceOrderId != mCurrentServiceorder.ServiceOrderId);
+
+                    // All list items are built at the same time. ShowAmountOfObject is awaited
+                    // once per object, so n objects cause n calls.
+                    var keuringsObjectenListItem = await Task.WhenAll(
+                        keuringsObjecten.Select(async i =>
+                        {
+                            var item = new KeuringsObjectListItem(
+                                i, serviceOrder.ServiceOrderId,
+                                mInspectionObjectService,
+                                mInspectionResultService,
+                                subInspectionObjectCategories,
+                                await mInspectionObjectService.ShowAmountOfObject());
+
+                            item.Initialize(inspectionResults,
+                                repairStatuses,
+                                nvtValues,
+                                photos,
+                                ObjectInPlanning(item, serviceOrder),
+                                restantOrders);
+
+                            return item;
+                        })).ConfigureAwait(false);
+
+
+                    timer.MeasureInterval("Lijstitems aanmaken");
+
+                    // This is a deferred query. It runs on the main thread when the collection is
+                    // filled, not on the worker thread.
+                    var filteredObjects = keuringsObjectenListItem
+                        .Where(inspectionObject => ShowInspectionObjectInListBasedOnServiceOrderFilter(inspectionObject, serviceOrder));
+
+                    await MainThread.InvokeOnMainThreadAsync(() =>
+                    {
+                        // The backing field is replaced by ref, so the InspectionObjectSource
+                        // setter and its property-changed event are bypassed here.
+                        filteredObjects.LoadIntoObservableCollection(ref iuw);
+                    });
+
+
+                    timer.MeasureInterval("Items in instantie mCollection laden");
+                    timer.StopTimer();
+                });
+            }
+            catch (Exception e)
+            {
+                await UserDialogs.AlertAsync(AppResources.FailedToLoadInspectionObjects);
+                Logger.WriteError(e);
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty list when there are no ids, no AnnotationMaps entry, or no selector key
+        /// that matches a property map. Only the first matching selector is used.
+        /// </summary>
+        private async Task<List<Annotations>> GetAnnotations(params Guid[] ids)
+        {
+            if (ids == null || ids.Length == 0)
+                return new();
+
+            var propertyMapsMap = (await Navigator.GetAllWithPropertyAsync<AnnotationMaps>(new[] { "Selector", ids.ToList().GetStringForQuery() }))
+                                                  .FirstOrDefault();
+            if (propertyMapsMap == null)
+                return new();
+
+            SelectedAnnotationMap = propertyMapsMap;
+
+            var jsonSelector = JsonConvert.DeserializeObject<dynamic>(propertyMapsMap.Selector);
+
+            foreach (var selector in jsonSelector)
+            {
+                var querykeyText = selector.querykey.Value as string;
+                // A numeric querykey is turned into text so it can be compared with HostProperty.
+                var querykeyNumber = selector.querykey.Value as long?;
+
+                if (querykeyNumber.HasValue)
+                {
+                    var value = querykeyNumber.ToString();
+                    querykeyText = value;
+                }
+
+                var dbTableName = propertyMapsMap.PropertyMaps.FirstOrDefault(pm => pm.HostProperty == querykeyText);
+
+                if (dbTableName != null)
+                {
+                    return (await Navigator.GetAllWithPropertyAsync<Annotations>(new[]
+                                                { dbTableName.LinkedProperty, propertyMapsMap.Selector })) ?? new();
+                }
+            }
+
+            return new();
+        }
+
+        private async Task<List<StamtabelKeuringsObjectKenmerk>> GetCharacteristics(params Guid[] ids)
+        {
+            if (ids == null || ids.Length == 0)
+                return new();
+
+            // The ids are only checked for emptiness. The lookup always uses the fixed "Kenmerk"
+            // selector.
+            var propertyMapsMap = (await Navigator.GetAllWithPropertyAsync<AnnotationMaps>(new[] { "Selector", "Kenmerk" }))
+                                                  .FirstOrDefault();
+            if (propertyMapsMap == null)
+                return new();
+
+            SelectedAnnotationMap = propertyMapsMap;
+
+            var jsonSelector = JsonConvert.DeserializeObject<dynamic>(propertyMapsMap.Selector);
+
+            foreach (var selector in jsonSelector)
+            {
+                var querykeyText = selector.querykey.Value as string;
+                var querykeyNumber = selector.querykey.Value as long?;
+
+                if (querykeyNumber.HasValue)
+                {
+                    var value = querykeyNumber.ToString();
+                    querykeyText = value;
+                }
+
+                var dbTableName = propertyMapsMap.PropertyMaps.FirstOrDefault(pm => pm.HostProperty == querykeyText);
+
+                if (dbTableName != null)
+                {
+                    return (await Navigator.GetAllWithPropertyAsync<StamtabelKeuringsObjectKenmerk>(new[] { dbTableName.LinkedProperty })) ??
+                           new();
+                }
+            }
+
+            return new();
+        }
+
+        /// <summary>
+        /// An object counts as planned when its category has a sub-object configuration with at
+        /// least one option that is counted, is not a part, and has NietInPlanning false or unset.
+        /// An object without a category is never planned.
+        /// </summary>
+        private bool ObjectInPlanning(KeuringsObjectListItem inspectionObjectListItem, ServiceOrder serviceOrder)
+        {
+            var subObjectConfig = DataService.SubObjectCategories
+                .FirstOrDefault(x => inspectionObjectListItem.KeuringsObject.Categorieid.HasValue
+                                     && x.CategorieId == inspectionObjectListItem.KeuringsObject.Categorieid);
+
+            if (subObjectConfig is null)
+                return false;
+
+            // A NietInPlanning of false or null both count as planned.
+            return DataService.CategorieOpties.Any(
+                x => x.KenmerkId == subObjectConfig.SubObjectCategorieId
+                     && !x.NietMeetellen
+                     && !x.SubObjectAlsOnderdeel
+                     && ((x.NietInPlanning.HasValue && !x.NietInPlanning.Value) || !x.NietInPlanning.HasValue));
+        }
+        /// <summary>
+        /// An object is shown if its category and its inspection frequency both appear among the
+        /// order's categories, or if it already has a last inspection result. The two values are
+        /// checked against separate lists, so they need not come from the same category entry.
+        /// </summary>
+        private bool ShowInspectionObjectInListBasedOnServiceOrderFilter(KeuringsObjectListItem inspectionObjectListItem, ServiceOrder serviceOrder)
+        {
+            if ((inspectionObjectListItem.KeuringsObject.Categorieid.HasValue
+                 && serviceOrder.InspectionObjectCategories.Select(y => y.KeuringsObjectCategorieId)
+                     .Contains(inspectionObjectListItem.KeuringsObject.Categorieid.Value)
+                 && inspectionObjectListItem.KeuringsObject.KeuringsFrequentie.HasValue
+                 && serviceOrder.InspectionObjectCategories.Select(y => y.KeuringsObjectFrequentie)
+                     .Contains(inspectionObjectListItem.KeuringsObject.KeuringsFrequentie.Value))
+                || inspectionObjectListItem.LastKeuringsResultaat != null)
+                return true;
+
+            return false;
+        }
+
+        /// <summary>
+        /// Clears the search and status filters, then applies the service order filter again.
+        /// </summary>
+        private async Task ResetFilters()
+        {
+            SearchFilterQuery = string.Empty;
+            ActiveStateFilter = null;
+            await FilterByServiceOrder();
+        }
+
+        /// <summary>
+        /// Clears every filter, including the service order filter, so all loaded objects show.
+        /// </summary>
+        private void FilterByAll()
+        {
+            SearchFilterQuery = string.Empty;
+            ServiceOrderFilterActive = false;
+            SearchFilterExpression = null;
+            ActiveStateFilter = null;
+            ServiceOrderFilterExpression = null;
+        }
+
+        private async Task FilterByCategories()
+        {
+            
+        }
+
+        private void FilterByInspected()
+        {
+            FilterByKeuringsStatus(true);
+        }
+
+        private void FilterByToInspect()
+        {
+            FilterByKeuringsStatus(false);
+        }
+    }
+
+}

@@ -1,0 +1,11 @@
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace EvbeVo.v2.Client.Views.Article
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ArtikelView : PopupPage
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace EvbeVo.v2.Client.Domain.Services.Helpers {
+    /// <summary>
+    /// One follow-up line shown in a follow-up overview.
+    /// </summary>
+    public class FollowupCount {
+        public string Number { get; set; }
+        public string Category { get; set; }
+        public string Kind { get; set; }
+        public string Type { get; set; }
+        public string Remark { get; set; }
+        public string FollowupAction { get; set; }
+        public string LocationPath { get; set; }
+    }
+}

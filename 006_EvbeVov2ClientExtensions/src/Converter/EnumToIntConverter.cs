@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace EvbeVo.v2.Client.Extensions.Converter
+{
+    public class EnumToIntConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // A null value gives 0.
+            return ((int?)value).GetValueOrDefault();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Parses a member name or number into targetType. A null value throws.
+            return Enum.Parse(targetType, value?.ToString());
+        }
+    }
+}
