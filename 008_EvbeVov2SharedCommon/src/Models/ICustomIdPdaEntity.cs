@@ -1,0 +1,9 @@
+namespace EvbeVo.v2.Shared.Common.Models
+{
+    /// <summary>
+    /// Markeert een entiteit waarvan de sleutel in EFId staat.
+    /// </summary>
+    public interface ICustomIdPdaEntity
+    {
+    }
+}
