@@ -1,5 +1,4 @@
 using System;
-using EvbeVo.v2.Shared.Common.Services;
 using Newtonsoft.Json;
 
 namespace EvbeVo.v2.Client.Domain.Entities
@@ -7,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// <summary>
     /// Represents the extra actions per category a user can select
     /// </summary>
-    public class KeuringsCheckListExtraHandelingenPerSoortCategorie : Shared.Common.Models.CustomIdPdaEntity
+    public partial class KeuringsCheckListExtraHandelingenPerSoortCategorie : EvbeVo.v2.Shared.Common.Models.CustomIdPdaEntity
     {
         /// <summary>
         /// Backing fields; each setter below writes to its field only when the value differs, and

@@ -1,12 +1,11 @@
 using System;
-using EvbeVo.v2.Shared.Common.Services;
 
 namespace EvbeVo.v2.Client.Domain.Entities
 {
     /// <summary>
     /// Represents a checklist group
     /// </summary>
-    public class KeuringsCheckListGroep : Shared.Common.Models.PdaEntity
+    public partial class KeuringsCheckListGroep : EvbeVo.v2.Shared.Common.Models.PdaEntity
     {
         /// <summary>
         /// Backing fields; every setter skips both assignment and notification when the new value

@@ -1,4 +1,3 @@
-using EvbeVo.v2.Shared.Common.Services;
 using System;
 
 namespace EvbeVo.v2.Client.Domain.Entities
@@ -7,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// Question in a check list.
     /// The KeuringsCheckListVraag contains questions for checklists of a specific checklist category.
     /// </summary>
-    public class KeuringsCheckListVraag : Shared.Common.Models.PdaEntity
+    public partial class KeuringsCheckListVraag : EvbeVo.v2.Shared.Common.Models.PdaEntity
     {
         /// <summary>
         /// Backing fields. The nullable fields use lifted ==, so null equals null and null differs

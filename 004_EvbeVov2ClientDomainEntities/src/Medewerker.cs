@@ -6,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// <summary>
     /// Employee.
     /// </summary>
-    public class Medewerker : PdaEntity
+    public partial class Medewerker : PdaEntity
     {
         #region Backing fields
 

@@ -6,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// <summary>
     /// Note entity.
     /// </summary>
-    public class Notities : CustomIdPdaEntity
+    public partial class Notities : CustomIdPdaEntity
     {
         #region Backing fields
 

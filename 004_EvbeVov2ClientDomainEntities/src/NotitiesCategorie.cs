@@ -6,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// <summary>
     /// NotitiesCategorie entity.
     /// </summary>
-    public class NotitiesCategorie : CustomIdPdaEntity
+    public partial class NotitiesCategorie : CustomIdPdaEntity
     {
         #region Backing fields
 

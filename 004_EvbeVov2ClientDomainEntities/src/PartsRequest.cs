@@ -8,7 +8,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// The id is kept as an upper-case string in EFId. The foreign-key and value fields below use
     /// plain backing fields.
     /// </summary>
-    public class PartsRequest : CustomIdPdaEntity
+    public partial class PartsRequest : CustomIdPdaEntity
     {
         #region Backing fields
 

@@ -6,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// Stored app setting row. Every setter returns early when the value is unchanged, so listeners
     /// are notified only on a real change and assigning the same value raises nothing.
     /// </summary>
-    public class PdaInstellingen : Shared.Common.Models.CustomIdPdaEntity
+    public class PdaInstellingen : EvbeVo.v2.Shared.Common.Models.CustomIdPdaEntity
     {
         private int privateId;
         private string privateSetting;

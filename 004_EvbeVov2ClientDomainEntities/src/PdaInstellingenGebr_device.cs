@@ -6,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// Setting row bound to a user and a device. Setters skip notification when the new value
     /// equals the current one.
     /// </summary>
-    public class PdaInstellingenGebr_device : Shared.Common.Models.CustomIdPdaEntity
+    public class PdaInstellingenGebr_device : EvbeVo.v2.Shared.Common.Models.CustomIdPdaEntity
     {
         private int privateId;
         private Guid? privateGebruikerId;

@@ -6,7 +6,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
     /// Inspection project record. Setters return early on equal values; the date setters also
     /// notify the formatted text properties derived from them.
     /// </summary>
-    public class ProjectMain : Shared.Common.Models.CustomIdPdaEntity
+    public class ProjectMain : EvbeVo.v2.Shared.Common.Models.CustomIdPdaEntity
     {
         private Guid privateId;
         private Guid privateDebtorId;

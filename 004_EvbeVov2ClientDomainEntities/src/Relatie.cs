@@ -13,7 +13,7 @@ namespace EvbeVo.v2.Client.Domain.Entities {
     /// treat every notification as a true change. A new property must keep this
     /// guard-then-assign-then-notify order, so that handlers read the new value.
     /// </summary>
-    public class Relatie : PdaEntity {
+    public partial class Relatie : PdaEntity {
         public Guid RelatieId {
             get { return relatieId; }
             set {

@@ -889,4 +889,6 @@ public partial class ServiceOrder : PdaEntity
             this.__n07f2e0d28ba9804aacadc75f(ServiceOrder.b.PartsRequests);
         }
     }
+
+    private void __n07f2e0d28ba9804aacadc75f(string propertyName) => OnPropertyChanged(propertyName);
 }

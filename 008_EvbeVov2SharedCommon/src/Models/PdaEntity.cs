@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using Microsoft.WindowsAzure.MobileServices;
 using Newtonsoft.Json;
@@ -53,6 +55,29 @@ namespace EvbeVo.v2.Shared.Common.Models
         public void InvokePropertChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        // The entities report their changes under several helper names; each one ends in
+        // InvokePropertChanged.
+        protected void OnPropertyChanged(string propertyName) => InvokePropertChanged(propertyName);
+
+        protected void OnPropertyChanged<T>(Expression<Func<T>> property) => InvokePropertChanged(((MemberExpression)property.Body).Member.Name);
+
+        protected void NotifyPropertyChanged([CallerMemberName] string propertyName = "") => InvokePropertChanged(propertyName);
+
+        protected void RaisePropertyChanged(string propertyName) => InvokePropertChanged(propertyName);
+
+        protected void SendPropertyChanged(string propertyName) => InvokePropertChanged(propertyName);
+
+        protected void RaiseReportablePropertyChanged(string propertyName) => InvokePropertChanged(propertyName);
+
+        protected bool SetProperty<T>(ref T field, T value, params string[] propertyNames)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return false;
+
+            field = value;
+            foreach (var propertyName in propertyNames) InvokePropertChanged(propertyName);
+            return true;
         }
 
         public JObject ToJObject(JsonSerializer serializer)
