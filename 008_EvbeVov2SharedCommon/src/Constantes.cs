@@ -630,7 +630,19 @@ namespace EvbeVo.v2.Shared.Common
             CALENDER_WEBUPDATE = 28,
             MODULE_VOORRAADBEHEER = 29,
             CHAT_USE = 30,
-            CHAT_INTERVAL = 31
+            CHAT_INTERVAL = 31,
+
+            /// <summary>
+            /// The names the result screen reads these settings under.
+            /// </summary>
+            DefaultConfirmActionInOk = TOON_VRAAG_AFVOERKOSTEN,
+            DisplayConfirmDialogInOkServiceorder = TOON_VRAAG_STANDAARDONDERDELEN_VERWIJDEREN,
+            VisibilityAfvoerkosten = TOON_VRAAG_ARTIKELSCHERM_CHECKLIST_ACTIE,
+            ShowBOMItemsOnWrongInspectionAfterConfirm = GEBRUIK_ARTIKELLIJST_STUKLIJST,
+            /// <summary>
+            /// Opens the article screen as soon as a follow-up action is chosen.
+            /// </summary>
+            ArtikelSelectieverplicht = 32
         }
 
         /// <summary>
@@ -647,7 +659,26 @@ namespace EvbeVo.v2.Shared.Common
             MODULE_TIJDREGISTRATIE = 10,
             MODULE_PLAATSBEPALING = 11,
             MODULE_RFID = 12,
-            MODULE_KILOMETERSREGISTREREN = 20
+            MODULE_KILOMETERSREGISTREREN = 20,
+
+            /// <summary>
+            /// The names the screens check the modules under.
+            /// </summary>
+            TimeRegistration = MODULE_TIJDREGISTRATIE,
+            WorkShiftRegistration = MODULE_TIJDREGISTRATIE,
+            TimetableGeneral = MODULE_TIJDREGISTRATIE,
+            GpsRegistration = MODULE_PLAATSBEPALING,
+            TimeRegistrationLocationUpdates = MODULE_PLAATSBEPALING,
+            DriveRegistration = MODULE_KILOMETERSREGISTREREN,
+            UseDriveRegistration = MODULE_KILOMETERSREGISTREREN,
+            /// <summary>
+            /// The timetable asks for the odometer under this name.
+            /// </summary>
+            Beheergroepen = MODULE_KILOMETERSREGISTREREN,
+            /// <summary>
+            /// Not in SettingPropertyName; 33 is free there.
+            /// </summary>
+            Facturatie = 33
         }
 
         #region enums
@@ -669,6 +700,55 @@ namespace EvbeVo.v2.Shared.Common
             NieuwGeleverdServiceWissel = 41,
             OnderhoudenMetAdviesTotRep = 50,
             OnderhoudenMetAdviesTotVerv = 51,
+
+            /// <summary>
+            /// The names the screens and services use for the statuses above. The checklist items
+            /// share 10, 20 and 30 (see ChecklistItemStatus).
+            /// </summary>
+            NoInspection = Geen,
+            NotChecked = Geen,
+            NotSet = Geen,
+            NonSet = Geen,
+            Blank = Geen,
+            New = Geen,
+            NietVerwerkt = Geen,
+            Begonnen = Geen,
+            Niet_Voltooid = Geen,
+            Ok = Onderhouden,
+            Goed = Onderhouden,
+            Goedgekeurd = Onderhouden,
+            Approved = Onderhouden,
+            Keuring = Onderhouden,
+            Defect = NietGebruiksklaar,
+            Afgekeurd = NietGebruiksklaar,
+            Rejected = NietGebruiksklaar,
+            NotReadyForUse = NietGebruiksklaar,
+            Controle = NietGebruiksklaar,
+            NotApplicable = NVT,
+            Unknown = NVT,
+            Delivered = NieuwGeleverd,
+            Replaced = NieuwGeleverd,
+            OffEquipment = NieuwGeleverd,
+            NieuwGeleverdServicewissel = NieuwGeleverdServiceWissel,
+            NotSupported = NieuwGeleverdServiceWissel,
+            Advies = OnderhoudenMetAdviesTotRep,
+            GoodAfterMeasures = OnderhoudenMetAdviesTotRep,
+            PartialDefect = OnderhoudenMetAdviesTotVerv,
+
+            /// <summary>
+            /// Statuses with no counterpart above, numbered in the same scheme.
+            /// </summary>
+            KeuringAfgekeurd4OverigereRedenen = 21,
+            NewDirect = 42,
+            DeliveredWithDefects = 43,
+            Voltooid = 60,
+            Niet_aangetroffen = 70,
+            Samengevoegd = 80,
+            Afgekeurde_samenvoeging = 81,
+            Geblokkeerd = 90,
+            Blokkade = Geblokkeerd,
+            Uitgedrukt = 100,
+            NogNietKeurbaar = 110,
         }
 
         /// <summary>
@@ -682,6 +762,13 @@ namespace EvbeVo.v2.Shared.Common
             OK = 10,
             FOUT = 20,
             SYNTAXFOUT = 30,
+
+            /// <summary>
+            /// The names the checklist screen uses; an unreadable answer counts as incomplete.
+            /// </summary>
+            Afkeur = FOUT,
+            Onvolledig = SYNTAXFOUT,
+            NietVanToepassing = 40,
         }
 
         /// <summary>
@@ -707,7 +794,17 @@ namespace EvbeVo.v2.Shared.Common
             ServiceOnderhoud = 2,
             Calibratie = 3,
             TestRapport = 4,
-            HerstelKeuring = 5
+            HerstelKeuring = 5,
+
+            /// <summary>
+            /// The names the services use: a normal inspection is type 1, the check after a
+            /// repair is the re-inspection.
+            /// </summary>
+            Keuring = Keuringsresultaat,
+            NormaleKeuring = Keuringsresultaat,
+            Inspection = Keuringsresultaat,
+            Controle = HerstelKeuring,
+            Juryaudit = 6
         }
 
         /// <summary>
@@ -788,6 +885,7 @@ namespace EvbeVo.v2.Shared.Common
         {
             Zakelijk = 1,
             Prive = 2,
+            Privé = Prive,
         }
 
         /// <summary>Geeft alle gekende actietypes die binnen ConnectorConfig mogelijk zijn weer ~ andere spelling dan in AppSetting (zie cLoopLijstToPdfSettingName)</summary>
@@ -873,7 +971,19 @@ namespace EvbeVo.v2.Shared.Common
             CATEGORY = 1,
             KIND = 2,
             BRAND = 3,
-            TYPE = 4
+            TYPE = 4,
+
+            /// <summary>
+            /// The names the kenmerken screens use for the same steps.
+            /// </summary>
+            None = NONE,
+            Categorie = CATEGORY,
+            Category = CATEGORY,
+            Soort = KIND,
+            Kind = KIND,
+            Merk = BRAND,
+            Brand = BRAND,
+            Type = TYPE
         }
 
         /// <summary>
@@ -925,7 +1035,26 @@ namespace EvbeVo.v2.Shared.Common
 
             PreparingDevice,
 
-            Done
+            Done,
+
+            /// <summary>
+            /// The names the sync screen and service report under; each lights the step of the
+            /// sync screen it belongs to.
+            /// </summary>
+            NotActive = None,
+            NetworkCheck = InitializeNetwork,
+            LoginCheck = Connect,
+            Initialized = Connect,
+            PushingLocalChanges = SendChanges,
+            ComparingDataWithServer = RetrieveChangelog,
+            RetrieveSyncTablesCompleted = RetrieveChangedServiceOrders,
+            SyncingDataWithServer = SyncMasterData,
+            MergingDataFromServerWithLocalDb = SyncServiceOrders,
+            RetreiveUpdatesCompleted = SyncServiceOrders,
+            CleaningUpExpiredCachedItems = CleanupExistingData,
+            SynchronizeCompleted = ValidateConsistency,
+            Done_InitDataBinding = PreparingDevice,
+            Done_Ok = Done
         }
         #endregion
 

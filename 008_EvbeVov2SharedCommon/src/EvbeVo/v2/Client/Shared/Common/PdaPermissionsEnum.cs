@@ -37,7 +37,14 @@ namespace EvbeVo.v2.Client.Shared.Common
         /// explicit number, so a permission read as a number maps to the same member however the
         /// list is reordered.
         /// </summary>
-        Projecten = 6
+        Projecten = 6,
+
+        /// <summary>
+        /// The names the article screen asks under.
+        /// </summary>
+        StandardPrice = NietTonenVanPrijzen,
+        AgreementPrice = GeenPrijsafsprakenKunnenOphalen,
+        Discount = NietTonenVanVeldKorting
 
     }
 }
