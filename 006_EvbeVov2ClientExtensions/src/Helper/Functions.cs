@@ -174,7 +174,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
             int intSearch = letter[0];
             // Items whose selection is null are skipped, and on equal distance the earlier item
             // wins. Distance is by character code, so case matters.
-            var closest = lv.ItemsSource.OfType<T>().Where(c => selector(c) != null).Select(c => new j<int, T>(selector(c)[0], c)).Aggregate((x, y) => Math.Abs(x.fi - intSearch) <= Math.Abs(y.fi - intSearch) ? x : y)?.c;
+            var closest = lv.ItemsSource.OfType<T>().Where(c => selector(c) != null).Select(c => new { fi = (int)selector(c)[0], c }).Aggregate((x, y) => Math.Abs(x.fi - intSearch) <= Math.Abs(y.fi - intSearch) ? x : y)?.c;
             if (closest != null)
             {
                 // A user preference decides whether the scroll is animated. It is off by default.

@@ -85,7 +85,7 @@ namespace EvbeVo.v2.Client.Extensions.Icons
             }
             catch (KeyNotFoundException e)
             {
-                LogManager.GetCurrentClassLogger().Error(e);
+                NLog.LogManager.GetCurrentClassLogger().Error(e);
                 // A missing glyph yields an empty string instead of an exception.
                 return "";
             }

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using EvbeVo.v2.Client.ViewModels.Annotations;
+using EvbeVo.v2.Client.Extensions.Annotations;
 using Syncfusion.XForms.DataForm;
 
 namespace EvbeVo.v2.Client.ViewModels.Article

@@ -7,7 +7,7 @@ using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.ViewModels.Annotations;
+using EvbeVo.v2.Client.Extensions.Annotations;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
 using Acr.UserDialogs;
 using Caliburn.Micro;

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
-using EvbeVo.v2.Client.ViewModels.Annotations;
+using EvbeVo.v2.Client.Extensions.Annotations;
 
 namespace EvbeVo.v2.Client.ViewModels.Timetable
 {

@@ -1,6 +1,6 @@
 using System;
 
-namespace EvbeVo.v2.Client.ViewModels.Annotations
+namespace EvbeVo.v2.Client.Extensions.Annotations
 {
     public enum AssertionConditionType
     {
