@@ -12,11 +12,11 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
                 .WithOne(x => x.AnnotationMap)
                 .HasForeignKey(q => q.AnnotationMapId).HasPrincipalKey(q => q.AnnotationMapId);
 
-            // WithMany() has no collection, so an inspection object exposes no list of its
-            // annotations. The join matches KeuringsobjectId to KeuringsObjectId.
+            // The inspection object's Annotations list is the other side of this join, which
+            // matches KeuringsobjectId to KeuringsObjectId.
             modelBuilder.Entity<Annotations>()
                 .HasOne(x => x.KeuringsObject)
-                .WithMany()
+                .WithMany(k => k.Annotations)
                 .HasForeignKey(x => x.KeuringsobjectId).HasPrincipalKey(q => q.KeuringsObjectId);
 
             // This links a characteristic to its annotation icon by matching KenmerkId on both
