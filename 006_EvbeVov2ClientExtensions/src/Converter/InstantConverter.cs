@@ -18,8 +18,8 @@ namespace EvbeVo.v2.Client.Extensions.Converter
             {
                 case Instant instant:
                     {
-                        // No zone is applied: the DateTime holds the UTC time with Kind
-                        // Unspecified, so the display shows UTC clock time.
+                        // Shown as the clock time in Amsterdam (Functions.GetTimeZone), with
+                        // Kind Unspecified.
                         var dateTime = instant.ToUnspecifiedDateTime();
                         return dateTime.ToString(parameter?.ToString());
                     }
