@@ -16,5 +16,13 @@ namespace Mapsui.UI.Forms
 
         /// <summary>The position as a Mapsui point in degrees: X the longitude, Y the latitude.</summary>
         public MPoint ToMapsui() => new MPoint(Longitude, Latitude);
+
+        public override bool Equals(object obj) => obj is Position other && other.Latitude == Latitude && other.Longitude == Longitude;
+
+        public override int GetHashCode() => (Latitude, Longitude).GetHashCode();
+
+        public static bool operator ==(Position left, Position right) => left.Equals(right);
+
+        public static bool operator !=(Position left, Position right) => !left.Equals(right);
     }
 }
