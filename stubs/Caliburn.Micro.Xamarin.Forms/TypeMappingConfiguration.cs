@@ -1,6 +1,6 @@
-// Stand-in for Caliburn.Micro's TypeMappingConfiguration (platform part): the namespace parts
-// that the view and view-model locators swap.
-namespace Caliburn.Micro.Xamarin.Forms
+// Stand-in for Caliburn.Micro.TypeMappingConfiguration (platform part, namespace Caliburn.Micro as the
+// app's App.xaml.cs names it): the namespace parts that the view and view-model locators swap.
+namespace Caliburn.Micro
 {
     public class TypeMappingConfiguration
     {
