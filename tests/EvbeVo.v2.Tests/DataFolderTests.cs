@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EvbeVo.v2.Client.Data;
@@ -21,7 +20,12 @@ namespace EvbeVo.v2.Tests
 
         public DataFolderTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
 
-        public void Dispose() => Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            if (Directory.Exists(mFolder)) Directory.Delete(mFolder, true);
+        }
 
         [Fact]
         public void ConfigurationIsReadBackFromPreferencesInTheDataFolder()
