@@ -211,6 +211,9 @@ namespace Caliburn.Micro.Xamarin.Forms
             async void OnEvent(object eventArgs)
             {
                 var target = FindTarget(out var method);
+                // Without a model (e.g. BindingContext just cleared) there is nothing to act on.
+                if (target == null && mElement.BindingContext == null)
+                    return;
                 if (target == null)
                     throw new MissingMethodException($"No method {mMethodName} on the BindingContext of {mElement.GetType()} or its parents.");
 
