@@ -2,7 +2,7 @@ using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.BusinessLogic.Navigation;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using EvbeVo.v2.Shared.Common.Models;
 using EvbeVo.v2.Client.Localization;
 using Caliburn.Micro;

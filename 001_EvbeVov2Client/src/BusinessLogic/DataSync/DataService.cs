@@ -13,7 +13,6 @@ using Nito.AsyncEx;
 using Xamarin.Essentials;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Extensions.Collections;
-using EvbeVo.v2.Client.Extensions.Extensions;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;

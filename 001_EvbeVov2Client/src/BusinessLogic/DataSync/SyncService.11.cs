@@ -3,7 +3,7 @@ using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using EvbeVo.v2.Shared.Common.Models;
 using Microsoft.WindowsAzure.MobileServices;
 using System;
@@ -15,18 +15,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
-using EvbeVo.v2.Shared.Common.Extensions.Helpers;
 using Caliburn.Micro;
 using Humanizer;
 using Microsoft.WindowsAzure.MobileServices.Sync;
-using EvbeVo.v2.Shared.Common.DataContracts.Requests;
-using EvbeVo.v2.Shared.Common.Models.Design;
-using EvbeVo.v2.Shared.Common.Messages;
 using Sentry;
 using Splat;
-using EvbeVo.v2.Client.Domain.Entities.Operations;
-using EvbeVo.v2.Client.Domain.Entities.Projectplanning;
-using EvbeVo.v2.Shared.Common.Utils;
 
 
 namespace EvbeVo.v2.Client.BusinessLogic.DataSync

@@ -1,6 +1,5 @@
 #nullable enable
 
-using EvbeVo.v2.Client.BusinessLogic.SyncManagment;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using Microsoft.WindowsAzure.MobileServices;

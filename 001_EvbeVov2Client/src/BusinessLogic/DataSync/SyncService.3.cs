@@ -8,7 +8,6 @@ using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain.Services;
 using EvbeVo.v2.Client.Domain.Services.MobileService.SQLiteStore;
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.Domain.Entities.Helpers;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Interfaces;
 

@@ -9,12 +9,9 @@ using Microsoft.WindowsAzure.MobileServices.Sync;
 using EvbeVo.v2.Shared.Common;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services;
-using EvbeVo.v2.Client.Interfaces.Services;
 using Newtonsoft.Json.Linq;
 using EvbeVo.v2.Client.Data;
-using EvbeVo.v2.Client.BusinessLogic.Chat;
 using System.Net.NetworkInformation;
-using EvbeVo.v2.Shared.Common.CommonServices.Intergration.SalesForce;
 
 namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 {

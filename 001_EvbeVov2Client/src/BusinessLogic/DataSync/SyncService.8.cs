@@ -1,6 +1,4 @@
-using EvbeVo.v2.Client.BusinessLogic.Extensions;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.BusinessLogic.Utilities;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Interfaces;
 using EvbeVo.v2.Shared.Common;

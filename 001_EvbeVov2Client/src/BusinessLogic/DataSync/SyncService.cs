@@ -13,7 +13,7 @@ using EvbeVo.v2.Client.Domain.Services;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Domain.Services.MobileService.SQLiteStore;
 using EvbeVo.v2.Client.Interfaces.MobileService;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using EvbeVo.v2.Shared.Common.Models;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
@@ -29,12 +29,9 @@ using Xamarin.Forms.Internals;
 
 using EvbeVo.v2.Shared.Common;
 using EvbeVo.v2.Client.Domain.Services.MobileService;
-using EvbeVo.v2.Client.Interfaces.MobileService.Models;
-using EvbeVo.v2.Client.Interfaces.MobileService.SQLiteStore;
 
 using Newtonsoft.Json.Linq;
 
-using EvbeVo.v2.Client.BusinessLogic.Views.SyncProcess;
 using Acr.UserDialogs;
 
 namespace EvbeVo.v2.Client.BusinessLogic.DataSync

@@ -7,7 +7,7 @@ using System.Collections.ObjectModel;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 
 
 namespace EvbeVo.v2.Client.BusinessLogic.Datamodels;

@@ -1,7 +1,7 @@
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Extensions.Helper;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using NodaTime;
 using PropertyChanged;
 using System;

@@ -10,7 +10,6 @@ using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.Interfaces.MobileService;
-using EvbeVo.v2.Client.ViewModels.Article.Builder;
 using EvbeVo.v2.Shared.Common.Models;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;

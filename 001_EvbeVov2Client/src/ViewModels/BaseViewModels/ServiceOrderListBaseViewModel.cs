@@ -11,7 +11,7 @@ using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Contact;
 using EvbeVo.v2.Client.ViewModels.ServiceOrder;
 using EvbeVo.v2.Client.ViewModels.Timetable;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using Xamarin.Essentials;

@@ -11,9 +11,7 @@ using System.Windows.Input;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.Controls.Animations;
 
-using EvbeVo.v2.Client.Controls.ConductorRelatedControls;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;

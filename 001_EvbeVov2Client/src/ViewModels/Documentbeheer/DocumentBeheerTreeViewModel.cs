@@ -24,8 +24,6 @@ using EvbeVo.v2.Client.Domain.Services;
 using System.Collections.Generic;
 using EvbeVo.v2.Client.Extensions.Annotations;
 using Rg.Plugins.Popup.Extensions;
-using EvbeVo.v2.Client.Controls.BusyIndicatorView;
-using EvbeVo.v2.Client.Views.Requisition;
 using Syncfusion.SfTreeView.XForms;
 
 namespace EvbeVo.v2.Client.ViewModels.Documentbeheer

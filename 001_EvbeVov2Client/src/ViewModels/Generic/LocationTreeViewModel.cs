@@ -1,4 +1,3 @@
-using EvbeVoLocalization;
 using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Extensions.Collections;

@@ -1,7 +1,6 @@
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
-using EvbeVoLocalization;
 using System;
 using System.IO;
 using System.Threading;

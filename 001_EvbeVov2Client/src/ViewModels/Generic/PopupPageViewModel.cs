@@ -1,6 +1,5 @@
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.Extensions.Helper;
-using EvbeVoLocalization;
 using Caliburn.Micro;
 using System;
 using System.Windows.Input;

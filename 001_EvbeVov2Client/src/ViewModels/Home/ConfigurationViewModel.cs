@@ -15,7 +15,6 @@ using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Converter;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.Services.Interfaces;
 using Caliburn.Micro;
 using Newtonsoft.Json;
 using Xamarin.Essentials;

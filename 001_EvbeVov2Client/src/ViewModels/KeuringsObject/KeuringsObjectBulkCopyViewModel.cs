@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Caliburn.Micro;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject

@@ -7,14 +7,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
     using EvbeVo.v2.Client.BusinessLogic;
     using EvbeVo.v2.Client.BusinessLogic.Interfaces;
     using EvbeVo.v2.Client.Domain.Entities;
-    using EvbeVo.v2.Client.Domain.Exceptions;
-    using EvbeVo.v2.Client.Domain.Extensions;
     using EvbeVo.v2.Client.Domain.Services;
     using EvbeVo.v2.Client.Domain.Services.Interfaces;
     using EvbeVo.v2.Client.Localization;
-    using EvbeVo.v2.Shared.Common.Constantes;
-    using EvbeVo.v2.Shared.Common.Exceptions;
-    using EvbeVo.v2.Client.Extensions.Helper.Extensions;
+    using static EvbeVo.v2.Shared.Common.Constantes;
+    using EvbeVo.v2.Client.Extensions.Helper;
     using EvbeVo.v2.Shared.Common.Helpers;
     using EvbeVo.v2.Shared.Common.Models;
     using NLog;

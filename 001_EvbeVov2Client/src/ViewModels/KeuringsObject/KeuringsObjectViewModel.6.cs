@@ -21,10 +21,7 @@ using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Interfaces;
-using EvbeVo.v2.Client.Services;
-using EvbeVo.v2.Client.UserControls;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.ViewModels.Offertes;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {

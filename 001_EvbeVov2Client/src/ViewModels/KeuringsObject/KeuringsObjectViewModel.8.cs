@@ -9,27 +9,13 @@ using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
-using EvbeVo.v2.Client.Interfaces.ViewModel;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.ViewModels.Navigation;
 
-using static EvbeVo.v2.Client.BusinessLogic.ModelFunctions.KeuringsObject;
-using static EvbeVo.v2.Client.BusinessLogic.ModelFunctions.KeuringsObject_Location;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.ViewModels.Dialog;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.Categorie;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.Map;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.MapNavigation;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.Merk;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.Soort;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.Type;
-using EvbeVo.v2.Client.ViewModels.ParentObject;
-using EvbeVo.v2.Client.ViewModels.Scanning;
 using EvbeVo.v2.Client.Views.KeuringsObject;
 using Microsoft.EntityFrameworkCore.Internal;
 using NodaTime;
 using Xamarin.Forms;
-using EvbeVo.v2.Client.Views.Navigation;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {

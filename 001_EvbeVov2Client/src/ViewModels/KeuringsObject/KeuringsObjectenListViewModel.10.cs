@@ -1,30 +1,14 @@
 using EvbeVo.v2.Client.BusinessLogic;
-using EvbeVo.v2.Client.BusinessLogic.Controls.Filters;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;
 using EvbeVo.v2.Client.Controls;
-using EvbeVo.v2.Client.Controls.Calendar.ViewModel;
-using EvbeVo.v2.Client.Data.Services;
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.Domain.Entities.SignalR;
 using EvbeVo.v2.Client.Domain.Services;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions;
 using EvbeVo.v2.Client.Extensions.Helper;
-using EvbeVo.v2.Client.Interfaces.Entities;
-using EvbeVo.v2.Client.Interfaces.Notification;
-using EvbeVo.v2.Client.Interfaces.Pickers;
-using EvbeVo.v2.Client.Interfaces.Repository;
-using EvbeVo.v2.Client.Interfaces.Services;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.Services.Interfaces;
-using EvbeVo.v2.Client.Shared.PDA;
 using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
-using EvbeVo.v2.Client.ViewModels.Kleur;
-using EvbeVo.v2.Client.ViewModels.Lokatie;
-using EvbeVo.v2.Client.ViewModels.Melding;
 using EvbeVo.v2.Client.ViewModels.ServiceOrder;
-using EvbeVo.v2.Shared.Common.Model.Notification;
-using EvbeVo.v2.Shared.Common.Security;
 using Caliburn.Micro.Xamarin.Forms;
 using Nito.AsyncEx;
 using Plugin.Media.Abstractions;
@@ -36,8 +20,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static EvbeVo.v2.Client.ActionStates;
-using EvbeVo.v2.Client.Extensions.Services;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {

@@ -1,8 +1,6 @@
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
-using EvbeVo.v2.Client.BusinessLogic.SyncHelper;
-using EvbeVo.v2.Client.Data.Helpers;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services;
 using EvbeVo.v2.Client.Domain.Services.Helpers;

@@ -1,13 +1,7 @@
 using EvbeVo.v2.Client.BusinessLogic;
-using EvbeVo.v2.Client.Domain.Commands;
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.Domain.Model;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
-using EvbeVo.v2.Client.Extensions.Keuringsobjecten.Extensions;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.Shared.Common.Commands;
-using EvbeVo.v2.Client.ViewModels.Messages;
-using EvbeVo.v2.Shared.Common.Enums;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

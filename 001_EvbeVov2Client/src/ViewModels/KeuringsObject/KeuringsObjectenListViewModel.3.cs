@@ -1,13 +1,9 @@
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;
-using EvbeVo.v2.Client.Data.Repositories.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
-using EvbeVo.v2.Client.Extensions.Services;
-using EvbeVo.v2.Client.Extensions.Services.Interfaces;
 using EvbeVo.v2.Client.Controls;
-using EvbeVo.v2.Client.Controls.Models;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Generic;
 using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
@@ -30,7 +26,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using UserDialogs = Acr.UserDialogs.UserDialogs;
-using EvbeVo.v2.Client.Extensions.Extensions;
 using EvbeVo.v2.Client.Extensions;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject

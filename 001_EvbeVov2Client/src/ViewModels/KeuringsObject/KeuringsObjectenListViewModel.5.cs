@@ -9,22 +9,13 @@ using EvbeVo.v2.Client.BusinessLogic.Dialogs;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.ViewModels.Generic;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.ActionCenter.Messages;
-using EvbeVo.v2.Client.ViewModels.KeuringsObject.ActionCenter.Messages.Types;
 using Nito.AsyncEx;
 using Rg.Plugins.Popup.Pages;
 using Syncfusion.SfListView.XForms;
 using Syncfusion.Data.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using EvbeVo.v2.Client.Domain.Services.KeuringsObject;
-using EvbeVo.v2.Client.Domain.Services.Helpers.ZebraPrinter;
-using EvbeVo.v2.Client.Domain.Services.Helpers.ZebraPrinter.Types;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.BusinessLogic.Resources;
-using EvbeVo.v2.Client.BusinessLogic.Extensions;
-using EvbeVo.v2.Client.Domain.Services.Helpers.BusinessLoggingService.Model.Types;
-using EvbeVo.v2.Shared.Extensions;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {

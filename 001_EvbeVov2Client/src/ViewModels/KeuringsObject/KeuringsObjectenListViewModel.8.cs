@@ -5,7 +5,7 @@ using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Generic;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using EvbeVo.v2.Shared.Common.Models;
 using Nito.AsyncEx;
 using Syncfusion.Data.Extensions;

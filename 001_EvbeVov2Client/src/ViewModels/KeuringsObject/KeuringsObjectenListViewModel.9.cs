@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using Xamarin.Forms;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.BusinessLogic.Helpers;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Shared.Common;

@@ -13,8 +13,6 @@ using Acr.UserDialogs;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.Controls.Maps;
-using EvbeVo.v2.Client.Data.Specifications;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;

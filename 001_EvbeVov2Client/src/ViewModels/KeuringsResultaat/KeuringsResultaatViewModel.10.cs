@@ -11,9 +11,8 @@ using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
-using EvbeVo.v2.Client.Extensions.Statics;
 using EvbeVo.v2.Shared.Common;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using EvbeVo.v2.Shared.Common.Models;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat

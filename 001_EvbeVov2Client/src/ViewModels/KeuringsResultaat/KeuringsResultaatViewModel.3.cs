@@ -4,7 +4,6 @@ using EvbeVo.v2.Client.BusinessLogic.Dialogs;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
 using EvbeVo.v2.Client.BusinessLogic.Shared;
-using EvbeVo.v2.Client.Controls.Checklist.KeuringsResultaat;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
@@ -23,14 +22,11 @@ using System.Reactive.Disposables;
 using System.Threading;
 using System.Threading.Tasks;
 using static EvbeVo.v2.Shared.Common.Constantes;
-using static EvbeVo.v2.Client.BusinessLogic.Interfaces.IDataService;
-using static EvbeVo.v2.Client.BusinessLogic.Services.StateManagerService;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
 using EvbeVo.v2.Client.BusinessLogic.Datamodels;
 using EvbeVo.v2.Client.ViewModels.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using EvbeVo.v2.Client.ViewModels.Cusomer;
 using Rg.Plugins.Popup.Pages;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat

@@ -8,19 +8,14 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
     using Acr.UserDialogs;
 
     using EvbeVo.v2.Client.BusinessLogic;
-    using EvbeVo.v2.Client.BusinessLogic.CharacteristicEngine;
-    using EvbeVo.v2.Client.BusinessLogic.Extensions;
-    using EvbeVo.v2.Client.Controls.CharacteristicEditorService;
     using EvbeVo.v2.Client.Domain.Entities;
     using EvbeVo.v2.Client.Domain.Services;
     using EvbeVo.v2.Client.Domain.Services.Interfaces;
     using EvbeVo.v2.Client.Extensions;
     using EvbeVo.v2.Client.Extensions.Helper;
-    using EvbeVo.v2.Client.Helper;
     using EvbeVo.v2.Client.Interfaces;
     using EvbeVo.v2.Client.Localization;
     using EvbeVo.v2.Client.ViewModels.Article;
-    using EvbeVo.v2.Client.ViewModels.Transport;
     using EvbeVo.v2.Shared.Common;
 
     using Caliburn.Micro;
@@ -42,10 +37,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
     using Xamarin.Essentials;
     using Nito.AsyncEx;
-    using EvbeVo.v2.Client.BusinessLogic.Revision;
-    using EvbeVo.v2.Client.Domain.Dtos.Reports;
-    using EvbeVo.v2.Client.BusinessLogic.Reporting;
-    using EvbeVo.v2.Client.Services;
     using Plugin.Media.Abstractions;
 
     public partial class KeuringsResultaatViewModel : CYSANOScreen

@@ -15,7 +15,7 @@ using EvbeVo.v2.Client.Controls;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 
 using Caliburn.Micro;
 
@@ -29,8 +29,6 @@ using NLog;
 
 using Syncfusion.XForms.Buttons;
 using Newtonsoft.Json;
-using EvbeVo.v2.Client.ViewModels.ChecklistItem;
-using EvbeVo.v2.Client.ViewModels.Licentie;
 using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat

@@ -7,14 +7,11 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;
-using EvbeVo.v2.Client.BusinessLogic.Helper;
 using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Extensions.Collections;
-using EvbeVo.v2.Client.Extensions.Extensions;
 using EvbeVo.v2.Client.Extensions.Helper;
-using EvbeVo.v2.Client.Interfaces.ViewInterfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

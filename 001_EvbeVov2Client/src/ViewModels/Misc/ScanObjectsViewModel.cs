@@ -17,7 +17,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using EvbeVo.v2.Shared.Common;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.Data.Services;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Interfaces.MobileService;
 using EvbeVo.v2.Client.Controls;

@@ -12,7 +12,6 @@ using Application = Xamarin.Forms.Application;
 using Caliburn.Micro.Xamarin.Forms;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-using EvbeVo.v2.Client.BusinessLogic.SyncModel;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;

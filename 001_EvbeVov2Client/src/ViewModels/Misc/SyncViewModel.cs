@@ -9,7 +9,7 @@ using EvbeVo.v2.Client.Interfaces.MobileService;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Generic;
 using EvbeVo.v2.Client.ViewModels.Home;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using Nito.AsyncEx;

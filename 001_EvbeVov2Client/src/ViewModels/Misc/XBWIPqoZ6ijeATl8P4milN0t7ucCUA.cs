@@ -1,5 +1,4 @@
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Shared.Common.BusinessLogic.CrudScreens;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -7,9 +6,7 @@ using System.ComponentModel;
 using System.Linq;
 using Caliburn.Micro;
 using System.Threading;
-using EvbeVo.v2.Shared.Common.Services;
 using Microsoft.WindowsAzure.MobileServices.Sync;
-using EvbeVo.v2.Shared.Common.Entities.Common;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.BusinessLogic;
 

@@ -16,7 +16,7 @@ using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.ServiceOrder;
 using EvbeVo.v2.Client.ViewModels.Static;
 using EvbeVo.v2.Client.ViewModels.Timetable;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using Color = Xamarin.Forms.Color;

@@ -4,14 +4,12 @@ using EvbeVo.v2.Client.Controls.FastCell;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
-using EvbeVo.v2.Client.Extensions.Exceptions;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.BaseViewModels;
 using EvbeVo.v2.Client.ViewModels.Planning;
 using EvbeVo.v2.Client.ViewModels.Static;
 using EvbeVo.v2.Shared.Common;
-using EvbeVo.v2.Shared.Common.Exceptions;
 using EvbeVo.v2.Shared.Common.Helpers;
 using EvbeVo.v2.Shared.Common.Models;
 using Acr.UserDialogs;
@@ -32,9 +30,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
-using static EvbeVo.v2.Client.BusinessLogic.Interfaces.IAPKUserDialogs;
-using static EvbeVo.v2.Client.BusinessLogic.Dialogs.TALNOFENAlertDialog;
-using static EvbeVo.v2.Client.ViewModels.Static.Commands;
 
 namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
 {

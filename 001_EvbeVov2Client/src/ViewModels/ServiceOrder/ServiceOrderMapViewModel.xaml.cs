@@ -2,10 +2,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
 {
     using EvbeVo.v2.Client.BusinessLogic.Dialogs;
     using EvbeVo.v2.Client.BusinessLogic.Interfaces;
-    using EvbeVo.v2.Client.Common;
     using EvbeVo.v2.Client.Data;
     using EvbeVo.v2.Client.Domain.Entities;
-    using EvbeVo.v2.Client.Domain.Repositories;
     using EvbeVo.v2.Client.Domain.Services;
     using EvbeVo.v2.Client.Domain.Services.Interfaces;
     using EvbeVo.v2.Client.Domain.Services.Remote.Interfaces;
@@ -14,7 +12,6 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
     using EvbeVo.v2.Client.Localization;
     using EvbeVo.v2.Client.ViewModels.BaseViewModels;
     using EvbeVo.v2.Client.ViewModels.Planning;
-    using EvbeVo.v2.Client.ViewModels.Relation;
     using EvbeVo.v2.Client.ViewModels.Static;
     using Acr.UserDialogs;
     using Caliburn.Micro.Xamarin.Forms;

@@ -33,13 +33,12 @@ using EvbeVo.v2.Client.ViewModels.Article;
 using EvbeVo.v2.Client.ViewModels.Contact;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
 using EvbeVo.v2.Client.ViewModels.Misc;
-using EvbeVo.v2.Client.ViewModels.ServiceOrderCount;
 using EvbeVo.v2.Client.ViewModels.Shared.Tasks;
 using EvbeVo.v2.Client.ViewModels.Static;
 using EvbeVo.v2.Client.ViewModels.Timetable;
 
 
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using DynamicData;

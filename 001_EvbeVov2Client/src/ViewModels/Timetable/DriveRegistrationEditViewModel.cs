@@ -12,7 +12,6 @@ using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.Services;
 using EvbeVo.v2.Client.ViewModels.Generic;
 using Xamarin.Essentials;
 using Acr.UserDialogs;

@@ -21,7 +21,7 @@ using EvbeVo.v2.Client.Interfaces;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Misc;
 using EvbeVo.v2.Client.ViewModels.ServiceOrder;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using NodaTime;
 using Syncfusion.Data.Extensions;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.Extensions.Pages;
 using EvbeVo.v2.Client.ViewModels.Conductors;
 using Syncfusion.SfBusyIndicator.XForms;
 using Syncfusion.TreeView.Engine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvbeVo.v2.Client.Controls;
-using EvbeVo.v2.Client.Extensions.Behavior;
 using EvbeVo.v2.Client.Extensions.Converter;
 using EvbeVo.v2.Client.Localization;
 using SignaturePad.Forms;

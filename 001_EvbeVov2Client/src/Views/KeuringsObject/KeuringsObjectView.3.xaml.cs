@@ -1,7 +1,5 @@
-using EvbeVo.v2.Client.Controls.Select;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
-using EvbeVo.v2.Client.Views.Base;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using Xamarin.Forms;

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using EvbeVo.v2.Client.BusinessLogic.Datamodels;
-using EvbeVo.v2.Client.Data.Caching;
 using EvbeVo.v2.Client.Interfaces;
-using EvbeVo.v2.Client.Interfaces.Services;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
-using EvbeVo.v2.Shared.Common.Formatting;
-using EvbeVo.v2.Shared.Common.KeuringsResults;
 using Caliburn.Micro;
 using Xamarin.Forms;
 

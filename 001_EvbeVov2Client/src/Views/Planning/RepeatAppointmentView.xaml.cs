@@ -1,5 +1,4 @@
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Client.Messages;
 using EvbeVo.v2.Client.ViewModels.Planning;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

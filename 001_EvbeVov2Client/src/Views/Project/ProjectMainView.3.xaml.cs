@@ -1,9 +1,6 @@
 using EvbeVo.v2.Client.BusinessLogic.Shared.Datamodels;
 using EvbeVo.v2.Client.Controls;
-using EvbeVo.v2.Client.FirebaseAnalytics;
-using EvbeVo.v2.Client.Localization.Resources;
 using EvbeVo.v2.Client.ViewModels.Helpers;
-using EvbeVo.v2.Client.ViewModels.MachineCommentary;
 using EvbeVo.v2.Client.ViewModels.Project;
 using Syncfusion.DataSource;
 using Syncfusion.DataSource.Extensions;

@@ -3,7 +3,6 @@ using EvbeVo.v2.Client.ViewModels.Project;
 using Xamarin.Forms;
 using Syncfusion.DataSource.Extensions;
 using Xamarin.Forms.Xaml;
-using EvbeVo.v2.Client.Controls.MessageDialog;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TabView;

@@ -1,6 +1,5 @@
 using EvbeVo.v2.Client.Controls;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
-using EvbeVo.v2.Client.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -13,11 +13,8 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
     using System.Windows.Input;
     using EvbeVo.v2.Client.BusinessLogic;
     using EvbeVo.v2.Client.BusinessLogic.Dialogs;
-    using EvbeVo.v2.Client.BusinessLogic.Extensions;
     using EvbeVo.v2.Client.BusinessLogic.Interfaces;
     using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
-    using EvbeVo.v2.Client.Controls.Canvas;
-    using EvbeVo.v2.Client.Controls.LayoutAnnotation;
     using EvbeVo.v2.Client.Data;
     using EvbeVo.v2.Client.Domain.Entities;
     using EvbeVo.v2.Client.Domain.Services.Interfaces;
@@ -25,7 +22,6 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
     using EvbeVo.v2.Client.Interfaces.MobileService;
     using EvbeVo.v2.Client.ViewModels.Generic;
     using EvbeVo.v2.Client.ViewModels.KeuringsObject;
-    using EvbeVo.v2.Client.ViewModels.Looplijst;
     using EvbeVo.v2.Client.ViewModels.Shared.Shared;
     using EvbeVo.v2.Shared.Common;
     using Microsoft.EntityFrameworkCore;

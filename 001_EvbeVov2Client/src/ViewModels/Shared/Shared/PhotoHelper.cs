@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using EvbeVo.v2.Client.Domain.Services.Services;
 using EvbeVo.v2.Shared.Common;
 using Xamarin.Essentials;
 
