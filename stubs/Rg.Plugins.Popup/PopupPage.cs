@@ -23,5 +23,11 @@ namespace Rg.Plugins.Popup.Pages
             get => (bool)GetValue(IsAnimationEnabledProperty);
             set => SetValue(IsAnimationEnabledProperty, value);
         }
+
+        /// <summary>
+        /// The back key closes a popup unless a page overrides this to keep it open; Page's own
+        /// handling (a modal pop) does not apply above the app.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => false;
     }
 }
