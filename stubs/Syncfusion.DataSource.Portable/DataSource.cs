@@ -142,7 +142,8 @@ namespace Syncfusion.DataSource
             else
                 AddGroups(sorted, 0, displayItems);
 
-            var changed = !displayItems.SequenceEqual(DisplayItems);
+            // Groups are built anew each time: a group counts as unchanged when its key is.
+            var changed = !displayItems.Select(ShapeToken).SequenceEqual(DisplayItems.Select(ShapeToken));
             DisplayItems = displayItems;
             if (changed)
                 DisplayItemsChanged?.Invoke(this, EventArgs.Empty);
@@ -161,6 +162,11 @@ namespace Syncfusion.DataSource
                 else
                     displayItems.AddRange(group.Items);
             }
+        }
+
+        private static object ShapeToken(object displayItem)
+        {
+            return displayItem is GroupResult group ? Tuple.Create("group", group.Key) : displayItem;
         }
 
         private static object GetPathValue(object item, string path)
