@@ -19,7 +19,9 @@ namespace EvbeVo.v2.Client.Controls
 
         /// <summary>
         /// The page stays the item's Parent after removal, so the item finds it again to come back.
-        /// Before the item is on a page there is nothing to change.
+        /// Before the item is on a page there is nothing to change. The change waits for the main
+        /// loop: a binding context set on the page reaches this while the page is going through
+        /// its ToolbarItems, which can't change then. By that time the current value counts.
         /// </summary>
         private static void OnIsVisibleChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -27,11 +29,14 @@ namespace EvbeVo.v2.Client.Controls
             if (!(item.Parent is Page page))
                 return;
 
-            var items = page.ToolbarItems;
-            if ((bool)newValue && !items.Contains(item))
-                items.Add(item);
-            else if (!(bool)newValue && items.Contains(item))
-                items.Remove(item);
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                var items = page.ToolbarItems;
+                if (item.IsVisible && !items.Contains(item))
+                    items.Add(item);
+                else if (!item.IsVisible && items.Contains(item))
+                    items.Remove(item);
+            });
         }
     }
 }
