@@ -50,6 +50,9 @@ using Microsoft.Extensions.Caching.Memory;
 using Sentry;
 using Splat;
 
+// Every XAML file of this assembly is compiled at build time (XamlC).
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+
 namespace EvbeVo.v2.Client.Views
 {
     public partial class App

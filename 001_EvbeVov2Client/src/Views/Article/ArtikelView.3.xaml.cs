@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EvbeVo.v2.Client.Views.Article
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ArtikelView : PopupPage
     {
     }

@@ -166,15 +166,7 @@ namespace EvbeVo.v2.Client.Views.Home
 			mapTileLink.SetBinding(Label.TextProperty, "MaptileSource", converter: humanizerConverter);
 			mapTileLink.VerticalTextAlignment = TextAlignment.Center;
 			mapTileLink.HorizontalOptions = LayoutOptions.FillAndExpand;
-			var mapTileTemplateLoader = new MapTileSourceItemTemplate();
-			mapTileTemplateLoader.parentValues = new object[]
-			{
-				null, mapTileLink, mapTileSelectorLayout, mapTileLayout, mapTileCell, defaultsSection,
-				settingsRoot, settingsTable, configurationLayout, configurationScroll, configurationTab, tabView, this
-			};
-			mapTileTemplateLoader.root = this;
-			var mapTileTemplate = new DataTemplate(mapTileTemplateLoader.LoadDataTemplate);
-			mapTileTemplateLoader.parentValues[0] = mapTileTemplate;
+			var mapTileTemplate = CreateTileSourceItemTemplate();
 			mapTileLink.SetValue(ComplexActionsLinkLabel.ItemTemplateProperty, mapTileTemplate);
 			mapTileSelectorLayout.Children.Add(mapTileLink);
 			mapTileSelectorLayout.Children.Add(new BoxView
@@ -208,15 +200,7 @@ namespace EvbeVo.v2.Client.Views.Home
 			orderListLink.SetBinding(Label.TextProperty, "ServiceOrderListDefaultView", converter: humanizerConverter);
 			orderListLink.VerticalTextAlignment = TextAlignment.Center;
 			orderListLink.HorizontalOptions = LayoutOptions.FillAndExpand;
-			var orderListTemplateLoader = new ServiceOrderListViewItemTemplate();
-			orderListTemplateLoader.parentValues = new object[]
-			{
-				null, orderListLink, orderListSelectorLayout, orderListLayout, orderListCell, defaultsSection,
-				settingsRoot, settingsTable, configurationLayout, configurationScroll, configurationTab, tabView, this
-			};
-			orderListTemplateLoader.root = this;
-			var orderListTemplate = new DataTemplate(orderListTemplateLoader.LoadDataTemplate);
-			orderListTemplateLoader.parentValues[0] = orderListTemplate;
+			var orderListTemplate = CreateServiceOrderListDefaultViewItemTemplate();
 			orderListLink.SetValue(ComplexActionsLinkLabel.ItemTemplateProperty, orderListTemplate);
 			orderListSelectorLayout.Children.Add(orderListLink);
 			orderListSelectorLayout.Children.Add(new BoxView

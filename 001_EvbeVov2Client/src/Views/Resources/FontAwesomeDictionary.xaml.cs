@@ -7,13 +7,14 @@ namespace EvbeVo.v2.Client.Views.Resources
     /// Font awesome dictionary.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class FontAwesomeDictionary : ResourceDictionary
+    public partial class FontAwesomeDictionary : ResourceDictionary
     {
         /// <summary>
-        /// Empty constructor; XamlCompilation compiles this dictionary's markup at build time.
+        /// Loads this dictionary's markup, which XamlCompilation compiles at build time.
         /// </summary>
         public FontAwesomeDictionary()
         {
+            InitializeComponent();
         }
     }
 }

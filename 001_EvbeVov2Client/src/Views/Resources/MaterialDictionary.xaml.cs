@@ -7,13 +7,14 @@ namespace EvbeVo.v2.Client.Views.Resources
     /// Material dictionary.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public class MaterialDictionary : ResourceDictionary
+    public partial class MaterialDictionary : ResourceDictionary
     {
         /// <summary>
-        /// Empty constructor; markup for this dictionary is compiled at build time.
+        /// Loads this dictionary's markup, which is compiled at build time.
         /// </summary>
         public MaterialDictionary()
         {
+            InitializeComponent();
         }
     }
 }

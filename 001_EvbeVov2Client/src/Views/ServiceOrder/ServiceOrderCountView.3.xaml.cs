@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace EvbeVo.v2.Client.Views.ServiceOrder
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ServiceOrderCountView : ContentPage
 	{
 		private DataTemplate CreateGroupHeaderTemplate()

@@ -15,6 +15,9 @@ namespace EvbeVo.v2.Client.Views.ServiceOrder
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ServiceOrderCountView : ContentPage
 	{
+		public DataTemplate GroupedListViewHeaderTemplate { get; set; }
+
+		public DataTemplate GroupedListViewDataTemplate { get; set; }
 
 		public ServiceOrderCountView()
 		{

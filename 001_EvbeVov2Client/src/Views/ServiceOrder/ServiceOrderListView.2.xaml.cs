@@ -7,7 +7,7 @@ namespace EvbeVo.v2.Client.Views.ServiceOrder
 {
   public partial class ServiceOrderListView : ContentPage
   {
-    private sealed partial class bf
+    private sealed partial class ServiceOrderAddressTemplate
     {
       /// <summary>
       /// Builds one list row in code: a two-row grid followed by a black divider, wrapped in a

@@ -7,7 +7,7 @@ using Caliburn.Micro;
 
 namespace EvbeVo.v2.Client.Views.ServiceOrder {
 	public partial class ServiceOrderListView : global::Xamarin.Forms.ContentPage {
-		private sealed partial class bg {
+		private sealed partial class AppointmentGroupHeaderTemplate {
 			/// <summary>
 			/// Builds the group header cell: sort title, then " - (", item count and ")" as four
 			/// bold labels side by side on a grey bar, so each text part is its own label rather

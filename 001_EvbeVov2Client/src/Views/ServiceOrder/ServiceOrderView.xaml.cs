@@ -8,6 +8,13 @@ namespace EvbeVo.v2.Client.Views.ServiceOrder
     /// </summary>
     public partial class ServiceOrderView : ContentPage
     {
+        public ServiceOrderView()
+        {
+            InitializeComponent();
+            // The category rows are built in code, two to a row of the grid layout.
+            CategorieItemsView.ItemTemplate = new DataTemplate(LoadDataTemplate);
+        }
+
         /********************************** methods **********************************/
         private object LoadDataTemplate()
         {
