@@ -161,6 +161,8 @@ namespace Syncfusion.XForms.TabView
             {
                 item.ContentChanged -= OnItemContentChanged;
                 item.ContentChanged += OnItemContentChanged;
+                item.Selected -= OnItemSelected;
+                item.Selected += OnItemSelected;
                 SetInheritedBindingContext(item, BindingContext);
                 if (item.Content != null)
                     mContents.Children.Add(item.Content);
@@ -172,6 +174,13 @@ namespace Syncfusion.XForms.TabView
         private void OnItemContentChanged(object sender, EventArgs e)
         {
             OnItemsChanged(this, null);
+        }
+
+        private void OnItemSelected(object sender, EventArgs e)
+        {
+            var index = Items.IndexOf((SfTabItem)sender);
+            if (index >= 0)
+                SelectedIndex = index;
         }
 
         private void Arrange()
@@ -211,6 +220,7 @@ namespace Syncfusion.XForms.TabView
         {
             for (var index = 0; index < Items.Count; index++)
             {
+                Items[index].IsSelected = index == SelectedIndex;
                 if (Items[index].Content != null)
                     Items[index].Content.IsVisible = index == SelectedIndex;
             }
@@ -238,6 +248,14 @@ namespace Syncfusion.XForms.TabView
 
         public static readonly BindableProperty ContentProperty =
             BindableProperty.Create(nameof(Content), typeof(View), typeof(SfTabItem), null, propertyChanged: (b, o, n) => ((SfTabItem)b).ContentChanged?.Invoke(b, EventArgs.Empty));
+
+        /// <summary>Setting it selects the item in its tab view; the tab view keeps it in step with SelectedIndex.</summary>
+        public static readonly BindableProperty IsSelectedProperty =
+            BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(SfTabItem), false, propertyChanged: (b, o, n) =>
+            {
+                if ((bool)n)
+                    ((SfTabItem)b).Selected?.Invoke(b, EventArgs.Empty);
+            });
 
         public string Title
         {
@@ -276,6 +294,14 @@ namespace Syncfusion.XForms.TabView
             set => SetValue(ContentProperty, value);
         }
 
+        public bool IsSelected
+        {
+            get => (bool)GetValue(IsSelectedProperty);
+            set => SetValue(IsSelectedProperty, value);
+        }
+
         internal event EventHandler ContentChanged;
+
+        internal event EventHandler Selected;
     }
 }
