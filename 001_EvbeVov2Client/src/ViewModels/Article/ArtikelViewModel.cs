@@ -382,7 +382,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             IArticleService articleService,
             ICustomizationsService customizationsService,
             IGenericDataService<Keuzelijst> keuzelijstDataService,
-            ServiceOrder subServiceOrder = null)
+            global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder subServiceOrder = null)
         {
             mPriceAgreementService = priceAgreementService;
             mPdaSettingsService = pdaSettingsService;

@@ -28,6 +28,8 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
+using PropertyChangingEventArgs = System.ComponentModel.PropertyChangingEventArgs;
+using PropertyChangingEventHandler = System.ComponentModel.PropertyChangingEventHandler;
 using EvbeVo.v2.Client.ViewModels.Generic;
 
 namespace EvbeVo.v2.Client.ViewModels.Article

@@ -17,7 +17,6 @@ using EvbeVo.v2.Client.Domain.Services.Helpers;
 using DynamicData;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Constants = EvbeVo.v2.Client.Domain.Services.Helpers.Constants;
 
 namespace EvbeVo.v2.Client.ViewModels.Article
 {

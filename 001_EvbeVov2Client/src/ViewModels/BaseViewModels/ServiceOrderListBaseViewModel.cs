@@ -66,7 +66,7 @@ namespace EvbeVo.v2.Client.ViewModels.BaseViewModels
             await CallContactPopup.OpenCallContactList(StateManager, mRelationService, mContactService, Navigator, PopupNavigation);
         }
 
-        protected async Task OpenDetail(ServiceOrder serviceOrder)
+        protected async Task OpenDetail(global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder serviceOrder)
         {
             // Without the timetable module, the order opens directly with no work-time logging and
             // no ViewOnly parameter.
@@ -102,7 +102,7 @@ namespace EvbeVo.v2.Client.ViewModels.BaseViewModels
             }
         }
 
-        public async Task StartServiceOrder(ServiceOrder serviceOrder, WorkShift workShift, WorkShiftActivity workShiftActivity)
+        public async Task StartServiceOrder(global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder serviceOrder, WorkShift workShift, WorkShiftActivity workShiftActivity)
         {
             try
             {

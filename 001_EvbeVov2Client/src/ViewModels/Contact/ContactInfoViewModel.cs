@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using EvbeVo.v2.Client.Domain.Entities;
 using System.Reactive.Disposables;
-using System.Ext;
 using System.Threading;
 using Acr.UserDialogs;
 using EvbeVo.v2.Client.Extensions.Helper;

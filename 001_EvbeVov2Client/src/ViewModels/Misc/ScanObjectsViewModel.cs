@@ -1,6 +1,6 @@
 using Caliburn.Micro;
 using DynamicData;
-using JetBrains.Annotations;
+using EvbeVo.v2.Client.Extensions.Annotations;
 using Newtonsoft.Json.Linq;
 using Nito.AsyncEx;
 using Rg.Plugins.Popup.Pages;

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using EvbeVo.v2.Client.Android;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.DataSync;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;

@@ -1,4 +1,3 @@
-using EvbeVo.v2.Client.Android;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
@@ -18,6 +17,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using View = Xamarin.Forms.View;
 
 namespace EvbeVo.v2.Client.ViewModels.Misc
 {

@@ -24,7 +24,7 @@ namespace EvbeVo.v2.Client.ViewModels.Planning
         private List<AfspraakStatus> mAfspraakStatusses;
         private readonly IPdaSettingsService mPdaSettingsService;
         private readonly IAppointmentService mAfspraakService;
-        private readonly IGenericDataService<ServiceOrder> mServiceOrderService;
+        private readonly IGenericDataService<global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder> mServiceOrderService;
         private readonly CalendarViewModel mCalendarViewModel;
         private bool mOverrideError;
         private bool mDeleted;

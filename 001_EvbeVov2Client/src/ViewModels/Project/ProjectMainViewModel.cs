@@ -29,7 +29,6 @@ using Syncfusion.XForms.TabView;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Command = Xamarin.Forms.Command;
-using IDispatcher = EvbeVo.v2.Client.BusinessLogic.Interfaces.IDispatcher;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 using SelectionChangedEventArgs = Syncfusion.XForms.TabView.SelectionChangedEventArgs;
 

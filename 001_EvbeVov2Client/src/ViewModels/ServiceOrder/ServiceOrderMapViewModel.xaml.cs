@@ -23,7 +23,6 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
     using Mapsui.Styles;
     using Mapsui.Tiling;
     using Mapsui.UI.Forms;
-    using Mapsui.Utilities;
     using Mapsui.Widgets;
     using Mapsui.Widgets.ScaleBar;
     using Microsoft.EntityFrameworkCore;

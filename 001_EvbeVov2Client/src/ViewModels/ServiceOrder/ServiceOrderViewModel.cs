@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using EvbeVo.v2.Client.Android;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.DataSync;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;

@@ -19,7 +19,6 @@ using Caliburn.Micro;
 using NodaTime;
 using Nito.AsyncEx;
 using Xamarin.Forms;
-using Cmds = EvbeVo.v2.Client.Helpers.Cmds;
 
 namespace EvbeVo.v2.Client.ViewModels.Timetable
 {

@@ -18,6 +18,8 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
     using EvbeVo.v2.Client.Data;
     using EvbeVo.v2.Client.Domain.Entities;
     using EvbeVo.v2.Client.Domain.Services.Interfaces;
+    using EvbeVo.v2.Client.Controls.Canvas;
+    using EvbeVo.v2.Client.Controls.LayoutAnnotation;
     using EvbeVo.v2.Client.Extensions.Helper;
     using EvbeVo.v2.Client.Interfaces.MobileService;
     using EvbeVo.v2.Client.ViewModels.Generic;

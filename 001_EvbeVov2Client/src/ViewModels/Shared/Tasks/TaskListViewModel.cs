@@ -18,6 +18,7 @@ using ReactiveUI;
 using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace EvbeVo.v2.Client.ViewModels.Shared.Tasks
 {
