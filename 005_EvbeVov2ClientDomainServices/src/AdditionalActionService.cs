@@ -214,7 +214,7 @@ namespace EvbeVo.v2.Client.Domain.Services
             // inspection has no service order (null or empty) or belongs to one of the given
             // service orders.
             var checklistItems = await mInspectionResultChecklistService.GetAllAsync(includes: x => x.InspectionResult,
-                filter: x => inspectionResultIds.Contains(x.KeuringsResultaatId)
+                predicate: x => inspectionResultIds.Contains(x.KeuringsResultaatId)
                 && x.ExtraHandelingId == additionalActionId
                 && ((x.InspectionResult.ServiceOrderId == null || x.InspectionResult.ServiceOrderId == System.Guid.Empty)
                     || (x.InspectionResult.ServiceOrderId != null && x.InspectionResult.ServiceOrderId != System.Guid.Empty && serviceOrderIds.Contains(x.InspectionResult.ServiceOrderId.Value))));

@@ -114,7 +114,7 @@ namespace EvbeVo.v2.Client.Domain.Services
 
             public int? TypeKeuringId { get; set; }
 
-            public int? VervolgActieId { get; set; }
+            public Guid? VervolgActieId { get; set; }
 
             public Guid? ExtraHandelingId { get; set; }
 

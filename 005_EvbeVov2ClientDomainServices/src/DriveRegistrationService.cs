@@ -2,7 +2,6 @@ using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Interfaces.MobileService;
-using EvbeVo.v2.Shared.Common.ResultObjects;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,8 @@ using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Interfaces.MobileService;
 using EvbeVo.v2.Client.Localization;
-using EvbeVo.v2.Shared.Common.Constantes;
+using EvbeVo.v2.Shared.Common;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Microsoft.EntityFrameworkCore;
 
 namespace EvbeVo.v2.Client.Domain.Services
@@ -392,7 +393,7 @@ namespace EvbeVo.v2.Client.Domain.Services
 
 				if (status != KeuringsStatus.NonSet)
 				{
-					await mInspectionResultService.CreateInspectionResult(license, copyObject, engineer, serviceOrderId, warehouseId, status, false, DateTime.Now, KeuringsType.Inspection, !basedOnChecklist, serviceOrder.TypeBon == new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199"));
+					await mInspectionResultService.CreateInspectionResult(license, copyObject, engineer, serviceOrderId, warehouseId, status, false, DateTime.Now, Constantes.KeuringsType.Inspection, !basedOnChecklist, serviceOrder.TypeBon == new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199"));
 
 					// Sub-objects were only copied when the source had children. Each copied
 					// sub-object gets its own inspection result with the same status.
@@ -400,7 +401,7 @@ namespace EvbeVo.v2.Client.Domain.Services
 					{
 						var subObjects = await GetAllAsync(x => x.Parentid == copyObject.KeuringsObjectId);
 						foreach (var subObject in subObjects)
-							await mInspectionResultService.CreateInspectionResult(license, subObject, engineer, serviceOrderId, warehouseId, status, false, DateTime.Now, KeuringsType.Inspection, !basedOnChecklist, serviceOrder.TypeBon == new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199"));
+							await mInspectionResultService.CreateInspectionResult(license, subObject, engineer, serviceOrderId, warehouseId, status, false, DateTime.Now, Constantes.KeuringsType.Inspection, !basedOnChecklist, serviceOrder.TypeBon == new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199"));
 					}
 				}
 

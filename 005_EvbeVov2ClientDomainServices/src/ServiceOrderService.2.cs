@@ -8,7 +8,6 @@ using Microsoft.EntityFrameworkCore;
 using System;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore.Query;
-using EvbeVo.v2.Client.Localization.Resources;
 
 namespace EvbeVo.v2.Client.Domain.Services
 {

@@ -8,11 +8,10 @@ using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.Domain.Entities.Enumerations;
 
 namespace EvbeVo.v2.Client.Domain.Services
 {
-    public class ServiceOrderService : GenericDataService<ServiceOrder>, IServiceOrderService
+    public partial class ServiceOrderService : GenericDataService<ServiceOrder>, IServiceOrderService
     {
         public async Task<int> GetTotalObjectCountFromRelatie(Guid id)
         {

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.Data;
-using EvbeVo.v2.Client.Data.Services.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
@@ -18,7 +18,7 @@ namespace EvbeVo.v2.Client.Domain.Services
         /// Returns one entry per object kind. An order with no matching objects yields an empty
         /// list.
         /// </summary>
-        public async Task<List<ServiceOrderCount>> GetObjectCountAsync( Guid id, Guid? subObjectCategorieId = null, bool showSubcategories = true )
+        public async Task<List<ServiceOrderCount>> GetObjectCountAsync( Guid id, Guid relatieId, Guid? subObjectCategorieId = null, bool showSubcategories = true, CancellationToken cancellationToken = default )
         {
             // Results whose StatusId is one of these values are not counted as executed. A result
             // with no StatusId still counts.
@@ -31,7 +31,7 @@ namespace EvbeVo.v2.Client.Domain.Services
             using var context                        = new PdaContext( false );
             // Only active, non-deleted objects of this order's categories and the current relation
             // count. Objects whose category has a NietMeetellen option are left out.
-            IQueryable<KeuringsObject> keuringsObject = context.KeuringsObject.Where( k => k.Actief && k.Categorie.ServiceOrderId == id && k.Deleted != true && k.KeuringsObjectId != null && k.RelatieId == this.relatieId &&
+            IQueryable<KeuringsObject> keuringsObject = context.KeuringsObject.Where( k => k.Actief && context.ServiceOrderKeuringsObjectCategorie.Any( c => c.ServiceOrderId == id && c.KeuringsObjectCategorieId == k.Categorieid ) && k.Deleted != true && k.KeuringsObjectId != null && k.RelatieId == relatieId &&
                                                                                             !context.StamtabelkenmerkCategorieOpties.Any( s => s.NietMeetellen && s.KenmerkId == k.Categorieid ) );
 
             // When sub-categories are hidden, objects whose category is a sub-object category are
@@ -50,7 +50,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                                                                       .Count()
                                                           } )
                                            .GroupBy( k => k.Soort )
-                                           .Select( g => new ServiceOrderCount { Soort = g.Key, NumberExecuted = g.Sum( s => s.NumberExecuted ), Planned = g.Count() } ).ToListAsync( this.cancellationToken );
+                                           .Select( g => new ServiceOrderCount { Soort = g.Key, NumberExecuted = g.Sum( s => s.NumberExecuted ), Planned = g.Count() } ).ToListAsync( cancellationToken );
 
             return count;
         }

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
-using EvbeVo.v2.Client.Interfaces.Helpers;
 using Microsoft.EntityFrameworkCore;
 
 namespace EvbeVo.v2.Client.Domain.Services

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using EvbeVo.v2.Client.Domain.Helpers;
 using Microsoft.EntityFrameworkCore;
 
 namespace EvbeVo.v2.Client.Domain.Services
@@ -17,13 +16,13 @@ namespace EvbeVo.v2.Client.Domain.Services
         {
             // The existing category rows are read under the client's collision lock so the check
             // below sees the order's current categories.
-            var subobjectCategories = await mMobileServiceClient.CollisionLock.ExecuteLocked(() => CollisionLock<ServiceOrderKeuringsObjectCategorie>.UseCollisionLockFn(_ =>
+            var subobjectCategories = await mMobileServiceClient.CollisionLock.ExecuteLocked(async () =>
             {
                 using (var context = new PdaContext())
                 {
-                    return context.ServiceOrderKeuringsObjectCategorie.Where(x => x.ServiceOrderId == serviceOrderId).ToListAsync();
+                    return await context.ServiceOrderKeuringsObjectCategorie.Where(x => x.ServiceOrderId == serviceOrderId).ToListAsync();
                 }
-            }));
+            });
 
             // A null category is never recorded, and a category already linked to the order is not
             // added twice, so repeated calls for objects of one category leave a single row.

@@ -42,11 +42,12 @@ namespace EvbeVo.v2.Client.Domain.Services
                     //Filter op Text
                     if (!String.IsNullOrWhiteSpace(searchText))
                     {
-                        // Order number matches on its start only, while street and place match
-                        // anywhere. Both sides are lowercased, so the match ignores case.
-                        result = result.Where(u => u.OrderNummer.ToLower().StartsWith(searchText.ToLower())
-                     || u.Straat.ToLower().Contains(searchText.ToLower())
-                     || u.Plaats.ToLower().Contains(searchText.ToLower()));
+                        // Order number matches on its start only, while the relation's visiting
+                        // street and place match anywhere. Both sides are lowercased, so the match
+                        // ignores case.
+                        result = result.Where(u => u.Nummer.ToLower().StartsWith(searchText.ToLower())
+                     || u.Relatie.Bezoekadres.ToLower().Contains(searchText.ToLower())
+                     || u.Relatie.Bezoekplaats.ToLower().Contains(searchText.ToLower()));
                     }
 
                     //Filter op specifieke property
@@ -149,9 +150,10 @@ namespace EvbeVo.v2.Client.Domain.Services
         }
 
         /// <summary>
-        /// Loads the page, then replaces each order's Afspraak.Activity with the Keuzelijst entry
-        /// whose Id equals Activity.Code. When no entry matches, the included Activity stays. This
-        /// runs one extra query per order, so a page of 20 costs 20 lookups.
+        /// Loads the page, then gives each order's Afspraak.Activity the descriptions of the
+        /// Keuzelijst entry whose Id equals the activity's Id. When no entry matches, the included
+        /// Activity stays as it is. This runs one extra query per order, so a page of 20 costs 20
+        /// lookups.
         /// </summary>
         private async Task<List<ServiceOrder>> JoinKeuzelijst<T>(IIncludableQueryable<ServiceOrder, T> query, PdaContext context)
         {
@@ -161,10 +163,10 @@ namespace EvbeVo.v2.Client.Domain.Services
             foreach (var like in likesList)
             {
                 //try to get the extra info from the keuzelijst
-                var keuzelijst = await context.Keuzelijst.FirstOrDefaultAsync(k => k.Id == like.Afspraak.Activity.Code);
-                // Only replaced when found, so a missing Keuzelijst entry never clears the
+                var keuzelijst = await context.Keuzelijst.FirstOrDefaultAsync(k => k.Id == like.Afspraak.Activity.Id);
+                // Only taken over when found, so a missing Keuzelijst entry never clears the
                 // Activity.
-                if (keuzelijst != null) like.Afspraak.Activity = keuzelijst;
+                if (keuzelijst != null) (like.Afspraak.Activity.Omschrijving, like.Afspraak.Activity.ThirdLanguageDescription) = (keuzelijst.Omschrijving, keuzelijst.ThirdLanguageDescription);
             }
 
             return likesList;
@@ -198,10 +200,75 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext())
                 {
-                    return await context.MaterialCount.Where(m => m.ServiceOrderId == serviceOrderId)
-                    .ToListAsync(cancellationToken);
+                    return await GetMaterialCount(serviceOrder, cancellationToken);
                 }
             }, cancellationToken);
+        }
+
+        /// <summary>
+        ///     Gets the material count.
+        /// </summary>
+        /// <param name="serviceOrder">The service order.</param>
+        /// <param name="cancellationToken">The cancellation token.</param>
+        /// <returns>Task{List`1}</returns>
+        public async Task<List<MaterialCount>> GetMaterialCount(ServiceOrder serviceOrder,
+            CancellationToken cancellationToken)
+        {
+            // Every returned item repeats the mandate amount of the order passed in; it is not summed.
+            List<MaterialCount> materialCounts;
+            using (var context = new PdaContext(false))
+            {
+                // Parts booked directly on this service order. Missing quantity, discount or price
+                // become 0, so they add nothing to the totals.
+                materialCounts = await context.KeuringsResultaatVervangenOnderdeel
+                    .Where(k => k.ServiceOrderId != null && k.ServiceOrderId.Value == serviceOrder.ServiceOrderId)
+                    .Select(k => new MaterialCount
+                    {
+                        Id = k.ServiceOrderId.ToString(),
+                        Amount = k.Aantal ?? 0,
+                        Discount = k.Kortingspercentage ?? 0,
+                        Price = k.Verkoopprijs ?? 0,
+                        ArticleNumber = k.Artikelnummer,
+                        Omschrijving = k.Omschrijving,
+                        MandateAmount = serviceOrder.MandaatBedrag
+                    }).ToListAsync(cancellationToken);
+
+                // Picks parts that have no service order of their own but hang under an inspection
+                // result of this order. Rows that set ServiceOrderId directly are excluded here, so
+                // they are counted only once.
+                var extraMaterialCounts = await context.KeuringsResultaatVervangenOnderdeel
+                    .Where(k => k.ServiceOrderId == null && k.KeuringsResultaatId != Guid.Empty &&
+                                k.InspectionResult.ServiceOrderId != null && k.InspectionResult.ServiceOrderId.Value == serviceOrder.ServiceOrderId)
+                    .Select(k => new MaterialCount
+                    {
+                        Id = k.InspectionResult.ServiceOrderId.ToString(),
+                        Amount = k.Aantal ?? 0,
+                        Discount = k.Kortingspercentage ?? 0,
+                        Price = k.Verkoopprijs ?? 0,
+                        ArticleNumber = k.Artikelnummer,
+                        Omschrijving = k.Omschrijving,
+                        MandateAmount = serviceOrder.MandaatBedrag
+                    }).ToListAsync(cancellationToken);
+
+                // Both sets are merged before grouping so that the same article from both sources
+                // yields a single total.
+                materialCounts.AddRange(extraMaterialCounts);
+            }
+
+            // Rows that differ only in price fall into one group, and that group takes the price of
+            // whichever row comes first. Example: rows of 2 and 3 units at 10 and 12 give Amount 5 at
+            // Price 10 or 12, depending on row order.
+            return materialCounts.GroupBy(m => new { m.Id, m.ArticleNumber, m.Omschrijving, m.Discount })
+                .Select(g => new MaterialCount
+                {
+                    Id = g.Key.Id,
+                    Amount = g.Sum(k => k.Amount),
+                    Discount = g.Key.Discount,
+                    Price = g.First().Price,
+                    ArticleNumber = g.Key.ArticleNumber,
+                    Omschrijving = g.Key.Omschrijving,
+                    MandateAmount = serviceOrder.MandaatBedrag
+                }).ToList();
         }
 
         public async Task<List<UnitsPerServiceOrder>> GetAmountOfInspectionObjectsForServiceOrders(List<Guid> serviceOrderIds)
@@ -210,9 +277,9 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext())
                 {
-                    // Only rows with a non-zero AmountOfUnits for one of the given orders are
-                    // returned. An empty id list gives an empty result.
-                    var servicOrders = context.UnitsPerServiceOrder.Where(un => serviceOrderIds.Any(id => id == un.ServiceOrderId && un.AmountOfUnits != 0));
+                    // Only rows with a non-zero count for one of the given orders are returned. An
+                    // empty id list gives an empty result.
+                    var servicOrders = (await GetActiveKeuringsObjectenCountForServiceOrders(serviceOrderIds)).Where(un => un.Count != 0);
                     
                     // ToList runs synchronously inside the lock. Task.FromResult only wraps it to
                     // fit the async delegate.
@@ -242,9 +309,9 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext())
                 {
-                    // Rows with State 2 are left out of the planned total, the same filter
-                    // GetPlannedObjectsForServiceOrder uses. With no matching rows the sum is 0.
-                    return await context.ServiceOrderKeuringsObjectCategorieen.Where(u => u.ServiceOrderId == id && u.State != 2).SumAsync(u => u.Aantal);
+                    // One view row per active object of a category planned on the order. With
+                    // no matching rows the count is 0.
+                    return await context.ServiceOrderPlannedObjectsViews.Where(u => u.ServiceOrderId == id).CountAsync();
 
                 }
             });
@@ -256,9 +323,9 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext())
                 {
-                    // Sums every UnitsPerServiceOrder row of the order, zero rows included, which
-                    // add nothing.
-                    return await context.UnitsPerServiceOrder.Where(c => c.ServiceOrderId == id).Select(c => c.AmountOfUnits).SumAsync();
+                    // The planned objects that have at least one counted inspection result on
+                    // the order.
+                    return await context.ServiceOrderPlannedObjectsViews.Where(c => c.ServiceOrderId == id && c.AantalUitgevoerd > 0).CountAsync();
                 }
             });
             
@@ -272,61 +339,9 @@ namespace EvbeVo.v2.Client.Domain.Services
         {
             return await mMobileServiceClient.CollisionLock.ExecuteLocked(async () =>
             {
-                using (var context = new PdaContext())
-                {
-                    // One entry per category row, not per distinct category. Two rows with the
-                    // same Categorie produce two identical ServiceOrderCount entries.
-                    List<string> objectTypes = await context.ServiceOrderKeuringsObjectCategorieen.Where(u => u.ServiceOrderId == id && u.State != 2)
-                        .Select(u => u.Categorie).ToListAsync(cancellationToken);
-
-                    var serviceOrderCounts = new List<ServiceOrderCount>();
-                    foreach (var o in objectTypes)
-                    {
-                        var serviceOrderCount = new ServiceOrderCount();
-
-                        serviceOrderCount.TotalLocatieAmount = await GetLocatieAmount(id, relatieId, o, showSubcategories, cancellationToken);
-                        // relatieId is matched against both RelatieId and LocatieId, so objects
-                        // count whether they hang off the relation itself or off a location with
-                        // that id.
-                        serviceOrderCount.CurrentLocatieAmount = await context.KeuringsObject
-                            .Where(k => k.ServiceOrderId == id && (k.RelatieId == relatieId || k.LocatieId == relatieId) && k.Category == o)
-                            .CountAsync(cancellationToken);
-
-                        //get subcategory categories
-                        if (showSubcategories)
-                        {
-                            // Distinct ObjectType values within this category. Each one gets its
-                            // own planned and current count below.
-                            var subCategories = await context.KeuringsObject
-                            .Where(k => k.ServiceOrderId == id && (k.RelatieId == relatieId || k.LocatieId == relatieId) && k.Category == o)
-                            .Select(k => k.ObjectType.Waarde)
-                            .Distinct()
-                            .ToListAsync(cancellationToken);
-
-                            foreach (var subCategory in subCategories)
-                            {
-                                var subCategoryCount = new ServiceOrderCountSubCategory();
-                                subCategoryCount.SubCategory = subCategory;
-                                subCategoryCount.TotalLocatieSubAmount = await GetLocatieSubAmount(id, relatieId, subCategory);
-
-
-                                // Same filter as the category count plus the subtype, so the
-                                // subcategory counts add up to CurrentLocatieAmount.
-                                subCategoryCount.CurrentLocatieSubAmount = await context.KeuringsObject
-                               .Where(k => k.ServiceOrderId == id 
-                               && (k.RelatieId == relatieId || k.LocatieId == relatieId) 
-                               && k.Category == o 
-                               && k.ObjectType.Waarde == subCategory)
-                               .CountAsync(cancellationToken);
-
-                                serviceOrderCount.LocationSubAmounts.Add(subCategoryCount);
-                            }
-                        }
-                        serviceOrderCounts.Add(serviceOrderCount);
-                    }
-
-                    return serviceOrderCounts;
-                }
+                // Per kind of object: the active objects of the relation in the categories
+                // planned on the order, and how many of them have a counted inspection result.
+                return await GetObjectCountAsync(id, relatieId, null, showSubcategories, cancellationToken);
             });
         }
 
@@ -336,7 +351,7 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext())
                 {
-                    return await context.AdditionalActionsExecuted.Where(a => a.ServiceOrderId == id).ToListAsync();
+                    return await AdditionalActionExecutedCount(id);
                 }
             });
         }
@@ -347,7 +362,7 @@ namespace EvbeVo.v2.Client.Domain.Services
            {
                using (var context = new PdaContext())
                {
-                   return await context.FollowupActionsCount.Where(a => a.ServiceOrderId == id).ToListAsync();
+                   return await GetFollowupsCounts(id);
                }
            }, cancellationToken);
         }
@@ -358,7 +373,22 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext())
                 {
-                    return await context.TemporaryCount.Where(t => t.ServiceOrderId == id).ToListAsync(cancellationToken);
+                    // Only results flagged as a temporary replacement are listed, with a null flag
+                    // counted as no. The list is ordered by object number.
+                    return await context.KeuringsResultaat
+                        .Where(i => i.ServiceOrderId == id && i.TijdelijkeVervanging != null && (bool)i.TijdelijkeVervanging)
+                        .OrderBy(i => i.InspectionObject.Nummmer)
+                        .Select(i => new TemporaryCount
+                        {
+                            Number = i.InspectionObject.Nummmer,
+                            Category = !Globals.UseThirdLanguage ? i.InspectionObject.ObjectCategory.Omschrijving : i.InspectionObject.ObjectCategory.ThirdLanguageDescription ??
+                                       i.InspectionObject.ObjectCategory.Omschrijving,
+                            Kind = !Globals.UseThirdLanguage ? i.InspectionObject.ObjectKind.Omschrijving : i.InspectionObject.ObjectKind.ThirdLanguageDescription ??
+                                   i.InspectionObject.ObjectKind.Omschrijving,
+                            ServiceOrderId = i.ServiceOrderId.ToString(),
+                            TemporaryReplacement = i.TijdelijkeVervanging.ToString(),
+                            LocationPath = i.InspectionObject.Lokatiepad
+                        }).ToListAsync(cancellationToken);
                 }
             }, cancellationToken);
         }
@@ -400,34 +430,8 @@ namespace EvbeVo.v2.Client.Domain.Services
 
         public async Task AddMissingCategoriesToServiceOrder(KeuringsObject inspectionObject, Guid serviceOrderId)
         {
-            // Fetches every category row of the order and does the duplicate check in memory.
-            var categorie = await mServiceOrderCategoryService.GetAllAsync(s => s.ServiceOrderId == serviceOrderId, s => s.ServiceOrderId);
-            // A category counts as present only when task, relation, location, unit type, unit
-            // kind and order all match. TaskId is compared through the Guid's string form, and the
-            // inspection object's type and kind are lowercased first.
-            if (!categorie.Any(t => t.TaskId.ToString() == inspectionObject.TaskId
-               && t.RelatieId == inspectionObject.RelatieId
-               && t.LocatieId == inspectionObject.LocatieId
-               && t.UnitType == inspectionObject.ObjectType.Waarde.ToLower()
-               && t.UnitKind == inspectionObject.ObjectKind.Waarde.ToLower()
-               && t.ServiceOrderId == serviceOrderId))
-            {
-                // new Guid throws when TaskId is not a valid Guid, and the cast throws when
-                // LocatieId is null. Either way nothing is added.
-                ServiceOrderKeuringsObjectCategorie cat = new ServiceOrderKeuringsObjectCategorie
-                {
-                    ServiceOrderId = serviceOrderId,
-                    TaskId = new Guid(inspectionObject.TaskId),
-                    RelatieId = inspectionObject.RelatieId,
-                    LocatieId = (Guid)inspectionObject.LocatieId,
-                    Categorie = inspectionObject.Category,
-                    UnitType = inspectionObject.ObjectType.Waarde,
-                    UnitKind = inspectionObject.ObjectKind.Waarde
-                };
-                // The check and the add are not inside one lock. Two calls at the same time for
-                // the same object can both add a row.
-                await mServiceOrderCategoryService.AddAsync(cat);
-            }
+            // The order gets a category row for the object's category when it has none yet.
+            await AddKeuringsObjectToServiceOrder(serviceOrderId, inspectionObject);
         }
     }
 }

@@ -10,5 +10,12 @@ namespace EvbeVo.v2.Client.Domain.Services.Helpers {
         public string Remark { get; set; }
         public string FollowupAction { get; set; }
         public string LocationPath { get; set; }
+        /// <summary>
+        /// Per additional action and year (ServiceOrderService.GetFollowupsCounts).
+        /// </summary>
+        public System.Guid Id { get; set; }
+        public string Omschrijving { get; set; }
+        public int Jaar { get; set; }
+        public int Total { get; set; }
     }
 }

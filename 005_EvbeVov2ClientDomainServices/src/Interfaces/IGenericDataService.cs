@@ -1,5 +1,4 @@
 using EvbeVo.v2.Shared.Common.Models;
-using EvbeVo.v2.Shared.Common.Models.BaseEntities;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

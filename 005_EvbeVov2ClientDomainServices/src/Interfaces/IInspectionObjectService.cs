@@ -1,6 +1,6 @@
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
-using EvbeVo.v2.Shared.Common.Constantes;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,5 +1,6 @@
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Shared.Common.Constantes;
+using EvbeVo.v2.Shared.Common;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -13,7 +14,7 @@ namespace EvbeVo.v2.Client.Domain.Services.Interfaces
     {
         Task<KeuringsResultaat> GetMostRecentInspectionResultForInspectionObject(Guid inspectionObjectId, Guid serviceOrderId);
 
-        Task<KeuringsType> DetermineInspectionType(Guid inspectionObjectId, Guid? orderType);
+        Task<Constantes.KeuringsType> DetermineInspectionType(Guid inspectionObjectId, Guid? orderType);
 
         Task<List<Keuzelijst>> GetInspectionResultStatuses();
 
@@ -25,7 +26,7 @@ namespace EvbeVo.v2.Client.Domain.Services.Interfaces
             Licentie license,
             KeuringsObject inspectionObject, Medewerker engineer, Guid serviceOrderId, Guid? warehouseId,
             KeuringsStatus inspectionStatus, bool onlyRecord, DateTimeOffset inspectionDate,
-            KeuringsType inspectionType, bool fixedState = false, bool isExecuteProposal = false);
+            Constantes.KeuringsType inspectionType, bool fixedState = false, bool isExecuteProposal = false);
 
         Task DeleteDefaultReplacedPartAsync(Guid inspectionResultId, Guid? serviceOrderId,
             Guid? categoryId, Guid? kindId);

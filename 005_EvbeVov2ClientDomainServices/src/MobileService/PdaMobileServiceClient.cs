@@ -1,6 +1,8 @@
 namespace EvbeVo.v2.Client.Domain.Services.MobileService
 {
     using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+    using EvbeVo.v2.Client.Data.Queries.Indices;
+    using EvbeVo.v2.Client.Data.Queries.Views;
     using EvbeVo.v2.Client.Domain.Entities;
     using EvbeVo.v2.Client.Domain.Services.MobileService.Handlers;
     using EvbeVo.v2.Client.Domain.Services.MobileService.Sync;
@@ -66,6 +68,16 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService
         /// Runs raw SQL against the store; throws if the store has not yet been created.
         /// </summary>
         public IList<JObject> ExecuteQueryOnStore(string sqlQuere) => mStore.ExecuteQuery(sqlQuere);
+
+        /// <summary>
+        /// Runs the index statements in list order, each drop before its create.
+        /// </summary>
+        public void CreateIndices() => IndexQueries.GetIndexQueries().ForEach(q => ExecuteQueryOnStore(q));
+
+        /// <summary>
+        /// Runs the view statements in list order, so views that join others come after them.
+        /// </summary>
+        public void CreateViews() => new ViewQueries().GetViewQueries().ForEach(q => ExecuteQueryOnStore(q));
 
         // Prepare Client to initialize (or update) sync context/local storage
         private async void CreateClient()

@@ -87,12 +87,12 @@ namespace EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking
 		/// <returns></returns>
 		public List<ActivityItem> GetRelatedActivities(RelatedObjectType relatedObjectType, string relatedObjectKey)
 		{
-			return this.Activities.Where(x => x.Related.Any(u => u.type == relatedObjectType && u.key == relatedObjectKey)).ToList();
+			return this.Activities.Where(x => x.Related.Any(u => u.objectType == relatedObjectType && u.Id == relatedObjectKey)).ToList();
 		}
 
 		public List<ActivityItem> GetRelatedActivities(RelatedObjectType relatedObjectType)
 		{
-			return this.Activities.Where(x => x.Related.Any(u => u.type == relatedObjectType)).ToList();
+			return this.Activities.Where(x => x.Related.Any(u => u.objectType == relatedObjectType)).ToList();
 		}
 
 		public List<ActivityItem> GetActivitiesOnObject(ActivityType type, string TargetId)

@@ -7,12 +7,15 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using System.Reflection;
+using System.Globalization;
+using System.Threading.Tasks;
 
 namespace EvbeVo.v2.Client.Domain.Services.MobileService.SQLiteStore {
     /// <summary>
     /// SQLite offline store that can define all entity tables by reflection and patch null columns.
     /// </summary>
     public class PdaMobileServiceSQLiteStore : MobileServiceSQLiteStore, IPdaMobileServiceSQLiteStore {
+        const string cChangedTablesSavedAt = "changedTablesSavedAt";
         readonly IAPKLogger mLogger;
 
         public PdaMobileServiceSQLiteStore(string fileName, IAPKLogger logger) : base(fileName) {
@@ -25,6 +28,26 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.SQLiteStore {
         /// </summary>
         public IList<JObject> ExecuteQuery(string sql) {
             return base.ExecuteQueryInternal(new TableDefinition(), sql, null);
+        }
+
+        /// <summary>
+        /// The tables with local changes queued in __operations since the last SaveChangedTables,
+        /// each with the number of its queued operations.
+        /// </summary>
+        public IEnumerable<ChangedTable> GetChangedTables() {
+            var savedAt = ExecuteQueryInternal(new TableDefinition(), "SELECT value FROM __config WHERE id = @id", new Dictionary<string, object> { { "@id", cChangedTablesSavedAt } })
+                .Select(x => x.Value<string>("value")).FirstOrDefault() ?? string.Empty;
+            return ExecuteQueryInternal(new TableDefinition(), "SELECT tableName AS Name, COUNT(*) AS Operations FROM __operations WHERE createdAt > @savedAt GROUP BY tableName", new Dictionary<string, object> { { "@savedAt", savedAt } })
+                .Select(x => x.ToObject<ChangedTable>()).ToList();
+        }
+
+        /// <summary>
+        /// Stores the moment up to which the changed tables have been handled, so GetChangedTables
+        /// reports only changes queued after it.
+        /// </summary>
+        public Task SaveChangedTables() {
+            var now = DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
+            return UpsertAsync("__config", new[] { new JObject { { "id", cChangedTablesSavedAt }, { "value", now } } }, false);
         }
 
         /// <summary>
@@ -92,5 +115,13 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.SQLiteStore {
                 }
             } catch (Exception ex) { mLogger.Error(ex); }
         }
+    }
+
+    /// <summary>
+    /// A table with local changes waiting to be pushed.
+    /// </summary>
+    public class ChangedTable {
+        public string Name { get; set; }
+        public long Operations { get; set; }
     }
 }
