@@ -26,7 +26,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
         {
         }
 
-        public AsyncCommand(Func<Task> execute, Func<bool> canExecute, IErrorHandler errorHandler)
+        public AsyncCommand(Func<Task> execute, Func<bool> canExecute = null, IErrorHandler errorHandler = null)
         {
             mExecute = execute;
             mCanExecute = canExecute;

@@ -782,7 +782,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                                 var articleModel = CurrentShoppingCartViewModel;
                                 // Advice lines are added without discount; a missing quantity
                                 // counts as 1.
-                                await articleModel.AddToShoppingCart(dbArticles.FirstOrDefault(q => q.ArtikelId == item.ArtikelId), item.ArtAantal ?? 1, 0, interactive: true);
+                                await articleModel.AddToShoppingCart(dbArticles.FirstOrDefault(q => q.ArtikelId == item.ArtikelId), item.ArtAantal ?? 1, 0, pasteAction: true);
                             }
                         }
                     }                       
@@ -800,7 +800,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                                 var articleModel = CurrentShoppingCartViewModel;
                                 // Here a missing quantity counts as 0 and the copied discount
                                 // percentage is kept.
-                                await articleModel.AddToShoppingCart(dbArticles.FirstOrDefault(q => q.ArtikelId == item.ArtikelId), item.Aantal ?? 0, item.Kortingspercentage ?? 0, interactive: true);
+                                await articleModel.AddToShoppingCart(dbArticles.FirstOrDefault(q => q.ArtikelId == item.ArtikelId), item.Aantal ?? 0, item.Kortingspercentage ?? 0, pasteAction: true);
                             }
                         }
 

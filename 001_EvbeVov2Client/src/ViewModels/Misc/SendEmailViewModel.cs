@@ -45,7 +45,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
 		bool mEmailServicebon;
 		bool mEmailLooplijst;
 		AsyncObservableCollection<ContactPersonListItem> mContactPersonList;
-		ServiceOrder mCurrentServiceOrder;
+		global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder mCurrentServiceOrder;
 		Relatie mCurrentRelatie;
 
 		#endregion
@@ -119,7 +119,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
         }
 
 
-        public ServiceOrder CurrentServiceOrder
+        public global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder CurrentServiceOrder
         {
             get { return mCurrentServiceOrder; }
             set
@@ -350,7 +350,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
 
                 mSyncService.SyncURL = ConfigFile.SyncUrl;
 
-                (bool syncDone, SyncResult syncResult) = await mSyncService.SyncAsync(fullSync: true);
+                (bool syncDone, string syncResult) = await mSyncService.SyncAsync(pPushOnly: false);
                 // Lets the UI thread process pending updates before the state changes.
                 await Task.Yield();
 

@@ -296,7 +296,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                         }
                     }
                 },
-                logger: this.Logger
+                errorHandler: this.Logger
             );
 
             this.NextInputCommand = new Command<View>(
@@ -400,7 +400,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 await this.mSyncService.InitAsync().ConfigureAwait(false);
 
                 // First time run!, Generate the database
-                await this.DataService.PreLoad().ConfigureAwait(false);
+                await this.DataService.PreLoad(false).ConfigureAwait(false);
 
                 // To avoid any issues
                 await mServiceOrderService.GetFilterdServiceOrders<DateTime?>(

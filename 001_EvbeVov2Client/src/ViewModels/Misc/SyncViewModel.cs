@@ -340,7 +340,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
                             break;
                         case SyncAction.DBtoBackoffice: {
                             var resulTuple1 = await StoreOperations.ApplicationFileToBackofficeAsync(mSyncService, CurrentServiceman, "localStore.zip", mSyncService.DbName, mSyncService.ConfigName);
-                            await StoreOperations.SendEmailToHelpdesk(DataService, "localStore.zip", mSyncService.DbName);
+                            await StoreOperations.SendEmailToHelpdesk(DataService, "localStore.zip", mSyncService.DbName, string.Empty);
                             syncDone = resulTuple1.Item1;
                             break;
                         }
@@ -349,7 +349,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
                                 "Tornevel.log"
                             };
                             var resultTuple2 = await StoreOperations.ApplicationFileToBackofficeAsync(mSyncService, CurrentServiceman, "Ignislog.zip", logFiles.ToArray());
-                            var res = await StoreOperations.SendEmailToHelpdesk(DataService, "Ignislog.zip", "Logfile");
+                            var res = await StoreOperations.SendEmailToHelpdesk(DataService, "Ignislog.zip", "Logfile", string.Empty);
                             syncDone = resultTuple2.Item1 && res;
                             if (syncDone)
                                 logFiles.ForEach(File.Delete);

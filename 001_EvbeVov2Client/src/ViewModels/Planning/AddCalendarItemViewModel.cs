@@ -213,7 +213,7 @@ namespace EvbeVo.v2.Client.ViewModels.Planning
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            CalendarCommand = new AsyncCommand(OpenCalendarAsync, onError: Logger);
+            CalendarCommand = new AsyncCommand(OpenCalendarAsync, errorHandler: Logger);
             DeleteCommand = new AsyncCommand(DeleteAsync);
             RepeatAppointmentCommand = new AsyncCommand(RepeatAppointmentAsync);
 

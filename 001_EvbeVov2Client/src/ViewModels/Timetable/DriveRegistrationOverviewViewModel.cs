@@ -49,7 +49,7 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
                 async () => {
                     await OpenDrive();
                 },
-                onException: Logger);
+                errorHandler: Logger);
 
             await base.OnActivateAsync(cancellationToken);
         }
@@ -188,7 +188,7 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
                     {
                         await DeleteDrive(destroy);
                     }
-                }, onException: Logger), "fas-trash-alt")
+                }, errorHandler: Logger), "fas-trash-alt")
             };
 
             UserDialogs.ActionSheet(new TALNOFENActionSheetConfig
@@ -293,7 +293,7 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
                     // Reload from the data service so the list reflects the saved registration,
                     // including a newly created one, rather than patching Drives in place.
                     await LoadAsync();
-                }, onException: Logger);
+                }, errorHandler: Logger);
 
                 var popup = Navigator.GetPageForViewModel<PopupPageViewModel>(vm) as Rg.Plugins.Popup.Pages.PopupPage;
 
