@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.Data;
+using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Services;
+using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
+using EvbeVo.v2.Client.Domain.Services.Interfaces;
+using EvbeVo.v2.Client.Domain.Services.MobileService;
+using EvbeVo.v2.Client.Interfaces.MobileService;
+using EvbeVo.v2.Shared.Common.Models;
+using Xamarin.Essentials;
+using Xunit;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// The domain services as App joins them, over the local store (localstore.db in a temp
+    /// EVBEVO_DATA folder) that LocalMobileServiceClient writes and PdaContext reads.
+    /// </summary>
+    [Collection("EVBEVO_DATA")]
+    public class DomainServicesTests : IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+        readonly SimpleContainer mContainer = new SimpleContainer();
+        readonly LocalMobileServiceClient mClient;
+
+        // The host's parts the client needs: the data folder and a logger.
+        class HostFiles : IFileHelper
+        {
+            public Task<string> GetLocalFilePath(string filename) => Task.FromResult(Path.Combine(FileSystem.AppDataDirectory, filename));
+            public string GetDirectory(string folder) => throw new NotSupportedException();
+            public bool Exists(string path) => File.Exists(path);
+            public void WriteBytes(string path, byte[] bytes) => File.WriteAllBytes(path, bytes);
+            public void Copy(string fromFilePath, string toFilePath) => File.Copy(fromFilePath, toFilePath);
+            public void Delete(string path) => File.Delete(path);
+            public Task<string> ReadAllText(string path) => File.ReadAllTextAsync(path);
+            public Task WriteAllText(string path, string text) => File.WriteAllTextAsync(path, text);
+        }
+
+        class HostLog : IAPKLogger
+        {
+            public readonly List<Exception> Errors = new List<Exception>();
+            public Dictionary<string, LogDetail> ExceptionCountDictionary { get; } = new Dictionary<string, LogDetail>();
+            public Dictionary<string, string> DefaultlogItems { get; set; } = new Dictionary<string, string>();
+            public void ConfigureLogger(string subjectLine, string user) { }
+            public void Flush() { }
+            public void WriteError<T>(T ex, [CallerMemberName] string m = "", [CallerFilePath] string f = "", [CallerLineNumber] int l = 0) where T : Exception => Errors.Add(ex);
+            public void WriteWarning<T>(T wa, [CallerMemberName] string m = "", [CallerFilePath] string f = "", [CallerLineNumber] int l = 0) { }
+            public void WriteDebug<T>(T de, [CallerMemberName] string m = "", [CallerFilePath] string f = "", [CallerLineNumber] int l = 0) { }
+            public void Error(Exception exception) => Errors.Add(exception);
+            public void Write(string message, Splat.LogLevel logLevel) { }
+            public void HandleError(Exception ex) => Errors.Add(ex);
+        }
+
+        public DomainServicesTests()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+            mClient = new LocalMobileServiceClient(null, new HostLog(), new HostFiles());
+            mClient.UpdateSyncUrl(Environment.GetEnvironmentVariable("EVBEVO_SYNC_URL") ?? "http://localhost/").Wait();
+            mClient.CreateViews();
+            var tracker = new ActivityTracker();
+            tracker.Init().Wait();
+            mContainer.Instance<IPdaMobileServiceClient>(mClient).Instance<IActivityTracker>(tracker);
+            foreach (var entity in typeof(Medewerker).Assembly.GetTypes().Where(t => typeof(PdaEntity).IsAssignableFrom(t) && !t.IsAbstract))
+                mContainer.RegisterPerRequest(typeof(IGenericDataService<>).MakeGenericType(entity), null, typeof(GenericDataService<>).MakeGenericType(entity));
+            mContainer.PerRequest<IServiceOrderService, ServiceOrderService>()
+                .PerRequest<IInspectionObjectService, InspectionObjectService>()
+                .PerRequest<IInspectionResultService, InspectionResultService>()
+                .PerRequest<IInspectionObjectLocationService, InspectionObjectLocationService>()
+                .PerRequest<IPdaSettingsService, PdaSettingsService>()
+                .PerRequest<IChecklistService, ChecklistService>()
+                .PerRequest<IBomListActionService, BomListActionService>()
+                .PerRequest<IArticleService, ArticleService>()
+                .PerRequest<ICustomizationsService, CustomizationsService>();
+        }
+
+        public void Dispose()
+        {
+            ((IDisposable)mClient.Store).Dispose();
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            if (Directory.Exists(mFolder)) Directory.Delete(mFolder, true);
+        }
+
+        T Get<T>() => (T)mContainer.GetInstance(typeof(T), null);
+
+        static string NewId(out Guid guid) => (guid = Guid.NewGuid()).ToString().ToUpperInvariant();
+
+        [Fact]
+        public async Task CreatedEntityIsQueuedAndReadBackThroughPdaContext()
+        {
+            var relaties = Get<IGenericDataService<Relatie>>();
+            await relaties.CreateAsync(new Relatie { Id = NewId(out var relatieId), RelatieId = relatieId, Naam = "Jansen BV", Bezoekplaats = "Utrecht" });
+
+            var operation = Assert.Single(mClient.ExecuteQueryOnStore("SELECT * FROM __operations"));
+            Assert.Equal("Relatie", operation.Value<string>("tableName"));
+            Assert.Equal(relatieId.ToString(), operation.Value<string>("itemId"), ignoreCase: true);
+
+            Assert.Equal("Utrecht", Assert.Single(await relaties.GetAllAsync(r => r.Naam == "Jansen BV")).Bezoekplaats);
+            Assert.Equal("Jansen BV", (await relaties.GetByIdAsync(relatieId)).Naam);
+            using var context = new PdaContext();
+            Assert.Equal(relatieId, context.Relatie.Single().RelatieId);
+        }
+
+        [Fact]
+        public async Task NewObjectsGetTheNextWalkingRouteAndSubNumbers()
+        {
+            var objecten = Get<IInspectionObjectService>();
+            var relatieId = Guid.NewGuid();
+
+            var eerste = await objecten.CreateNewMainObject(relatieId);
+            var tweede = await objecten.CreateNewMainObject(relatieId);
+            tweede.Nummmer = "12";
+            var sub1 = await objecten.CreateNewSubObject(tweede);
+            var sub2 = await objecten.CreateNewSubObject(tweede);
+
+            Assert.Equal(new int?[] { 1, 2 }, new[] { eerste.LoopRouteNr, tweede.LoopRouteNr });
+            Assert.Equal(new[] { "12.1", "12.2" }, new[] { sub1.Nummmer, sub2.Nummmer });
+            Assert.Equal(new[] { "01", "02" }, new[] { sub1.Cilindernummer, sub2.Cilindernummer });
+            Assert.Equal(tweede.KeuringsObjectId, (await objecten.GetByIdAsync(sub2.KeuringsObjectId)).Parentid);
+        }
+
+        [Fact]
+        public async Task OrderCountsPlannedObjectsUntilEachHasACountedResult()
+        {
+            var orders = Get<IServiceOrderService>();
+            var objecten = Get<IInspectionObjectService>();
+            var soorten = Get<IGenericDataService<StamtabelKeuringsObjectKenmerk>>();
+            var resultaten = Get<IGenericDataService<KeuringsResultaat>>();
+            var relatieId = Guid.NewGuid();
+            await soorten.CreateAsync(new StamtabelKeuringsObjectKenmerk { Id = NewId(out var soortId), KenmerkId = soortId, Omschrijving = "Poederblusser" });
+            await orders.CreateAsync(new ServiceOrder { Id = NewId(out var orderId), ServiceOrderId = orderId, RelatieId = relatieId, Nummer = "SO-1" });
+
+            var blusser = await objecten.CreateNewMainObject(relatieId);
+            blusser.Categorieid = Guid.NewGuid();
+            blusser.Soortid = soortId;
+            await objecten.UpdateAsync(blusser);
+            Assert.False(await orders.IsAmountofPlannedInpsectionObjectsLargerThanInpectedObjects(orderId));
+
+            await orders.AddMissingCategoriesToServiceOrder(blusser, orderId);
+            await orders.AddMissingCategoriesToServiceOrder(blusser, orderId);
+            Assert.True(await orders.IsAmountofPlannedInpsectionObjectsLargerThanInpectedObjects(orderId));
+
+            // A result the order does not count (status 30, not applicable) leaves it planned.
+            await resultaten.CreateAsync(new KeuringsResultaat { Id = NewId(out var nvtId), KeuringsResultaatId = nvtId, KeuringsObjectId = blusser.KeuringsObjectId, ServiceOrderId = orderId, KeuringsTypeId = 1, StatusId = 30 });
+            Assert.True(await orders.IsAmountofPlannedInpsectionObjectsLargerThanInpectedObjects(orderId));
+            await resultaten.CreateAsync(new KeuringsResultaat { Id = NewId(out var okId), KeuringsResultaatId = okId, KeuringsObjectId = blusser.KeuringsObjectId, ServiceOrderId = orderId, KeuringsTypeId = 1, StatusId = 10 });
+            Assert.False(await orders.IsAmountofPlannedInpsectionObjectsLargerThanInpectedObjects(orderId));
+
+            var telling = Assert.Single(await orders.GetPlannedObjectsForServiceOrder(orderId, relatieId, true));
+            Assert.Equal(("Poederblusser", 1, 1), (telling.Soort, telling.Planned, telling.NumberExecuted));
+        }
+    }
+}
