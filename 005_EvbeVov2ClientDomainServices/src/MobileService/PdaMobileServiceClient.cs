@@ -59,6 +59,11 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService
 
         protected JsonSerializer GetSerializer() => JsonSerializer.Create(MobileServiceClient.SerializerSettings);
 
+        /// <summary>
+        /// The offline sync table itself, without the id handling of GetTable.
+        /// </summary>
+        public IMobileServiceSyncTable<T> GetSyncTable<T>() => MobileServiceClient.GetSyncTable<T>();
+
         public async Task UpdateSyncUrl(string syncUrl)
         {
             await CreateClient(syncUrl);

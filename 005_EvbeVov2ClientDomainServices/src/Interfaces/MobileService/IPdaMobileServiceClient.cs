@@ -3,6 +3,7 @@ namespace EvbeVo.v2.Client.Interfaces.MobileService
     using EvbeVo.v2.Shared.Common.Helpers;
     using EvbeVo.v2.Shared.Common.Models;
     using Microsoft.WindowsAzure.MobileServices;
+    using Microsoft.WindowsAzure.MobileServices.Sync;
     using Newtonsoft.Json.Linq;
     using System.Collections.Generic;
     using System.Threading.Tasks;
@@ -19,6 +20,8 @@ namespace EvbeVo.v2.Client.Interfaces.MobileService
         IPdaMobileServiceSQLiteStore Store { get; }
 
         IPdaMobileServiceTable<T> GetTable<T>() where T : IPdaEntity;
+
+        IMobileServiceSyncTable<T> GetSyncTable<T>();
 
         Task InsertAsync<T>(T entity) where T : IPdaEntity;
 
