@@ -1478,6 +1478,12 @@ namespace EvbeVo.v2.Client.Localization {
             }
         }
         
+        public static string ForcePushChanges {
+            get {
+                return ResourceManager.GetString("ForcePushChanges", resourceCulture);
+            }
+        }
+        
         public static string ForceGCCollect {
             get {
                 return ResourceManager.GetString("ForceGCCollect", resourceCulture);

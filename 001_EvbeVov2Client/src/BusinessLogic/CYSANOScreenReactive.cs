@@ -197,7 +197,7 @@ namespace EvbeVo.v2.Client.BusinessLogic
         /// <summary>
         /// Declared for the screen interface; nothing in this class raises them.
         /// </summary>
-        public event EventHandler<ActivationEventArgs> Activated;
+        public event AsyncEventHandler<ActivationEventArgs> Activated;
         public event EventHandler<DeactivationEventArgs> AttemptingDeactivation;
         public event AsyncEventHandler<DeactivationEventArgs> Deactivated;
 

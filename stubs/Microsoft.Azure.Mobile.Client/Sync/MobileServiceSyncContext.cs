@@ -27,6 +27,12 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
         Task InitializeAsync(MobileServiceSQLiteStore store, IMobileServiceSyncHandler handler, StoreTrackingOptions trackingOptions);
 
         Task PushAsync(CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// With cancelAndDiscardFailed, an operation the server refuses leaves the queue (its local
+        /// row stays as it is) instead of failing the push.
+        /// </summary>
+        Task PushAsync(bool cancelAndDiscardFailed);
     }
 
     internal class MobileServiceSyncContext : IMobileServiceSyncContext
@@ -129,11 +135,13 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
 
         public Task PushAsync(CancellationToken cancellationToken = default) => PushAsync(null, cancellationToken);
 
+        public Task PushAsync(bool cancelAndDiscardFailed) => PushAsync(null, CancellationToken.None, cancelAndDiscardFailed);
+
         /// <summary>
         /// Pushes the queued operations (of one table, when given). A push asked for while one
         /// runs returns at once: the running push works through the queue.
         /// </summary>
-        internal async Task PushAsync(string tableName, CancellationToken cancellationToken)
+        internal async Task PushAsync(string tableName, CancellationToken cancellationToken, bool discardFailed = false)
         {
             var store = EnsureStore();
             lock (mQueueLock)
@@ -176,8 +184,14 @@ namespace Microsoft.WindowsAzure.MobileServices.Sync
                     }
                     catch (Exception ex)
                     {
-                        store.ExecuteNonQuery($"UPDATE {cOperations} SET state = 2 WHERE id = @id", id);
                         var invalid = ex as MobileServiceInvalidOperationException;
+                        if (discardFailed && !(ex is HttpRequestException) && invalid?.Response?.StatusCode != HttpStatusCode.Unauthorized)
+                        {
+                            store.ExecuteNonQuery($"DELETE FROM {cOperations} WHERE id = @id", id);
+                            continue;
+                        }
+
+                        store.ExecuteNonQuery($"UPDATE {cOperations} SET state = 2 WHERE id = @id", id);
                         errors.Add(new MobileServiceTableOperationError(operation.Kind, operation.Table.TableName, operation.Item, invalid?.Response?.StatusCode,
                             invalid?.Response == null ? null : await invalid.Response.Content.ReadAsStringAsync(), ex));
                         if (ex is HttpRequestException)

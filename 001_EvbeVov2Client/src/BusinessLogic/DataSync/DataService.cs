@@ -536,6 +536,26 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         }
 
         /// <summary>
+        /// Writes the item straight into the server table, past the offline queue; false when the
+        /// server can't be reached or refuses it.
+        /// </summary>
+        public virtual async Task<bool> SaveToServer<T>(T newItem) where T : IPdaEntity
+        {
+            try
+            {
+                var jsonSerializer = JsonSerializer.Create(mSyncService.Client.SerializerSettings);
+                await mSyncService.Client.GetTable<T>().InsertAsync(JObject.FromObject(newItem, jsonSerializer));
+                return true;
+            }
+            catch(Exception ex)
+            {
+                mLogger.Error(ex);
+            }
+
+            return false;
+        }
+
+        /// <summary>
         /// Only the sync service is swapped here. The object cache and the loaded settings are
         /// kept.
         /// </summary>

@@ -184,7 +184,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             var connectorCommand = await pdaConfigService.GetConnectorCommand("PrintLabelServicebon");
             return await SendToConnector(authToken, connectorCommand, serviceOrderId.ToString(), amount.ToString());
         }
-        private async static Task<bool> SendToConnector(string AuthToken, Shared.Common.Models.ConnectorCommand connectorCommand, params string[] commandParameters)
+        private async static Task<bool> SendToConnector(string AuthToken, EvbeVo.v2.Shared.Common.Models.ConnectorCommand connectorCommand, params string[] commandParameters)
         {
             // This runs before the try, so a null connectorCommand or a failing GetCommand throws
             // to the caller instead of returning false.

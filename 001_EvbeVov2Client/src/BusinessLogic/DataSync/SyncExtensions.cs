@@ -28,7 +28,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             return SyncTableAsync<T>(table, table.CreateQuery(), token);
         }
 
-        internal static Task SyncTableAsync<T>(MobileServiceClient Client,  CancellationToken token = default(CancellationToken))
+        internal static Task SyncTableAsync<T>(this MobileServiceClient Client,  CancellationToken token = default(CancellationToken))
         {
             IoC.Get<IAPKLogger>().WriteDebug(string.Format(AppResources.ABOUT_TO_FETCH_CHANGED_X_FOR_X_X, typeof(T).Name, string.Empty, string.Empty), "SyncTableAsync");
             return SyncTableAsync<T>(Client.GetSyncTable<T>(), Client.GetSyncTable<T>().CreateQuery(), token);
@@ -75,14 +75,14 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 ex.Data.Add("TableName", typeof(T).Name);
                 ex.Data.Add("queryIdSuffix", queryIdSuffix);
                 ex.Data.Add("getQuery", getQuery?.Query?.Expression?.ToString());
-                IoC.Get<IAPKLogger>().WriteError(ex, gatherInformationMemberName:"SyncTableAsync");
+                IoC.Get<IAPKLogger>().WriteError(ex, memberName:"SyncTableAsync");
                 throw;
             }
         }
 
         internal static Task CustomSyncTableAsync<T>(this IMobileServiceSyncTable<T> table, Expression<Func<T, bool>> getQuery, MobileServiceClient Client, PdaMobileServiceSQLiteStore Store, CancellationToken token = default(CancellationToken), IMobileServiceTableQuery<T> cleanQuery = null, bool overrideDateFilter = false) where T : PdaEntity
         {
-            return CustomSyncTableAsync(table, getQuery.ToSql<T>(), Client, Store, token, cleanQuery, overrideDateFilter);
+            return CustomSyncTableAsync(table, WhereBuilder.ToSql<T>(getQuery), Client, Store, token, cleanQuery, overrideDateFilter);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
             catch (Exception ex)
             {
-                IoC.Get<IAPKLogger>().WriteError(ex, gatherInformationMemberName:"CustomSyncTableAsync");
+                IoC.Get<IAPKLogger>().WriteError(ex, memberName:"CustomSyncTableAsync");
                 throw;
             }
         }
@@ -153,7 +153,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         /// </summary>
         internal static Task<List<T>> CustomTableAsync<T>(this IMobileServiceSyncTable<T> table, MobileServiceClient Client, CancellationToken token, Expression<Func<T, bool>> getQuery) where T : PdaEntity
         {
-            return CustomTableAsync<T>(table, getQuery.ToSql<T>(), Client, token);       
+            return CustomTableAsync<T>(table, WhereBuilder.ToSql<T>(getQuery), Client, token);       
         }
 
         /// <summary>

@@ -188,8 +188,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 await SyncConfigFile(mLogger, dataService, ConfigName);
                 // Counts are grouped by kind, for example "Service order: 3 Afspraak: 2".
                 var objectsMutated = string.Join(" ",
-                    mObjectsMutated.GroupBy(c => c.Key.kind).Select(c =>
-                        $"{c.FirstOrDefault().Key.kind.Humanize()}: {c.Sum(q => q.Value)}"));
+                    mObjectsMutated.GroupBy(c => c.Key.OperationKind).Select(c =>
+                        $"{c.FirstOrDefault().Key.OperationKind.Humanize()}: {c.Sum(q => q.Value)}"));
 
                 var text = $" initialized database {mCurrentEngineer.VolledigeNaam}";
 

@@ -5,7 +5,7 @@ using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
 using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Sync;
-using static EvbeVo.v2.Client.Extensions.Helper;
+using EvbeVo.v2.Client.Extensions.Helper;
 
 namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 {

@@ -7,7 +7,6 @@ using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Interfaces;
 using EvbeVo.v2.Shared.Common.Models;
-using SQLite;
 using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.BusinessLogic.DataSync
@@ -34,6 +33,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             await partsRequestTable.SyncTableAsync(partsRequestTable.Where(pR => pR.RelatieId == so.RelatieId && pR.Verwerkt == false), mCancellationToken, so.RelatieId?.ToString(), null);
         }
 
+#if FOREIGN_CODE // another program's EOD replication (App.AzureDatabaseClient, KeuringsObjectResult, ElementResult are no types of this program); nothing calls it
         /// <summary>
         /// Azure EOD daemon: Completely synchronizes the local database with the Azure server in the opposite direction of EOD-Replication. (METHOD 2)
         /// Useful for replicating the CURRENT, Finished situation in the local database, UPSERTing entities in the server using the same ID, if needed.
@@ -127,5 +127,6 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             // been replaced and pushed.
             await koResIdsList.Partition(500).ForEachExAsync(async ids => await Client.GetSyncTable<ElementResult>().PushAsync(nameof(ElementResult), mCancellationToken, null, x => ids.Contains(x.KeuringsObjectId)));
         }
+#endif
     }
 }

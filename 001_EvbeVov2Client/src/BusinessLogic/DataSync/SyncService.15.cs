@@ -16,7 +16,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 {
     public partial class SyncService : ISyncService
     {
-        private async Task SyncRelaties()
+        private async Task SyncProjectMainAsync()
         {
             var projectmainTable = Client.GetSyncTable<ProjectMain>();
             await projectmainTable.SyncTableAsync(projectmainTable.Where(p => p.Completed == false), mCancellationToken);

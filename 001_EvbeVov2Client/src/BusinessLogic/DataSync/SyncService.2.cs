@@ -11,7 +11,6 @@ using static EvbeVo.v2.Shared.Common.Constantes;
 using EvbeVo.v2.Shared.Common.Models;
 using Caliburn.Micro;
 using DynamicData;
-using ImageEditor.ViewModel;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Sync;
@@ -72,6 +71,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             return (true, "");
         }
 
+#if LESSER_COPY // SyncAsync: the fuller copy is in SyncService.11.cs
         public async Task<(bool Result,string Message)> SyncAsync(bool pushOnly,
             List<UpdatedTableDefinition> tablesToUpdate = null)
         {
@@ -137,6 +137,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
             return (true, "");
         }
+#endif
 
         private async Task<List<UpdatedTableDefinition>> RetreiveTablesToUpdate()
         {
@@ -189,7 +190,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             // start-up, when no activities are loaded yet.
             if (activityTracker.Activities == null)
             {
-                LogManager.GetLog = type => mLogger;
+                LogManager.GetLog = type => (ILog)mLogger;
 
                 string licensieOpMedewerkerNaam = mCurrentEngineer?.VolledigeNaam;
 
@@ -322,7 +323,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         private async Task<bool> CheckPdaSyncAllowed(string fullName)
         {
-            var pdaAllowedToSync = await RemoteService.CanSync(mDevice.DeviceId().CalculateMD5Hash(), fullName, mDevice.DeviceName(),
+            var pdaAllowedToSync = await RemoteService.CanSync(Functions.CalculateMD5Hash(mDevice.DeviceId()), fullName, mDevice.DeviceName(),
                 UserConfig.MedewerkerGuid.ToString(), Client);
 
             // On refusal the data service, the store and the client are disposed, and the user
@@ -454,6 +455,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
+#if LESSER_COPY // LoginAsync(string, string): the fuller copy is in SyncService.9.cs
         /// <summary>
         /// Login to MobileServices with Unserid and Password
         /// </summary>
@@ -479,6 +481,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 return (null, ex.Message);
             }
         }
+#endif
 
         public async Task<(MobileServiceUser User, string Message)> LoginAsync()
         {
@@ -613,6 +616,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
+#if LESSER_COPY // CleanupStaleDataAsync: the fuller copy is in SyncService.8.cs
         /// <summary>
         /// Cleanup all Data and Push/Pull all ServiceOrder and InspectionObjects
         /// </summary>
@@ -635,6 +639,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 return (false, ex.Message);
             }
         }
+#endif
 
         public async Task CleanCompletedProjectMains()
         {
@@ -709,7 +714,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
         
-        private async Task SyncPdaInstellingenAsync()
+        private async Task SyncPdaSettingsAsync()
         {
             await Client.SyncTableAsync<PdaInstellingen>();
         }
@@ -776,6 +781,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
+#if FOREIGN_CODE // another program's: ServiceOrder has no Categorie list here and Category is no type of this program; nothing calls it
         /// <summary>
         /// As some old serviceOrders are deleted, they may still have references to some categories that are removed since
         /// the last call to the extended sync. This may result in double entries in their parents data. This method removes
@@ -819,6 +825,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 mLogger.WriteError(ex, "RemoveDoubleCategoriesFromServiceOrder", "C:\\VSS\\BRALANOR\\apkmobile2.0\\EvbeVo.v2.Client.BusinessLogic\\DataSync\\SyncService.cs", 806);
             }
         }
+#endif
 
         /// <summary>
         /// Method handles cleanup of serviceOrder and inspectionObject records, which can cause sync issues
@@ -886,6 +893,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         }
     }
 
+#if FOREIGN_CODE // another program's Category (used only by RemoveDoubleCategoriesFromServiceOrder)
     public class CategoryDistinctItemComparer : IEqualityComparer<Domain.Entities.Category>
     {
         public bool Equals(Domain.Entities.Category x, Domain.Entities.Category y)
@@ -900,4 +908,5 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             return obj.AanduidingKop.GetHashCode() ^ obj.DatumNieuw.GetHashCode();
         }
     }
+#endif
 }

@@ -77,7 +77,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         async Task SyncContract()
         {
-            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncContractAsync);
+            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncContractsAsync);
         }
 
         #endregion
@@ -92,7 +92,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         async Task SyncKeuringsObjectLokatieForServiceOrdersAsync()
         {
-            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncKeuringsObjectLocatieAsync);
+            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncLocatieAsync);
         }
 
         #endregion
@@ -130,7 +130,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         async Task SynckeuringsResultaatVervangenOnderdeelAsync()
         {
             await (from so in (await GetServiceOrdersAsync(false))
-                   select so.ServiceOrderId).ToArray().ForEachExAsync(SyncKeuringsResultaatVervangenOnderdeelAsync);
+                   select so.ServiceOrderId).ToArray().ForEachExAsync(SyncVervangenOnderdelen);
         }
         #endregion
 
@@ -138,7 +138,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         async Task SyncPartsRequestAsync()
         {
-            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncPartsRequestAsync);
+            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncPartsRequests);
 
         }
         #endregion
@@ -147,7 +147,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         async Task SyncRelatiePlanningConfigAsync()
         {
-            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncRelatiePlanningConfigAsync);
+            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncRelatiePlanningConfigForServiceOrderRelatieId);
 
         }
         #endregion
@@ -156,7 +156,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         async Task SyncServiceOrderKeuringsObjectCategorieAsync()
         {
-            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncServiceOrderKeuringsObjectCategorieAsync);
+            await (await GetServiceOrdersAsync(false)).ForEachExAsync(SyncKeuringsObjectCategoriesAsync);
 
         }
         #endregion
@@ -190,13 +190,13 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             // not historical are pulled, which keeps the first download small.
             if (NewDatabase)
             {
-                var syncTable = await GetArticleSyncQuery(st) ??
+                var syncTable = await GetArticleData(st) ??
                     st.Where(x => x.Historie != true && x.Tonen);
                 await st.SyncTableAsync(syncTable, mCancellationToken);
             }
             else
             {
-                var syncTable = await GetArticleSyncQuery(st);
+                var syncTable = await GetArticleData(st);
                 // Without a stored article query on an existing database, the whole article table
                 // is synced.
                 if (syncTable == null)
@@ -240,19 +240,19 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
                 // These steps run one after another, and the order is kept so each step runs after
                 // the relation and inspection objects above are stored locally.
-                await SyncKeuringsObjectLocatieAsync(serviceOrder);
-                await SyncServiceOrderKeuringsObjectCategorieAsync(serviceOrder);
-                await SyncPartsRequestAsync(serviceOrder);
+                await SyncLocatieAsync(serviceOrder);
+                await SyncKeuringsObjectCategoriesAsync(serviceOrder);
+                await SyncPartsRequests(serviceOrder);
                 await SyncRelatieSoortnummerAsync(serviceOrder);
-                await SyncRelatiePlanningConfigAsync(serviceOrder);
+                await SyncRelatiePlanningConfigForServiceOrderRelatieId(serviceOrder);
 
                 // The true flag is passed for this single-order refresh, while the bulk methods
                 // above pass false.
                 await SyncKeuringsResultaatBevindingenAsync(serviceOrder, true);
                 await SyncKeuringsResultaatWerkzaamhedenAsync(serviceOrder.RelatieId, true);
                 await
-                     SyncKeuringsResultaatVervangenOnderdeelAsync(serviceOrder.ServiceOrderId);
-                await SyncContractAsync(serviceOrder);
+                     SyncVervangenOnderdelen(serviceOrder.ServiceOrderId);
+                await SyncContractsAsync(serviceOrder);
                 await SyncContactPersoonAsync(serviceOrder);
                 await SyncKeuringsResultaatAsync(serviceOrder);
                 await SyncKeuringsResultaatChecklistAsync(serviceOrder.RelatieId);

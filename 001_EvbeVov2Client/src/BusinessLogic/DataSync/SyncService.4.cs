@@ -21,6 +21,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.IdentityModel.Tokens;
 using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Sync;
+using Microsoft.WindowsAzure.MobileServices.Eventing;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Nito.AsyncEx;
@@ -32,6 +33,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 {
     public partial class SyncService : ISyncService
     {
+#if FOREIGN_CODE // another program's annotation sync (AzureServer, GetUpdatedItemsInStagingTable exist nowhere); SyncService.10.cs holds this program's SyncAnnotationIconsAsync
         private async Task SyncAnnotationIconsAsync()
         {
             //Get the details of the service order that were recently changed
@@ -78,6 +80,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             // have finished; if either throws, it is not saved.
             await Store.SaveChangedTables();
         }
+#endif
         
         public async Task SyncServiceOrderTasks(Guid serviceOrderId)
         {

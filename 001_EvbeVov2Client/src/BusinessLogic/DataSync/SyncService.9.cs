@@ -91,7 +91,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                             // null.
                             UserConfig.MagazijnGuid = engineer.StandaardMagazijnid ?? Guid.Empty;
 
-                            await Utils.Config.ConfigMethods.Save(UserConfig, "User.config.json", Client.SerializerSettings);
+                            await ConfigMethods.Save(UserConfig, "User.config.json", Client.SerializerSettings);
                         }
                         else
                         {
@@ -155,7 +155,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 {
                     { "username", username },
                     { "password", password },
-                    { "hardwareId", mDevice.DeviceId().CalculateMD5Hash() },
+                    { "hardwareId", Functions.CalculateMD5Hash(mDevice.DeviceId()) },
                     { "deviceName", mDevice.DeviceName() },
                     {"version", 3}
                 };

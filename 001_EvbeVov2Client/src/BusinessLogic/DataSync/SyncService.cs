@@ -19,6 +19,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.WindowsAzure.MobileServices;
 using Microsoft.WindowsAzure.MobileServices.Sync;
+using Microsoft.WindowsAzure.MobileServices.Eventing;
 using Nito.AsyncEx;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -166,7 +167,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 {nameof(ArtikelSamenGesteldProduct), () => this.Client.SyncTableAsync<ArtikelSamenGesteldProduct>(mCancellationToken)},
                 {nameof(AfspraakActiviteit), () => this.Client.SyncTableAsync<AfspraakActiviteit>(mCancellationToken)},
                 {nameof(AfspraakStatus), () => this.Client.SyncTableAsync<AfspraakStatus>(mCancellationToken)},
-                {nameof(KeuringsType), () => this.Client.SyncTableAsync<KeuringsType>(mCancellationToken)},
+                {nameof(Domain.Entities.KeuringsType), () => this.Client.SyncTableAsync<Domain.Entities.KeuringsType>(mCancellationToken)},
                 {nameof(StamtabelLabelsOptioneleVelden), () => this.Client.SyncTableAsync<StamtabelLabelsOptioneleVelden>(mCancellationToken)},
                 {nameof(Keuzelijst), () => this.Client.SyncTableAsync<Keuzelijst>(mCancellationToken)},
                 {nameof(NotitiesCategorie), () => this.Client.SyncTableAsync<NotitiesCategorie>(mCancellationToken)},
@@ -191,17 +192,17 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 {nameof(Notities), () => SyncNotitiesAsync()},
                 {nameof(Medewerker), () => SyncMedewerkersAsync(UserConfig.UserId)},
                 {nameof(StamtabelArtikelen), () => SyncStamtabelArtikelenAsync()},
-                {nameof(DriveRegistration), () => SyncDriveRegistrationAsync()},
-                {nameof(WorkShift), () => SyncWorkShiftAsync()},
-                {nameof(WorkShiftActivity), () => SyncWorkShiftActivityAsync()},
+                {nameof(DriveRegistration), () => SyncDriveRegistrations()},
+                {nameof(WorkShift), () => SyncWorkShiftTable()},
+                {nameof(WorkShiftActivity), () => SyncWorkShiftActivityTable()},
                 {nameof(Afspraak), () => SyncAfspraakAsync()},
                 {nameof(ServiceOrder), () => SyncServiceOrdersAsync()},
                 {nameof(Relatie), () => SyncRelaties()},
-                {nameof(KeuringsObject), () => SyncKeuringsObjecten()},
+                {nameof(KeuringsObject), () => SyncKeuringsObjectenContactPersoonAsync()},
                 {nameof(KeuringsObjectLokatie), () => SyncKeuringsObjectLokatieForServiceOrdersAsync()},
                 {nameof(ServiceOrderKeuringsObjectCategorie), () => SyncServiceOrderKeuringsObjectCategorieAsync()},
                 {nameof(PartsRequest), () => SyncPartsRequestAsync()},
-                {nameof(RelatieSoortnummer), () => SyncRelatieSoortNummerAsync()},
+                {nameof(RelatieSoortnummer), () => SyncRelaties(false)},
                 {nameof(RelatiePlanningConfig), () => SyncRelatiePlanningConfigAsync()},
                 {nameof(AfspraakDatum), () => SyncAfspraakDatumAsync()},
                 {nameof(KeuringsResultaatBevindingen), () => SyncKeuringsResultaatBevindingenAsync()},
@@ -209,7 +210,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 {nameof(KeuringsResultaatWerkzaamheden), () => SyncKeuringsResultaatWerkzaamheden()},
                 {nameof(KeuringsResultaatVervangenOnderdeel), () => SynckeuringsResultaatVervangenOnderdeelAsync()},
                 {nameof(Contract), () => SyncContract()},
-                {nameof(ContactPersoon), () => SyncContactPersoonAsync()},
+                {nameof(ContactPersoon), () => Pull()},
                 {nameof(ProjectMain), () => SyncProjectMainAsync()},
                 {nameof(AnnotationIcons), () => SyncAnnotationIconsAsync()}
             };
@@ -234,6 +235,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         #region Public Methods
 
+#if LESSER_COPY // InitAsync: the fuller copy is in SyncService.9.cs
         public async Task InitAsync()
         {
             string path = string.Empty;
@@ -296,6 +298,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             await UpdateWebServiceInformationAsync();
             await UpdatzenbeRixServiceClientSettingsAndPreloadTables();
         }
+#endif
 
         private async Task UploadFilesAsync() 
         {

@@ -32,15 +32,15 @@ namespace EvbeVo.v2.Client.BusinessLogic.Interfaces
         /// <summary>
         /// Returns success and a message; true discards pending items that cannot be pushed.
         /// </summary>
-        Task<(bool, string)> PushChangesAsync(bool bForceCancelAndDiscardItemAsync);
+        Task<(bool Result, string Message)> PushChangesAsync(bool bForceCancelAndDiscardItemAsync);
         /// <summary>
         /// pPushOnly sends local changes without pulling; a null table list leaves the choice of
         /// tables to the implementation.
         /// </summary>
-        Task<(bool, string)> SyncAsync(bool pPushOnly, List<UpdatedTableDefinition> TablesToUpdate = null);
-        Task<(bool, string)> ReSyncMasterData(bool force);
-        Task<(MobileServiceUser, string)> LoginAsync(string username, string password);
-        Task<(MobileServiceUser, string)> LoginAsync();
+        Task<(bool success, string message)> SyncAsync(bool pPushOnly = false, List<UpdatedTableDefinition> TablesToUpdate = null);
+        Task<(bool Result, string Message)> ReSyncMasterData(bool force);
+        Task<(MobileServiceUser Client, string Message)> LoginAsync(string username, string password);
+        Task<(MobileServiceUser User, string Message)> LoginAsync();
         /// <summary>
         /// A null date leaves the cutoff to the implementation; pass one to override it.
         /// </summary>
