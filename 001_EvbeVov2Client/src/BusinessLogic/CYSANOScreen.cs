@@ -9,6 +9,7 @@ using Caliburn.Micro;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -262,6 +263,15 @@ namespace EvbeVo.v2.Client.BusinessLogic
         public virtual Task CloseAsync()
         {
             return Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// Raises the change of the named property (of the calling property when no name is
+        /// given) through Caliburn's NotifyOfPropertyChange.
+        /// </summary>
+        public void OnPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            NotifyOfPropertyChange(propertyName);
         }
 
         private Guid? _currentServiceOrderSession;

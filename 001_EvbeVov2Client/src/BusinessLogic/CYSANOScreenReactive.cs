@@ -20,7 +20,7 @@ namespace EvbeVo.v2.Client.BusinessLogic
     /// ReactiveUI twin of CYSANOScreen with the same services and session handling, raising
     /// changes through ReactiveObject.
     /// </summary>
-    public abstract class CYSANOScreenReactive : ReactiveObject, IAPK4UScreen, IPreActivate, IPostActivate
+    public abstract class CYSANOScreenReactive : ReactiveObject, IAPK4UScreen, IPreActivate, IPostActivate, IActivatableViewModel
     {
         public abstract string Title { get; }
 

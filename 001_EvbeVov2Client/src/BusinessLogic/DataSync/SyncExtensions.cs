@@ -80,6 +80,14 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
+        /// <summary>
+        /// Pulls the records matching the condition; the query id is the table name with an optional suffix.
+        /// </summary>
+        internal static Task SyncTableAsync<T>(this IMobileServiceSyncTable<T> table, Expression<Func<T, bool>> whereQuery, CancellationToken token, string queryIdSuffix = null)
+        {
+            return SyncTableAsync<T>(table, table.Where(whereQuery), token, queryIdSuffix);
+        }
+
         internal static Task CustomSyncTableAsync<T>(this IMobileServiceSyncTable<T> table, Expression<Func<T, bool>> getQuery, MobileServiceClient Client, PdaMobileServiceSQLiteStore Store, CancellationToken token = default(CancellationToken), IMobileServiceTableQuery<T> cleanQuery = null, bool overrideDateFilter = false) where T : PdaEntity
         {
             return CustomSyncTableAsync(table, WhereBuilder.ToSql<T>(getQuery), Client, Store, token, cleanQuery, overrideDateFilter);

@@ -173,7 +173,9 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 if (!NewDatabase)
                 {
                     mCurrentProcessStep.OnNext(SyncProcessStep.CleaningUpExpiredCachedItems);
+#if FOREIGN_CODE // CleanupDbAsync is another program's (SyncService.2.cs)
                     await CleanupDbAsync();
+#endif
                 }
 
                 mCurrentProcessStep.OnNext(SyncProcessStep.SynchronizeCompleted);

@@ -26,6 +26,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         // FROM SERVICE-ORDER-RELATION RELATED DATA:
         // -----------------------------------------------------------------------------------------------------------------
 
+#if FOREIGN_CODE // another program's result pull (Gepauzeerd, HasBeenProcessed, IsToBeDeleted and a numeric Status are no KeuringsResultaat columns here; it reads local rows as a server query); nothing calls it
         public async Task SyncServiceOrderRelatedData(ServiceOrder serviceOrder)
         {
             
@@ -77,11 +78,13 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
 
         }
+#endif
 
         // #.#.# -----------------------------------------------------------------------------------------------------------
         // FROM RELATION-BOUND, STATS-CARD DATA AND ABSOLUTE DICTIONARIES:
         // -----------------------------------------------------------------------------------------------------------------
 
+#if FOREIGN_CODE // another program's: KeuringsResultaatFoto and KeuringsResultaatPDFReport are no types of this program; nothing calls it
         public async Task SyncRelationBoundData(Guid? relatieId, bool overrideDateLimiter = false)
         {
             // Unlike the service-order sync, this limit is the current moment minus two years
@@ -166,6 +169,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 });
             }
         }
+#endif
 
         /// <summary>
         /// The service order id also acts as the query id, so each order keeps its own incremental

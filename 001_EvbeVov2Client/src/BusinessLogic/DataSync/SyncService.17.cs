@@ -8,6 +8,7 @@ using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Shared.Common.Models;
 using Caliburn.Micro;
 using Microsoft.WindowsAzure.MobileServices;
+using Microsoft.WindowsAzure.MobileServices.Sync;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -103,12 +104,12 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 // well; related ids that do not parse as a Guid are dropped.
                 var idsWithActons = activityTracker.GetRelatedActivities(RelatedObjectType.ServiceOrder)
                    .Where(c => c.ActivityTimestamp.Date == DateTimeOffset.Now.Date)
-                   .Select(c => c.Related.FirstOrDefault(D => D.objectType == RelatedObjectType.ServiceOrder).id)
+                   .Select(c => c.Related.FirstOrDefault(D => D.objectType == RelatedObjectType.ServiceOrder).Id)
                    .Where(u => Guid.TryParse(u, out _)).Select(u => new Guid(u));
                 serviceOrderIds.AddRange(idsWithActons);
 
-                // Same for today's activities flagged IsSync, keyed by TargetId.
-                var idsActivities = activityTracker.Activities.Where(c => c.ActivityTimestamp.Date == DateTimeOffset.Now.Date).Where(c => c.IsSync)
+                // Same for today's activities on a service order, keyed by TargetId.
+                var idsActivities = activityTracker.Activities.Where(c => c.ActivityTimestamp.Date == DateTimeOffset.Now.Date).Where(c => c.ActivityType.HasFlag(ActivityType.ServiceOrder))
                    .Select(c => c.TargetId)
                    .Where(u => Guid.TryParse(u, out _)).Select(u => new Guid(u));
 

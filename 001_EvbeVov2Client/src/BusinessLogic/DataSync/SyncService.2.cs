@@ -648,7 +648,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 // The cut-off here is five years back, counted from local midnight.
                 await Client.InvokeApiAsync("CleanedCompletedProjectMains", JToken.FromObject(DateTime.Now.AddYears(-5).Date));
 
-                await SyncTables();
+                await mTableSyncFunctions[nameof(ProjectMain)]();
             }
             catch (Exception ex)
             {
@@ -719,6 +719,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             await Client.SyncTableAsync<PdaInstellingen>();
         }
 
+#if FOREIGN_CODE // another program's: Data.Entities.AppointmentV2 and UserConfiguration.AantalWeken are not this program's
         /// <summary>
         /// when a Medewerker is reassigned to another service Org a Sync issue will occur. This will cleanup all old appointment records
         /// after resyncing a fresh set of appointments will be pulled
@@ -780,6 +781,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 mLogger.WriteError(ex, "CleanupReassignedAppointments", "C:\\VSS\\BRALANOR\\apkmobile2.0\\EvbeVo.v2.Client.BusinessLogic\\DataSync\\SyncService.cs", 759);
             }
         }
+#endif
 
 #if FOREIGN_CODE // another program's: ServiceOrder has no Categorie list here and Category is no type of this program; nothing calls it
         /// <summary>
@@ -827,6 +829,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         }
 #endif
 
+#if FOREIGN_CODE // another program's: ServiceOrder.AtsWerkorderId and KeuringsObject._ServiceOrder are not this program's columns
         /// <summary>
         /// Method handles cleanup of serviceOrder and inspectionObject records, which can cause sync issues
         /// </summary>        
@@ -891,6 +894,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 mUserDialogService.Alert(ex.Message);
             }
         }
+#endif
     }
 
 #if FOREIGN_CODE // another program's Category (used only by RemoveDoubleCategoriesFromServiceOrder)

@@ -12,6 +12,7 @@ using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
 using EvbeVo.v2.Client.Domain.Services.MobileService;
+using EvbeVo.v2.Client.Domain.Services.MobileService.SQLiteStore;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Shared.Common;
@@ -85,7 +86,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         public async Task SyncServiceOrderTasks(Guid serviceOrderId)
         {
             var serviceOrder =
-                await mMobileServiceClient.GetSyncTable<ServiceOrder>().LookupAsync(serviceOrderId);
+                await mMobileServiceClient.GetTable<ServiceOrder>().LookupAsync(serviceOrderId.ToString());
 
             // Local time is used, and only the date part reaches the query, formatted as
             // yyyy/MM/dd, so the cutoff is compared as text against Keuringsdatum.

@@ -83,6 +83,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
+#if FOREIGN_CODE // another program's: ServiceLocator and IDataService.HasKoppelingWithInspectionLocations exist nowhere here; nothing calls it
         public async Task CleanupZombieInspectionObjectsAsync(IEnumerable<KeuringsObject> inspectionObjectsToRemove)
         {
             foreach (var inspectionObject in inspectionObjectsToRemove)
@@ -105,6 +106,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
             }
         }
+#endif
 
     }
 }

@@ -105,6 +105,15 @@ namespace EvbeVo.v2.Client.BusinessLogic.Dialogs
             };
         }
 
+        /// <summary>
+        /// Wraps a plain option: a tap runs its action as the command. A null option gives an
+        /// option without text or action.
+        /// </summary>
+        public CustomActionSheetOption(ActionSheetOption option)
+            : this(option?.Text, option?.Action == null ? null : new Command(option.Action), option?.ItemIcon)
+        {
+        }
+
         public ICommand AfterAction { get; set; }
 
         /// <summary>

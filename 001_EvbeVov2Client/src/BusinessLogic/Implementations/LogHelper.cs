@@ -96,6 +96,9 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
                     });
                     o.Dsn = "https://YOUR_PUBLIC_KEY@sentry.io/YOUR_PROJECT_ID";
                     o.Environment = "Production";
+                    // There is no Sentry project to send to here: events end after the counting
+                    // above and nothing leaves the device.
+                    o.Transport = new NoSendTransport();
                 });
                 // The old factory is flushed before it is disposed, so buffered events still leave
                 // under the old configuration.
@@ -108,6 +111,17 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
             catch (Exception)
             {
 
+            }
+        }
+
+        /// <summary>
+        /// Sentry's transport for this build: it takes each envelope and sends it nowhere.
+        /// </summary>
+        private class NoSendTransport : Sentry.Extensibility.ITransport
+        {
+            public System.Threading.Tasks.Task SendEnvelopeAsync(Sentry.Protocol.Envelopes.Envelope envelope, System.Threading.CancellationToken cancellationToken = default)
+            {
+                return System.Threading.Tasks.Task.CompletedTask;
             }
         }
 

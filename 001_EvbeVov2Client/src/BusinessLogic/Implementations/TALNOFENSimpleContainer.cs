@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Splat;
 
 namespace EvbeVo.v2.Client.BusinessLogic.Implementations
 {

@@ -289,7 +289,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Navigation
                     {
                         var process = Process.GetCurrentProcess();
                         IoC.Get<IAPKLogger>()
-                            .WriteError(new TornevelProcessingException("Memory On Opening", viewModel?.GetType()?.Name , process.WorkingSet64, IoC.Get<IAPKLogger>().ExceptionCountDictionary.TryGetValue("Memory On Opening", out var _logDetail) ? _logDetail.Data : null));
+                            .WriteError(new TornevelProcessingException("Memory On Opening", viewModel?.GetType()?.Name , process.WorkingSet64, IoC.Get<IAPKLogger>().ExceptionCountDictionary.TryGetValue("Memory On Opening", out var _logDetail) ? (long?)_logDetail.Data : null));
                         Console.WriteLine("Memory On Opening " + viewModel?.GetType()?.Name + ": " + process?.WorkingSet64);
                     });
                 }

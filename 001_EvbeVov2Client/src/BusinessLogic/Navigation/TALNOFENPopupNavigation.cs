@@ -119,7 +119,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Navigation
 
             // The model already attached to the view, if any, is built up and bound before
             // pushing.
-            var viewModel = ModalNavigationPageAdapter.LocateForView(view);
+            var viewModel = ModalNavigationPageAdapter.LocateForView(view, null);
 
             // Ensure the framework can traverse the composition tree to discover all services via Container.BuildUp/InheritServices
             // http://caliburnmicro.com/documentation/ioc

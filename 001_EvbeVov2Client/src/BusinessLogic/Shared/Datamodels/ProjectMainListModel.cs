@@ -43,7 +43,7 @@ public class ProjectMainListModel : ProjectMain
             if (string.Equals(_bedrijfsnaam, value))
                 return;
             _bedrijfsnaam = value;
-            OnPropertyChanged();
+            OnPropertyChanged(nameof(Bedrijfsnaam));
         }
     }
 }
