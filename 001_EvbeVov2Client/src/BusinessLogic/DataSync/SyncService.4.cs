@@ -86,7 +86,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         public async Task SyncServiceOrderTasks(Guid serviceOrderId)
         {
             var serviceOrder =
-                await mMobileServiceClient.GetTable<ServiceOrder>().LookupAsync(serviceOrderId.ToString());
+                await mMobileServiceClient.GetSyncTable<ServiceOrder>().LookupAsync(serviceOrderId.ToString());
 
             // Local time is used, and only the date part reaches the query, formatted as
             // yyyy/MM/dd, so the cutoff is compared as text against Keuringsdatum.
