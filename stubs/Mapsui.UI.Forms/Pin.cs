@@ -1,12 +1,13 @@
 // Stand-in for Mapsui.UI.Forms (map control for Xamarin.Forms; not served by any registry here):
-// a pin on a MapView, drawn through its point feature at the projected position.
+// a pin on a MapView, drawn through its point feature at the projected position. Like the real pin
+// it is a BindableObject: a change of its properties is announced.
 using Mapsui.Layers;
 using Mapsui.Projections;
 using Xamarin.Forms;
 
 namespace Mapsui.UI.Forms
 {
-    public class Pin
+    public class Pin : BindableObject
     {
         Position mPosition;
 
@@ -27,19 +28,40 @@ namespace Mapsui.UI.Forms
             {
                 mPosition = value;
                 Feature.Point = SphericalMercator.FromLonLat(value.ToMapsui());
+                OnPropertyChanged();
             }
         }
 
         public string Label
         {
             get => Feature["Label"] as string;
-            set => Feature["Label"] = value;
+            set
+            {
+                Feature["Label"] = value;
+                OnPropertyChanged();
+            }
         }
 
-        public Color Color { get; set; } = Color.Red;
+        Color mColor = Color.Red;
+        float mScale = 1;
+        object mTag;
 
-        public float Scale { get; set; } = 1;
+        public Color Color
+        {
+            get => mColor;
+            set { mColor = value; OnPropertyChanged(); }
+        }
 
-        public object Tag { get; set; }
+        public float Scale
+        {
+            get => mScale;
+            set { mScale = value; OnPropertyChanged(); }
+        }
+
+        public object Tag
+        {
+            get => mTag;
+            set { mTag = value; OnPropertyChanged(); }
+        }
     }
 }

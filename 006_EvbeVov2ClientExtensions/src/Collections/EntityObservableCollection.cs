@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using EvbeVo.v2.Shared.Common.Models;
 
 namespace EvbeVo.v2.Client.Extensions.Collections
@@ -24,6 +26,14 @@ namespace EvbeVo.v2.Client.Extensions.Collections
                 item.PropertyChanged += ItemPropertyChanged;
             }
         }
+
+        /// <summary>
+        /// The entity with this id (the stored id, compared without regard to case); null when
+        /// there is none.
+        /// </summary>
+        public T this[string id] => Items.FirstOrDefault(x => string.Equals(x.Id, id, StringComparison.OrdinalIgnoreCase));
+
+        public T this[Guid? id] => id.HasValue ? this[id.Value.ToString()] : null;
 
         protected override void InsertItem(int index, T item)
         {

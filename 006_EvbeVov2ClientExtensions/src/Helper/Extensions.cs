@@ -20,6 +20,16 @@ namespace EvbeVo.v2.Client.Extensions.Helper
     public static class Extensions
     {
         /// <summary>
+        /// Binds the property to the path on the element's binding context and returns the element,
+        /// so a view can be built and bound in one expression.
+        /// </summary>
+        public static T WithBinding<T>(this T bindable, BindableProperty property, string path) where T : BindableObject
+        {
+            bindable.SetBinding(property, path);
+            return bindable;
+        }
+
+        /// <summary>
         /// Follows a single chain of children until the selector returns null. The null itself is
         /// never yielded.
         /// </summary>

@@ -312,7 +312,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
         /// Hashes the UTF-8 bytes and returns 32 uppercase hex characters. Null or whitespace input
         /// gives "" rather than a hash.
         /// </summary>
-        public static string CalculateMD5Hash(string input)
+        public static string CalculateMD5Hash(this string input)
         {
             if (string.IsNullOrWhiteSpace(input))
             {

@@ -396,13 +396,13 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             }
             else
             {
-                var replacedParts = await mArticleService.GetArticleAsReplacedParts(artikelToAdd, CurrentServiceman.StandaardMagazijnid, StateManager.CurrentServiceOrder ?? Guid.Empty, StateManager.CurrentKeuringsResultaat ?? Guid.Empty, CurrentServiceman.MedewerkerId, amount, discount, price, vervolgActieId, pasteAction);
+                var replacedParts = await mArticleService.GetArticleAsReplacedParts(artikelToAdd, CurrentServiceman.StandaardMagazijnid, StateManager.CurrentServiceOrder ?? Guid.Empty, StateManager.CurrentKeuringsResultaat ?? Guid.Empty, CurrentServiceman.MedewerkerId, amount, discount, price, vervolgActieId);
                 ShoppingCart?.AddRange(replacedParts);
 
                 if (AdviesArtikelen)
                 {
                     var partRequests = await mArticleService.AddArticleToPartsRequest(artikelToAdd, CurrentServiceman.MedewerkerId,
-                        CurrentServiceman.StandaardMagazijnid, StateManager.CurrentServiceOrder ?? Guid.Empty, StateManager.CurrentKeuringsResultaat ?? Guid.Empty, StateManager.CurrentRelatie, StateManager.CurrentKeuringsObject, amount, discount, pasteAction);
+                        CurrentServiceman.StandaardMagazijnid, StateManager.CurrentServiceOrder ?? Guid.Empty, StateManager.CurrentKeuringsResultaat ?? Guid.Empty, StateManager.CurrentRelatie, StateManager.CurrentKeuringsObject, amount, discount);
                     ShoppingCartParts?.AddRange(partRequests);
                     // The async lambdas are not awaited, so the method can return and the cart can
                     // update before CreatePartsRequest finishes. A request whose quantity and

@@ -344,7 +344,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                 return;
             }
 
-            var narts = await mArticleService.GetAllAsync((x) => x.StamtabelArtikelGroep == SelectedGroup.Group
+            var narts = await mArticleService.GetAllAsync((x) => x.Artikelgroep == SelectedGroup.ArticleGroup.ArtikelGroep
                                                                  && (x.Historie == null || x.Historie == false)
                                                                  && x.Tonen == true);
             Artikelen.Clear();
@@ -468,7 +468,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                 {
                     // If the navigator does not yield a popup page, the method returns without
                     // showing anything.
-                    if (!((Navigator.GetPageForViewModel(pop)) is Rg.Plugins.Popup.Pages.PopupPage po)) return;
+                    if (!((Navigator.GetPageForViewModel(pop, null)) is Rg.Plugins.Popup.Pages.PopupPage po)) return;
                     // Releases the wait in the enclosing method once the popup leaves the screen.
                     po.Disappearing += (s, e) => { amrse.Set(); };
                     await PopupNavigation.PushAsync(po);

@@ -53,11 +53,11 @@ namespace EvbeVo.v2.Client.ViewModels.BaseViewModels
             // passed as "address, postcode, city".
             if (relation.Latitude.HasValue && relation.Longitude.HasValue)
             {
-                await Map.OpenAsync(relation.Latitude.Value, relation.Longitude.Value);
+                await Map.OpenAsync((double)relation.Latitude.Value, (double)relation.Longitude.Value);
             }
             else
             {
-                Helper.Functions.OpenMaps($"{relation.Bezoekadres}, {relation.Bezoekpostcode}, {relation.Bezoekplaats}");
+                Extensions.Helper.Functions.OpenMaps($"{relation.Bezoekadres}, {relation.Bezoekpostcode}, {relation.Bezoekplaats}");
             }
         }
 
@@ -140,7 +140,7 @@ namespace EvbeVo.v2.Client.ViewModels.BaseViewModels
                     workShiftActivity is { ServiceOrderId: not null } &&
                     workShiftActivity.ServiceOrderId != StateManager.CurrentServiceOrder)
                 {
-                    workShiftActivity.StopTime = Helper.Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime();
+                    workShiftActivity.StopTime = Extensions.Helper.Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime();
                     await mWorkshiftService.UpdateWorkshiftActivity(workShiftActivity);
                 }
 
@@ -206,7 +206,7 @@ namespace EvbeVo.v2.Client.ViewModels.BaseViewModels
             if (ActiveModules.Contains(TornevelModules.GpsRegistration))
             {
                 // The GPS log receives the MD5 hash of the device id, not the raw id.
-                await GpsFunctions.UpdateGpsLog(DataService, Helper.Functions.CalculateMD5Hash(mDevice.DeviceId()));
+                await GpsFunctions.UpdateGpsLog(DataService, Extensions.Helper.Functions.CalculateMD5Hash(mDevice.DeviceId()));
             }
         }
 

@@ -93,7 +93,7 @@ public class CallContactPopup
             // here.
             Launcher.OpenAsync(new Uri("tel:" + phoneNumber));
           });
-          PopupPage? nav = Navigator.GetPageForViewModel(vm) as PopupPage;
+          PopupPage? nav = Navigator.GetPageForViewModel(vm, null) as PopupPage;
           // Disappearing releases the wait below; without this handler the method would never
           // finish and the subscription would never be disposed.
           nav.Disappearing += (EventHandler) ((s, e) => closingEvent.Set());

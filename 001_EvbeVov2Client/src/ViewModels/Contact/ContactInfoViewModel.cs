@@ -43,8 +43,8 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                 controleAdresRelatieViewModel = value;
                 // ContactCommand is rebuilt on each read, so it is raised here too, letting bound
                 // views pick up a command that sees the new relation.
-                OnPropertyChanged(() => ContactCommand);
-                OnPropertyChanged(() => ControleAdresRelatieViewModel);
+                NotifyOfPropertyChange(() => ContactCommand);
+                NotifyOfPropertyChange(() => ControleAdresRelatieViewModel);
             }
         }
 
@@ -57,8 +57,8 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                     return;
 
                 debiteurRelatieViewModel = value;
-                OnPropertyChanged(() => ContactCommand);
-                OnPropertyChanged(() => DebiteurRelatieViewModel);
+                NotifyOfPropertyChange(() => ContactCommand);
+                NotifyOfPropertyChange(() => DebiteurRelatieViewModel);
             }
         }
 
@@ -73,8 +73,8 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
 
                 mCurrentPageIndex = value;
 
-                OnPropertyChanged(() => ContactCommand);
-                OnPropertyChanged(() => currentPageIndex);
+                NotifyOfPropertyChange(() => ContactCommand);
+                NotifyOfPropertyChange(() => currentPageIndex);
             }
         }
         /// <summary>

@@ -29,8 +29,8 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                 currentRelatie = value;
                 // Title is built from CurrentRelatie, so it is raised whenever the relation
                 // changes.
-                OnPropertyChanged(() => Title);
-                OnPropertyChanged(() => CurrentRelatie);
+                NotifyOfPropertyChange(() => Title);
+                NotifyOfPropertyChange(() => CurrentRelatie);
             }
         }
 
@@ -43,7 +43,7 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                     return;
 
                 contacts = value;
-                OnPropertyChanged(() => Contacts);
+                NotifyOfPropertyChange(() => Contacts);
             }
         }
 
@@ -62,8 +62,8 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                     return;
 
                 isDebiteur = value;
-                OnPropertyChanged(() => NewCommand);
-                OnPropertyChanged(() => IsDebiteur);
+                NotifyOfPropertyChange(() => NewCommand);
+                NotifyOfPropertyChange(() => IsDebiteur);
             }
         }
 

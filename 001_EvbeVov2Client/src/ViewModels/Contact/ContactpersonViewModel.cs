@@ -53,8 +53,8 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                     return;
 
                 currentContactpersoon = value;
-                OnPropertyChanged(() => Title);
-                OnPropertyChanged(() => CurrentContactpersoon);
+                NotifyOfPropertyChange(() => Title);
+                NotifyOfPropertyChange(() => CurrentContactpersoon);
             }
         }
 
@@ -70,7 +70,7 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                     return;
 
                 currentContactpersoonId = value;
-                OnPropertyChanged(() => CurrentContactpersoonId);
+                NotifyOfPropertyChange(() => CurrentContactpersoonId);
             }
         }
 
@@ -83,7 +83,7 @@ namespace EvbeVo.v2.Client.ViewModels.Contact
                     return;
 
                 isDebiteur = value;
-                OnPropertyChanged(() => IsDebiteur);
+                NotifyOfPropertyChange(() => IsDebiteur);
             }
         }
 

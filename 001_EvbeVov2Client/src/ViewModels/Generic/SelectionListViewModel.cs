@@ -124,7 +124,7 @@ public abstract class SelectionListViewModel<T> : CYSANOScreen where T : class
         PageTitle = title;
         // Listeners get the item through the event sender; DistinctUntilChanged drops a repeat of
         // the same item, e.g. auto-select followed by the Select command.
-        ItemSelection = Observable.FromEventPattern(h => OnItemSelect += h, h => OnItemSelect -= h)
+        ItemSelection = Observable.FromEventPattern<EventArgs>(h => OnItemSelect += h, h => OnItemSelect -= h)
             .Select(b => b.Sender as T)
             .DistinctUntilChanged();
 
@@ -147,7 +147,7 @@ public abstract class SelectionListViewModel<T> : CYSANOScreen where T : class
     private async void Close()
     {
         if (!CanCloseSelection()) return;
-        await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync();
+        await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
     }
 
     private void Select()

@@ -222,7 +222,7 @@ namespace EvbeVo.v2.Client.ViewModels.Home
                     var dates = await DataService.GetList<AfspraakDatum>(o => o.AfspraakId == item.AfspraakId);
                     foreach (var date in dates)
                     {
-                        var occurrence = Extensions.Clone(item);
+                        var occurrence = Extensions.Helper.Extensions.Clone(item);
                         occurrence.DatumVan = date.DatumVan;
                         occurrence.DatumTot = date.DatumTot;
                         occurrences.Add(occurrence);
@@ -307,15 +307,15 @@ namespace EvbeVo.v2.Client.ViewModels.Home
                 x.ActiviteitId
             }).OrderBy(x => x.DatumVan).ToArray();
 
-            // Service order ids go into the SQL IN list in batches of 20, which keeps each
-            // statement's id list short. Appointments without a service order add nothing here.
-            var kenmerkIds = (await Extensions.ProcessInBatchesAsync(appointmentsChucked.Where(x => x.ServiceOrderId.HasValue).Select(x => x.ServiceOrderId.Value), 20, async (b) =>
+            // Service order ids are looked up in batches of 20, which keeps each query's id list
+            // short. Appointments without a service order add nothing here.
+            var kenmerkIds = (await Extensions.Helper.Extensions.ProcessInBatchesAsync(appointmentsChucked.Where(x => x.ServiceOrderId.HasValue).Select(x => x.ServiceOrderId.Value), 20, async (b) =>
             {
-                return (await DataService.GetList<Domain.Entities.ServiceOrder>(x => x.TypeBon, q => q.TypeBon == q.TypeBon, from: "Bonnen ", where: @$" WHERE bonSoortId = {(int)BonSoort.Controle} and ControleVoltooid = 0 and Annuleer = 0 and bonId in('{String.Join("','", b)}') and KenmerkId is not null Group by KenmerkId")).Select(x => x.TypeBon).ToList();
+                var ids = b.ToList();
+                return await DataService.GetList<Domain.Entities.ServiceOrder, Guid?>(q => ids.Contains(q.ServiceOrderId) && q.ControleVoltooid != true && q.TypeBon != null, x => x.TypeBon);
             }));
 
-            // Counts today's service orders per characteristic. Because the SQL groups by
-            // KenmerkId, each batch yields at most one row per characteristic.
+            // Counts today's open service orders per characteristic (the order's TypeBon).
             var chunks = kenmerkIds.GroupBy(x => x).Select(async x =>
             {
                 var item = await this.mInpsectionObjectCharacteristicService.GetByIdAsync(x.Key);

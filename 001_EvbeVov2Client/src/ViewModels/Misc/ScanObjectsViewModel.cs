@@ -296,7 +296,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
 
             var asmre = new AsyncManualResetEvent();
             using var viewModel = new PopupPageViewModel(tableView);
-            var popupPage = Navigator.GetPageForViewModel(viewModel) as PopupPage;
+            var popupPage = Navigator.GetPageForViewModel(viewModel, null) as PopupPage;
             popupPage!.Disappearing += (s, e) => asmre.Set();
             await PopupNavigation.PushAsync(popupPage);
 

@@ -50,7 +50,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 if (string.Equals(_SearchQuery, value, StringComparison.Ordinal))
                     return;
                 _SearchQuery = value;
-                OnPropertyChanged(() => SearchQuery);
+                NotifyOfPropertyChange(() => SearchQuery);
 
             }
         }
@@ -64,7 +64,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 if (Equals(_SearchCommand, value))
                     return;
                 _SearchCommand = value;
-                OnPropertyChanged(() => SearchCommand);
+                NotifyOfPropertyChange(() => SearchCommand);
             }
         }
 
@@ -80,7 +80,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 if (Equals(_SearchResultObservableCollection, value))
                     return;
                 _SearchResultObservableCollection = value;
-                OnPropertyChanged(() => SearchResultObservableCollection);
+                NotifyOfPropertyChange(() => SearchResultObservableCollection);
             }
         }
         private List<StamtabelKeuringsObjectKenmerk> _TypeBonnen;
@@ -92,7 +92,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 if (Equals(_TypeBonnen, value))
                     return;
                 _TypeBonnen = value;
-                OnPropertyChanged(() => TypeBonnen);
+                NotifyOfPropertyChange(() => TypeBonnen);
             }
         }
         private SearchResult _SelectedSearchResult;
@@ -104,7 +104,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 if (Equals(_SelectedSearchResult, value))
                     return;
                 _SelectedSearchResult = value;
-                OnPropertyChanged(() => SelectedSearchResult);
+                NotifyOfPropertyChange(() => SelectedSearchResult);
             }
         }
 

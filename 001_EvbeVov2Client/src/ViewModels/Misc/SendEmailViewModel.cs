@@ -218,7 +218,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
             if (!StateManager.CurrentRelatie.HasValue)
                 return;
 
-            CurrentServiceOrder = await DataService.Get<ServiceOrder>(StateManager.CurrentServiceOrder);
+            CurrentServiceOrder = await DataService.Get<global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder>(StateManager.CurrentServiceOrder);
             CurrentRelatie = await DataService.Get<Relatie>(StateManager.CurrentRelatie);
             // Created only once; activating the screen again appends to the existing list, and
             // duplicates are still filtered out.

@@ -378,7 +378,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 }
 
                 // Bind the activity tracker to the log manager
-                LogManager.GetLog = type => this.mLogger;
+                LogManager.GetLog = type => (ILog)this.mLogger;
 
                 // Configure the logger
                 this.mLogger.ConfigureLogger("ERROR", username);

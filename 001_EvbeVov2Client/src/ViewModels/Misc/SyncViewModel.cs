@@ -363,7 +363,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
                             }
                             break;
                         case SyncAction.OplossenSyncErrors:
-                            if (!(await mSyncService.PushChangesAsync()).Item1) {
+                            if (!(await mSyncService.PushChangesAsync(true)).Item1) {
                                 if (await StoreOperations.OperationsTableToXml("Backup.Operations")) {
                                     await StoreOperations.ApplicationFileToBackofficeAsync(mSyncService, CurrentServiceman, "Backup.Operations.zip");
                                 }
@@ -377,7 +377,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
                             syncDone = await StoreOperations.DatabaseDelete();
                             break;
                         case SyncAction.SyncMasterDataOnly:
-                            (syncDone, SyncNote) = await mSyncService.ReSyncMasterData();
+                            (syncDone, SyncNote) = await mSyncService.ReSyncMasterData(true);
                             break;
                         case SyncAction.RemoveStaleData:
                             (syncDone, SyncNote) = await mSyncService.CleanupStaleDataAsync(new DateTime(1970, 1, 1));

@@ -9,6 +9,7 @@ using System.Threading;
 using Microsoft.WindowsAzure.MobileServices.Sync;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.BusinessLogic;
+using EvbeVo.v2.Client.Domain.Entities;
 
 namespace EvbeVo.v2.Client.ViewModels.Misc
 {

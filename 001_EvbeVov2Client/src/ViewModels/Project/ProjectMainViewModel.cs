@@ -226,7 +226,7 @@ namespace EvbeVo.v2.Client.ViewModels.Project
 
             using (modalConfiguration)
             {
-                if (Navigator.GetPageForViewModel(modalConfiguration) is PopupPage modalView)
+                if (Navigator.GetPageForViewModel(modalConfiguration, null) is PopupPage modalView)
                 {
 
                     // The only place the wait below is released; it fires on every way the popup
@@ -241,6 +241,24 @@ namespace EvbeVo.v2.Client.ViewModels.Project
                 // resolved as a PopupPage, the event is never set and this wait does not complete.
                 await popupSlotClearedTask.WaitAsync();
             }
+        }
+
+        /// <summary>
+        /// Reloads the current employee's hours on this project; the page calls it each time it
+        /// appears.
+        /// </summary>
+        public async Task RefreshWorldShiftActivities()
+        {
+            if (Project == null)
+                return;
+
+            List<WorkShiftActivity> oList = await mWorkShiftService.GetProjectWorkShiftActivities(Project.Id, CurrentServiceman.MedewerkerId);
+            WorkShiftActivitySource.Clear();
+            oList.OrderByDescending(w => w.StartTime).ToList().ForEach(workShiftActivitie =>
+            {
+                WorkShiftActivitySource.Add(new WorkshiftActivityListModel(workShiftActivitie));
+            });
+            IsWorkShiftActivityEmpty = !WorkShiftActivitySource.Any();
         }
 
         public async void WorkShiftActivityTapped(ItemTappedEventArgs eventArgs)
@@ -293,7 +311,7 @@ namespace EvbeVo.v2.Client.ViewModels.Project
 
                 using (modalConfiguration)
                 {
-                    if (Navigator.GetPageForViewModel(modalConfiguration) is PopupPage modalView)
+                    if (Navigator.GetPageForViewModel(modalConfiguration, null) is PopupPage modalView)
                     {
 
                         modalView.Disappearing += (s, e) => { popupSlotClearedTask.Set(); };

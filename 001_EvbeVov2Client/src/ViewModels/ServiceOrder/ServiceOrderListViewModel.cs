@@ -9,6 +9,7 @@ using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.BaseViewModels;
 using EvbeVo.v2.Client.ViewModels.Planning;
 using EvbeVo.v2.Client.ViewModels.Static;
+using static EvbeVo.v2.Client.ViewModels.Static.Commands;
 using EvbeVo.v2.Shared.Common;
 using EvbeVo.v2.Shared.Common.Helpers;
 using EvbeVo.v2.Shared.Common.Models;
@@ -1397,7 +1398,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
                     if (toDate.HasValue && afspraak.DatumVan > toDate)
                         continue;
 
-                    appointmentToShow.Add(new ServiceOrderListItemViewModel(afspraak));
+                    appointmentToShow.Add(new ServiceOrderListItemViewModel(afspraak, 0));
                 }
 
                 MainThread.BeginInvokeOnMainThread(() =>

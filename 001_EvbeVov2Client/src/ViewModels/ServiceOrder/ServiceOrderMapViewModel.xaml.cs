@@ -669,6 +669,81 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         }
 
         /// <summary>
+        /// Loads a pin per service order: only ShowSingleServiceOrder when it is set, otherwise
+        /// the order of every appointment. A relation without coordinates gets its pin at the
+        /// default start location, where SaveAllLocations can store it from.
+        /// </summary>
+        /// <returns>A <see cref="Task"/> representing any asynchronous operation.</returns>
+        public async Task LoadServiceOrders()
+        {
+            // Nothing happens until Setup has created the map.
+            if (this.Map == null)
+            {
+                return;
+            }
+
+            var mapItems = new List<ServiceOrderMapItemViewModel>();
+
+            if (this.ShowSingleServiceOrder != null)
+            {
+                var serviceOrder = this.ShowSingleServiceOrder;
+                mapItems.Add(new ServiceOrderMapItemViewModel()
+                {
+                    ServiceOrder = serviceOrder,
+                    Relatie = serviceOrder.Relatie ?? await this.mRelationService.GetAsync(x => x.RelatieId == serviceOrder.RelatieId),
+                    Afspraak = serviceOrder.Afspraak,
+                    Plandatum = serviceOrder.Afspraak?.DatumVan
+                });
+            }
+            else
+            {
+                foreach (var afspraak in (await this.mAppointmentService.GetAllInstances()).Where(x => x.ServiceOrder != null))
+                {
+                    mapItems.Add(new ServiceOrderMapItemViewModel()
+                    {
+                        ServiceOrder = afspraak.ServiceOrder,
+                        Relatie = afspraak.Relatie ?? afspraak.ServiceOrder.Relatie,
+                        Afspraak = afspraak,
+                        Plandatum = afspraak.DatumVan
+                    });
+                }
+            }
+
+            var objectCounts = await this.mServiceOrderService.GetAmountOfInspectionObjectsForServiceOrders(mapItems.Select(x => x.ServiceOrder.ServiceOrderId).ToList());
+
+            // Each load replaces the pins of the previous one.
+            this.Pins.Clear();
+
+            foreach (var mapItem in mapItems)
+            {
+                mapItem.ObjectCount = objectCounts.FirstOrDefault(x => x.Id.Equals(mapItem.ServiceOrder.ServiceOrderId.ToString(), StringComparison.InvariantCultureIgnoreCase))?.Count ?? 0;
+
+                if (mapItem.Relatie?.Latitude != null && mapItem.Relatie?.Longitude != null)
+                {
+                    mapItem.Location = new Mapsui.UI.Forms.Position(Convert.ToDouble(mapItem.Relatie.Latitude.Value), Convert.ToDouble(mapItem.Relatie.Longitude.Value));
+                }
+
+                Pin pin = new Pin(this.mapControl)
+                {
+                    Position = mapItem.Location,
+                    Label = mapItem.Title,
+                    Tag = mapItem,
+                    Color = xForms.Color.Red,
+                    Scale = 0.5f,
+                };
+
+                pin.Feature.Styles.Add(new LabelStyle() { Text = mapItem.Title });
+                this.Pins.AddOrUpdate(pin);
+            }
+
+            this.mapControl.Refresh();
+            this.OnUIThread(() =>
+            {
+                this.mapControl.RefreshGraphics();
+            });
+        }
+
+        /// <summary>
         /// Setups the specified map control.
         /// </summary>
         /// <param name="_mapControl">The map control.</param>

@@ -361,7 +361,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
             if (!string.IsNullOrEmpty(photoResponseFilePath))
             {
                 // The photo is copied to the map's own location for this relation and map.
-                var destinationPath = await ModelFunctions.KeuringsObject.GetKeuringsObjectAnnotationMapPath(CurrentAnnotationMap.RelatieId, CurrentAnnotationMap.AnnotationMapId);
+                var destinationPath = await BusinessLogic.ModelFunctions.KeuringsObject.GetKeuringsObjectAnnotationMapPath(CurrentAnnotationMap.RelatieId, CurrentAnnotationMap.AnnotationMapId);
                 mFileHelper.Copy(photoResponseFilePath, destinationPath);
                 Image = mFileHelper.Exists(destinationPath) ? ImageSource.FromFile(destinationPath) : null;
 

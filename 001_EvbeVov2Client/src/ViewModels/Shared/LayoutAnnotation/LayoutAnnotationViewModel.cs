@@ -13,6 +13,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
     using System.Windows.Input;
     using EvbeVo.v2.Client.BusinessLogic;
     using EvbeVo.v2.Client.BusinessLogic.Dialogs;
+    using Caliburn.Micro.Xamarin.Forms;
     using EvbeVo.v2.Client.BusinessLogic.Interfaces;
     using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
     using EvbeVo.v2.Client.Data;
@@ -1121,7 +1122,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
                 },
                 EditorMappings = new Dictionary<string, string>
                 {
-                    { nameof(AnnotationMapPopupModel.Description), EditorProvider.DropDown }
+                    { nameof(AnnotationMapPopupModel.Description), "DropDown" }
                 }
             };
 

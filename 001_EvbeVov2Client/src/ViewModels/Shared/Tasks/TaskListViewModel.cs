@@ -164,7 +164,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.Tasks
                     UnfilteredTaskSource.Clear();
 
                     List<task> tasksFromWeb =
-                        await mTaskService.GetEquipmentTaskWithFilter(new TaskModel());
+                        await mTaskService.GetTasks(TaskParentId);
 
                     // Only UnfilteredTaskSource is filled here; TaskSource stays empty until one
                     // of the filter options rebuilds it. A null list throws at this point, before
@@ -178,7 +178,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.Tasks
                 }
                 catch (Exception ex)
                 {
-                    ex?.SendToSentry();
+                    Logger.WriteError(ex);
                 }
             });
         }
