@@ -9,6 +9,7 @@ using Caliburn.Micro;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -272,6 +273,14 @@ namespace EvbeVo.v2.Client.BusinessLogic
         public void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             NotifyOfPropertyChange(propertyName);
+        }
+
+        /// <summary>
+        /// The same for a property named by a lambda, e.g. OnPropertyChanged(() => Title).
+        /// </summary>
+        public void OnPropertyChanged<TProperty>(Expression<Func<TProperty>> property)
+        {
+            NotifyOfPropertyChange(property);
         }
 
         private Guid? _currentServiceOrderSession;

@@ -28,7 +28,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Interfaces
         /// </summary>
         Task<Page> PopAsync(bool force);
         Page GetPageForViewModel<TViewModel>(object parameter);
-        Page GetPageForViewModel<TViewModel>(TViewModel viewModel, object parameter);
+        Page GetPageForViewModel<TViewModel>(TViewModel viewModel, object parameter = null);
         Task NavigateToViewModelAsync<TViewModel>(TViewModel viewModel, object parameter = null);
         /// <summary>
         /// Lets callers inspect open screens, for example to remove one with RemoveFromStack.

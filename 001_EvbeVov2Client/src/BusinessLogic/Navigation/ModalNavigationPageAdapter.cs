@@ -545,7 +545,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Navigation
         /// <typeparam name="TViewModel">The view model to find a page for</typeparam>
         /// <param name="viewModel">The view model instance, only used if it and its navigated page specifically requires it to be passed in e.g. FooViewModel instead of FooViewModel.{id}</param>
         /// <param name="parameter">Optional parameter</param>
-        public Page GetPageForViewModel<TViewModel>(TViewModel viewModel, object parameter)
+        public Page GetPageForViewModel<TViewModel>(TViewModel viewModel, object parameter = null)
         {
             return GetPageForViewModel(typeof(TViewModel), viewModel, parameter);
         }
