@@ -13,7 +13,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
         /// <summary>
         /// Initieert de keuzelijsten
         /// </summary>
-        private async Task InitData()
+        private async Task InitListCollections()
         {
             try
             {

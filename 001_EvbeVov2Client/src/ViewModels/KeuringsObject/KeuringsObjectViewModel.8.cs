@@ -98,7 +98,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 _scannerDisposable = _scanner.ScanObservable?.Subscribe(OnScanResult);
             }
         }
-        public override async Task Save()
+        public async Task Save()
         {
             try
             {

@@ -25,7 +25,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
     public partial class KeuringsObjectenListViewModel : CYSANOScreen
     {
-        public override async Task OnActivate(bool initial = false)
+        public async Task LoadAsync()
         {
             // Without a current service order there is nothing to list, so the screen closes.
             if (StateManager.CurrentServiceOrder == null)

@@ -17,14 +17,24 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
     public partial class KeuringsObjectenListViewModel : CYSANOScreen
     {
+        private ICommand mReloadAllCommand;
+        private bool mShowChildObjects;
+        private KeuringsObjectListItem mSelectedInspectionObject;
+        private KeuringsObjectListItem mSelectedSubInspectionObject;
+        private ObservableCollection<KeuringsObjectListItem> mInspectionObjectSource;
+        private Expression<Func<KeuringsObjectListItem, bool>> mActiveStateFilter;
+        private Expression<Func<KeuringsObjectListItem, bool>> mSearchFilterExpression;
+        private Expression<Func<KeuringsObjectListItem, bool>> mServiceOrderFilterExpression;
+        private AnnotationMaps mSelectedAnnotationMap;
+
         public ICommand ReloadAllCommand
         {
-            get => ius;
+            get => mReloadAllCommand;
             set
             {
-                if (Equals(ius, value)) return;
+                if (Equals(mReloadAllCommand, value)) return;
 
-                ius = value;
+                mReloadAllCommand = value;
                 OnPropertyChanged();
             }
         }
@@ -41,13 +51,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
         public bool ShowChildObjects
         {
-            get => iut;
+            get => mShowChildObjects;
             set
             {
-                if (iut == value)
+                if (mShowChildObjects == value)
                     return;
 
-                iut = value;
+                mShowChildObjects = value;
                 OnPropertyChanged(nameof(ShowMainObjects));
                 OnPropertyChanged(nameof(ShowChildObjects));
             }
@@ -55,36 +65,36 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
         public KeuringsObjectListItem SelectedInspectionObject
         {
-            get => iuu;
+            get => mSelectedInspectionObject;
             set
             {
-                if (Equals(iuu, value)) return;
+                if (Equals(mSelectedInspectionObject, value)) return;
 
-                iuu = value;
+                mSelectedInspectionObject = value;
                 OnPropertyChanged();
             }
         }
 
         public KeuringsObjectListItem SelectedSubInspectionObject
         {
-            get => iuv;
+            get => mSelectedSubInspectionObject;
             set
             {
-                if (Equals(iuv, value)) return;
+                if (Equals(mSelectedSubInspectionObject, value)) return;
 
-                iuv = value;
+                mSelectedSubInspectionObject = value;
                 OnPropertyChanged();
             }
         }
 
         public ObservableCollection<KeuringsObjectListItem> InspectionObjectSource
         {
-            get => iuw;
+            get => mInspectionObjectSource;
             private set
             {
-                if (Equals(iuw, value)) return;
+                if (Equals(mInspectionObjectSource, value)) return;
 
-                iuw = value;
+                mInspectionObjectSource = value;
                 OnPropertyChanged();
             }
         }
@@ -93,55 +103,50 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
         public Expression<Func<KeuringsObjectListItem, bool>> ActiveStateFilter
         {
-            get => iux;
+            get => mActiveStateFilter;
             private set
             {
-                if (Equals(iux, value)) return;
+                if (Equals(mActiveStateFilter, value)) return;
 
-                iux = value;
+                mActiveStateFilter = value;
                 OnPropertyChanged();
             }
         }
 
         public Expression<Func<KeuringsObjectListItem, bool>> SearchFilterExpression
         {
-            get => iuy;
+            get => mSearchFilterExpression;
             private set
             {
-                if (Equals(iuy, value)) return;
+                if (Equals(mSearchFilterExpression, value)) return;
 
-                iuy = value;
+                mSearchFilterExpression = value;
                 OnPropertyChanged();
             }
         }
 
         public Expression<Func<KeuringsObjectListItem, bool>> ServiceOrderFilterExpression
         {
-            get => iuz;
+            get => mServiceOrderFilterExpression;
             private set
             {
-                if (Equals(iuz, value)) return;
+                if (Equals(mServiceOrderFilterExpression, value)) return;
 
-                iuz = value;
+                mServiceOrderFilterExpression = value;
                 OnPropertyChanged();
             }
         }
 
         private AnnotationMaps SelectedAnnotationMap
         {
-            get => iva;
+            get => mSelectedAnnotationMap;
             set
             {
-                if (Equals(iva, value)) return;
+                if (Equals(mSelectedAnnotationMap, value)) return;
 
-                iva = value;
+                mSelectedAnnotationMap = value;
                 OnPropertyChanged();
             }
-        }
-
-        public async Task LoadAsync()
-        {
-            await LoadCurrentServiceOrder();
         }
 
         /// <summary>
@@ -509,7 +514,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                     {
                         // The backing field is replaced by ref, so the InspectionObjectSource
                         // setter and its property-changed event are bypassed here.
-                        filteredObjects.LoadIntoObservableCollection(ref iuw);
+                        filteredObjects.LoadIntoObservableCollection(ref mInspectionObjectSource);
                     });
 
 

@@ -31,6 +31,18 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
 
 public partial class KeuringsResultaatViewModel : CYSANOScreen
 {
+    private bool mHintsVisible;
+    private bool mIsPickerOpen;
+    private Xamarin.Forms.Command<object> mHoldingCommand;
+    private Xamarin.Forms.Command mTapCommand;
+    private Xamarin.Forms.Command mPickPhotoCommand;
+    private System.Windows.Input.ICommand mConvertPartRequestToVervangenCommand;
+    private System.Windows.Input.ICommand mConvertPartRequestToAdviceCommand;
+    private Command mOpenDatePickerCommand;
+    private Command mPickerClosed;
+    private Command mResetDatePickerCommand;
+    private Command mSetNextInspectionDateCommand;
+
     public Keuzelijst? SelectedInspectionStatus
     {
         // Falls back to the Voltooid entry when no status entry matches CurrentStatus, so the
@@ -79,15 +91,15 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
     });
     public bool HintsVisible
     {
-        get => iek;
+        get => mHintsVisible;
         set
         {
-            if (iek == value)
+            if (mHintsVisible == value)
             {
                 return;
             }
 
-            iek = value;
+            mHintsVisible = value;
             RaisePropertyChanged(nameof(HintsVisible));
         }
     }
@@ -223,14 +235,14 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
 
     private bool mPickerIsOpen
     {
-        get => iel;
+        get => mIsPickerOpen;
         set
         {
-            if (iel == value)
+            if (mIsPickerOpen == value)
             {
                 return;
             }
-            iel = value;
+            mIsPickerOpen = value;
             RaisePropertyChanged(nameof(PickerIsOpen));
             RaisePropertyChanged(nameof(mPickerIsOpen));
         }
@@ -295,45 +307,45 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
 
     public Xamarin.Forms.Command<object> HoldingCommand
     {
-        get => iem;
+        get => mHoldingCommand;
         set
         {
-            if (Equals(iem, value))
+            if (Equals(mHoldingCommand, value))
             {
                 return;
             }
             
-            iem = value;
+            mHoldingCommand = value;
             RaisePropertyChanged(nameof(HoldingCommand));
         }
     }
 
     public Xamarin.Forms.Command TapCommand
     {
-        get => ien;
+        get => mTapCommand;
         set
         {
-            if (Equals(ien, value))
+            if (Equals(mTapCommand, value))
             {
                 return;
             }
 
-            ien = value;
+            mTapCommand = value;
             RaisePropertyChanged(nameof(TapCommand));
         }
     }
 
     public Xamarin.Forms.Command PickPhotoCommand
     {
-        get => ieo;
+        get => mPickPhotoCommand;
         set
         {
-            if (Equals(ieo, value))
+            if (Equals(mPickPhotoCommand, value))
             {
                 return;
             }
 
-            ieo = value;
+            mPickPhotoCommand = value;
             RaisePropertyChanged(nameof(PickPhotoCommand));
         }
     }
@@ -346,30 +358,30 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
 
     public System.Windows.Input.ICommand ConvertPartRequestToVervangenCommand
     {
-        get => iep;
+        get => mConvertPartRequestToVervangenCommand;
         set
         {
-            if (Equals(iep, value))
+            if (Equals(mConvertPartRequestToVervangenCommand, value))
             {
                 return;
             }
 
-            iep = value;
+            mConvertPartRequestToVervangenCommand = value;
             RaisePropertyChanged(nameof(ConvertPartRequestToVervangenCommand));
         }
     }
 
     public System.Windows.Input.ICommand ConvertPartRequestToAdviceCommand
     {
-        get => ieq;
+        get => mConvertPartRequestToAdviceCommand;
         set
         {
-            if (Equals(ieq, value))
+            if (Equals(mConvertPartRequestToAdviceCommand, value))
             {
                 return;
             }
 
-            ieq = value;
+            mConvertPartRequestToAdviceCommand = value;
             RaisePropertyChanged(nameof(ConvertPartRequestToAdviceCommand));
         }
     }
@@ -384,60 +396,60 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
 
     public Command OpenDatePickerCommand
     {
-        get => ier;
+        get => mOpenDatePickerCommand;
         set
         {
-            if (Equals(ier, value))
+            if (Equals(mOpenDatePickerCommand, value))
             {
                 return;
             }
 
-            ier = value;
+            mOpenDatePickerCommand = value;
             RaisePropertyChanged(nameof(OpenDatePickerCommand));
         }
     }
 
     public Command PickerClosed
     {
-        get => ies;
+        get => mPickerClosed;
         set
         {
-            if (Equals(ies, value))
+            if (Equals(mPickerClosed, value))
             {
                 return;
             }
 
-            ies = value;
+            mPickerClosed = value;
             RaisePropertyChanged(nameof(PickerClosed));
         }
     }
 
     public Command ResetDatePickerCommand
     {
-        get => iet;
+        get => mResetDatePickerCommand;
         set
         {
-            if (Equals(iet, value))
+            if (Equals(mResetDatePickerCommand, value))
             {
                 return;
             }
 
-            iet = value;
+            mResetDatePickerCommand = value;
             RaisePropertyChanged(nameof(ResetDatePickerCommand));
         }
     }
 
     public Command SetNextInspectionDateCommand
     {
-        get => ieu;
+        get => mSetNextInspectionDateCommand;
         set
         {
-            if (Equals(ieu, value))
+            if (Equals(mSetNextInspectionDateCommand, value))
             {
                 return;
             }
 
-            ieu = value;
+            mSetNextInspectionDateCommand = value;
             RaisePropertyChanged(nameof(SetNextInspectionDateCommand));
         }
     }
@@ -476,147 +488,6 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             .WithParam(x => x.KeuringsObject, CurrentKeuringsobject)
             .WithParam(x => x.SoortId, (Guid?)CurrentKeuringsobject.Soortid)
             .Navigate(true);
-
-    private async Task Save()
-    {
-        try
-        {
-            IsBusy = true;
-            // Status is recomputed from the checklist items on every save, so a status picked by
-            // hand before saving is overwritten by what the checklist yields.
-            CurrentStatus = InspectionResultStatics.GetInspectionStatus(KeuringsResultaatChecklistViewModel.ChecklistDataSource.Select(x => x.Item).ToList());
-            // The parts check only runs when the recomputed status is Voltooid and ArticleLock is
-            // set; every other case falls through to the plain save below.
-            if (CurrentStatus == KeuringsStatus.Voltooid && ArticleLock)
-            {
-                var articles = new List<KeuringsResultaatArtikel>();
-                if (DispenserLocalData.RepairNLData && Globals.UseRepairNl)
-                {
-                    // The odometer value is passed as a byte inside a one-element list, so
-                    // Kilometerstand must have a value here or .Value throws before the service is
-                    // called.
-                    var repairNlTaskResult = await TorvirixBEService.GetAllRepairNlImportantParts(new List<string>() { CurrentKeuringsResultaat.Kenteken }, new List<byte>() { CurrentKeuringsResultaat.Kilometerstand.Value });
-                    // A failed lookup aborts the save with the busy flag cleared, leaving the
-                    // status as computed above rather than reverting it.
-                    if (!repairNlTaskResult.Succeeded)
-                    {
-                        IsBusy = false;
-                        UserDialogs.ShowErrorDialog(Text("error_validationerror"));
-                        return;
-                    }
-                    else
-                    {
-                        if (repairNlTaskResult.Data.Count > 0)
-                        {
-                            articles = repairNlTaskResult.Data.Select(ModelData.CreateArticleResultFromRepairNlPart).ToList();
-                        }
-                        // When the lookup succeeds but yields no parts, the save is refused and
-                        // the status is pushed back to Niet_Voltooid so the inspection cannot be
-                        // stored as completed without parts.
-                        if (!articles.Any())
-                        {
-                            UserDialogs.ShowErrorDialog(Text("error_validationerror"));
-                            CurrentStatus = KeuringsStatus.Niet_Voltooid;
-                            IsBusy = false;
-                            return;
-                        }
-                    }
-                }
-                else
-                {
-                    // The service is only asked when at least one tread date is set (a max date
-                    // equal to DateTime.MaxValue.Date counts as unset) or a licence was printed;
-                    // otherwise no validation happens on this path.
-                    if (CurrentKeuringsResultaat.Mintreadatdate != null || (CurrentKeuringsResultaat.Maxtreadatdate != null && CurrentKeuringsResultaat.Maxtreadatdate != DateTime.MaxValue.Date) || CurrentKeuringsResultaat.HaveLicensePrinted)
-                    {
-                        var result = await TorvirixBEService.ImportantPartsIsChanged(CurrentKeuringsResultaat.InspectionDate.Date, CurrentKeuringsResultaat.Mintreadatdate, CurrentKeuringsResultaat.Maxtreadatdate, CurrentKeuringsResultaat.HaveLicensePrinted);
-                        // A true result closes the screen immediately without calling either save
-                        // path below.
-                        if (result.Data == true)
-                        {
-                            await TryClose();
-                            return;
-                        }
-                        else
-                        {
-                            // This repeats the outer condition, so any non-true result here always
-                            // ends in the validation error and the status reset to Niet_Voltooid.
-                            if (CurrentKeuringsResultaat.Mintreadatdate != null || (CurrentKeuringsResultaat.Maxtreadatdate != null && CurrentKeuringsResultaat.Maxtreadatdate != DateTime.MaxValue.Date) || CurrentKeuringsResultaat.HaveLicensePrinted)
-                            {
-                                UserDialogs.ShowErrorDialog(Text("error_validationerror"));
-                                CurrentStatus = KeuringsStatus.Niet_Voltooid;
-                                IsBusy = false;
-                                return;
-                            }
-                        }
-                    }
-                }
-
-                // Checklist follow-up actions are appended as one delivered article each, on both
-                // the RepairNL and the other path, after any parts fetched above.
-                foreach (var article in DispenserLocalData.AdditionalActionToDo)
-                {
-                    // The free description takes the text after the last '/' only when the third
-                    // language and MerkVerzamelaar are both on; the single '&' means both sides
-                    // are always evaluated. Example: "A/B" gives "B".
-                    articles.Add(new KeuringsResultaatArtikel
-                    {
-                        ArtikelOmschrijving = article.CheckListActie,
-                        KeuringsResultaatArtikelId = Guid.NewGuid(),
-                        KeuringsResultaatId = CurrentKeuringsResultaat.KeuringsResultaatId,
-                        Aantal = 1,
-                        MerkOnderdeel = "Repair NL Namens",
-                        ArtikelOmschrijvingVrij = Globals.UseThirdLanguage && CurrentSettings.KeuringsResultaatOption.MerkVerzamelaar & article.CheckListActie.Contains("/") ? article.CheckListActie.Split('/').LastOrDefault() : string.Empty,
-                        GeleverdArtikel = true
-                    });
-                }
-
-                if (DispenserLocalData.RepairNLData && Globals.UseRepairNl)
-                {
-                    // The articles are projected into new instances carrying only description,
-                    // quantity, brand and free text, so the ids and result id set above are not
-                    // passed on.
-                    await DataService.KeuringsResultaat.Save(CurrentKeuringsResultaat, articles.Select(y => new KeuringsResultaatArtikel
-                    {
-                        ArtikelOmschrijving = y.ArtikelOmschrijving,
-                        Aantal = y.Aantal,
-                        MerkOnderdeel = y.MerkOnderdeel,
-                        ArtikelOmschrijvingVrij = y.ArtikelOmschrijvingVrij
-                    }).ToList());
-
-                }
-                else
-                {
-                    var task = ImportantPartsService.AddImportantPartsToKeuringsResultaat(
-                        CurrentKeuringsResultaat, articles.Select(y => new KeuringsResultaatArtikel
-                        {
-                            ArtikelOmschrijving = y.ArtikelOmschrijving,
-                            Aantal = y.Aantal,
-                            MerkOnderdeel = y.MerkOnderdeel,
-                            ArtikelOmschrijvingVrij = y.ArtikelOmschrijvingVrij
-                        }).ToList());
-                    // Wait() blocks the calling thread until the parts are added; an exception
-                    // from the task surfaces wrapped in an AggregateException and reaches the
-                    // catch below.
-                    task.Wait();
-                }
-            }
-            else
-            {
-                await DataService.KeuringsResultaat.Save(CurrentKeuringsResultaat);
-            }
-
-            // The busy flag is cleared only after the screen has closed; on an exception it stays
-            // set, because the catch only logs and rethrows.
-            await TryClose();
-            IsBusy = false;
-        }
-        catch (Exception e)
-        {
-            Logger.WriteError(e);
-            throw;
-        }
-    }
 
     private void FilterVervolgActies()
     {
@@ -694,8 +565,8 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
         {
             await SetCurrentKeuringsObject();
             await LoadBevindingen().ConfigureAwait(false);
-            await LoadShoppingCart().ConfigureAwait(false);
-            await LoadHints();
+            await LoadShoppingCarts().ConfigureAwait(false);
+            await FetchHintsAsync();
         }
         catch (Exception e)
         {
@@ -716,161 +587,6 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
     private void OnTapped()
     {
         Navigator.For<KeuringsObjectViewModel>().WithParam(q => q.DoDispose, false).Navigate(true);
-    }
-
-    private async Task LoadAsync()
-    {
-        await Awaiter.AwaitAsync(KeuringsResultaatChecklistViewModel.ChecklistStatusChanged, KeuringsResultaatChecklistViewModel_ChecklistStatusChanged);
-        await Awaiter.AwaitAsync(KeuringsResultaatChecklistViewModel.ChecklistFinished, KeuringsResultaatChecklistViewModel_ChecklistFinished);
-        // Fields are locked only when the setting asks for it and the worklist item is already
-        // completed.
-        this.mLoadLock = Settings.IsLockFields && CurrentInspection.Status == WorklistStatus.Voltooid;
-
-        this.FollowUpActionMandatory = await DataService.Configurations.IsOptionsValueActive(ConfigOption.FollowUpActionMandatory, ConfigValue.One);
-        if (CustomizationsService.IsTorvirixBE)
-        {
-            UnfilteredVervolgAktieList =
-                await DataService.StamtabelKeuringsResultaatVervolgAktie.QueryAsync().ConfigureAwait(true);
-            VervolgAktieList = UnfilteredVervolgAktieList.ToObservableCollection();
-            CreateHintActionSheet(VervolgAktieList);
-
-            // The follow-up filter is only built when this configuration pair exists; without it
-            // the id list stays as it was and no filtering happens.
-            var config = await DataService.Configurations.QueryAsync((x =>
-                    x.Key == ConfigOption.KeuringsSoortenVoltooid.ToString() &&
-                    x.Value == ConfigValue.VervolgActieNieuwGeleverd.ToString()))
-                .ConfigureAwait(true);
-
-            if (config.Any())
-            {
-                mOptionFilterVervolgActiesStatusNieuwGeleverdIds = new List<Guid>();
-
-                var keuringsResultaatOption = DispenserLocalData.KeuringsResultaatOption;
-                if (keuringsResultaatOption.KeuringsResultaatStatusKeuren)
-                {
-                    var keuringen =
-                        await DataService.KeuringsSoortVervolgAktie.QueryAsync(x =>
-                            x.KeuringsSoortId == new Guid(
-                                "98a3e15c-656e-419c-b95d-fd7de52f27f7"));
-                    var keuringen2 =
-                        await DataService.KeuringsSoortVervolgAktie.QueryAsync(x =>
-                            x.KeuringsSoortId == CurrentKeuringsobject.Soortid);
-                    // Ids from the fixed type and from the object's own type are merged;
-                    // duplicates are kept, which does not matter for the Contains check.
-                    mOptionFilterVervolgActiesStatusNieuwGeleverdIds.AddRange(keuringen.Select(x => x.VervolgAktieId).Concat(keuringen2.Select(x => x.VervolgAktieId)));
-                }
-
-                if (keuringsResultaatOption.KeuringsResultaatStatusAdvies ||
-                    keuringsResultaatOption.KeuringsResultaatStatusVervangen)
-                {
-                    var keuringen =
-                        await DataService.KeuringsSoortVervolgAktie.QueryAsync(x =>
-                            x.KeuringsSoortId == new Guid(
-                                "e4decb6d-5acb-4621-8018-cdc5c2c4fbe3"));
-                    var keuringen2 =
-                        await DataService.KeuringsSoortVervolgAktie.QueryAsync(x =>
-                            x.KeuringsSoortId == CurrentKeuringsobject.Soortid);
-                    mOptionFilterVervolgActiesStatusNieuwGeleverdIds.AddRange(keuringen.Select(x => x.VervolgAktieId).Concat(keuringen2.Select(x => x.VervolgAktieId)));
-                }
-
-                FilterVervolgActies();
-            }
-        }
-    }
-
-    private async Task SetCurrentKeuringsObject()
-    {
-        if (CurrentKeuringsResultaat != null)
-        {
-            // Soort and Categorie are loaded separately and attached, so later code can read them
-            // from the object without another query.
-            mCurrentKeuringsobject = await DataService.KeuringsObject.GetByIdAsync(CurrentKeuringsResultaat.KeuringsObjectId);
-            mCurrentKeuringsobject.Soort = await DataService.Soort.GetByIdAsync(CurrentKeuringsResultaat.Keuringsobject.Soortid);
-            mCurrentKeuringsobject.Categorie = await DataService.Categorie.GetByIdAsync(CurrentKeuringsResultaat.Keuringsobject.Categorieid);
-            // Categorieid is taken from the loaded category, so a missing category throws here.
-            mCurrentKeuringsobject.Categorieid = mCurrentKeuringsobject.Categorie.Id;
-            CurrentKeuringsResultaat.Keuringsobject = mCurrentKeuringsobject;
-            KeuringsResultaatChecklistViewModel.KeuringsObject = this.CurrentKeuringsResultaat.Keuringsobject;
-            this.KeuringsResultaatChecklistViewModel.IsEnabled = this.CurrentInspection.Status != WorklistStatus.Voltooid;
-            KeuringsResultaatChecklistViewModel.CurrentKeuringsResultaat = this.CurrentKeuringsResultaat;
-            // The checklist is given the object and result before it loads, since it reads both.
-            await KeuringsResultaatChecklistViewModel.LoadAsync().ConfigureAwait(false);
-
-            if (CustomizationsService.IsOBNOVIAMobile
-                && CurrentKeuringsResultaatId != null)
-            {
-                await KeuringsResultaatChecklistViewModel
-                    .LoadKeuringsObjectVraagOpmerkingToCustomOptionsAsync(CurrentKeuringsResultaatId.Value)
-                    .ConfigureAwait(false);
-            }
-        }
-    }
-
-
-    private async Task LoadShoppingCart()
-    {
-        if (CurrentKeuringsResultaat == null)
-        {
-            return;
-        }
-
-        // Copied results get their delivered articles first, before the cart is looked up or
-        // created.
-        await LoadLatestGeleverdeArticlesForNewCopiedKeuringsResultaatAsync();
-
-        if (CurrentKeuringsResultaat.ShoppingCart == null)
-        {
-            CurrentKeuringsResultaat.ShoppingCart =
-                await DataService.ShoppingCart.QueryFirstOrDefaultAsync(x =>
-                    x.KeuringsResultaatId == CurrentKeuringsResultaat.KeuringsResultaatId);
-
-            // A result without a stored cart gets a new one for the current user and plate, saved
-            // at once so the articles query below has a cart id.
-            if (CurrentKeuringsResultaat.ShoppingCart == null)
-            {
-                CurrentKeuringsResultaat.ShoppingCart = new ShoppingCart()
-                {
-                    KeuringsResultaatId = CurrentKeuringsResultaat.KeuringsResultaatId,
-                    Gebruiker = DispenserLocalData.CurrentUser.LoginNaam,
-                    LicensePlate = CurrentKeuringsResultaat.Kenteken
-                };
-                await DataService.ShoppingCart.SaveAsync(CurrentKeuringsResultaat.ShoppingCart).ConfigureAwait(false);
-            }
-
-            CurrentKeuringsResultaat.ShoppingCart.ShoppingCartArticles =
-                await DataService.ShoppingCartArticle.QueryAsync(x =>
-                    x.ShoppingCartId == CurrentKeuringsResultaat.ShoppingCart.Id);
-        }
-
-        // A handler is added on each activation, so returning to the screen adds it again to the
-        // same collection.
-        CurrentKeuringsResultaat.ShoppingCart.ShoppingCartArticles.CollectionChanged += (s, e) =>
-        {
-            CurrentKeuringsResultaat.ShoppingCart.NotifyMissingArticlesChanged();
-            if (e.NewItems != null)
-            {
-                foreach (ShoppingCartArticle item in e.NewItems)
-                {
-                    item.ShoppingCart = CurrentKeuringsResultaat.ShoppingCart;
-                    item.ArtikelOmschrijvingVrij = item.Omschrijving;
-                    // The entered description moves to the free text field and the description is
-                    // replaced by the matched article's translated type, or null without a match.
-                    item.Omschrijving = item.MatchingArticle?.TypeOnderdeelTranslation;
-                }
-
-                // Removed items are only detached inside this branch, so they stay attached when a
-                // change carries no new items.
-                if (e.OldItems != null)
-                {
-                    foreach (ShoppingCartArticle item in e.OldItems)
-                    {
-                        item.ShoppingCart = null;
-                    }
-                }
-
-                RaisePropertyChanged(nameof(CurrentKeuringsResultaat.ShoppingCart.ShoppingCartArticles.Count));
-            }
-        };
     }
 
     private async Task KeuringsResultaatChecklistViewModel_ChecklistStatusChanged(

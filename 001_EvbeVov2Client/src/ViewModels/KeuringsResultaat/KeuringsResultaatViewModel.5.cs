@@ -254,7 +254,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                             if (!await this.OpenArticlesPopup(shoppingCart))
                             {
                                 // Save results if user didn't check/uncheck articles
-                                await this.Save();
+                                await this.SaveBevindingAsync();
                                 shoppingCart?.Dispose();
                                 return false;
                             }
@@ -266,7 +266,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                     }
                 }
 
-                await this.Save();
+                await this.SaveBevindingAsync();
                 GC.Collect();
                 // Cleared only after a successful save, so that the next screen starts without a
                 // current result.

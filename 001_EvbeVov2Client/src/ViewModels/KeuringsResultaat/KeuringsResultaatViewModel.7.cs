@@ -19,7 +19,6 @@ using static EvbeVo.v2.Shared.Common.Constantes;
 
 using Caliburn.Micro;
 
-using CaliburnMicroXamarinForms.Core;
 
 using Acr.UserDialogs;
 
@@ -35,15 +34,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {
     public partial class KeuringsResultaatViewModel : CYSANOScreen
     {
-        #region Private Members
-
-        private bool mCanCreateSubOrder;
-
-        private bool mIsNewInspection;
-        private bool mUpdateStatus;
-
-        private bool mLoadLock;
-        #endregion
         public Task LoadAsync()
         {
             return Task.Run(async () =>
