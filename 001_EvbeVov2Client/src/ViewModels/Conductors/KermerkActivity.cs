@@ -22,6 +22,8 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
 
     private bool _loaded;
 
+    public event PropertyChangedEventHandler PropertyChanged;
+
     public int UseCount { get; set; }
 
     public KeuringsObjectKenmerkenConductorViewModel.KenmerkPath Item { get; set; }

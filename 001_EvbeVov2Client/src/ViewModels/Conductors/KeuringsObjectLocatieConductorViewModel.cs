@@ -18,7 +18,6 @@ using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
 using Acr.UserDialogs;
-using ImageEditor;
 using Syncfusion.TreeView.Engine;
 using Syncfusion.XForms.TreeView;
 using Xamarin.Essentials;

@@ -14,6 +14,7 @@ using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
+    using KeuringsResultaat = global::EvbeVo.v2.Client.Domain.Entities.KeuringsResultaat;
     public class KeuringsObjectListItem : ReactiveObject
     {
         private readonly Guid mServiceOrderId;

@@ -24,7 +24,6 @@ using EvbeVo.v2.Client.ViewModels.Conductors;
 using EvbeVo.v2.Client.ViewModels.Generic;
 using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
 using EvbeVo.v2.Client.ViewModels.ServiceOrder;
-using Client.Shared.ExtensionMethods;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using ReactiveUI.Fody.Helpers;
 

@@ -1,6 +1,5 @@
 using System.CodeDom.Compiler;
 using System.Reactive.Linq;
-using EvbeVo.v2.Client.Android;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Views.KeuringsObject;

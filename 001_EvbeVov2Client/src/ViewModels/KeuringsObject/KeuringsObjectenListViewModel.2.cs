@@ -15,6 +15,7 @@ using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
+    using ServiceOrder = global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder;
     public partial class KeuringsObjectenListViewModel : CYSANOScreen
     {
         private ICommand mReloadAllCommand;

@@ -26,25 +26,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
     using BusinessLogic.ModelFunctions;
     using Domain.Services;
     using Domain.Services.Helpers;
-    using RefitInternalGenerated;
-    using Controls.BasicControls;
     using Newtonsoft.Json;
     using Plugin.Media;
     using Plugin.Media.Abstractions;
     using System.Threading;
-    using Domain.Services.CollectionHelpers;
     using ReactiveUI;
     using Syncfusion.XForms.ImageEditor;
     using Acr.UserDialogs;
-    using Client.Generic;
-    using Domain.Entities.CustomEntities;
-    using Domain.Services.Communicators.Implementations;
-    using Domain.Services.Implementations;
-    using Domain.Services.MessageHub;
-    using Helpers.FingerPrint;
-    using Helpers.NFC;
-    using Icons.Fonts;
-    using global::Xamarin.Plugin.Calendar.Models;
     using Xamarin.Essentials;
 
     public partial class KeuringsObjectenListViewModel : CYSANOScreen

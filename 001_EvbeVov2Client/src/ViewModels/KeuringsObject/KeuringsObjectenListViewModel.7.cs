@@ -16,7 +16,6 @@ using EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation;
 using static EvbeVo.v2.Shared.Common.Constantes;
 using System.Net.Http;
 using Syncfusion.SfDataGrid.XForms;
-using Microsoft.Azure.Mobile.Client.Sync.Push;
 using Syncfusion.Data.Extensions;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject

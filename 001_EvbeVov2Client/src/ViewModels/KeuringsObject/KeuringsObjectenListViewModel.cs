@@ -28,6 +28,7 @@ using EvbeVo.v2.Client.ViewModels.Static;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
+    using ServiceOrder = global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder;
     public partial class KeuringsObjectenListViewModel : CYSANOScreen
     {
         private readonly CompositeDisposable mDisposable;

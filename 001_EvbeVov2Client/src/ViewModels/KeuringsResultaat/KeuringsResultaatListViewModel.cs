@@ -36,6 +36,7 @@ using Rg.Plugins.Popup.Pages;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat {
     using KeuringsResultaat = EvbeVo.v2.Client.Domain.Entities.KeuringsResultaat;
+    using KeuringsObject = EvbeVo.v2.Client.Domain.Entities.KeuringsObject;
 
     public class KeuringsResultaatListViewModel : CYSANOScreen {
         readonly TALNOFENActionSheetConfig mTalnofenActionSheetConfig;

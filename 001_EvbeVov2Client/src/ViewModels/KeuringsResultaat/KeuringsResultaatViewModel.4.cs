@@ -18,6 +18,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using PropertyChangingEventArgs = System.ComponentModel.PropertyChangingEventArgs;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {

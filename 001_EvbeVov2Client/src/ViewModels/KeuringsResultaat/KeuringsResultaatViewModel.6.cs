@@ -25,8 +25,6 @@ using EvbeVo.v2.Client.Localization;
 using static EvbeVo.v2.Shared.Common.Constantes;
 using Xamarin.Forms;
 using Color = Xamarin.Forms.Color;
-using KeuzelijstDialogView = EvbeVo.v2.Client.Controls.Dialogs.KeuzelijstDialogView;
-using PartType = EvbeVo.v2.Client.Response.Datamodels.PartType;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {

@@ -27,15 +27,14 @@ using Newtonsoft.Json;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Xamarin.Forms;
-using EventService = EvbeVo.v2.Client.Domain.Services.EventService;
-using FileHelper = EvbeVo.v2.Client.BusinessLogic.FileHelper;
 using KeuringsType = EvbeVo.v2.Client.Domain.Entities.KeuringsType;
-using ServiceOrderService = EvbeVo.v2.Client.BusinessLogic.ServiceOrders.ServiceOrderService;
 
 #endregion
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {
+    using KeuringsObject = global::EvbeVo.v2.Client.Domain.Entities.KeuringsObject;
+    using ServiceOrder = global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder;
     public partial class KeuringsResultaatViewModel : CYSANOScreen
     {
         #region properties
