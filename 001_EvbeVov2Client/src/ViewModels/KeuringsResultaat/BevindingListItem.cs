@@ -22,6 +22,13 @@ public class BevindingListItem : INotifyPropertyChanged
 
     public event PropertyChangedEventHandler? PropertyChanged;
 
+    public BevindingListItem(KeuringsResultaatBevindingen bevinding, string photoPath)
+    {
+        Bevinding = bevinding;
+        Image = ImageSource.FromFile(photoPath);
+        ImageTitle = bevinding?.Opmerking;
+    }
+
     public KeuringsResultaatBevindingen? Bevinding
     {
         get => _bevinding;

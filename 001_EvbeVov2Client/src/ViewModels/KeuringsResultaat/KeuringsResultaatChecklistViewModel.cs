@@ -294,10 +294,10 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             if(cvm.IsEntry || cvm.IsFormula)
             {
                 var chi = ChecklistDataSource.ToArray();
-                chi.Where(c => SelectedChecklistItem.RelatedChecklistItems.Contains(c.Item.CheckListVraagId ?? Guid.Empty) && c.Item.FormulaInQuestion())
-                    .ForEach(c => c.Item.CalculateFormula(chi));
+                chi.Where(c => SelectedChecklistItem.RelatedChecklistItems.Contains(c.Item.CheckListVraagId ?? Guid.Empty) && InspectionResultStatics.FormulaInQuestion(c.Item))
+                    .ForEach(c => InspectionResultStatics.CalculateFormula(c.Item, chi));
 
-                SelectedChecklistItem.Item.CalculateFormula(chi);
+                InspectionResultStatics.CalculateFormula(SelectedChecklistItem.Item, chi);
             }
 
             SelectedChecklistItem.OnPropertyChanged(nameof(SelectedChecklistItem.Icon));
@@ -493,11 +493,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                                                                  != Guid.Empty,
                                           };
 
-            if(inspectionResultChecklistItem.FormulaInQuestion())
+            if(InspectionResultStatics.FormulaInQuestion(inspectionResultChecklistItem))
             {
                 // The formula reads the whole list. It is deferred so it can see items added after
                 // this one.
-                calculationTask = new Task(() => inspectionResultChecklistItem.CalculateFormula(ChecklistDataSource));
+                calculationTask = new Task(() => InspectionResultStatics.CalculateFormula(inspectionResultChecklistItem, ChecklistDataSource));
             }
 
             ChecklistDataSource.Add(checklistItem);

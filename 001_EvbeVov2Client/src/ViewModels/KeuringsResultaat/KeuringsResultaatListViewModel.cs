@@ -35,6 +35,7 @@ using Exception = System.Exception;
 using Rg.Plugins.Popup.Pages;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat {
+    using ServiceOrder = global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder;
     using KeuringsResultaat = EvbeVo.v2.Client.Domain.Entities.KeuringsResultaat;
     using KeuringsObject = EvbeVo.v2.Client.Domain.Entities.KeuringsObject;
 
@@ -93,7 +94,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat {
                     if (PopupNavigation.PopupStack.Count > 0) {
                         await PopupNavigation.PopAllAsync(animate: true);
                     } else {
-                        await Navigator.PopAsync(animated: true);
+                        await Navigator.PopAsync();
                     }
                     await CloseAsync();
                     AfterHistoryCommand?.Navigate(animated: true);
@@ -476,7 +477,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat {
                     // of the chosen month.
                     var kr = KeuringsResultaten.FirstOrDefault(q => (ehvoI.EhFrequentie >= 12 && q.Keuringsdatum?.Year == year) ||
                                                                     (q.Keuringsdatum?.Year == year && q.Keuringsdatum?.Month == year2));
-                    var krId = kr?.KeuringsResultaatId ?? (await mInspectionResultService.CreateInspectionResult(DataService.Licentie, mCurrentKeuringsobject, DataService.CurrentEngineer, Guid.Empty, CurrentServiceman.StandaardMagazijnid, KeuringsStatus.Begonnen, true, new DateTime(year, year2, 1), KeuringsType.NormaleKeuring, false, false)).KeuringsResultaatId;
+                    var krId = kr?.KeuringsResultaatId ?? (await mInspectionResultService.CreateInspectionResult(DataService.Licentie, mCurrentKeuringsobject, DataService.CurrentEngineer, Guid.Empty, CurrentServiceman.StandaardMagazijnid, KeuringsStatus.Begonnen, true, new DateTime(year, year2, 1), EvbeVo.v2.Shared.Common.Constantes.KeuringsType.NormaleKeuring, false, false)).KeuringsResultaatId;
 
                     await mChecklistService.CreateAdditionalActionAsync(ehvoI.EhId, krId, false, true);
                     await LoadAsync();

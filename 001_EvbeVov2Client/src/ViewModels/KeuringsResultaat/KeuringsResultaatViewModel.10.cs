@@ -17,6 +17,8 @@ using EvbeVo.v2.Shared.Common.Models;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {
+    using KeuringsObject = global::EvbeVo.v2.Client.Domain.Entities.KeuringsObject;
+    using ServiceOrder = global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder;
     public partial class KeuringsResultaatViewModel : CYSANOScreen
     {
         /// <summary>
@@ -64,7 +66,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             await ParentChildUpdateChecks();
             NotifyOfPropertyChange(() => CurrentStatus);
             // Related ids that are not set are passed as null, not omitted.
-            Tracker.AddActivity(new ActivityItem(ActivityType.FinishInspection, DateTimeOffset.UtcNow, CurrentKeuringsResultaat.Id, (RelatedObjectType.ServiceOrder, StateManager.CurrentServiceOrder?.ToString()), (RelatedObjectType.Customer, StateManager.CurrentRelatie?.ToString()), (RelatedObjectType.Object, StateManager.CurrentKeuringsObject?.ToString())));
+            Tracker.AddActivity(new ActivityItem(ActivityType.KeuringsResultaat | ActivityType.Update, DateTimeOffset.UtcNow, CurrentKeuringsResultaat.Id, (RelatedObjectType.ServiceOrder, StateManager.CurrentServiceOrder?.ToString()), (RelatedObjectType.Relatie, StateManager.CurrentRelatie?.ToString()), (RelatedObjectType.KeuringsObject, StateManager.CurrentKeuringsObject?.ToString())));
         }
 
         private async Task SetCurrentKeuringsObject()

@@ -16,6 +16,7 @@ using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Extensions.Annotations;
 using EvbeVo.v2.Client.Interfaces;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
+using EvbeVo.v2.Client.ViewModels.Article;
 using static EvbeVo.v2.Shared.Common.Constantes;
 using Caliburn.Micro.Xamarin.Forms;
 using DynamicData;
@@ -64,7 +65,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             // Changing the status changes which follow-up actions are allowed, so the list is
             // filtered again right after the status is set.
             FilterVervolgActies();
-            RaisePropertyChanged(nameof(SelectedInspectionStatus));
+            NotifyOfPropertyChange(nameof(SelectedInspectionStatus));
         }
     }
 
@@ -81,7 +82,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             CurrentKeuringsType = (KeuringsType)value.Id;
-            RaisePropertyChanged(nameof(SelectedInspectionType));
+            NotifyOfPropertyChange(nameof(SelectedInspectionType));
         }
     }
 
@@ -100,7 +101,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mHintsVisible = value;
-            RaisePropertyChanged(nameof(HintsVisible));
+            NotifyOfPropertyChange(nameof(HintsVisible));
         }
     }
 
@@ -119,7 +120,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
                 CurrentKeuringsResultaat.Opmerkingen = value;
             }
 
-            RaisePropertyChanged(nameof(Opmerkingen));
+            NotifyOfPropertyChange(nameof(Opmerkingen));
         }
     }
 
@@ -139,7 +140,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
                 // A null selection clears the follow-up action id on the result.
                 CurrentKeuringsResultaat.VervolgAktieId = value?.VervolgAktieId;
             }
-            RaisePropertyChanged(nameof(SelectedVervolgActie));
+            NotifyOfPropertyChange(nameof(SelectedVervolgActie));
         }
         get => mSelectedVervolgActie;
     }
@@ -179,8 +180,8 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
                 CurrentKeuringsResultaat.KeuringsTypeId = (short)value;
             }
 
-            RaisePropertyChanged(nameof(SelectedInspectionType));
-            RaisePropertyChanged(nameof(CurrentKeuringsType));
+            NotifyOfPropertyChange(nameof(SelectedInspectionType));
+            NotifyOfPropertyChange(nameof(CurrentKeuringsType));
         }
     }
 
@@ -216,9 +217,9 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
                 StatusIcon = icon;
             }
 
-            RaisePropertyChanged(nameof(SelectedInspectionStatus));
-            RaisePropertyChanged(nameof(CurrentStatusText));
-            RaisePropertyChanged(nameof(CurrentStatus));
+            NotifyOfPropertyChange(nameof(SelectedInspectionStatus));
+            NotifyOfPropertyChange(nameof(CurrentStatusText));
+            NotifyOfPropertyChange(nameof(CurrentStatus));
         }
     }
 
@@ -243,8 +244,8 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
                 return;
             }
             mIsPickerOpen = value;
-            RaisePropertyChanged(nameof(PickerIsOpen));
-            RaisePropertyChanged(nameof(mPickerIsOpen));
+            NotifyOfPropertyChange(nameof(PickerIsOpen));
+            NotifyOfPropertyChange(nameof(mPickerIsOpen));
         }
     }
 
@@ -316,7 +317,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
             
             mHoldingCommand = value;
-            RaisePropertyChanged(nameof(HoldingCommand));
+            NotifyOfPropertyChange(nameof(HoldingCommand));
         }
     }
 
@@ -331,7 +332,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mTapCommand = value;
-            RaisePropertyChanged(nameof(TapCommand));
+            NotifyOfPropertyChange(nameof(TapCommand));
         }
     }
 
@@ -346,7 +347,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mPickPhotoCommand = value;
-            RaisePropertyChanged(nameof(PickPhotoCommand));
+            NotifyOfPropertyChange(nameof(PickPhotoCommand));
         }
     }
 
@@ -367,7 +368,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mConvertPartRequestToVervangenCommand = value;
-            RaisePropertyChanged(nameof(ConvertPartRequestToVervangenCommand));
+            NotifyOfPropertyChange(nameof(ConvertPartRequestToVervangenCommand));
         }
     }
 
@@ -382,7 +383,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mConvertPartRequestToAdviceCommand = value;
-            RaisePropertyChanged(nameof(ConvertPartRequestToAdviceCommand));
+            NotifyOfPropertyChange(nameof(ConvertPartRequestToAdviceCommand));
         }
     }
 
@@ -405,7 +406,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mOpenDatePickerCommand = value;
-            RaisePropertyChanged(nameof(OpenDatePickerCommand));
+            NotifyOfPropertyChange(nameof(OpenDatePickerCommand));
         }
     }
 
@@ -420,7 +421,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mPickerClosed = value;
-            RaisePropertyChanged(nameof(PickerClosed));
+            NotifyOfPropertyChange(nameof(PickerClosed));
         }
     }
 
@@ -435,7 +436,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mResetDatePickerCommand = value;
-            RaisePropertyChanged(nameof(ResetDatePickerCommand));
+            NotifyOfPropertyChange(nameof(ResetDatePickerCommand));
         }
     }
 
@@ -450,7 +451,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             }
 
             mSetNextInspectionDateCommand = value;
-            RaisePropertyChanged(nameof(SetNextInspectionDateCommand));
+            NotifyOfPropertyChange(nameof(SetNextInspectionDateCommand));
         }
     }
 
@@ -467,26 +468,18 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
 
             // RaiseAndSetIfChanged notifies, and the line below notifies again.
             this.RaiseAndSetIfChanged(ref mArticleLock, value);
-            RaisePropertyChanged(nameof(ArticleLock));
+            NotifyOfPropertyChange(nameof(ArticleLock));
         }
     }
     #endregion
 
     #region Private Methods
     /// <summary>
-    /// Articles are only selectable while the status is not Voltooid; CurrentKeuringsobject must be
-    /// set before this runs.
+    /// Opens the article screen for the current result; voorAdvies opens it for the advice articles.
     /// </summary>
     private Task OpenArticles(bool voorAdvies = false, bool fromChecklist = false) =>
-         Navigator.For<ArticlesViewModel>().WithoutSendingParametersModel()
-            .WithParam(x => x.VoorAdvies, voorAdvies)
-            .WithParam(x => x.IsFromChecklist, fromChecklist)
-            .WithParam(x => x.IsTdm, CurrentKeuringsobject.Categorieid == GuidConstants.CategorieIdTdm)
-            .WithParam(x => x.IsSoortIdPersonenauto, CurrentKeuringsobject.Categorieid == GuidConstants.CategorieIdPrivatePersonenAutoGuid)
-            .WithParam(x => x.KeuringsResultaat, CurrentKeuringsResultaat)
-            .WithParam(x => x.ArticlesSelectable, CurrentStatus != KeuringsStatus.Voltooid)
-            .WithParam(x => x.KeuringsObject, CurrentKeuringsobject)
-            .WithParam(x => x.SoortId, (Guid?)CurrentKeuringsobject.Soortid)
+         Navigator.For<ArtikelenViewModel>()
+            .WithParam(x => x.AdviesArtikelen, voorAdvies)
             .Navigate(true);
 
     private void FilterVervolgActies()
@@ -546,7 +539,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
 
     private async Task ParentChildUpdateChecks()
     {
-        await this.KeuringsResultaatChecklistViewModel.LoadAsync(false).ConfigureAwait(false);
+        await this.KeuringsResultaatChecklistViewModel.LoadAsync().ConfigureAwait(false);
     }
 
     protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
@@ -610,7 +603,7 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
         if (!string.IsNullOrWhiteSpace(sender?.Actie)
             && sender.Actie != "Geen")
         {
-            if (DataService.PDAInstellingenGebruikerDevice[SettingPropertyName.ArtikelSelectieverplicht])
+            if (DataService.PDAInstellingenGebruikerDevice.GetValueOrDefault(SettingPropertyName.ArtikelSelectieverplicht) is true)
             {
                 await OpenArticles(false, true);
             }

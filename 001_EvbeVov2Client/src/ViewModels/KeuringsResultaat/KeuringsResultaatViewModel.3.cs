@@ -230,7 +230,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             mDisposable.Add(((IUserDialogs)this.UserDialogs).ActionSheet(new ActionSheetConfig {
                 Options = new List<ActionSheetOption>
                 {
-                    new ActionSheetOption(AppResources.AddAdviceArticle, async () => { await OpenArticles(forAdvies: true); },null)
+                    new ActionSheetOption(AppResources.AddAdviceArticle, async () => { await OpenArticles(voorAdvies: true); },null)
                 },
                 Cancel = new ActionSheetOption(AppResources.CANCEL,null,null),
             }
@@ -414,17 +414,12 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             {
                 if (Navigator.GetPageForViewModel<PopupPageViewModel>(popupPageViewModel) is PopupPage popPage)
                 {
-                    // Removing before adding keeps the handler from being attached twice if the
-                    // same page instance is reused.
-                    popPage.Disappearing -= ClearWvItemWidth;
-                    popPage.Disappearing += ClearWvItemWidth;
                     await PopupNavigation.PushAsync(popPage, true);
 
                     // This waits until OK or Cancel is pressed. Closing the popup another way
                     // leaves this task pending.
                     var result = await tcs.Task;
 
-                    popPage.Disappearing -= ClearWvItemWidth;
                     return result;
                 }
 

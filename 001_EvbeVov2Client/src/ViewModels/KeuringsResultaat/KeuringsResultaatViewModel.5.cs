@@ -147,10 +147,10 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 var showAfvoerkosten = this.CurrentKeuringsResultaat.ServiceOrderId.HasValue &&
                     this.mCurrentKeuringsobject?.Categorieid != null && this.mCurrentKeuringsobject?.Soortid != null;
 
-                var defaultConfirm = DataService.PDAInstellingenGebruikerDevice[Constantes.SettingPropertyName.DefaultConfirmActionInOk];
-                var displayConfirmForAfvoerkosten = DataService.PDAInstellingenGebruikerDevice[Constantes.SettingPropertyName.DisplayConfirmDialogInOkServiceorder];
-                var showBomItems = DataService.PDAInstellingenGebruikerDevice[Constantes.SettingPropertyName.ShowBOMItemsOnWrongInspectionAfterConfirm];
-                var visibilityAfvoerkosten = DataService.PDAInstellingenGebruikerDevice[Constantes.SettingPropertyName.VisibilityAfvoerkosten];
+                var defaultConfirm = DataService.PDAInstellingenGebruikerDevice.GetValueOrDefault(Constantes.SettingPropertyName.DefaultConfirmActionInOk) is true;
+                var displayConfirmForAfvoerkosten = DataService.PDAInstellingenGebruikerDevice.GetValueOrDefault(Constantes.SettingPropertyName.DisplayConfirmDialogInOkServiceorder) is true;
+                var showBomItems = DataService.PDAInstellingenGebruikerDevice.GetValueOrDefault(Constantes.SettingPropertyName.ShowBOMItemsOnWrongInspectionAfterConfirm) is true;
+                var visibilityAfvoerkosten = DataService.PDAInstellingenGebruikerDevice.GetValueOrDefault(Constantes.SettingPropertyName.VisibilityAfvoerkosten) is true;
 
                 // The flag makes the disposal-cost question appear once per screen instance; after
                 // it has been asked and confirmed, a later close attempt skips it. Returning false

@@ -30,18 +30,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {
     public partial class KeuringsResultaatViewModel : CYSANOScreen
     {
-        private async Task<bool> NeedsFollowupActionGenererateToolbarButton()
-        {
-            var stamtabelLabels =
-                await DataService.GetList<StamtabelLabels>(x => x.Type == StamtabelLabelsTypeConstants.NeedsFollowupAction);
-            // The button is shown only if at least one follow-up action label exists.
-            ShowNeedsFollowupActionButton = stamtabelLabels.Any();
-            return ShowNeedsFollowupActionButton;
-        }
-
         private async Task ConvertPartRequestToVervangen(bool isAdvice)
         {
-            UserDialogs.ShowLoading(AppResources.MessageLoading);
+            UserDialogs.ShowLoading(AppResources.LOADING);
             try
             {
                 var idToCheck = StateManager.CurrentKeuringsObject;

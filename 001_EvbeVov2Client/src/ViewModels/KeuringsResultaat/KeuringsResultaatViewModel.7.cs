@@ -15,6 +15,7 @@ using EvbeVo.v2.Client.Controls;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Localization;
+using EvbeVo.v2.Shared.Common;
 using static EvbeVo.v2.Shared.Common.Constantes;
 
 using Caliburn.Micro;
@@ -32,6 +33,8 @@ using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 {
+    using KeuringsType = EvbeVo.v2.Shared.Common.Constantes.KeuringsType;
+
     public partial class KeuringsResultaatViewModel : CYSANOScreen
     {
         public Task LoadAsync()
@@ -68,7 +71,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                         // FilterVervolgActies narrows it once the result is known.
                         VervolgAktieList = new ObservableCollection<StamtabelKeuringsResultaatVervolgAktie>(UnfilteredVervolgAktieList);
 
-                        InspectionStatuses = await mKeuzelijstService.GetAllOrderByAsync(x => x.Sortering, q => q.GroepId == (short)Keuzelijsten.InspectionStatus
+                        InspectionStatuses = await mKeuzelijstService.GetAllOrderByAsync(x => x.Sortering, q => q.GroepId == (short)KeuzeLijstGroep.KeuringsResultaatStatus
                                                                                                                 && q.NietActief == false);
 
                         InspectionTypes = await mInspectionTypeService.GetAllAsync();
@@ -137,14 +140,14 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                             // The activity is logged once, only when a result is created here, and
                             // it is linked to the order, relation and inspected object.
                             Tracker.AddActivity(new ActivityItem(
-                                                    ActivityType.InspectionPerformed, 
+                                                    ActivityType.KeuringsResultaat | ActivityType.Create, 
                                                     DateTimeOffset.UtcNow, 
                                                     CurrentKeuringsResultaat?.Id, 
                                                     new (RelatedObjectType, string)[]
                                                         {
                                                             (RelatedObjectType.ServiceOrder, StateManager.CurrentServiceOrder?.ToString()),
                                                             (RelatedObjectType.Relatie, StateManager.CurrentRelatie?.ToString()),
-                                                            (RelatedObjectType.InstallObject, StateManager.CurrentKeuringsObject?.ToString()),
+                                                            (RelatedObjectType.KeuringsObject, StateManager.CurrentKeuringsObject?.ToString()),
                                                         }
                             ));
                         }

@@ -113,58 +113,5 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             }
         }
 
-        private async Task LoadPartsRequestsForBevinding(Guid bevindingId)
-        {
-            try
-            {
-                var includedParts = await DataService.GetList<KeuringsResultaatVervangenOnderdeel>(q => q.BevindingId == bevindingId);
-
-                var query = await DataService.GetList<StamtabelArtikelen>(q =>
-                    q.AanbiederId == Globals.CurrentKeuringsinstantie &&
-                    q.Aanbiedertype == "K");
-
-                var partsRequests = new AsyncObservableCollection<PartsRequest>();
-
-                foreach (var part in includedParts)
-                {
-                    // A part whose ArtikelId is not in this provider's article list makes First
-                    // throw, which ends the whole load through the empty catch and leaves earlier
-                    // parts unadded.
-                    var currentPart = query.First(q => q.ArtikelId == part.ArtikelId);
-
-                    partsRequests.Add(new PartsRequest
-                    {
-                        ArtikelId = currentPart.ArtikelId,
-                        BevindingId = bevindingId,
-                        Comments = part.Opmerkingen,
-                        IngevoerdeOnderdeelOmschrijving = currentPart.OndeelOmschrijving,
-                        RequestId = part.KeuringsResultaatVervangenOnderdeelId,
-                        IsRequested = true
-                    });
-                }
-
-                // Articles already in PartsRequestCollection are skipped, so calling this again
-                // for the same finding adds no duplicates.
-                foreach (var partsRequest in partsRequests.Where(partsRequest => PartsRequestCollection.All(q => q.ArtikelId != partsRequest.ArtikelId)))
-                {
-                    var artikel = await DataService.GetSingle<StamtabelArtikelen>(q => q.ArtikelId == partsRequest.ArtikelId);
-
-                    // Parts whose article has no description are left out of the collection.
-                    if (artikel == null || artikel.OndeelOmschrijving == null)
-                        continue;
-
-                    PartsRequestCollection.Add(partsRequest);
-                }
-
-                Device.BeginInvokeOnMainThread(() =>
-                {
-                    OnPropertyChanged(nameof(PartsRequestCollection));
-                });
-            }
-            catch
-            {
-                // No parts request
-            }
-        }
     }
 }

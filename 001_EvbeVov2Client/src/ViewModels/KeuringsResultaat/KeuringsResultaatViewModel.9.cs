@@ -40,16 +40,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                         replacedParts.ForEach((x) =>
                         {
-                            // A part whose article is not found keeps its own number, description
-                            // and price.
+                            // A part whose article is not found keeps its own number and
+                            // description.
                             var article = articles.FirstOrDefault(y => y.ArtikelId == x.ArtikelId);
                             if (article != null)
                             {
-                                x.Artikelnummer = article.Artikelnummer;
-                                x.Omschrijving = article.OmschrijvingVervolg;
-                                // PrijsalsTrueFalse == 1 takes InkoopBruto as the price; otherwise
-                                // it is a percentage of BasisPrijs, e.g. 20 * 150 / 100 = 30.
-                                x.BrutoInkoopprijs = article.PrijsalsTrueFalse == 1 ? article.InkoopBruto : (article.InkoopBruto * article.BasisPrijs)/100;
+                                x.Artikelnummer = article.Nummer;
+                                x.Omschrijving = article.Omschrijving;
                             }
                         });
 

@@ -74,7 +74,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 mOverrideClose = value;
 
-                RaisePropertyChanged(nameof(OverrideClose));
+                NotifyOfPropertyChange(nameof(OverrideClose));
             }
         }
 
@@ -87,7 +87,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 mDoDispose = value;
 
-                RaisePropertyChanged(nameof(DoDispose));
+                NotifyOfPropertyChange(nameof(DoDispose));
             }
         }
 
@@ -100,7 +100,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _loadCompleted = value;
 
-                RaisePropertyChanged(nameof(LoadCompleted));
+                NotifyOfPropertyChange(nameof(LoadCompleted));
             }
         }
 
@@ -114,7 +114,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _fromPredeterminedStatus = value;
 
-                RaisePropertyChanged(nameof(FromPredeterminedStatus));
+                NotifyOfPropertyChange(nameof(FromPredeterminedStatus));
             }
         }
 
@@ -127,7 +127,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _viewOnly = value;
 
-                RaisePropertyChanged(nameof(ViewOnly));
+                NotifyOfPropertyChange(nameof(ViewOnly));
             }
         }
 
@@ -155,7 +155,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _statusIcon = value;
 
-                RaisePropertyChanged(nameof(StatusIcon));
+                NotifyOfPropertyChange(nameof(StatusIcon));
             }
         }
 
@@ -169,7 +169,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _statusIconColor = value;
 
-                RaisePropertyChanged(nameof(StatusIconColor));
+                NotifyOfPropertyChange(nameof(StatusIconColor));
             }
         }
 
@@ -183,7 +183,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 if (_currentPageIndex == value) return;
 
                 _currentPageIndex = value;
-                RaisePropertyChanged(nameof(CurrentPageIndex));
+                NotifyOfPropertyChange(nameof(CurrentPageIndex));
             }
         }
 
@@ -197,7 +197,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _objectDescription = value;
 
-                RaisePropertyChanged(nameof(ObjectDescription));
+                NotifyOfPropertyChange(nameof(ObjectDescription));
             }
         }
 
@@ -217,15 +217,15 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 // These properties read from the current result, so each must be raised when the
                 // result is swapped. Add any new derived property here as well. Changes made to
                 // fields of the same instance are not covered and must be notified separately.
-                RaisePropertyChanged(nameof(Opmerkingen));
-                RaisePropertyChanged(nameof(CurrentKeuringsType));
-                RaisePropertyChanged(nameof(SelectedInspectionType));
-                RaisePropertyChanged(nameof(CurrentStatus));
-                RaisePropertyChanged(nameof(SelectedInspectionStatus));
-                RaisePropertyChanged(nameof(CurrentStatusText));
-                RaisePropertyChanged(nameof(NextInspectionDateEntry));
-                RaisePropertyChanged(nameof(NextInspectionDate));
-                RaisePropertyChanged(nameof(CurrentKeuringsResultaat));
+                NotifyOfPropertyChange(nameof(Opmerkingen));
+                NotifyOfPropertyChange(nameof(CurrentKeuringsType));
+                NotifyOfPropertyChange(nameof(SelectedInspectionType));
+                NotifyOfPropertyChange(nameof(CurrentStatus));
+                NotifyOfPropertyChange(nameof(SelectedInspectionStatus));
+                NotifyOfPropertyChange(nameof(CurrentStatusText));
+                NotifyOfPropertyChange(nameof(NextInspectionDateEntry));
+                NotifyOfPropertyChange(nameof(NextInspectionDate));
+                NotifyOfPropertyChange(nameof(CurrentKeuringsResultaat));
             }
         }
 
@@ -439,7 +439,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _previousObjectId = value;
 
-                RaisePropertyChanged(nameof(PreviousObjectId));
+                NotifyOfPropertyChange(nameof(PreviousObjectId));
             }
         }
 
@@ -455,7 +455,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _followUpActionMandatory = value;
 
-                RaisePropertyChanged(nameof(FollowUpActionMandatory));
+                NotifyOfPropertyChange(nameof(FollowUpActionMandatory));
             }
         }
 
@@ -468,7 +468,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 mKeuringsResultaatChecklistViewModel = value;
 
-                RaisePropertyChanged(nameof(KeuringsResultaatChecklistViewModel));
+                NotifyOfPropertyChange(nameof(KeuringsResultaatChecklistViewModel));
                 // Setting the checklist view model to null stops here, after the property change
                 // has been raised.
                 if (KeuringsResultaatChecklistViewModel == null) return;
@@ -491,7 +491,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _vervangenShoppingCartViewModel = value;
 
-                RaisePropertyChanged(nameof(VervangenShoppingCartViewModel));
+                NotifyOfPropertyChange(nameof(VervangenShoppingCartViewModel));
             }
         }
 
@@ -507,7 +507,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _adviesShoppingCartViewModel = value;
 
-                RaisePropertyChanged(nameof(AdviesShoppingCartViewModel));
+                NotifyOfPropertyChange(nameof(AdviesShoppingCartViewModel));
             }
         }
 
@@ -523,7 +523,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _bevindingen = value;
 
-                RaisePropertyChanged(nameof(Bevindingen));
+                NotifyOfPropertyChange(nameof(Bevindingen));
             }
         }
 
@@ -536,7 +536,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _vervolgAktieList = value;
 
-                RaisePropertyChanged(nameof(VervolgAktieList));
+                NotifyOfPropertyChange(nameof(VervolgAktieList));
             }
         }
 
@@ -549,7 +549,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _unfilteredVervolgAktieList = value;
 
-                RaisePropertyChanged(nameof(UnfilteredVervolgAktieList));
+                NotifyOfPropertyChange(nameof(UnfilteredVervolgAktieList));
             }
         }
 
@@ -565,7 +565,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _previousAdviesItemSource = value;
 
-                RaisePropertyChanged(nameof(PreviousAdviesItemSource));
+                NotifyOfPropertyChange(nameof(PreviousAdviesItemSource));
             }
         }
 
@@ -580,9 +580,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 // The selected status and its text are looked up in this list, so they are raised
                 // again when the list is replaced.
-                RaisePropertyChanged(nameof(SelectedInspectionStatus));
-                RaisePropertyChanged(nameof(CurrentStatusText));
-                RaisePropertyChanged(nameof(InspectionStatuses));
+                NotifyOfPropertyChange(nameof(SelectedInspectionStatus));
+                NotifyOfPropertyChange(nameof(CurrentStatusText));
+                NotifyOfPropertyChange(nameof(InspectionStatuses));
             }
         }
 
@@ -597,8 +597,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 // The selected type is resolved against this list, so it must be raised again when
                 // the list is replaced.
-                RaisePropertyChanged(nameof(SelectedInspectionType));
-                RaisePropertyChanged(nameof(InspectionTypes));
+                NotifyOfPropertyChange(nameof(SelectedInspectionType));
+                NotifyOfPropertyChange(nameof(InspectionTypes));
             }
         }
     }
