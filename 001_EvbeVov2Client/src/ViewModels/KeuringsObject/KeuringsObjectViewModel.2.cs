@@ -44,6 +44,20 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
     public partial class KeuringsObjectViewModel : CYSANOValidatingScreen, IIsSingleton
     {
+        private ObservableCollection<Keuzelijst> _pictogramKeuzeLijstItems;
+        private ObservableCollection<Keuzelijst> _qualityCodeKeuzelijstItems;
+        private ObservableCollection<ParentObjectListItem> _parentObjectList;
+        private ParentObjectListItem _selectedParentObjectListItem;
+        private Keuzelijst _accu;
+        private Keuzelijst _lamp;
+        private Keuzelijst _picto;
+        private Keuzelijst _qualityCode;
+        private bool _overrideError;
+        private bool _viewOnly;
+        private int _tabIndex;
+        private bool _resetScroll;
+        private bool _showTypeScanning;
+
         public ObservableCollection<Keuzelijst> PictogramKeuzeLijstItems
         {
             get => _pictogramKeuzeLijstItems;
@@ -108,7 +122,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
         public string ParentKoDescription => SelectedParentObjectListItem != null
             ? SelectedParentObjectListItem.Nummer + ": " +
               SelectedParentObjectListItem.Omschrijving
-            : AppResources.KeuringsObjectViewModel__Geen_moederobject_gekozen;
+            : AppResources.NoParentObject;
 
         public Keuzelijst Accu
         {
@@ -384,9 +398,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 TabIndex = 0;
                 NotifyOfPropertyChange(() => ResetScroll);
                 NotifyOfPropertyChange(() => TabIndex);
-                mIsTorvirix = DataService.Licentie.LicentiehouderNummer == Guid.Parse(  "1ce1080b-5c1b-ea11-80bf-00155d011605");
+                mIsAnsul = DataService.Licentie.LicentiehouderNummer == Guid.Parse(  "1ce1080b-5c1b-ea11-80bf-00155d011605");
                 await InitData();
             }
+
+            // Back from the characteristic picker or the map the object carries new ids or a photo;
+            // this also subscribes the scanner again.
+            await LoadKeuringsObjectData();
 
             // A missing setting, a null value or text that bool.TryParse rejects all count as
             // false, so the object count row stays hidden (height 0) unless the setting is exactly
@@ -419,9 +437,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             // Cleared after InitData so the next change to true raises PropertyChanged again; the
             // setter skips notifications when the value is unchanged.
             ResetScroll = false;
-            // ReloadData casts LoadedCategorie to Guid, so it expects a loaded category; for a new
-            // object InitData sets LoadedCategorie to null.
-            await ReloadData();
             await base.OnActivateAsync(cancellationToken);
         }
 
@@ -506,39 +521,18 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
         }
 
         /// <summary>
-        /// true deletes the current object and leaves the screen; false only clears the error state
-        /// so the user can keep editing.
+        /// true deletes the current object and leaves the screen; false keeps the screen open so the
+        /// user can keep editing (HasError and Error follow the validation rules).
         /// </summary>
         public async Task DeleteAndGoBack(bool cancel)
         {
             if (cancel)
             {
-                await mInspectionObjectService.Delete(CurrentKeuringsObject);
+                await mInspectionObjectService.DeleteAsync(CurrentKeuringsObject);
                 await Navigator.GoBackAsync();
-            }
-            else
-            {
-                HasError = false;
-                Error = null;
             }
         }
 
-        public async Task ReloadData()
-        {
-            // The cast throws when LoadedCategorie is null.
-            var amountOfInspections = await mInspectionObjectService.FindAllByCategory((Guid)LoadedCategorie);
-            if (await GetCentre())
-            {
-                // With a centre, the text shows the location filter before the total, for example
-                // "<CenterNumber> 12 <Total>: 40".
-                ObjectAmount = AppResources.CenterNumber + " " + CurrentKeuringsObject.FilterOnLocatie + " " + AppResources.Total + ": " + amountOfInspections;
-            }
-            else
-            {
-                ObjectAmount = AppResources.Total + ": " + amountOfInspections;
-            }
-        }
-        
         protected override Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
             // The scanner subscription is dropped on every deactivation, including when a child

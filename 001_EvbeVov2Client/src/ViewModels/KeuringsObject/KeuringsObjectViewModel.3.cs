@@ -46,7 +46,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 			CurrentKeuringsObject.TypeAccuId = Accu.LijstId;
 			CurrentKeuringsObject.TypeAccu = Accu.Omschrijving;
 
-			if (mIsTorvirix)
+			if (mIsAnsul)
 			{
 				QualityCode = Accu;
 			}
@@ -79,7 +79,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 				return;
 			}
 
-			if (mIsTorvirix)
+			if (mIsAnsul)
 			{
 				CurrentKeuringsObject.TypeAccuId = QualityCode.LijstId;
 				CurrentKeuringsObject.TypeAccu = QualityCode.Omschrijving;
@@ -145,254 +145,18 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 		}
 
 		/// <summary>
-		/// Opens the characteristic editor for one step. The Fireguard template always uses free
-		/// text. Otherwise a selection whose KenmerkId is exactly Guid.Empty also uses free text,
-		/// and all other cases use the dedicated selector, which also gets the favourites filter
-		/// and the levels.
+		/// Opens the characteristic picker at the given step. The picker walks on through the later
+		/// steps and writes the chosen category, kind, brand and type to the current object.
 		/// </summary>
 		public async Task OpenKenmerk(KenmerkSelectionStep step)
 		{
-			var template = (KenmerkCaptionTemplate)(int)await DataService.GetKenmerkConfigurationParam(CurrentKeuringsObject.Nummmer, CurrentKeuringsObject.Categorieid,
-				parameter => parameter.KenmerkNaamSjabloon);
-			// The object is reloaded from storage with its validation errors, but the in-memory
-			// INO, planning and registration flag are kept and the address is rebuilt.
-			if (!ShowCategoryCompleted)
-			{
-				var INotemp=CurrentKeuringsObject.INO;
-				var plantemp=CurrentKeuringsObject.PlanningId;
-				var aanmeldingstemp=CurrentKeuringsObject.IsAanmelding;
-				await DialogService.ShowErrorAsync(AppResources.CategoryAlreadyInUseError,
-						AppResources.CategoryUpsertErrorTitle,
-						AppResources.Ok);
-				CurrentKeuringsObject = (await DataService.Get<Domain.Entities.KeuringsObject>(CurrentKeuringsObject.Nummmer)).WithValidationErrors(await DataService.GetKeuringsObjectCategoryField(), DataService.CurrentLanguageId);
-
-
-				CurrentKeuringsObject.INO = INotemp;
-				CurrentKeuringsObject.PlanningId = plantemp;
-				CurrentKeuringsObject.KeuringsObjectDetailInfo = await KeuringsObjectenListViewModel.GetKeuringsObjectAddress(x: CurrentKeuringsObject, DataService);
-				CurrentKeuringsObject.IsAanmelding = aanmeldingstemp;
-
-				return;
-			}
-
-			IKenmerkViewModel viewModel;
-
-			// A planned object needs a location first. Registrations are refused outright;
-			// otherwise the user can go to the location screen or pick a location from a list.
-			// Dismissing the list cancels the step.
-			if (SelectedLocation == null && CurrentKeuringsObject.PlanningId != null)
-			{
-				if (CurrentKeuringsObject.IsAanmelding)
-				{
-					await DialogService.ShowErrorAsync(AppResources.LocationSelectionForApplicationError,
-						AppResources.Error);
-					return;
-				}
-
-				var answerLocation = await DialogService.ShowConfirmAsync(
-					AppResources.NoLocationSelectedAskToGoToTheLocationScreenMessage,
-					AppResources.Confirm,
-					AppResources.Yes,
-					AppResources.No, System.Threading.CancellationToken.None);
-
-				if (answerLocation)
-				{
-					OpenLocatie();
-					return;
-				}
-
-				DialogService.ShowMessage(AppResources.YouCanOnlyContiueOnTheKenmerkenScreenIfYouSelectAnyLocation,
-					AppResources.Confirm);
-				SelectedLocation = await DialogService.ShowChoiceAsync(AppResources.SelectLocation,
-					CurrentKeuringsObject?.KeuringsLocaties?.Select(k => k.Locatie.Omschrijving).ToArray());
-				if (SelectedLocation == null)
-				{
-					return;
-				}
-			}
-
-			// OverrideError stays true while an editor is open; only the Fireguard paths reset it
-			// here.
 			OverrideError = true;
-			switch (step)
-			{
-				case KenmerkSelectionStep.Brand:
-					if (template == KenmerkCaptionTemplate.Fireguard)
-					{
-						await Navigator.For<FreeTextKenmerkConductorViewModel>()
-							.WithParamForce(s => s.KenmerkId, SelectedMerk == null
-								? (Guid?)null
-								: SelectedMerk.KenmerkId)
-							.WithParamForce(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParamForce(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParamForce(m => m.ConfigProperty, KenmerkType.Merk)
-							.WithParamForce(m => m.KenmerkConductorType, KenmerkConductorType.Brand)
-							.WithParamForce(m => m.Page, SelectedLocation)
-							.Navigate(true);
-
-						// Brand passes its parameters with WithParamForce, while Kind and Type use
-						// WithParam.
-						OverrideError = false;
-						return;
-					}
-					else if (SelectedMerk == null || !SelectedMerk.KenmerkId.HasValue
-					                              || SelectedMerk.KenmerkId != Guid.Empty)
-					{
-						viewModel = await Navigator.For<BrandKenmerkConductorViewModel>()
-							.WithParamForce(s => s.KenmerkId, SelectedMerk == null
-								? (Guid?)null
-								: SelectedMerk.KenmerkId)
-							.WithParamForce(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParamForce(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParamForce(m => m.ConfigProperty, KenmerkType.Merk)
-							.WithParamForce(m => m.KenmerkConductorType, KenmerkConductorType.Brand)
-							.WithParamForce(m => m.Page, SelectedLocation)
-							.Navigate(true);
-					}
-					else
-					{
-						viewModel = await Navigator.For<FreeTextKenmerkConductorViewModel>()
-							.WithParamForce(s => s.KenmerkId, SelectedMerk == null
-								? (Guid?)null
-								: SelectedMerk.KenmerkId)
-							.WithParamForce(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParamForce(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParamForce(m => m.ConfigProperty, KenmerkType.Merk)
-							.WithParamForce(m => m.KenmerkConductorType, KenmerkConductorType.Brand)
-							.WithParamForce(m => m.Page, SelectedLocation)
-							.Navigate(true);
-					}
-
-					if (viewModel is IKenmerkViewModel merkViewModel)
-					{
-						merkViewModel.ShowOnlyFavourites += SetMerkSelectieLijst;
-						var merkLevels = await _gebruikerselectieService.GetBrandSelectLevels(
-							CurrentKeuringsObject.Categorieid ?? Guid.Empty);
-						merkViewModel.CategorieOpties.ReplaceRange(merkLevels);
-					}
-
-					break;
-				case KenmerkSelectionStep.Category:
-
-					await Navigator.For<CategorieKenmerkConductorViewModel>()
-						.WithParamForce(m => m.ConfigProperty, KenmerkType.Categorie)
-						.WithParamForce(m => m.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-						.WithParamForce(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-						.Navigate(true);
-					break;
-				case KenmerkSelectionStep.Kind:
-
-					if (template == KenmerkCaptionTemplate.Fireguard)
-					{
-						await Navigator.For<FreeTextKenmerkConductorViewModel>()
-							.WithParam(s => s.KenmerkId, SelectedSoort == null
-								? (Guid?)null
-								: SelectedSoort.KenmerkId)
-							.WithParam(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParam(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParam(m => m.ConfigProperty, KenmerkType.Soort)
-							.WithParam(m => m.KenmerkConductorType, KenmerkConductorType.Kind)
-							.WithParam(m => m.Page, SelectedLocation)
-							.Navigate(true);
-
-						OverrideError = false;
-						return;
-					}
-					else if (SelectedSoort == null || !SelectedSoort.KenmerkId.HasValue
-					                               || SelectedSoort.KenmerkId != Guid.Empty)
-					{
-						viewModel = await Navigator.For<SoortKenmerkConductorViewModel>()
-							.WithParam(s => s.KenmerkId, SelectedSoort == null
-								? (Guid?)null
-								: SelectedSoort.KenmerkId)
-							.WithParam(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParam(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParam(m => m.ConfigProperty, KenmerkType.Soort)
-							.WithParam(m => m.KenmerkConductorType, KenmerkConductorType.Kind)
-							.WithParam(m => m.Page, SelectedLocation)
-							.Navigate(true);
-					}
-					else
-					{
-						viewModel = await Navigator.For<FreeTextKenmerkConductorViewModel>()
-							.WithParam(s => s.KenmerkId, SelectedSoort == null
-								? (Guid?)null
-								: SelectedSoort.KenmerkId)
-							.WithParam(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParam(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParam(m => m.ConfigProperty, KenmerkType.Soort)
-							.WithParam(m => m.KenmerkConductorType, KenmerkConductorType.Kind)
-							.WithParam(m => m.Page, SelectedLocation)
-							.Navigate(true);
-					}
-
-					if (viewModel is IKenmerkViewModel soortViewModel)
-					{
-						soortViewModel.ShowOnlyFavourites += SetSoortSelectieLijst;
-						var kindLevels = await _gebruikerselectieService.GetKindSelectLevels(
-							CurrentKeuringsObject.Categorieid ?? Guid.Empty);
-						soortViewModel.CategorieOpties.ReplaceRange(kindLevels);
-					}
-
-					break;
-				case KenmerkSelectionStep.Type:
-
-					if (template == KenmerkCaptionTemplate.Fireguard)
-					{
-						await Navigator.For<FreeTextKenmerkConductorViewModel>()
-							.WithParam(s => s.KenmerkId, SelectedType == null
-								? (Guid?)null
-								: SelectedType.KenmerkId)
-							.WithParam(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParam(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParam(m => m.ConfigProperty, KenmerkType.Type)
-							.WithParam(m => m.KenmerkConductorType, KenmerkConductorType.Type)
-							.WithParam(m => m.Page, SelectedLocation)
-							.Navigate(true);
-
-						OverrideError = false;
-						return;
-					}
-					else if (SelectedType == null || !SelectedType.KenmerkId.HasValue
-					                              || SelectedType.KenmerkId != Guid.Empty)
-					{
-						viewModel = await Navigator.For<TypeKenmerkConductorViewModel>()
-							.WithParam(s => s.KenmerkId, SelectedType == null
-								? (Guid?)null
-								: SelectedType.KenmerkId)
-							.WithParam(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParam(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParam(m => m.ConfigProperty, KenmerkType.Type)
-							.WithParam(m => m.KenmerkConductorType, KenmerkConductorType.Type)
-							.WithParam(m => m.Page, SelectedLocation)
-							.Navigate(true);
-					}
-					else
-					{
-						viewModel = await Navigator.For<FreeTextKenmerkConductorViewModel>()
-							.WithParam(s => s.KenmerkId, SelectedType == null
-								? (Guid?)null
-								: SelectedType.KenmerkId)
-							.WithParam(s => s.KeuringsObjectId, CurrentKeuringsObject.KeuringsObjectId)
-							.WithParam(m => m.CategoryId, CurrentKeuringsObject.Categorieid)
-							.WithParam(m => m.ConfigProperty, KenmerkType.Type)
-							.WithParam(m => m.KenmerkConductorType, KenmerkConductorType.Type)
-							.WithParam(m => m.Page, SelectedLocation)
-							.Navigate(true);
-					}
-
-					if (viewModel is IKenmerkViewModel typeViewModel)
-					{
-						typeViewModel.ShowOnlyFavourites += SetTypeSelectieLijst;
-						var typeLevels = await _gebruikerselectieService.GetTypeSelectLevels(
-							CurrentKeuringsObject.Categorieid ?? Guid.Empty);
-						typeViewModel.CategorieOpties.ReplaceRange(typeLevels);
-					}
-
-					break;
-				default:
-					throw new TornevelManualException();
-			}
+			await Navigator.For<KeuringsObjectKenmerkenConductorViewModel>()
+				.WithParam(x => x.KeuringsObject, CurrentKeuringsObject)
+				.WithParam(x => x.ParentKo, ParentKO)
+				.WithParam(x => x.CurrentStep, step)
+				.Navigate(true);
+			OverrideError = false;
 		}
 
 		public void OpenLocatie()
@@ -476,7 +240,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 			{
 				// Stamps the object number and the current time on the image and writes it back in
 				// place. Any failure keeps the unstamped image and the save goes on.
-				var bytes = file.Path.EditImage(
+				var bytes = Functions.EditImage(file.Path,
 					$"Obj:{CurrentKeuringsObject.Nummmer} {DateTime.Now:dd-MM-yyyy HH:mm}");
 				_filehelper.WriteBytes(file.Path, bytes);
 			}

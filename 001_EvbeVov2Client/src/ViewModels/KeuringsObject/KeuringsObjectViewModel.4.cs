@@ -4,6 +4,7 @@ using EvbeVo.v2.Client.Domain.Entities;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using System.Linq;
+using static EvbeVo.v2.Shared.Common.Constantes;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
@@ -19,9 +20,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             {
                 // Only entries whose NietActief is null or false are loaded, so an object pointing
                 // at an inactive entry ends up with no selection.
-                AccuKeuzeLijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId == (int)ListGroups.lgAccu && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
-                LampKeuzeLijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId == (int)ListGroups.lgLamp && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
-                PictogramKeuzeLijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId==(int)ListGroups.lgTableau && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
+                AccuKeuzeLijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId == (int)KeuzeLijstGroep.TypeAccu && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
+                LampKeuzeLijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId == (int)KeuzeLijstGroep.TypeLamp && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
+                PictogramKeuzeLijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId==(int)KeuzeLijstGroep.Pictogram && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
 
                 if (mIsAnsul)
                 {
@@ -36,7 +37,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 }
                 else
                 {
-                    QualityCodeKeuzelijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId == (int)ListGroups.lgKwaliteitscode && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
+                    QualityCodeKeuzelijstItems = await DataService.GetOrderedObservableCollection<Keuzelijst, string>(x => x.GroepId == (int)KeuzeLijstGroep.QualityCode && (x.NietActief == null || x.NietActief == false), x => x.Sortering);
                     QualityCode = QualityCodeKeuzelijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.QualityCode);
                 }
                 Accu = AccuKeuzeLijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.TypeAccuId);

@@ -106,19 +106,19 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             }
             else
             {
-                Accu = AccuKeuzeLijstItems.SingleOrDefault(x => x.Waarde == CurrentKeuringsObject.Accu.ToString());
-                Lamp = LampKeuzeLijstItems.SingleOrDefault(x => x.Waarde == CurrentKeuringsObject.Lamp.ToString());
-                Picto = PictogramKeuzeLijstItems.SingleOrDefault(x => x.Waarde == CurrentKeuringsObject.PictogramKeuzelijstId.ToString());
+                Accu = AccuKeuzeLijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.TypeAccuId);
+                Lamp = LampKeuzeLijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.TypeLampId);
+                Picto = PictogramKeuzeLijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.PictogramId);
 
-                // For mIsTorvirix the quality code is looked up in the Accu list instead of the
+                // For mIsAnsul the quality code is looked up in the Accu list instead of the
                 // quality code list.
-                if (mIsTorvirix)
+                if (mIsAnsul)
                 {
-                    QualityCode = AccuKeuzeLijstItems.SingleOrDefault(x => x.Waarde == CurrentKeuringsObject.QualityCodeKeuzelijstId.ToString());
+                    QualityCode = AccuKeuzeLijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.TypeAccuId);
                 }
                 else
                 {
-                    QualityCode = QualityCodeKeuzelijstItems.SingleOrDefault(x => x.Waarde == CurrentKeuringsObject.QualityCodeKeuzelijstId.ToString());
+                    QualityCode = QualityCodeKeuzelijstItems.SingleOrDefault(x => x.LijstId == CurrentKeuringsObject.QualityCode);
                 }
             }
 
@@ -142,6 +142,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             await SetOptionalLabelsAsync().ConfigureAwait(false);
         }
 
+        /// <summary>
+        /// Runs on every property change of the current object (its ValidationAction).
+        /// </summary>
+        private async void OnValidationAction(string property)
+        {
+            await CheckValidation(property);
+        }
         #endregion
     }
 }

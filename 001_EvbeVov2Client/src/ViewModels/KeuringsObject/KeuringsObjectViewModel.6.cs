@@ -125,34 +125,5 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 				Logger.WriteError(ex, "LoadParentObjectList");
 			}
 		}
-		/// <summary>
-		/// Both exits and the normal path end by reloading the current object, so the screen is
-		/// refreshed whatever package was found.
-		/// </summary>
-		private async void DownloadArtikelPerSoortCategorieComplete(string result)
-		{
-			var keuringsPakket = await DataService.Get<StamtabelArtikelPerSoortCategorie>(c => c.Soort == CurrentKeuringsObject.Met);
-			// Only a package whose description contains "Maaspomp" goes on to the step lookup;
-			// every other package reloads straight away.
-			if (keuringsPakket == null || !keuringsPakket.Omschrijving.Contains("Maaspomp"))
-			{
-				await LoadCurrentKeuringsObjectInDb();
-				return;
-			}
-
-			var soortStap = await GetSoortStap(CurrentKeuringsObject.Soortid, "Maaspomp Pompoeren");
-			if (soortStap == null)
-			{
-				await LoadCurrentKeuringsObjectInDb();
-				return;
-			}
-
-			var materialen = await DataService.GetList<StamtabelKeuringsObjectKenmerk>(c => c.ParentId == soortStap.KeuringsObjectKenmerkId && c.IsHoofdMateriaal);
-			// The selected material is not used further in this method.
-			var materiaal = materialen.FirstOrDefault(c => c.Omschrijving.Contains("Roestvast"));
-
-			await DataService.Commit();
-			await LoadCurrentKeuringsObjectInDb();
-		}
     }
 }

@@ -126,7 +126,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 // Validation updates bound properties, so it is posted to the main thread. The
                 // method may resume off it after the awaits above.
                 Device.BeginInvokeOnMainThread(() => {
-                    ValidateInput(new ValidationDetails(this.CurrentKeuringsObject), "Keurdatum", "Nummer", "Objectsoort");
+                    Validate();
                 });
 
                 // Child properties were changed in place, so the object itself is re-announced to
@@ -137,7 +137,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             {
                 // The method is async void, so an exception escaping it could bring down the app.
                 // Everything is logged here instead.
-                Logger.WriteError(ex, sourceFileMemberName: "OnScanResult");
+                Logger.WriteError(ex, memberName: "OnScanResult");
             }
         }
     }

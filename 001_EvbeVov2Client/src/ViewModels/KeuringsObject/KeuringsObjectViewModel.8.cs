@@ -57,7 +57,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             // depends on it.
             if (CurrentKeuringsObject.Typeid is { } typeId && typeId != SelectedType?.KenmerkId)
                 SelectedType = await mStamtabelKeuringsObjectKenmerkService.GetAsync(e =>
-                    e.KenmerkId == CurrentKeuringsObject.Typeid, includeProperties: i => i.StamtabelKeuringsObjectKenmerkConfig);
+                    e.KenmerkId == CurrentKeuringsObject.Typeid, i => i.StamtabelKeuringsObjectKenmerkConfig);
 
             CheckCharacteristics();
 
@@ -70,7 +70,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             {
                 StateManager.VolatileStateData.Remove("SVDMAPVIEW");
 
-                var fileName = await GetKeuringsObjectPath(CurrentKeuringsObject.RelatieId,
+                var fileName = await BusinessLogic.ModelFunctions.KeuringsObject.GetKeuringsObjectPath(CurrentKeuringsObject.RelatieId,
                     CurrentKeuringsObject.KeuringsObjectId);
 
                 _filehelper.WriteBytes(fileName, bytes);
@@ -80,7 +80,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 CurrentKeuringsObject.FotoLokatie =
                     $"Foto - KeuringsObjecten/{CurrentKeuringsObject.KeuringsObjectId}.jpg";
 
-                var imagePath = await GetKeuringsObjectPath(CurrentKeuringsObject.RelatieId,
+                var imagePath = await BusinessLogic.ModelFunctions.KeuringsObject.GetKeuringsObjectPath(CurrentKeuringsObject.RelatieId,
                     CurrentKeuringsObject.KeuringsObjectId);
 
                 Image = ImageSource.FromFile(imagePath);
@@ -98,6 +98,17 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 _scannerDisposable = _scanner.ScanObservable?.Subscribe(OnScanResult);
             }
         }
+        /// <summary>
+        /// Shows the object's stored photo.
+        /// </summary>
+        private async Task LoadImageAsync()
+        {
+            var imagePath = await BusinessLogic.ModelFunctions.KeuringsObject.GetKeuringsObjectPath(CurrentKeuringsObject.RelatieId,
+                CurrentKeuringsObject.KeuringsObjectId);
+
+            Image = ImageSource.FromFile(imagePath);
+        }
+
         public async Task Save()
         {
             try
@@ -171,8 +182,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
 
                 //Tracking geven
-                Tracker.AddActivity(new ActivityItem(ActivityType.KeuringsObject_Update, DateTimeOffset.UtcNow, CurrentKeuringsObject.Id,
-                    (RelatedObjectType.ServiceOpdracht, StateManager.CurrentServiceOrder?.ToString()),
+                Tracker.AddActivity(new ActivityItem(ActivityType.KeuringsObject | ActivityType.Update, DateTimeOffset.UtcNow, CurrentKeuringsObject.Id,
+                    (RelatedObjectType.ServiceOrder, StateManager.CurrentServiceOrder?.ToString()),
                     (RelatedObjectType.Relatie, StateManager.CurrentRelatie?.ToString())));
 
             }
