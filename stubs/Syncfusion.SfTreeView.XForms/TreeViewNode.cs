@@ -72,5 +72,11 @@ namespace Syncfusion.TreeView.Engine
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        /// <summary>Raises a property change for the node, so its row is drawn again.</summary>
+        public void RaisedOnPropertyChanged(string propertyName)
+        {
+            OnPropertyChanged(propertyName);
+        }
     }
 }
