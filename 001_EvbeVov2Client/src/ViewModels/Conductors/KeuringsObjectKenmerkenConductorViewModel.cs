@@ -383,8 +383,8 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
             {
                 return c.Related?.ToList().TrueForAll(h =>
                 {
-                    if (arg.Item.Categorie == h.StringValue || arg.Item.Soort == h.StringValue
-                                                            || arg.Item.Merk == h.StringValue || arg.Item.Type == h.StringValue) return true;
+                    if (arg.Item.Categorie == h.Id || arg.Item.Soort == h.Id
+                                                            || arg.Item.Merk == h.Id || arg.Item.Type == h.Id) return true;
                     return false;
                 })??false;
             });
@@ -522,7 +522,7 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
         {
             return mActivityTracker.Activities.Where(c =>
                 {
-                    return c.ActivityType.HasFlag(ActivityType.KeuringsObject_StelPropsIn_OngewijzigdeWaarden);
+                    return c.ActivityType.HasFlag(ActivityType.KeuringsObjectKenmerk | ActivityType.Use);
                 })
                 .Select(KermerkPathFromActivity)
                 .GroupBy(c => c)
@@ -535,19 +535,19 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
         
         private KenmerkPath KermerkPathFromActivity(ActivityItem c)
         {
-            // (h.Type | X) == X holds when h.Type has no bits outside X, which includes a Type of
-            // zero. FirstOrDefault returns null when no related entry matches, and reading
-            // StringValue then throws.
-            var categorie = c.Related.FirstOrDefault(h => (h.Type | RelatedObjectType.Categorie) == RelatedObjectType.Categorie);
-            var soort = c.Related.FirstOrDefault(h => (h.Type | RelatedObjectType.Soort) == RelatedObjectType.Soort);
-            var merk = c.Related.FirstOrDefault(h => (h.Type | RelatedObjectType.Merk) == RelatedObjectType.Merk);
-            var type = c.Related.FirstOrDefault(h => (h.Type | RelatedObjectType.Type) == RelatedObjectType.Type);
+            // (h.objectType | X) == X holds when h.objectType has no bits outside X, which includes
+            // a type of zero. When no related entry matches, FirstOrDefault gives an empty entry
+            // whose Id is null.
+            var categorie = c.Related.FirstOrDefault(h => (h.objectType | RelatedObjectType.KenmerkCategorie) == RelatedObjectType.KenmerkCategorie);
+            var soort = c.Related.FirstOrDefault(h => (h.objectType | RelatedObjectType.KenmerkSoort) == RelatedObjectType.KenmerkSoort);
+            var merk = c.Related.FirstOrDefault(h => (h.objectType | RelatedObjectType.KenmerkMerk) == RelatedObjectType.KenmerkMerk);
+            var type = c.Related.FirstOrDefault(h => (h.objectType | RelatedObjectType.KenmerkType) == RelatedObjectType.KenmerkType);
             return new KenmerkPath()
             {
-                Categorie = categorie.StringValue,
-                Soort = soort.StringValue,
-                Merk = merk.StringValue,
-                Type = type.StringValue
+                Categorie = categorie.Id,
+                Soort = soort.Id,
+                Merk = merk.Id,
+                Type = type.Id
             };
         }
 
@@ -785,11 +785,11 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
                 
                 // This activity is what LoadMostUsed later counts. Its related values must stay
                 // the four ids as strings so that they parse back in KenmerkActivityChosen.
-                mActivityTracker.AddActivity(new ActivityItem(ActivityType.KeuringsObject_StelPropsIn_OngewijzigdeWaarden, DateTimeOffset.Now, this.KeuringsObject.KeuringsObjectId.ToString(), 
-                    (RelatedObjectType.Categorie, CategorieId?.ToString()),
-                    (RelatedObjectType.Soort, SoortId?.ToString()),
-                    (RelatedObjectType.Merk, MerkId?.ToString()),
-                    (RelatedObjectType.Type, TypeId?.ToString())));
+                mActivityTracker.AddActivity(new ActivityItem(ActivityType.KeuringsObjectKenmerk | ActivityType.Use, DateTimeOffset.Now, this.KeuringsObject.KeuringsObjectId.ToString(), 
+                    (RelatedObjectType.KenmerkCategorie, CategorieId?.ToString()),
+                    (RelatedObjectType.KenmerkSoort, SoortId?.ToString()),
+                    (RelatedObjectType.KenmerkMerk, MerkId?.ToString()),
+                    (RelatedObjectType.KenmerkType, TypeId?.ToString())));
 
                 await mInspectionObjectService.UpdateAsync(KeuringsObject);
             }

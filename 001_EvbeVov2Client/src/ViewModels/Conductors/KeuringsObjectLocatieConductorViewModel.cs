@@ -25,6 +25,7 @@ using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.ViewModels.Conductors
 {
+    using KeuringsObject = global::EvbeVo.v2.Client.Domain.Entities.KeuringsObject;
     public class KeuringsObjectLocatieConductorViewModel : CYSANOScreen
     {
         private readonly CompositeDisposable mDisposable;

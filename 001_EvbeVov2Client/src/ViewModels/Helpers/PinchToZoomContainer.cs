@@ -52,8 +52,8 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
 
                 // Keeps edges inside the container: Width 300 at scale 2 allows TranslationX from
                 // -300 to 0.
-                Content.TranslationX = DoubleExtensions.Clamp(targetX, -Content.Width * (currentScale - 1), 0);
-                Content.TranslationY = DoubleExtensions.Clamp(targetY, -Content.Height * (currentScale - 1), 0);
+                Content.TranslationX = Math.Clamp(targetX, -Content.Width * (currentScale - 1), 0);
+                Content.TranslationY = Math.Clamp(targetY, -Content.Height * (currentScale - 1), 0);
                 Content.Scale = currentScale;
             }
 

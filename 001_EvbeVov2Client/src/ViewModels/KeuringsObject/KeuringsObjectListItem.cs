@@ -106,9 +106,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             // without a service order are skipped here and used for LastStateColor instead. The
             // newest inspection date wins.
             LastKeuringsResultaat = inspectionResults.Where(d => d.KeuringsObjectId == KeuringsObject.KeuringsObjectId && d.ServiceOrderId != null && d.ServiceOrderId == mServiceOrderId).OrderByDescending(d => d.Keuringsdatum).FirstOrDefault();
-            Status = (LastKeuringsResultaat?.StatusId).GetValueOrDefault().Parse(KeuringsStatus.NoInspection);
-            ItemColor = (Color)BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).color;
-            Icon = BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).icon;
+            Status = Functions.Parse((LastKeuringsResultaat?.StatusId).GetValueOrDefault(), KeuringsStatus.NoInspection);
+            ItemColor = (Color)BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).iconColor;
+            Icon = BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).iconText;
             // Children must be initialized before DetermineTotalState, because the total reads
             // each child's LastKeuringsResultaat.
             LoadChildren(inspectionResults, repairStatuses, stateChoises, children);
@@ -153,9 +153,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                     LastKeuringsResultaat = await mInspectionResultService.GetMostRecentInspectionResultForInspectionObject(KeuringsObject.KeuringsObjectId, mServiceOrderId);
             }
 
-            Status = (LastKeuringsResultaat?.StatusId).GetValueOrDefault().Parse(KeuringsStatus.NoInspection);
-            ItemColor = (Color)BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).color;
-            Icon = BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).icon;
+            Status = Functions.Parse((LastKeuringsResultaat?.StatusId).GetValueOrDefault(), KeuringsStatus.NoInspection);
+            ItemColor = (Color)BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).iconColor;
+            Icon = BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(Status).iconText;
             // Children reload in parallel and are all awaited before the total is recomputed from
             // their refreshed results.
             if (SubInspectionObjects?.Any() == true)
@@ -214,8 +214,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 totalState = KeuringsStatus.Rejected;
             }
             TotalStatus = totalState;
-            TotalItemColor = (Color)BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(TotalStatus.GetValueOrDefault()).color;
-            TotalIcon = BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(TotalStatus.GetValueOrDefault()).icon;
+            TotalItemColor = (Color)BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(TotalStatus.GetValueOrDefault()).iconColor;
+            TotalIcon = BusinessLogic.ModelFunctions.InspectionResultStatics.ColorToDisplay(TotalStatus.GetValueOrDefault()).iconText;
         }
 
 
