@@ -49,16 +49,15 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
         // awaited, and then reuses that result for every later await.
         _loadCategory = new AsyncLazy<string>(async () =>
         {
-          IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
-                  x.ParentId == Guid.Empty
-              && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+          IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
+                  x.ParentId == Guid.Empty);
 
           if ((characteristics?.Count() ?? 0) > 0)
           {            
             // Ids are compared case-insensitively. SingleOrDefault throws if more than one root
             // row has the same id. If no row matches, this returns an empty string instead of
             // null.
-            return characteristics.SingleOrDefault(x => x.Id.ToLower() == Item.Categorie?.ToLower())?.Name ?? "";
+            return characteristics.SingleOrDefault(x => x.Id.ToLower() == Item.Categorie?.ToLower())?.Omschrijving ?? "";
           }
           
           return "";
@@ -69,21 +68,19 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
       {
         _loadSoort = new AsyncLazy<string>(async () =>
         {
-          IEnumerable<Guid> ids = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
-                  x.ParentId == Guid.Empty
-              && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk))
+          IEnumerable<Guid> ids = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
+                  x.ParentId == Guid.Empty)
             .ContinueWith(t => t.Result.Select(x => x.Id).Select(x => Guid.Parse(x)).Where(x => x != Guid.Empty));
 
           if ((ids?.Count() ?? 0) > 0)
           {
-            IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
+            IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
                     x.ParentId != null
-                && (x.ParentId == ids.First() || x.ParentId == ids.Last())
-                && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+                && (x.ParentId == ids.First() || x.ParentId == ids.Last()));
 
             if ((characteristics?.Count() ?? 0) > 0)
             {              
-              return characteristics.SingleOrDefault(x => x.Id.ToLower() == Item.Soort?.ToLower())?.Name ?? "";
+              return characteristics.SingleOrDefault(x => x.Id.ToLower() == Item.Soort?.ToLower())?.Omschrijving ?? "";
             }
           }
 
@@ -95,17 +92,15 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
       {
         _loadMerk = new AsyncLazy<string>(async () =>
         {
-          IEnumerable<Guid> ids = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
-                  x.ParentId == Guid.Empty
-              && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk))
+          IEnumerable<Guid> ids = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
+                  x.ParentId == Guid.Empty)
             .ContinueWith(t => t.Result.Select(x => x.Id).Select(x => Guid.Parse(x)).Where(x => x != Guid.Empty));
 
           if ((ids?.Count() ?? 0) > 0)
           {
-            IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics1 = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
+            IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics1 = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
                   x.ParentId != null
-              && x.ParentId == ids.First()
-              && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+              && x.ParentId == ids.First());
 
             if ((characteristics1?.Count() ?? 0) > 0)
             {
@@ -114,13 +109,12 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
               IEnumerable<Guid> ids2 = characteristics1.Select(x => x.Id).Select(x => Guid.Parse(x)).Where(x => x != Guid.Empty);
               if ((ids2?.Count() ?? 0) > 0)
               {
-                IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics2 = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x => 
-                        x.ParentId == ids2.First()
-                    && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+                IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics2 = await rootTableInspectionObjectPropertyService.GetAllAsync(x => 
+                        x.ParentId == ids2.First());
 
                 if ((characteristics2?.Count() ?? 0) > 0)
                 {                  
-                  return characteristics2.SingleOrDefault(x => x.Id.ToLower() == Item.Merk?.ToLower())?.Name ?? "";
+                  return characteristics2.SingleOrDefault(x => x.Id.ToLower() == Item.Merk?.ToLower())?.Omschrijving ?? "";
                 }
               }
             }
@@ -136,39 +130,35 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
         // level along the way is empty, the result is an empty string.
         _loadType = new AsyncLazy<string>(async () =>
         {
-          IEnumerable<Guid> ids = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
-                  x.ParentId == Guid.Empty
-              && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk))
+          IEnumerable<Guid> ids = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
+                  x.ParentId == Guid.Empty)
             .ContinueWith(t => t.Result.Select(x => x.Id).Select(x => Guid.Parse(x)).Where(x => x != Guid.Empty));
 
           if ((ids?.Count() ?? 0) > 0)
           {
-            IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics1 = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x =>
+            IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics1 = await rootTableInspectionObjectPropertyService.GetAllAsync(x =>
                   x.ParentId != null
-              && x.ParentId == ids.First()
-              && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+              && x.ParentId == ids.First());
 
             if ((characteristics1?.Count() ?? 0) > 0)
             {
               IEnumerable<Guid> ids2 = characteristics1.Select(x => x.Id).Select(x => Guid.Parse(x)).Where(x => x != Guid.Empty);
               if ((ids2?.Count() ?? 0) > 0)
               {
-                IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics2 = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x => 
-                        x.ParentId == ids2.First()
-                    && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+                IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics2 = await rootTableInspectionObjectPropertyService.GetAllAsync(x => 
+                        x.ParentId == ids2.First());
 
                 if ((characteristics2?.Count() ?? 0) > 0)
                 {
                   IEnumerable<Guid> ids3 = characteristics2.Select(x => x.Id).Select(x => Guid.Parse(x)).Where(x => x != Guid.Empty);
                   if ((ids3?.Count() ?? 0) > 0)
                   {
-                    IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics3 = await rootTableInspectionObjectPropertyService.GetItemsWhereAsync(x => 
-                          x.ParentId == ids3.First()
-                      && x.EntityType == nameof(StamtabelKeuringsObjectKenmerk));
+                    IEnumerable<StamtabelKeuringsObjectKenmerk> characteristics3 = await rootTableInspectionObjectPropertyService.GetAllAsync(x => 
+                          x.ParentId == ids3.First());
 
                     if ((characteristics3?.Count() ?? 0) > 0)
                     {                      
-                      return characteristics3.SingleOrDefault(x => x.Id.ToLower() == Item.Type?.ToLower())?.Name ?? "";
+                      return characteristics3.SingleOrDefault(x => x.Id.ToLower() == Item.Type?.ToLower())?.Omschrijving ?? "";
                     }
                   }
                 }

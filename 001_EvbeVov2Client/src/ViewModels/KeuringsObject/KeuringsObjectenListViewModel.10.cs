@@ -181,10 +181,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             // option alone.
             if (invalidCharacteristics && !hasValidationError)
             {
-                var historyOption = new CustomActionSheetOption(AppResources.HistoryButton, new Command(async () =>
+                var historyOption = new CustomActionSheetOption(AppResources.HistoryButton, new Command(() =>
                 {
-                    mCancelLoad = false;
-                    await mDispatcher.RunOn(BeginInvokeOnMainThread, () => Open(new KeuringsHistorieListViewModel(Navigator))).ConfigureAwait(false);
+                    OpenHistory(item);
                 }), "fas-history");
 
                 if (ViewOnly)
@@ -193,18 +192,18 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 }
                 else
                 {
-                    var addSubObjectOption = new CustomActionSheetOption(AppResources.NEW_SUB_OBJECT, new AsyncCommand(AddChildObject), "far-plus-square");
-                    var addObjectOption = new CustomActionSheetOption(AppResources.NEW_OBJECT, new AsyncCommand(AddKeuringsObject), "fas-plus");
+                    var addSubObjectOption = new CustomActionSheetOption(AppResources.NEW_SUB_OBJECT, new AsyncCommand(() => CreateNewChildAndOpen(item)), "far-plus-square");
+                    var addObjectOption = new CustomActionSheetOption(AppResources.NEW_OBJECT, new AsyncCommand(() => CreateNewAndOpen(false, false)), "fas-plus");
 
                     // A parent object in the main list is not inspected itself. It only offers
                     // adding a sub object, unless child objects are being shown.
                     if (!item.IsParent || ShowChildObjects)
                     {
                         actionSheetOption.Add(new CustomActionSheetOption(item.LastKeuringsResultaat != null ? AppResources.LastInspectionResult : AppResources.KoLvDirectOK,
-                            new AsyncCommand(async () => mMenuLock = await LastInspectionResult(item).ConfigureAwait(false), Logger: Logger), "fas-check"));
+                            new AsyncCommand(() => NavigateView(item), null, Logger), "fas-check"));
 
                         actionSheetOption.Add(new CustomActionSheetOption(AppResources.ActionButton,
-                            ReactiveCommand.CreateFromTask(async () => mMenuLock = await ActionButton(item).ConfigureAwait(false)), "fas-tasks"));
+                            ReactiveCommand.CreateFromTask(() => NavigateView(item, true)), "fas-tasks"));
 
                         actionSheetOption.Add(historyOption);
                     }
@@ -218,7 +217,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                     if (item.IsParent && item.LastKeuringsResultaat == null)
                     {
                         actionSheetOption.Add(new CustomActionSheetOption(AppResources.KoLvDirectOK + AppResources.KeuringsObjectenListViewModel___alles,
-                            new AsyncCommand(async () => mMenuLock = await LastInspectionResult(item, true).ConfigureAwait(false)), "fas-check"));
+                            new AsyncCommand(() => DirectOkParentOfSubobjects(item)), "fas-check"));
                     }
 
 
@@ -226,7 +225,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
                     actionSheetOption.Add(mCopyActionOption);
 
-                    actionSheetOption.Add(new CustomActionSheetOption(AppResources.DELETE_OBJECT, new AsyncCommand(DeleteObject), "far-trash-alt"));
+                    actionSheetOption.Add(new CustomActionSheetOption(AppResources.DELETE_OBJECT, new AsyncCommand(() => DeleteInspectionObject(item)), "far-trash-alt"));
 
                     actionSheetOption.Add(mCopyBulk);
 
@@ -234,16 +233,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                     // configShowGroundPlan setting is on.
                     if (!item.IsChild && mShowGroundPlan)
                     {
-                        actionSheetOption.Add(new CustomActionSheetOption(AppResources.LayoutLocationLabel, new Command(async () =>
+                        actionSheetOption.Add(new CustomActionSheetOption(AppResources.LayoutLocationLabel, new Command(() =>
                         {
-                            if (!mSplitMaster.IsPresented)
-                            {
-                                mSplitMaster.IsPresented = true;
-                            }
-                            mGroundPlanViewModel.Navigator = mSplitMaster.Detail.BindingContext as INavigator;
-                            // This assumes the detail page's BindingContext implements both
-                            // INavigator and INavigationService.
-                            await ((INavigationService)mSplitMaster.Detail.BindingContext).NavigateTo(mGroundPlanViewModel).ConfigureAwait(false);
+                            OpenLayout(item);
 
                             mMenuLock = false;
                         }), "fas-search-location"));
@@ -252,21 +244,21 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             }
 
 
-            // The finally block below clears mMenuLock after the chosen command has finished. The
-            // command handlers also assign the flag from their own results, so the finally block
-            // has the last word.
-            MainThread.BeginInvokeOnMainThread(async () =>
+            // The finally block below clears mMenuLock once the sheet is shown; the chosen option
+            // runs its own command.
+            MainThread.BeginInvokeOnMainThread(() =>
             {
                 try
                 {
-                    var result =  await DialogService.ShowActionSheetAsync(sMenuTitle, AppResources.WriteMessage, actionSheetOption);
-
-                    if (result != null)
-                        await result.Command.Execute(null);
+                    UserDialogs.ActionSheet(new TALNOFENActionSheetConfig
+                    {
+                        Title = sMenuTitle,
+                        Options = actionSheetOption
+                    });
                 }
                 catch (Exception e)
                 {
-                    await Logger.LogError(e);
+                    Logger.WriteError(e);
                 }
                 finally
                 {

@@ -67,7 +67,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 // instead; a missing CurrentKeuringsObject is looked up as Guid.Empty.
                 if (ExtraHandelingVanObject.List(DataService, this.StateManager.CurrentKeuringsObject ?? Guid.Empty).Any(x => (x.Verschil != null && x.Verschil < 0) || x.MultiFrequency))
                 {
-                    OpenHistory(item,navHelper: helper);
+                    OpenHistory(item, afterHistoryCommand: helper);
                     return;
                 }
             }

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Reactive;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
@@ -15,6 +16,7 @@ using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 {
+    using KeuringsResultaat = global::EvbeVo.v2.Client.Domain.Entities.KeuringsResultaat;
     using ServiceOrder = global::EvbeVo.v2.Client.Domain.Entities.ServiceOrder;
     public partial class KeuringsObjectenListViewModel : CYSANOScreen
     {
@@ -25,6 +27,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
         private ObservableCollection<KeuringsObjectListItem> mInspectionObjectSource;
         private Expression<Func<KeuringsObjectListItem, bool>> mActiveStateFilter;
         private Expression<Func<KeuringsObjectListItem, bool>> mSearchFilterExpression;
+        private Expression<Func<Domain.Entities.KeuringsObject, bool>> mLoadOnSearchExpressionBackingField;
         private Expression<Func<KeuringsObjectListItem, bool>> mServiceOrderFilterExpression;
         private AnnotationMaps mSelectedAnnotationMap;
 
@@ -364,9 +367,34 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             mLoadOnSearchExpression = filterExpression;
         }
 
+        /// <summary>
+        /// Filters the loaded list on the typed text, on the same fields as the search above; an
+        /// empty text shows every object.
+        /// </summary>
+        private Unit SetFilterQuery(string searchQuery)
+        {
+            mActiveTextFilter = searchQuery;
+
+            if (string.IsNullOrWhiteSpace(searchQuery))
+            {
+                SearchFilterExpression = null;
+                return Unit.Default;
+            }
+
+            var bouwjaar = int.TryParse(searchQuery, out var year) ? year : (int?)null;
+            var query = searchQuery.ToLower();
+
+            SearchFilterExpression = item => (item.KeuringsObject.Nummmer ?? "").ToLower().Contains(query)
+                || (bouwjaar != null && item.KeuringsObject.Bouwjaar == bouwjaar)
+                || (item.KeuringsObject.Lokatiepad ?? "").ToLower().Contains(query)
+                || (item.KeuringsObject.RijksTypeKeurnummer ?? "").ToLower().Contains(query)
+                || (item.KeuringsObject.KlantReferentie ?? "").ToLower().Contains(query);
+
+            return Unit.Default;
+        }
+
         private async Task ReloadObjects(
-            Expression<Func<Domain.Entities.KeuringsObject, bool>> filterExpression = null,
-            bool colorCoded = false)
+            Expression<Func<Domain.Entities.KeuringsObject, bool>> filterExpression = null)
         {
             try
             {
@@ -376,23 +404,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 // through MainThread, because bound collections must be changed on the UI thread.
                 await Task.Run(async () =>
                 {
-                    var timer = new TraceTimer(
-                        $"Keuringsobjectenlijst [CurrentServiceOrder: {StateManager.CurrentServiceOrder}] [ ServiceOrderType: {ServiceOrderType}] [ ServiceOrderFilterActive: {ServiceOrderFilterActive}]");
-
-                    // These expressions are joined with Combine() and sent as Expressions. The
-                    // ModelFilterPair list below repeats the first two rules and is sent
-                    // separately as Filter, so both carry the active (or colour-coded) and
-                    // not-deleted conditions.
                     var filterParts = new List<Expression<Func<Domain.Entities.KeuringsObject, bool>>>
                     {
-                        l => colorCoded ? l.ColorCoded : l.Actief,
-                        l => !l.Verwijderd
-                    };
-
-                    var filterPart = new List<ModelFilterPair<Domain.Entities.KeuringsObject>>()
-                    {
-                        ModelFilterPair<Domain.Entities.KeuringsObject>.Constant(l => colorCoded ? l.ColorCoded : l.Actief),
-                        ModelFilterPair<Domain.Entities.KeuringsObject>.Constant(l => !l.Verwijderd),
+                        l => l.Actief
                     };
 
                     // The relation rule is skipped when the order has an empty relation id, so
@@ -402,109 +416,52 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                         filterParts.Add(l => l.RelatieId == mCurrentServiceorder.RelatieId);
                     }
 
-                    // AANV orders only show objects marked PlanMee; a null PlanMee counts as not
-                    // planned.
-                    if (ServiceOrderType == PlanType.AANV)
-                    {
-                        filterParts.Add(l => l.PlanMee ?? false);
-                    }
-
                     if (filterExpression != null)
                     {
                         filterParts.Add(filterExpression);
                     }
 
-                    timer.MeasureInterval("Filterexpressies combinen");
+                    var inspectionObjects = await mInspectionObjectService.GetAllAsync(filterParts.ToArray());
 
-                    var builder = new ModelFilter<Domain.Entities.KeuringsObject>();
-                   
-                    foreach (var filter1 in filterPart)
+                    // The list items show kind, type and brand and whether an object has
+                    // annotations, so these are loaded with each object.
+                    foreach (var inspectionObject in inspectionObjects)
                     {
-                        builder = builder.Combine(filter1, QuerySetOperators.AndAlso);
+                        inspectionObject.ObjectKind ??= await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == inspectionObject.Soortid);
+                        inspectionObject.ObjectType ??= await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == inspectionObject.Typeid);
+                        inspectionObject.ObjectBrand ??= await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == inspectionObject.Merkid);
+                        inspectionObject.Annotations ??= await mAnnotationSerivce.GetAllAsync(a => a.KeuringsObject.KeuringsObjectId == inspectionObject.KeuringsObjectId);
                     }
 
-                    var inspectionObjects = await mInspectionObjectService.GetInspectionObjects(new GetObjectsParams<Domain.Entities.KeuringsObject>()
-                    {
-                        Filter = builder,
-                        Expressions = new[]
-                        {
-                            filterParts.Combine()
-                        }
-                    });
-
-
-                    // When the first query finds nothing, it runs again with a narrower set of
-                    // rules: only active objects of this relation, plus the PlanMee rule for AANV
-                    // orders. The deleted-flag rule, the caller's search expression and the
-                    // ModelFilter builder are not applied on this second pass.
-                    if (inspectionObjects is { Count: 0 })
-                    {
-                        filterParts.Clear();
-                        filterParts.Add(l => l.Actief);
-                        filterParts.Add(l => l.RelatieId == mCurrentServiceorder.RelatieId);
-
-                        if (ServiceOrderType == PlanType.AANV)
-                        {
-                            filterParts.Add(l => l.PlanMee ?? false);
-                        }
-
-                        var actualFilter = filterParts.Combine();
-
-                        inspectionObjects = await mInspectionObjectService.GetInspectionObjects(new GetObjectsParams<Domain.Entities.KeuringsObject>()
-                        {
-                            Expressions = new[] { actualFilter }
-                        });
-                    }
-
-
-                    timer.MeasureInterval("KeuringsObjecten ophalen");
-
-                    // Each group is reduced to its first element, so only one result per group
-                    // reaches the list items. Which one depends on how GetInspectionResultsGrouped
-                    // orders each group. The null-forgiving Value throws when no service order is
-                    // set; the catch below then shows the load-failure alert.
-                    var inspectionResults = (await mInspectionResultService.GetInspectionResultsGrouped(StateManager.CurrentServiceOrder!.Value))
-                        .Select(i => i.First())
-                        .ToList();
-                    var repairStatuses = await mInspectionResultService.GetReparatieStatuses();
-                    var nvtValues = await mInspectionResultService.GetNvtForm();
-                    var photos = await mInspectionResultService.GetPhotos(StateManager.CurrentServiceOrder!.Value);
-
-                    timer.MeasureInterval("Data voor inlezen van laatste keuringsresultaten ophalen");
+                    // The results of the listed objects: those of this order give the current
+                    // status, the others the colour of the previous state.
+                    var objectIds = inspectionObjects.Select(i => i.KeuringsObjectId).ToList();
+                    var inspectionResults = await mInspectionResultService.GetAllAsync(r => objectIds.Contains(r.KeuringsObjectId));
+                    var repairStatuses = await mInspectionObjectService.GetRepairStatuses();
+                    var stateChoises = await mInspectionResultService.GetInspectionResultStatuses();
 
                     var subInspectionObjectCategories = await mInspectionObjectService.GetSubObjectCategories();
+                    var showObjectAmount = await mInspectionObjectService.ShowAmountOfObject();
                     var serviceOrder = mCurrentServiceorder;
 
-                    var keuringsObjecten = inspectionObjects.ToList();
+                    KeuringsObjectListItem CreateItem(Domain.Entities.KeuringsObject inspectionObject) =>
+                        new KeuringsObjectListItem(inspectionObject, serviceOrder.ServiceOrderId,
+                            mInspectionObjectService,
+                            mInspectionResultService,
+                            subInspectionObjectCategories,
+                            showObjectAmount);
 
-                    // Loads the other in-progress orders of the same customer, leaving out this
-                    // one, so each list item can be told about them in Initialize.
-                    var restantOrders = await mServiceOrderService.GetByQueryWithSpAsync(x => x.ServiceOrderStatus == ServiceOrderStatus.InBehandeling && x.RelatieId == mCurrentServiceorder.RelatieId && x.ServiceOrderId != mCurrentServiceorder.ServiceOrderId);
+                    // Sub-objects are listed under their parent; the main list holds the objects
+                    // without a parent in the list.
+                    var keuringsObjectenListItem = new List<KeuringsObjectListItem>();
+                    foreach (var inspectionObject in inspectionObjects.Where(i => i.Parentid == null || !objectIds.Contains(i.Parentid.Value)))
+                    {
+                        var item = CreateItem(inspectionObject);
+                        var children = inspectionObjects.Where(c => c.Parentid == inspectionObject.KeuringsObjectId).Select(CreateItem).ToList();
 
-                    // All list items are built at the same time. ShowAmountOfObject is awaited
-                    // once per object, so n objects cause n calls.
-                    var keuringsObjectenListItem = await Task.WhenAll(
-                        keuringsObjecten.Select(async i =>
-                        {
-                            var item = new KeuringsObjectListItem(
-                                i, serviceOrder.ServiceOrderId,
-                                mInspectionObjectService,
-                                mInspectionResultService,
-                                subInspectionObjectCategories,
-                                await mInspectionObjectService.ShowAmountOfObject());
-
-                            item.Initialize(inspectionResults,
-                                repairStatuses,
-                                nvtValues,
-                                photos,
-                                ObjectInPlanning(item, serviceOrder),
-                                restantOrders);
-
-                            return item;
-                        })).ConfigureAwait(false);
-
-
-                    timer.MeasureInterval("Lijstitems aanmaken");
+                        item.Initialize(inspectionResults, repairStatuses, stateChoises, children);
+                        keuringsObjectenListItem.Add(item);
+                    }
 
                     // This is a deferred query. It runs on the main thread when the collection is
                     // filled, not on the worker thread.
@@ -513,14 +470,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
                     await MainThread.InvokeOnMainThreadAsync(() =>
                     {
-                        // The backing field is replaced by ref, so the InspectionObjectSource
-                        // setter and its property-changed event are bypassed here.
-                        filteredObjects.LoadIntoObservableCollection(ref mInspectionObjectSource);
+                        InspectionObjectSource = new ObservableCollection<KeuringsObjectListItem>(filteredObjects);
                     });
-
-
-                    timer.MeasureInterval("Items in instantie mCollection laden");
-                    timer.StopTimer();
                 });
             }
             catch (Exception e)
@@ -532,87 +483,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             {
                 IsRefreshing = false;
             }
-        }
-
-        /// <summary>
-        /// Returns an empty list when there are no ids, no AnnotationMaps entry, or no selector key
-        /// that matches a property map. Only the first matching selector is used.
-        /// </summary>
-        private async Task<List<Annotations>> GetAnnotations(params Guid[] ids)
-        {
-            if (ids == null || ids.Length == 0)
-                return new();
-
-            var propertyMapsMap = (await Navigator.GetAllWithPropertyAsync<AnnotationMaps>(new[] { "Selector", ids.ToList().GetStringForQuery() }))
-                                                  .FirstOrDefault();
-            if (propertyMapsMap == null)
-                return new();
-
-            SelectedAnnotationMap = propertyMapsMap;
-
-            var jsonSelector = JsonConvert.DeserializeObject<dynamic>(propertyMapsMap.Selector);
-
-            foreach (var selector in jsonSelector)
-            {
-                var querykeyText = selector.querykey.Value as string;
-                // A numeric querykey is turned into text so it can be compared with HostProperty.
-                var querykeyNumber = selector.querykey.Value as long?;
-
-                if (querykeyNumber.HasValue)
-                {
-                    var value = querykeyNumber.ToString();
-                    querykeyText = value;
-                }
-
-                var dbTableName = propertyMapsMap.PropertyMaps.FirstOrDefault(pm => pm.HostProperty == querykeyText);
-
-                if (dbTableName != null)
-                {
-                    return (await Navigator.GetAllWithPropertyAsync<Annotations>(new[]
-                                                { dbTableName.LinkedProperty, propertyMapsMap.Selector })) ?? new();
-                }
-            }
-
-            return new();
-        }
-
-        private async Task<List<StamtabelKeuringsObjectKenmerk>> GetCharacteristics(params Guid[] ids)
-        {
-            if (ids == null || ids.Length == 0)
-                return new();
-
-            // The ids are only checked for emptiness. The lookup always uses the fixed "Kenmerk"
-            // selector.
-            var propertyMapsMap = (await Navigator.GetAllWithPropertyAsync<AnnotationMaps>(new[] { "Selector", "Kenmerk" }))
-                                                  .FirstOrDefault();
-            if (propertyMapsMap == null)
-                return new();
-
-            SelectedAnnotationMap = propertyMapsMap;
-
-            var jsonSelector = JsonConvert.DeserializeObject<dynamic>(propertyMapsMap.Selector);
-
-            foreach (var selector in jsonSelector)
-            {
-                var querykeyText = selector.querykey.Value as string;
-                var querykeyNumber = selector.querykey.Value as long?;
-
-                if (querykeyNumber.HasValue)
-                {
-                    var value = querykeyNumber.ToString();
-                    querykeyText = value;
-                }
-
-                var dbTableName = propertyMapsMap.PropertyMaps.FirstOrDefault(pm => pm.HostProperty == querykeyText);
-
-                if (dbTableName != null)
-                {
-                    return (await Navigator.GetAllWithPropertyAsync<StamtabelKeuringsObjectKenmerk>(new[] { dbTableName.LinkedProperty })) ??
-                           new();
-                }
-            }
-
-            return new();
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Dialogs;
 using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Services.Helpers;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Controls;
@@ -9,6 +10,7 @@ using EvbeVo.v2.Client.ViewModels.Generic;
 using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
 using EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation;
 using EvbeVo.v2.Shared.Common;
+using static EvbeVo.v2.Shared.Common.Constantes;
 using Caliburn.Micro;
 using Caliburn.Micro.Xamarin.Forms;
 using Nito.AsyncEx;
@@ -54,13 +56,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 				OkButtonCommand = new AsyncCommand(async () =>
 				{
 					asyncManualResetEvent.Set();
-					await Navigator.PopPageAsync();
-				}, errorHandler: Logger),
+					await PopupNavigation.PopAsync();
+				}, null, Logger),
 				DisplayName = AppResources.KeuringsObjectenListViewModel__lokatie,
 				OkText = AppResources.OK
 			};
 
-			if (Navigator.GetPageForViewModel(popupPageViewModel) is PopupPage page)
+			if (Navigator.GetPageForViewModel(popupPageViewModel, null) is PopupPage page)
 			{
 				// Dismissing the popup by tapping outside or pressing back never runs the OK
 				// command, so Disappearing also sets the event; otherwise the awaiting caller
@@ -74,100 +76,43 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 			await asyncManualResetEvent.WaitAsync();
 		}
 
+		/// <summary>
+		/// Lets the user pick an inspection status and keeps the objects whose current status is
+		/// that one.
+		/// </summary>
 		private async Task FilterByStatus()
 		{
-			var statusListViewModel = new StatusListViewModel();
-			IoC.BuildUp(statusListViewModel);
+			var statuses = mInspectionStatuses.Where(x => x.NietActief != true && x.LijstId.HasValue).OrderBy(x => x.Sortering).ToList();
 
-			await statusListViewModel.GenerateSource();
+			var result = await UserDialogs.ActionSheetAsync(AppResources.State, AppResources.CANCEL, null, null,
+				statuses.Select(x => Globals.UseThirdLanguage ? x.ThirdLanguageDescription : x.Omschrijving).ToArray());
 
-			var asyncManualResetEvent = new AsyncManualResetEvent();
-
-			using var popupPageViewModel = new PopupPageViewModel(statusListViewModel)
+			var status = statuses.FirstOrDefault(x => (Globals.UseThirdLanguage ? x.ThirdLanguageDescription : x.Omschrijving) == result);
+			if (status == null)
 			{
-				DisplayName = AppResources.STATUS,
-				OkText = AppResources.OK,
-				Width = 400,
-				VerticalOptions = LayoutOptions.Center
-			};
-
-			popupPageViewModel.OkButtonCommand = new AsyncCommand(async () =>
-			{
-				// The OK command looks the page up again at tap time; if it cannot be resolved,
-				// the popup stays open and the waiting caller stays blocked.
-				if (Navigator.GetPageForViewModel(popupPageViewModel) is not PopupPage popupPage)
-				{
-					return;
-				}
-
-				// The waiter is released before the pop and the reload, so the caller resumes
-				// while the list is still reloading.
-				asyncManualResetEvent.Set();
-
-				await Navigator.PopPopupPageAsync(popupPage);
-
-				// The reload and the preference save run side by side, so neither depends on the
-				// other having finished.
-				await Task.WhenAll(
-					ReloadObjects(
-						ActiveStatusFilter,
-						ServiceOrderFilterActive ? ServiceOrderFilterExpression : null,
-						updateSyncFusion: !statusListViewModel.DoNotUpdateCurrentDataSource),
-					SavePreferences()
-				);
-			}, errorHandler: Logger);
-
-			if (Navigator.GetPageForViewModel(popupPageViewModel) is PopupPage page)
-			{
-				page.Disappearing += (_, _) => asyncManualResetEvent.Set();
-				await PopupNavigation.PushAsync(page);
+				return;
 			}
 
-			await asyncManualResetEvent.WaitAsync();
+			var state = (KeuringsStatus)status.LijstId.Value;
+			ActiveStateFilter = item => item.Status == state;
 		}
 
+		/// <summary>
+		/// Lets the user pick a follow-up action and keeps the objects whose current result has that
+		/// action.
+		/// </summary>
 		private async Task FilterByNextAction()
 		{
-			var actionListViewModel = new ActionListViewModel();
-			IoC.BuildUp(actionListViewModel);
+			var result = await UserDialogs.ActionSheetAsync(AppResources.FollowupAction, AppResources.CANCEL, null, null,
+				mVervolgAkties.Select(x => x.Omschrijving).ToArray());
 
-			await actionListViewModel.GenerateSource();
-
-			var asyncManualResetEvent = new AsyncManualResetEvent();
-
-			using var popupPageViewModel = new PopupPageViewModel(actionListViewModel)
+			var vervolgAktie = mVervolgAkties.FirstOrDefault(x => x.Omschrijving == result);
+			if (vervolgAktie == null)
 			{
-				DisplayName = AppResources.ACTIES,
-				OkText = AppResources.OK,
-				Width = 600,
-				VerticalOptions = LayoutOptions.Center
-			};
-
-			popupPageViewModel.OkButtonCommand = new AsyncCommand(async () =>
-			{
-				if (Navigator.GetPageForViewModel(popupPageViewModel) is not PopupPage popupPage)
-				{
-					return;
-				}
-
-				asyncManualResetEvent.Set();
-
-				await Navigator.PopPopupPageAsync(popupPage);
-
-				await Task.WhenAll(
-					ReloadObjects(
-						updateSyncFusion: !actionListViewModel.DoNotUpdateCurrentDataSource),
-					SavePreferences()
-				);
-			}, errorHandler: Logger);
-
-			if (Navigator.GetPageForViewModel(popupPageViewModel) is PopupPage page)
-			{
-				page.Disappearing += (_, _) => asyncManualResetEvent.Set();
-				await PopupNavigation.PushAsync(page);
+				return;
 			}
 
-			await asyncManualResetEvent.WaitAsync();
+			ActiveStateFilter = item => item.LastKeuringsResultaat != null && item.LastKeuringsResultaat.VervolgAktieId == vervolgAktie.VervolgAktieId;
 		}
 
 		private async Task FilterByServiceOrder()
@@ -176,7 +121,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
 			// The expression is built from the order LoadCurrentServiceOrder has just stored, so
 			// these two calls must stay in this order.
-			var updatedFilterExpression = GetFilterExpressionForServiceOrder(mCurrentServiceorder);
+			var serviceOrder = mCurrentServiceorder;
+			Expression<Func<KeuringsObjectListItem, bool>> updatedFilterExpression = item => ShowInspectionObjectInListBasedOnServiceOrderFilter(item, serviceOrder);
 
 			// Both bound properties are set together on the UI thread, so the view never sees the
 			// flag on while the expression is still stale.
@@ -188,82 +134,57 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 				});
 		}
 
+		/// <summary>
+		/// Lets the user pick an inspection status and keeps the objects whose previous result had
+		/// it: the objects of this order, or of the whole relation without the order filter.
+		/// </summary>
 		private async Task FilterByPreviousState()
 		{
-			using (new DebugWatch(Log))
+			var statuses = mInspectionStatuses.Where(x => x.NietActief != true && x.LijstId.HasValue).OrderBy(x => x.Sortering).ToList();
+
+			var result = await UserDialogs.ActionSheetAsync(AppResources.PreviousState, AppResources.CANCEL, null, null,
+				statuses.Select(x => Globals.UseThirdLanguage ? x.ThirdLanguageDescription : x.Omschrijving).ToArray());
+
+			var status = statuses.FirstOrDefault(x => (Globals.UseThirdLanguage ? x.ThirdLanguageDescription : x.Omschrijving) == result);
+			if (status == null)
 			{
-				var arr = Enum.GetValues(typeof(KeuringsStatus));
-				// Every status value except Geblokkeerd and Uitgedrukt is kept, so items whose
-				// last result is either of those two, or that have no result at all, drop out.
-				var vals = arr.OfType<KeuringsStatus>().Where(x => x != KeuringsStatus.Geblokkeerd && x != KeuringsStatus.Uitgedrukt);
-				ActiveStateFilter = item => item.LastKeuringsResultaat != null &&
-											vals.Contains((KeuringsStatus)item.LastKeuringsResultaat.StatusId);
-
-				// The filter name is stored as a plain string; it has to match the key that
-				// preferences and other screens use to restore it.
-				ActiveStatusFilter = "Vorige_staat";
-
-				await SavePreferences();
-
-				await ReloadObjects((Expression<Func<EvbeVo.v2.Client.Domain.Entities.KeuringsObject, bool>>)null, true);
+				return;
 			}
+
+			var previousResults = ServiceOrderFilterActive
+				? await mInspectionObjectService.GetPreviousInspectionResultByStateForInspectionObjectsPartOfServiceOrder(mCurrentServiceorder.ServiceOrderId, status.LijstId.Value)
+				: await mInspectionObjectService.GetPreviousInspectionResultByStateForAllInspectionObjectOfRelation(mCurrentServiceorder.ServiceOrderId, mCurrentServiceorder.RelatieId ?? Guid.Empty, status.LijstId.Value);
+
+			var objectIds = previousResults.Select(x => x.KeuringsObjectId).ToList();
+			ActiveStateFilter = item => objectIds.Contains(item.KeuringsObject.KeuringsObjectId);
 		}
 
-		private async Task FilterByRepairState()
-		{
-			using (new DebugWatch(Log))
-			{
-				// A missing result maps to 0, so it only matches if Blokkade itself has the value
-				// 0.
-				ActiveStateFilter = item => (item.LastKeuringsResultaat != null
-											? (int?)item.LastKeuringsResultaat.StatusId
-											: 0) == (int?)KeuringsStatus.Blokkade;
-
-				ActiveStatusFilter = "Reparatiestaat";
-
-				await SavePreferences();
-
-				await ReloadObjects((Expression<Func<EvbeVo.v2.Client.Domain.Entities.KeuringsObject, bool>>)null, true);
-			}
-		}
-
+		/// <summary>
+		/// Lets the user pick a follow-up action and keeps the objects whose previous result had it:
+		/// the objects of this order, or of the whole relation without the order filter.
+		/// </summary>
 		private async Task FilterByPreviousFollowupAction()
 		{
-			using (new DebugWatch(Log))
+			var result = await UserDialogs.ActionSheetAsync(AppResources.PreviousNextAction, AppResources.CANCEL, null, null,
+				mVervolgAkties.Select(x => x.Omschrijving).ToArray());
+
+			var vervolgAktie = mVervolgAkties.FirstOrDefault(x => x.Omschrijving == result);
+			if (vervolgAktie == null)
 			{
-				var arr = Enum.GetValues(typeof (FollowUpAction));
-				// Together, falseValues and trueValues cover every FollowUpAction value, so the
-				// filter below keeps any item that has a last result and only drops items without
-				// one.
-				var falseValues =
-					arr.OfType<FollowUpAction>()
-						.Where(
-							x => x != FollowUpAction.Geen_vervolgactie_noodzakelijk && x !=FollowUpAction.Voltooid).ToArray();
-
-				var trueValues = new[]
-				{
-					FollowUpAction.Geen_vervolgactie_noodzakelijk,
-					FollowUpAction.Voltooid
-				};
-
-				ActiveNextActionFilter = item => item.LastKeuringsResultaat != null &&
-												 (falseValues.Contains(
-													 (FollowUpAction)item.LastKeuringsResultaat.OpvolgactieId) ||
-												  trueValues.Contains((FollowUpAction)item.LastKeuringsResultaat.OpvolgactieId));
-
-				ActiveNextActionNameFilter = "Vorige_actie";
-
-				// The filter is saved before the reload, so preferences already hold it even if
-				// the reload fails.
-				await SavePreferences();
-
-				await ReloadObjects((Expression<Func<EvbeVo.v2.Client.Domain.Entities.KeuringsObject, bool>>)null, true);
+				return;
 			}
+
+			var previousResults = ServiceOrderFilterActive
+				? await mInspectionObjectService.GetPreviousInspectionResultByFollowupActionForInspectionObjectsPartOfServiceOrder(mCurrentServiceorder.ServiceOrderId, vervolgAktie.VervolgAktieId)
+				: await mInspectionObjectService.GetPreviousInspectionResultByFollowupActionForAllInspectionObjectOfRelation(mCurrentServiceorder.ServiceOrderId, mCurrentServiceorder.RelatieId ?? Guid.Empty, vervolgAktie.VervolgAktieId);
+
+			var objectIds = previousResults.Select(x => x.KeuringsObjectId).ToList();
+			ActiveStateFilter = item => objectIds.Contains(item.KeuringsObject.KeuringsObjectId);
 		}
 
 		private async Task PaintRowsWithLastStateColor()
 		{
-			await ReloadObjects((Expression<Func<EvbeVo.v2.Client.Domain.Entities.KeuringsObject, bool>>) null, true);
+			await ReloadObjects();
 		}
 
 		private void ItemTapped(ItemTappedEventArgs eventArgs)
@@ -313,18 +234,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
 				var inspectionType = await mInspectionResultService.DetermineInspectionType(
 					item.KeuringsObject.KeuringsObjectId, mCurrentServiceorder?.TypeBon);
-
-				var memoryBefore = 0L;
-
-				// The memory reading goes through the main thread; memoryBefore is captured
-				// through the closure and is complete once this await returns.
-				await Device.InvokeOnMainThreadAsync(async () =>
-				{
-					if (ConfigFile != null)
-					{
-						memoryBefore = await ConfigFile.GetMemoryConsumption();
-					}
-				});
 
 				// The parent is saved as Ok first, then each child that has no result yet, all
 				// with one inspection type and one timestamp source; the last argument is true
@@ -474,54 +383,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 				.Navigate();
 		}
 
-		private async Task ChangeAnnotationMap()
+		/// <summary>
+		/// The map is changed on the layout screen, which is opened for all listed objects.
+		/// </summary>
+		private Task ChangeAnnotationMap()
 		{
-			var annotationMapListViewModel = new AnnotationMapListViewModel();
-			IoC.BuildUp(annotationMapListViewModel);
-
-			var asyncManualResetEvent = new AsyncManualResetEvent();
-
-			// The list view model can close itself, which releases the waiter without the OK
-			// button.
-			annotationMapListViewModel.CloseRequest += (_, __) =>
-			{
-				asyncManualResetEvent.Set();
-			};
-
-			using var popupPageViewModel = new PopupPageViewModel(annotationMapListViewModel)
-			{
-				DisplayName = AppResources.ChangeMap,
-				OkText = AppResources.OK,
-				Width = 200,
-				VerticalOptions = LayoutOptions.Center
-			};
-
-			popupPageViewModel.OkButtonCommand = new AsyncCommand(async () =>
-			{
-				if (Navigator.GetPageForViewModel(popupPageViewModel) is not PopupPage popupPage)
-				{
-					return;
-				}
-
-				// The chosen map is applied before the current popup is popped and the layout is
-				// reopened.
-				await UpdateCurrentMap(annotationMapListViewModel.CurrentMap);
-
-				await Task.WhenAll(
-					UpdateAnnotationMapAnnotations()
-				);
-
-				asyncManualResetEvent.Set();
-
-				await Navigator.PopPopupPageAsync(popupPage);
-
-			}, errorHandler: Logger);
-
-			// Unlike the filter popups, the page is pushed without a type check or a Disappearing
-			// handler, so a plain dismiss depends on CloseRequest to release the waiter.
-			await Navigator.PushPopupPageAsync(Navigator.GetPageForViewModel(popupPageViewModel));
-
-			await asyncManualResetEvent.WaitAsync();
+			OpenLayout();
+			return Task.CompletedTask;
 		}
 
 		private async Task UpdateAnnotationMapAnnotations()
@@ -589,73 +457,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 			MainThread.BeginInvokeOnMainThread(() => InspectionChildObjectSource.Clear());
 			ordered.ForEach(listItem => MainThread.BeginInvokeOnMainThread(() => InspectionChildObjectSource.Add(listItem)));
 			ShowChildObjects = true;
-		}
-
-		public async Task OpenResultAsync(KeuringsObjectListItem item, bool askStatus = false)
-		{
-			// A child tapped from the top-level list first switches to the child view instead of
-			// starting a result.
-			if (item?.IsChild == true && !ShowChildObjects)
-			{
-				ShowChildren(item);
-				return;
-			}
-
-			if (!StateManager.CurrentKeuringsResultaat.HasValue)
-			{
-				if (ConfigFile.GesloteGlazenVensters)
-				{
-					// When closed glass windows are on, results can only be started for items
-					// whose group definition is closed.
-					if (!item.KeuringsGroepdefinitie.Gesloten)
-					{
-						UserDialogs.ShowToast(
-							AppResources.ResultViewModel_KeuringsThismessagePartTwo_GesloteGlazenVenstersIsActief,
-							ToastType.Info);
-
-						return;
-					}
-				}
-
-				await Navigator.PushModalAsync(ModalScreenKey.LoadingScreen);
-				var inspectionType = await mInspectionResultService.DetermineInspectionType(item.KeuringsObject.KeuringsObjectId, mCurrentServiceorder?.TypeBon);
-
-				try
-				{
-					await mInspectionResultService.CreateInspectionResult(DataService.Licentie, item.KeuringsObject,
-						DataService.CurrentEngineer, StateManager.CurrentServiceOrder ?? Guid.Empty,
-						CurrentServiceman.StandaardMagazijnid, null, false, DateTime.Now,
-						inspectionType, false, mCurrentServiceorder?.TypeBon ==
-											   new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199"));
-				}
-				catch (Exception exc)
-				{
-					Logger.WriteError(exc.Message);
-					// On failure the loading screen is popped both here and again in finally.
-					await Navigator.PopModalAsync(ModalScreenKey.LoadingScreen);
-					// This throw replaces the original exception with a message-only one, so its
-					// stack trace is not kept.
-					throw new BralanorException(
-						$"{AppResources.KeuringsObjectenListViewModel_OpenResultAsync__error_creation_inspection_result}: {exc.Message}");
-				}
-				finally
-				{
-					await Navigator.PopModalAsync(ModalScreenKey.LoadingScreen);
-				}
-			}
-
-			// The current object is set before navigating, because the result screen reads it from
-			// StateManager.
-			StateManager.CurrentKeuringsObject = item.KeuringsObject.KeuringsObjectId;
-
-			Navigator
-				.For<KeuringsResultaatViewModel>()
-				.WithParam(x => x.InspectionResult, item.LastKeuringsResultaat)
-				.WithParam(x => x.ObjectInvalidCharacters, mObjectInvalidCharacters)
-				.WithParam(x => x.ValidationRules, mValidationRules)
-				.WithParam(x => x.AskStatus, askStatus)
-				.WithParam(x => x.ViewOnly, ViewOnly)
-				.Navigate();
 		}
 
 		public void OpenHistory(KeuringsObjectListItem item, int jumpToPage = 1, bool updatingHistory = false, NavigateHelper<KeuringsResultaatViewModel> afterHistoryCommand = null)

@@ -61,7 +61,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 CancelButtonCommand = new AsyncCommand(OnCancelButtonCommand, null, Logger)
             };
 
-            var popupPage = Navigator.GetPageForViewModel(popupPageViewModel) as Rg.Plugins.Popup.Pages.PopupPage;
+            var popupPage = Navigator.GetPageForViewModel(popupPageViewModel, null) as Rg.Plugins.Popup.Pages.PopupPage;
             await PopupNavigation.PushAsync(popupPage, true);
 
             // Blocks here until OnOkButtonCommand or OnCancelButtonCommand has closed the popup.
@@ -77,13 +77,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             //ok, now handle the popup's result
             async Task OnOkButtonCommand()
             {
-                await Navigator.RemovePopupAsync();
+                await PopupNavigation.PopAsync();
                 tlock.Set();
             };
 
             async Task OnCancelButtonCommand()
             {
-                await Navigator.RemovePopupAsync();
+                await PopupNavigation.PopAsync();
                 tlock.Set();
             };
         }

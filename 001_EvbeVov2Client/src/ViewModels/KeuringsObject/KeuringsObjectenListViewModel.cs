@@ -65,6 +65,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
         /// </summary>
         private bool mScreenIsActive;
         private IDisposable mScanDisposable;
+        private string mScanResult;
         private ServiceOrder mCurrentServiceorder;
         private List<StamtabelKeuringsResultaatVervolgAktie> mVervolgAkties;
         private List<Keuzelijst> mInspectionStatuses;
@@ -136,7 +137,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             mFilterOption = new CustomActionSheetOption(AppResources.FilterMenu, FilterCommand, "fas-filter");
             mCountActionOption = new CustomActionSheetOption(AppResources.CountLabel, Commands.NavigateToServiceOrderCountCommand, "fas-chart-bar");
             mCopyActionOption = new CustomActionSheetOption(AppResources.COPY_OBJECT, new Extensions.Helper.AsyncCommand(CopyAsync), "far-copy");
-            mCopyBulk = new CustomActionSheetOption(AppResources.KeuringsObjectenListViewModel__Copybulk, new Extensions.Helper.AsyncCommand(CopyBulkFormAsync), "fas-clone");
+            mCopyBulk = new CustomActionSheetOption(AppResources.KeuringsObjectenListViewModel__Copybulk, new Extensions.Helper.AsyncCommand(BulkCopy), "fas-clone");
             mOpenLocationTreeOption = new CustomActionSheetOption(AppResources.LocationTree, Commands.NavigateToLoctionTreeRelationCommand, "fas-tree");
             // Passing null opens the layout without a preselected item.
             mOpenAnnotationMapOption = new CustomActionSheetOption(AppResources.LayoutLocationLabel, new Xamarin.Forms.Command(() => OpenLayout(null)), "fas-search-location");
@@ -151,7 +152,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                     new CustomActionSheetOption(AppResources.PreviousState, new Extensions.Helper.AsyncCommand(async () => await FilterByPreviousState()),"fas-filter"),
                     new CustomActionSheetOption(AppResources.PreviousNextAction, new Extensions.Helper.AsyncCommand(async () => await FilterByPreviousFollowupAction()),"fas-filter"),
                     new CustomActionSheetOption(AppResources.ShowPreviousStateColor, new Extensions.Helper.AsyncCommand(async ()=> await PaintRowsWithLastStateColor()),"fas-filter"),
-                    new CustomActionSheetOption(AppResources.LabelRepairState, new Extensions.Helper.AsyncCommand(FilterByRepairState),"fas-filter")
+                    new CustomActionSheetOption(AppResources.LabelRepairState, new Extensions.Helper.AsyncCommand(InitSortenAsync),"fas-filter")
                 }
             };
 

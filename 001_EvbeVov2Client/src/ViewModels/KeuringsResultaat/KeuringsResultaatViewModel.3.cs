@@ -412,7 +412,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             };
             try
             {
-                if (Navigator.GetPageForViewModel<PopupPageViewModel>(popupPageViewModel) is PopupPage popPage)
+                if (Navigator.GetPageForViewModel(popupPageViewModel, null) is PopupPage popPage)
                 {
                     await PopupNavigation.PushAsync(popPage, true);
 
