@@ -12,7 +12,7 @@ namespace EvbeVo.v2.Client.Views.KeuringsObject
         {
             InitializeComponent();
             // AdjustPan pans the page instead of resizing it when the keyboard opens.
-            On<Xamarin.Forms.PlatformConfiguration.Android>().SetSoftInputMode(Xamarin.Forms.PlatformConfiguration.AndroidSpecific.SoftInput.AdjustPan);
+            Xamarin.Forms.PlatformConfiguration.AndroidSpecific.Application.UseWindowSoftInputModeAdjust(Application.Current.On<Xamarin.Forms.PlatformConfiguration.Android>(), Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Pan);
 
         }
 

@@ -54,10 +54,8 @@ namespace EvbeVo.v2.Client.Views.KeuringsResultaat
                 object lineSeperatorStyle = null;
                 foreach (var parent in parentValues)
                 {
-                    // A provider whose resources were never created is skipped without reading
-                    // Resources, so looking up the style does not create an empty dictionary as a
-                    // side effect.
-                    if (parent is IResourcesProvider provider && provider.IsResourcesCreated
+                    // Reading Resources of an element that has none gives it an empty dictionary.
+                    if (parent is VisualElement provider
                         && provider.Resources.TryGetValue("LineSeperator", out lineSeperatorStyle))
                     {
                         break;

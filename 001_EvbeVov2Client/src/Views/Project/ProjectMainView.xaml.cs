@@ -1,4 +1,5 @@
 using Caliburn.Micro.Xamarin.Forms;
+using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Project;
 using Xamarin.Forms;
 using Syncfusion.DataSource.Extensions;
@@ -38,7 +39,7 @@ namespace EvbeVo.v2.Client.Views.Project
         {
             // The button's bound command runs on its own. This reminder does not gate it, so the
             // alert may show alongside whatever the command opens.
-            await DisplayAlert("Denk aan", MessageDialogText.AddWorkShiftActivityMessage, MessageDialogOption.OK, XDialogType.Warning);
+            await DisplayAlert("Denk aan", AppResources.ProjectMainAddWorkshiftActivity, AppResources.OK);
         }
 
         private void InitializeComponent()

@@ -49,8 +49,8 @@ namespace EvbeVo.v2.Client.Views.ServiceOrder
 
 				// Star widths are relative: .1* and .8* split the row 1:8, about 11% for the
 				// number and 89% for the description.
-				gridCellModel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLengthTypeConverter().ConvertFromInvariantString(".1*") });
-				gridCellModel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLengthTypeConverter().ConvertFromInvariantString(".8*") });
+				gridCellModel.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString(".1*") });
+				gridCellModel.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString(".8*") });
 
 				var labelNumber = new Label();
 				// A misspelt path leaves the label empty rather than failing.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using EvbeVo.v2.Client.Controls;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Helpers;
