@@ -4,7 +4,8 @@
 //     this.RaiseAndSetIfChanged(ref <backing field>, value, "<property name>");
 // so that setting the property raises PropertyChanging/PropertyChanged when the value changes.
 // Properties with no setter or with a setter of their own (no compiler backing field) are left as
-// they are; a [Reactive] property on a class that is no IReactiveObject is reported as an error.
+// they are, and so are [Reactive] properties on a class that is no IReactiveObject (the weaver only
+// weaves ReactiveObjects).
 using System.Collections.Generic;
 using System.Linq;
 using Fody;
@@ -39,10 +40,7 @@ namespace ReactiveUI.Fody
                     continue;
 
                 if (!IsReactiveObject(type))
-                {
-                    WriteError($"{type.FullName}: [Reactive] properties need a class that is a ReactiveObject.");
                     continue;
-                }
 
                 foreach (var property in properties)
                 {
