@@ -423,6 +423,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
                     var inspectionObjects = await mInspectionObjectService.GetAllAsync(filterParts.ToArray());
 
+                    var objectIds = inspectionObjects.Select(i => i.KeuringsObjectId).ToList();
+                    var annotations = await mAnnotationSerivce.GetAllAsync<object>(a => objectIds.Contains(a.KeuringsObject.KeuringsObjectId), a => a.KeuringsObject);
+
                     // The list items show kind, type and brand and whether an object has
                     // annotations, so these are loaded with each object.
                     foreach (var inspectionObject in inspectionObjects)
@@ -430,12 +433,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                         inspectionObject.ObjectKind ??= await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == inspectionObject.Soortid);
                         inspectionObject.ObjectType ??= await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == inspectionObject.Typeid);
                         inspectionObject.ObjectBrand ??= await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == inspectionObject.Merkid);
-                        inspectionObject.Annotations ??= await mAnnotationSerivce.GetAllAsync(a => a.KeuringsObject.KeuringsObjectId == inspectionObject.KeuringsObjectId);
+                        inspectionObject.Annotations = annotations.Where(a => a.KeuringsObject.KeuringsObjectId == inspectionObject.KeuringsObjectId).ToList();
                     }
 
                     // The results of the listed objects: those of this order give the current
                     // status, the others the colour of the previous state.
-                    var objectIds = inspectionObjects.Select(i => i.KeuringsObjectId).ToList();
                     var inspectionResults = await mInspectionResultService.GetAllAsync(r => objectIds.Contains(r.KeuringsObjectId));
                     var repairStatuses = await mInspectionObjectService.GetRepairStatuses();
                     var stateChoises = await mInspectionResultService.GetInspectionResultStatuses();
