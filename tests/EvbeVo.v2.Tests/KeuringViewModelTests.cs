@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Caliburn.Micro;
+using EvbeVo.v2.Client.BusinessLogic.Datamodels;
+using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Services.Interfaces;
+using EvbeVo.v2.Client.ViewModels.KeuringsObject;
+using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
+using Xunit;
+using static EvbeVo.v2.Shared.Common.Constantes;
+using KeuringsObject = EvbeVo.v2.Client.Domain.Entities.KeuringsObject;
+using KeuringsResultaat = EvbeVo.v2.Client.Domain.Entities.KeuringsResultaat;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// The rules the object list (job 12) and the inspection screen (job 14) rest on. The services
+    /// the view models take are not reached on these paths, so they get empty implementations.
+    /// </summary>
+    public class KeuringViewModelTests
+    {
+        public class Leeg : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo method, object[] args) =>
+                method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        }
+
+        static T Nep<T>() => DispatchProxy.Create<T, Leeg>();
+
+        [Fact]
+        public void ParentObjectShowsTheWorstStateOfItselfAndItsSubObjects()
+        {
+            Guid order = Guid.NewGuid(), categorie = Guid.NewGuid(), subCategorie = Guid.NewGuid();
+            var categorieen = new List<SubObjectCategorie> { new SubObjectCategorie { CategorieId = categorie, SubObjectCategorieId = subCategorie } };
+            var moeder = new KeuringsObject { KeuringsObjectId = Guid.NewGuid(), Categorieid = categorie };
+            var kind = new KeuringsObject { KeuringsObjectId = Guid.NewGuid(), Categorieid = subCategorie, Parentid = moeder.KeuringsObjectId };
+            KeuringsResultaat Resultaat(KeuringsObject o, KeuringsStatus status, Guid? serviceOrder) =>
+                new KeuringsResultaat { KeuringsObjectId = o.KeuringsObjectId, ServiceOrderId = serviceOrder, StatusId = (short)status, Keuringsdatum = DateTime.Now };
+            KeuringsObjectListItem Lijst(params KeuringsResultaat[] resultaten)
+            {
+                KeuringsObjectListItem Item(KeuringsObject o) =>
+                    new KeuringsObjectListItem(o, order, Nep<IInspectionObjectService>(), Nep<IInspectionResultService>(), categorieen, false);
+                var item = Item(moeder);
+                item.Initialize(resultaten.ToList(), new List<ReparatieStatus>(), new List<Keuzelijst>(), new List<KeuringsObjectListItem> { Item(kind) });
+                return item;
+            }
+
+            // A result of another order does not count for this order's state.
+            var lijst = Lijst(Resultaat(moeder, KeuringsStatus.Approved, order), Resultaat(kind, KeuringsStatus.Approved, Guid.NewGuid()));
+            Assert.True(lijst.IsParent);
+            Assert.True(lijst.SubInspectionObjects.Single().IsChild);
+            Assert.Equal(KeuringsStatus.NoInspection, lijst.TotalStatus);
+
+            Assert.Equal(KeuringsStatus.Approved, Lijst(Resultaat(moeder, KeuringsStatus.Approved, order), Resultaat(kind, KeuringsStatus.Approved, order)).TotalStatus);
+
+            lijst = Lijst(Resultaat(moeder, KeuringsStatus.Approved, order), Resultaat(kind, KeuringsStatus.NotReadyForUse, order));
+            Assert.Equal(KeuringsStatus.NotReadyForUse, lijst.TotalStatus);
+            Assert.Equal(KeuringsStatus.NotReadyForUse, lijst.SubInspectionObjects.Single().Status);
+        }
+
+        [Fact]
+        public async Task InspectionFollowsItsChecklistAndWritesTheActionsIntoTheRemarks()
+        {
+            IoC.BuildUp = _ => { };
+            var scherm = new KeuringsResultaatViewModel(Nep<IFileHelper>(), Nep<IServiceOrderService>(), Nep<IInspectionResultService>(),
+                Nep<IPriceAgreementService>(), Nep<IPdaSettingsService>(), Nep<IInspectionChecklistService>(), Nep<IInspectionResultChecklistService>(),
+                Nep<IInspectionObjectService>(), Nep<IChecklistService>(), Nep<IGenericDataService<StamtabelKeuringsResultaatActie>>(),
+                Nep<IGenericDataService<StamtabelKeuringsResultaatVervolgAktie>>(), Nep<IGenericDataService<Keuzelijst>>(),
+                Nep<IGenericDataService<EvbeVo.v2.Client.Domain.Entities.KeuringsType>>(), Nep<IArticleService>(), Nep<IBomListActionService>(), Nep<ICustomizationsService>(),
+                Nep<IGenericDataService<Keuzelijst>>(), Nep<IGenericDataService<KeuringsResultaatBevindingen>>());
+            scherm.CurrentKeuringsResultaat = new KeuringsResultaat { Opmerkingen = "Slang Lek bar, Geen\r\n" };
+            KeuringsResultaatCheckList Vraag(string vraag, KeuringsStatus status, string actie) =>
+                new KeuringsResultaatCheckList { Vraag = vraag, Antwoord = "Lek", Eenheid = "bar", Actie = actie, StatusId = (short)status, Optioneel = false, IsGroeperingsTitel = false };
+            var checklist = scherm.KeuringsResultaatChecklistViewModel;
+            checklist.ChecklistDataSource.Add(new ChecklistItem { Item = Vraag("Druk", KeuringsStatus.Ok, null) });
+
+            await checklist.ChecklistStatusChangedDelegate(null);
+            Assert.Equal(KeuringsStatus.Ok, scherm.CurrentStatus);
+
+            checklist.ChecklistDataSource.Add(new ChecklistItem { Item = Vraag("Slang", KeuringsStatus.Defect, "Vervangen") });
+            await checklist.ChecklistStatusChangedDelegate(null);
+
+            Assert.Equal(KeuringsStatus.Defect, scherm.CurrentStatus);
+            Assert.Equal((short)KeuringsStatus.Defect, scherm.CurrentKeuringsResultaat.StatusId);
+            Assert.Equal("Slang Lek bar, Vervangen\r\n", scherm.Opmerkingen);
+        }
+    }
+}
