@@ -74,6 +74,21 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 			// The event is only set by OK or by the page disappearing, so if no PopupPage is
 			// resolved and nothing is pushed, this wait never completes.
 			await asyncManualResetEvent.WaitAsync();
+
+			// The objects at the chosen location and at every location below it stay in the list.
+			if (locationTreeViewModel.SelectedItem?.KeuringsObjectLocatie != null)
+			{
+				var locaties = new List<Guid>();
+				void VoegToe(KeuringsObjectLokatieViewModel locatie)
+				{
+					locaties.Add(locatie.KeuringsObjectLocatie.LokatieId);
+					foreach (var sub in locatie.SubItems)
+						VoegToe(sub);
+				}
+				VoegToe(locationTreeViewModel.SelectedItem);
+
+				ActiveStateFilter = item => item.KeuringsObject.LokatieId.HasValue && locaties.Contains(item.KeuringsObject.LokatieId.Value);
+			}
 		}
 
 		/// <summary>
