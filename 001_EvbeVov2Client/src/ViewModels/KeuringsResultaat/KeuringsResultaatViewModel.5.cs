@@ -43,7 +43,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
     {
         #region Methods
 
-        public async Task<bool> CanCloseAsync(bool overrideClose = false)
+        public override async Task<bool> CanCloseAsync(System.Threading.CancellationToken cancellationToken = default)
         {
             try
             {
