@@ -22,7 +22,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 		private readonly IScanner _scanner;
 		private readonly IFileHelper _filehelper;
         private readonly INfcReader mNfcReader;
-        private bool _firstLoad;
+        private bool _firstLoad = true;
         /// <summary>
         /// This subscription is kept apart from _disposable so it can be ended on its own.
         /// </summary>
