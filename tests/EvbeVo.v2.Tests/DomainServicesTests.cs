@@ -31,7 +31,7 @@ namespace EvbeVo.v2.Tests
         readonly LocalMobileServiceClient mClient;
 
         // The host's parts the client needs: the data folder and a logger.
-        class HostFiles : IFileHelper
+        internal class HostFiles : IFileHelper
         {
             public Task<string> GetLocalFilePath(string filename) => Task.FromResult(Path.Combine(FileSystem.AppDataDirectory, filename));
             public string GetDirectory(string folder) => throw new NotSupportedException();
@@ -43,7 +43,7 @@ namespace EvbeVo.v2.Tests
             public Task WriteAllText(string path, string text) => File.WriteAllTextAsync(path, text);
         }
 
-        class HostLog : IAPKLogger
+        internal class HostLog : IAPKLogger
         {
             public readonly List<Exception> Errors = new List<Exception>();
             public Dictionary<string, LogDetail> ExceptionCountDictionary { get; } = new Dictionary<string, LogDetail>();

@@ -9,8 +9,9 @@ namespace EvbeVo.v2.Client.Extensions.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A null value gives 0.
-            return ((int?)value).GetValueOrDefault();
+            // A null value gives 0. An enum value is boxed as its enum type, so it is converted,
+            // not unboxed as an int.
+            return value == null ? 0 : System.Convert.ToInt32(value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

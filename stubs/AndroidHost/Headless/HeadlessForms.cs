@@ -25,7 +25,9 @@ namespace AndroidHost.Headless
             Device.SetFlags(Array.Empty<string>());
             DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResources>();
             // Scans the loaded assemblies for [assembly: Dependency], effects and style sheets, as
-            // the Android Forms.Init does; there are no renderers to register.
+            // the Android Forms.Init does; there are no renderers to register. Xamarin.Forms.Xaml is
+            // loaded first: its resource loader (style sheets, XAML resources) is one of them.
+            _ = typeof(Xamarin.Forms.Xaml.Extensions).Assembly;
             Registrar.RegisterAll(Array.Empty<Type>());
             IsInitialized = true;
         }

@@ -1,0 +1,162 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidHost.Headless;
+using Caliburn.Micro;
+using EvbeVo.v2.Client.BusinessLogic;
+using EvbeVo.v2.Client.BusinessLogic.DataSync;
+using EvbeVo.v2.Client.BusinessLogic.Implementations;
+using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Services;
+using EvbeVo.v2.Client.Domain.Services.Interfaces;
+using EvbeVo.v2.Client.Domain.Services.MobileService;
+using EvbeVo.v2.Client.Extensions.Helper;
+using EvbeVo.v2.Client.Interfaces.MobileService;
+using EvbeVo.v2.Client.ViewModels.Home;
+using EvbeVo.v2.Client.ViewModels.Misc;
+using EvbeVo.v2.Client.ViewModels.Project;
+using EvbeVo.v2.Client.ViewModels.Timetable;
+using EvbeVo.v2.Client.ViewModels.Article;
+using Microsoft.Extensions.Caching.Memory;
+using Xamarin.Forms;
+using Xunit;
+using static EvbeVo.v2.Shared.Common.Constantes;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// The side menu (HomeViewModel) over a DataService that read its modules and permissions from
+    /// the local store, and a menu tap on the navigation HomeViewModel sets up.
+    /// </summary>
+    [Collection("EVBEVO_DATA")]
+    public class HomeViewModelTests : IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+        readonly DomainServicesTests.HostLog mLog = new DomainServicesTests.HostLog();
+        readonly LocalMobileServiceClient mClient;
+        readonly TALNOFENSimpleContainer mContainer = new TALNOFENSimpleContainer();
+
+        class HostDevice : IDevice
+        {
+            public string DeviceName() => "host";
+            public string DeviceId() => "host-0001";
+            public string OSVersion => "host";
+            public INetwork Network => null;
+            public int AppDialogStyleId => 0;
+            public ConnectivityType GetConnectionType() => ConnectivityType.Wifi;
+            public void SetAwakeState(bool state) { }
+            public bool InstallUpdate(string urlToZip) => false;
+            public bool LaunchApp(string packageName) => false;
+            public bool OpenFile(string filePath) => false;
+            public Task EngageBluetoothSPPScanner() => Task.CompletedTask;
+            public void UnassistCurrentActivityResizing() { }
+            public void AssistCurrentActivityResizing() { }
+            public long NanoTime() => 0;
+            public long AvgNanoTime => 0;
+            public void LogTrace(string tag, string message) { }
+        }
+
+        public HomeViewModelTests()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+            mClient = new LocalMobileServiceClient(null, mLog, new DomainServicesTests.HostFiles());
+            mClient.UpdateSyncUrl("http://localhost/").Wait();
+            mContainer.Instance<IPdaMobileServiceClient>(mClient).Instance<IAPKLogger>(mLog).Instance<IDevice>(new HostDevice())
+                .Instance<IActivityTracker>(new EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking.ActivityTracker())
+                .PerRequest<IPdaSettingsService, PdaSettingsService>()
+                .PerRequest<IGenericDataService<PdaInstellingenGebr_device>, GenericDataService<PdaInstellingenGebr_device>>()
+                .Instance<IStateManager>(new StateManager());
+            var sync = new SyncService(null, null, mLog, Get<IDevice>(), mClient, null, Get<IPdaSettingsService>(), null, null) { IsInitialized = true };
+            mContainer.Instance<ISyncService>(sync)
+                .Instance<IDataService>(new DataService(sync, new MemoryCache(new MemoryCacheOptions()), Get<IDevice>(), mLog, Get<IPdaSettingsService>(), mClient));
+        }
+
+        public void Dispose()
+        {
+            ((IDisposable)mClient.Store).Dispose();
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            if (Directory.Exists(mFolder)) Directory.Delete(mFolder, true);
+        }
+
+        T Get<T>() where T : class => mContainer.GetInstance<T>();
+
+        async Task<HomeViewModel> LoadedHome(params (TornevelModules module, bool active)[] modules)
+        {
+            var gebr = Get<IGenericDataService<PdaInstellingenGebr_device>>();
+            var id = 0;
+            foreach (var (module, active) in modules)
+                await gebr.CreateAsync(new PdaInstellingenGebr_device { Id = ++id, DeviceId = Get<IDevice>().DeviceId().CalculateMD5Hash(), Settingkey = (int)module, Value = active.ToString() });
+            // The engineer may look up projects, not stock (role-level permissions).
+            await mClient.InsertAsync(new PdaInstellingen { Id = 1, Setting = "PDA_PERMISSION_PROPERTIES", MedewerkerId = Guid.Empty, Value = "[{\"Id\":6,\"Value\":true},{\"Id\":2,\"Value\":false}]" });
+            await Get<IDataService>().PreLoad(false);
+
+            var home = new HomeViewModel(mContainer, Get<IDataService>(), Get<IStateManager>(), Get<IPdaSettingsService>());
+            home.LoadModules();
+            home.AddOptionalMenuItems();
+            return home;
+        }
+
+        [Fact]
+        public async Task MenuHoldsTheScreensOfActiveModulesAndAllowedPermissionsOnly()
+        {
+            var home = await LoadedHome((TornevelModules.MODULE_TIJDREGISTRATIE, true), (TornevelModules.MODULE_KILOMETERSREGISTREREN, false));
+
+            var screens = home.MenuItems.SelectMany(g => g).Select(i => i.TargetType).ToList();
+            Assert.Contains(typeof(TimetableOverviewViewModel), screens);
+            Assert.DoesNotContain(typeof(DriveRegistrationOverviewViewModel), screens);
+            Assert.Contains(typeof(ProjectMainListViewModel), screens);
+            Assert.DoesNotContain(typeof(StockManagementViewModel), screens);
+
+            // Rebuilding the menu (after login) keeps the permission-bound items, once each.
+            home.LoadModules();
+            Assert.Single(home.MenuItems.SelectMany(g => g), i => i.TargetType == typeof(ProjectMainListViewModel));
+        }
+    }
+}
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// The root screen as App shows it: HomeViewModel puts the navigation on the flyout's detail
+    /// page, and a tapped menu item opens its screen there.
+    /// </summary>
+    [Collection("Forms")]
+    public class HomeNavigationTests
+    {
+        [Fact]
+        public void TappedMenuItemOpensItsScreenOnTheDetailPage()
+        {
+            HeadlessForms.Init();
+            var container = new TALNOFENSimpleContainer();
+            container.Instance<IAPKLogger>(new DomainServicesTests.HostLog()).Instance<IStateManager>(new StateManager())
+                .Instance<IMemoryCache>(new MemoryCache(new MemoryCacheOptions()))
+                .Instance<IDataService>(new DataService(null, new MemoryCache(new MemoryCacheOptions()), null, null, null, null))
+                .PerRequest<SyncViewModel>()
+                .PerRequest<SplashLoadingViewModel>();
+            IoC.GetInstance = container.GetInstance;
+            IoC.GetAllInstances = t => container.GetAllInstances(t);
+            IoC.BuildUp = container.BuildUp;
+            Application.Current = new EvbeVo.v2.Client.Views.App();
+
+            var home = new HomeViewModel(container, container.GetInstance<IDataService>(), container.GetInstance<IStateManager>(), new PdaSettingsService(null, null));
+            var flyout = new FlyoutPage { Flyout = new ContentPage { Title = "Menu" }, Detail = new ContentPage() };
+            MainThreadLoop.Wait(home.SetupNavigationService(flyout));
+            var detail = Assert.IsType<NavigationPage>(flyout.Detail);
+            Assert.Same(home.Navigator, container.GetInstance<IModalNavigationService>());
+            Assert.Same(home.Navigator, EvbeVo.v2.Client.ViewModels.Static.Commands.Navigator);
+
+            home.LoadModules();
+            home.IsPresented = true;
+            home.SelectedMenuItem = home.MenuItems.SelectMany(g => g).Single(i => i.TargetType == typeof(SyncViewModel));
+            MainThreadLoop.Wait(home.ShowMasterPageItem());
+            MainThreadLoop.RunPending();
+
+            Assert.IsType<SyncViewModel>(detail.CurrentPage.BindingContext);
+            Assert.False(home.IsPresented);
+            Assert.Null(home.SelectedMenuItem);
+        }
+    }
+}
