@@ -63,8 +63,10 @@ namespace EvbeVo.v2.Tests
             Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
             mClient = new LocalMobileServiceClient(null, mLog, new DomainServicesTests.HostFiles());
             mClient.UpdateSyncUrl("http://localhost/").Wait();
+            var tracker = new EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking.ActivityTracker();
+            tracker.Init().Wait();
             mContainer.Instance<IPdaMobileServiceClient>(mClient).Instance<IAPKLogger>(mLog).Instance<IDevice>(new HostDevice())
-                .Instance<IActivityTracker>(new EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking.ActivityTracker())
+                .Instance<IActivityTracker>(tracker)
                 .PerRequest<IPdaSettingsService, PdaSettingsService>()
                 .PerRequest<IGenericDataService<PdaInstellingenGebr_device>, GenericDataService<PdaInstellingenGebr_device>>()
                 .Instance<IStateManager>(new StateManager());
@@ -113,6 +115,24 @@ namespace EvbeVo.v2.Tests
             // Rebuilding the menu (after login) keeps the permission-bound items, once each.
             home.LoadModules();
             Assert.Single(home.MenuItems.SelectMany(g => g), i => i.TargetType == typeof(ProjectMainListViewModel));
+        }
+
+        [Fact]
+        public async Task ProjectListShowsTheOpenProjectsWithTheirDebtor()
+        {
+            mContainer.PerRequest<IGenericDataService<Relatie>, GenericDataService<Relatie>>().PerRequest<IProjectService, ProjectService>();
+            var debiteur = Guid.NewGuid();
+            await Get<IGenericDataService<Relatie>>().CreateAsync(new Relatie { Id = debiteur.ToString().ToUpperInvariant(), RelatieId = debiteur, Naam = "Jansen BV" });
+            var projecten = Get<IProjectService>();
+            await projecten.CreateAsync(new ProjectMain { Id = Guid.NewGuid(), DebtorId = debiteur, Number = "P-2", Description = "Nieuwbouw" });
+            await projecten.CreateAsync(new ProjectMain { Id = Guid.NewGuid(), DebtorId = debiteur, Number = "P-1", Completed = true });
+
+            var lijst = new ProjectMainListViewModel(projecten, Get<IGenericDataService<Relatie>>());
+            await lijst.LoadAsync();
+
+            var project = Assert.Single(lijst.ProjectSource);
+            Assert.Equal(("P-2", "Jansen BV"), (project.Number, project.Bedrijfsnaam));
+            Assert.False(lijst.IsProjectsListEmpty);
         }
     }
 }
