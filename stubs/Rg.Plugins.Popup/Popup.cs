@@ -13,8 +13,9 @@ namespace Rg.Plugins.Popup
     public static class Popup
     {
         /// <summary>
-        /// The back key: the top popup gets it first and closes unless it handles it; with no popup
-        /// open the given back action runs. Says whether a popup took it.
+        /// The back key: the top popup gets it first and closes (on the main thread, after the caller)
+        /// unless it handles it; with no popup open the given back action runs. Says whether a popup
+        /// took it.
         /// </summary>
         public static bool SendBackPressed(Action backPressedHandler = null)
         {
@@ -25,8 +26,14 @@ namespace Rg.Plugins.Popup
                 return false;
             }
 
+            // The removal comes after the caller's own handling (MainActivity pops the popup through
+            // the app's popup navigation first), so it skips a page no longer on the stack.
             if (!page.SendBackButtonPressed())
-                PopupNavigation.Instance.RemovePageAsync(page);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (PopupNavigation.Instance.PopupStack.Contains(page))
+                        PopupNavigation.Instance.RemovePageAsync(page);
+                });
             return true;
         }
     }
