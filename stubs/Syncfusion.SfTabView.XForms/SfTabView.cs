@@ -92,13 +92,13 @@ namespace Syncfusion.XForms.TabView
 
         public SfTabView()
         {
-            Items = new ObservableCollection<SfTabItem>();
             Items.CollectionChanged += OnItemsChanged;
             Arrange();
             Content = mLayout;
         }
 
-        public ObservableCollection<SfTabItem> Items { get; }
+        // Set before the base constructor, which may already apply an implicit style.
+        public ObservableCollection<SfTabItem> Items { get; } = new ObservableCollection<SfTabItem>();
 
         public int SelectedIndex
         {

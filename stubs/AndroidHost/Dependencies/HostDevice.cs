@@ -7,7 +7,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http;
-using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
@@ -50,8 +49,8 @@ namespace AndroidHost.Dependencies
 
         public INetwork Network => _network ?? (_network = new HostNetwork());
 
-        public Constantes.ConnectivityType GetConnectionType()
-            => NetworkInterface.GetIsNetworkAvailable() ? Constantes.ConnectivityType.Ethernet : Constantes.ConnectivityType.None;
+        // The host reaches its server over the wired network it runs on (as the Connectivity stand-in says).
+        public Constantes.ConnectivityType GetConnectionType() => Constantes.ConnectivityType.Ethernet;
 
         public long AvgNanoTime { get; }
 

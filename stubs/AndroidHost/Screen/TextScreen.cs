@@ -13,6 +13,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidHost.Headless;
+using EvbeVo.v2.Client.Extensions.Icons;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms;
@@ -22,6 +23,11 @@ namespace AndroidHost.Screen
     public class TextScreen
     {
         public const string cHelp = "commands: tap <number or text>, type <number> <text>, back, menu, scan <code>, show, quit";
+
+        // The app's icons are font glyphs; the screen names them.
+        static readonly Dictionary<char, string> sIconNames = FontAwesomeCollection.SolidIcons
+            .Concat(FontAwesomeCollection.RegularIcons).Concat(FontAwesomeCollection.BrandIcons).Concat(MaterialCollection.Icons)
+            .GroupBy(p => p.Value).ToDictionary(g => g.Key, g => g.First().Key);
 
         static readonly MethodInfo sCellTapped = typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.NonPublic);
 
@@ -361,7 +367,7 @@ namespace AndroidHost.Screen
                 return;
             }
 
-            mLines.Add($"=== {(popup != null ? "(popup) " : string.Empty)}{page.Title} ===");
+            mLines.Add($"=== {(popup != null ? "(popup) " : string.Empty)}{(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ===");
             var navigation = containers.OfType<NavigationPage>().LastOrDefault();
             if (popup == null && navigation != null && NavigationPage.GetHasNavigationBar(page))
             {
@@ -393,17 +399,21 @@ namespace AndroidHost.Screen
             }
         }
 
+        static string Readable(string text)
+            => string.Concat((text ?? string.Empty).Replace(Environment.NewLine, " ").Replace("\n", " ")
+                .Select(c => c >= '\uE000' && c <= '\uF8FF' ? $"({(sIconNames.TryGetValue(c, out var name) ? name : "icon")})" : c.ToString()));
+
         void Text(string indent, string text)
         {
             if (!string.IsNullOrWhiteSpace(text))
-                mLines.Add(indent + text.Replace(Environment.NewLine, " ").Replace("\n", " "));
+                mLines.Add(indent + Readable(text));
         }
 
         void Add(string indent, string text, Action tap, Action<string> type, bool enabled = true)
         {
-            var target = new Target { Number = mNewTargets.Count + 1, Text = text ?? string.Empty, Tap = tap, Type = type };
+            var target = new Target { Number = mNewTargets.Count + 1, Text = Readable(text), Tap = tap, Type = type };
             mNewTargets.Add(target);
-            mLines.Add($"{indent}[{target.Number}] {target.Text.Replace("\n", " ")}{(enabled ? string.Empty : " (disabled)")}");
+            mLines.Add($"{indent}[{target.Number}] {target.Text}{(enabled ? string.Empty : " (disabled)")}");
         }
 
         static string ImageName(ImageSource source)
@@ -416,6 +426,8 @@ namespace AndroidHost.Screen
                 default: return "image";
             }
         }
+
+        static string Label(string label) => string.IsNullOrEmpty(label) ? string.Empty : label + ": ";
 
         static string LabelText(Label label)
             => label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
@@ -481,11 +493,11 @@ namespace AndroidHost.Screen
                     Add(indent, $"<{ImageName(imageButton.Source)}>", imageButton.SendClicked, null, imageButton.IsEnabled);
                     return;
                 case Entry entry:
-                    Add(indent, $"{entry.Placeholder}: [{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]", null,
+                    Add(indent, $"{Label(entry.Placeholder)}[{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]", null,
                         t => { mFocused = entry; entry.Text = t; entry.SendCompleted(); }, entry.IsEnabled && !entry.IsReadOnly);
                     return;
                 case Editor editor:
-                    Add(indent, $"{editor.Placeholder}: [{editor.Text}]", null,
+                    Add(indent, $"{Label(editor.Placeholder)}[{editor.Text}]", null,
                         t => { mFocused = editor; editor.Text = t; editor.SendCompleted(); }, editor.IsEnabled && !editor.IsReadOnly);
                     return;
                 case SearchBar searchBar:
@@ -615,7 +627,7 @@ namespace AndroidHost.Screen
                     Add(indent, $"{switchCell.Text}: switch {(switchCell.On ? "on" : "off")}", () => switchCell.On = !switchCell.On, null, switchCell.IsEnabled);
                     return;
                 case EntryCell entryCell:
-                    Add(indent, $"{entryCell.Label}: [{entryCell.Text}]", null, t => { entryCell.Text = t; entryCell.SendCompleted(); }, entryCell.IsEnabled);
+                    Add(indent, $"{Label(entryCell.Label)}[{entryCell.Text}]", null, t => { entryCell.Text = t; entryCell.SendCompleted(); }, entryCell.IsEnabled);
                     return;
                 case ViewCell viewCell when rowTapped == null:
                     // A table's view cell: its view as it stands.
