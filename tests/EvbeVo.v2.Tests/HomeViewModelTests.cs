@@ -19,6 +19,7 @@ using EvbeVo.v2.Client.ViewModels.Misc;
 using EvbeVo.v2.Client.ViewModels.Project;
 using EvbeVo.v2.Client.ViewModels.Timetable;
 using EvbeVo.v2.Client.ViewModels.Article;
+using EvbeVo.v2.Client.ViewModels.ServiceOrder;
 using Microsoft.Extensions.Caching.Memory;
 using Xamarin.Forms;
 using Xunit;
@@ -27,10 +28,19 @@ using static EvbeVo.v2.Shared.Common.Constantes;
 namespace EvbeVo.v2.Tests
 {
     /// <summary>
-    /// The side menu (HomeViewModel) over a DataService that read its modules and permissions from
-    /// the local store, and a menu tap on the navigation HomeViewModel sets up.
+    /// Runs after the parallel collections, alone: these tests use both the data folder and the
+    /// Forms main-thread loop.
     /// </summary>
-    [Collection("EVBEVO_DATA")]
+    [CollectionDefinition("Forms and EVBEVO_DATA", DisableParallelization = true)]
+    public class FormsAndDataCollection
+    {
+    }
+
+    /// <summary>
+    /// Home-area view models over the local store: the side menu (HomeViewModel) over a DataService
+    /// that read its modules and permissions from it, the project list and the order map.
+    /// </summary>
+    [Collection("Forms and EVBEVO_DATA")]
     public class HomeViewModelTests : IDisposable
     {
         readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
@@ -133,6 +143,43 @@ namespace EvbeVo.v2.Tests
             var project = Assert.Single(lijst.ProjectSource);
             Assert.Equal(("P-2", "Jansen BV"), (project.Number, project.Bedrijfsnaam));
             Assert.False(lijst.IsProjectsListEmpty);
+        }
+
+        [Fact]
+        public void OrderMapPinsTheOpenOrdersAtTheirRelation()
+        {
+            HeadlessForms.Init();
+            mContainer.PerRequest<IGenericDataService<Relatie>, GenericDataService<Relatie>>()
+                .PerRequest<IGenericDataService<ServiceOrder>, GenericDataService<ServiceOrder>>()
+                .PerRequest<IGenericDataService<Afspraak>, GenericDataService<Afspraak>>()
+                .PerRequest<IGenericDataService<AfspraakDatum>, GenericDataService<AfspraakDatum>>()
+                .PerRequest<IGenericDataService<ServiceOrderKeuringsObjectCategorie>, GenericDataService<ServiceOrderKeuringsObjectCategorie>>()
+                .PerRequest<IGenericDataService<ContactPersoon>, GenericDataService<ContactPersoon>>()
+                .PerRequest<IGenericDataService<WorkShiftActivity>, GenericDataService<WorkShiftActivity>>()
+                .PerRequest<IServiceOrderService, ServiceOrderService>()
+                .PerRequest<IAppointmentService, AppointmentService>()
+                .PerRequest<IWorkShiftService, WorkShiftService>()
+                .PerRequest<IDriveRegistrationService, DriveRegistrationService>()
+                .PerRequest<ServiceOrderMapViewModel>();
+            var relatie = Guid.NewGuid();
+            MainThreadLoop.Wait(Get<IGenericDataService<Relatie>>().CreateAsync(new Relatie { Id = relatie.ToString().ToUpperInvariant(), RelatieId = relatie, Naam = "Jansen BV", Latitude = 52.1m, Longitude = 5.1m }));
+            foreach (var (nummer, afgemeld) in new[] { ("SO-1", false), ("SO-2", true) })
+            {
+                var order = Guid.NewGuid();
+                MainThreadLoop.Wait(Get<IGenericDataService<ServiceOrder>>().CreateAsync(new ServiceOrder { Id = order.ToString().ToUpperInvariant(), ServiceOrderId = order, RelatieId = relatie, Nummer = nummer, ControleVoltooid = afgemeld }));
+                MainThreadLoop.Wait(Get<IGenericDataService<Afspraak>>().CreateAsync(new Afspraak { Id = Guid.NewGuid().ToString(), AfspraakId = Guid.NewGuid(), ServiceOrderId = order, RelatieId = relatie, DatumVan = DateTime.Now }));
+            }
+
+            var kaart = Get<ServiceOrderMapViewModel>();
+            mContainer.BuildUp(kaart);
+            var mapView = new Mapsui.UI.Forms.MapView();
+            kaart.Setup(mapView);
+            MainThreadLoop.Wait(kaart.LoadServiceOrders());
+
+            // The signed-off order stays off the map.
+            var pin = Assert.Single(mapView.Pins);
+            Assert.Equal("SO-1", ((ServiceOrderMapViewModel.ServiceOrderMapItemViewModel)pin.Tag).ServiceOrder.Nummer);
+            Assert.Equal((52.1, 5.1), (pin.Position.Latitude, pin.Position.Longitude));
         }
     }
 }
