@@ -131,16 +131,20 @@ namespace AndroidHost.Screen
         }
 
         /// <summary>
-        /// Pumps until the app is quiet (nothing ran for a moment and nothing shows as busy), a dialog
-        /// waits for an answer, or the limit has passed.
+        /// Pumps until the app is quiet (nothing ran on the main thread or the thread pool for a moment
+        /// and nothing shows as busy), a dialog waits for an answer, or the limit has passed.
         /// </summary>
-        public void Settle(int quietMilliseconds = 300, int limitSeconds = 120)
+        public void Settle(int quietMilliseconds = 1000, int limitSeconds = 120)
         {
             var end = DateTime.UtcNow.AddSeconds(limitSeconds);
             var quietSince = DateTime.UtcNow;
+            var background = ThreadPool.CompletedWorkItemCount;
             while (DateTime.UtcNow < end && !IsClosed)
             {
-                if (Pump() > 0 || SendAppearing() || IsBusy)
+                // Work on other threads (the store, the server) counts as not quiet too.
+                var worked = ThreadPool.CompletedWorkItemCount != background || ThreadPool.PendingWorkItemCount > 0;
+                background = ThreadPool.CompletedWorkItemCount;
+                if (Pump() > 0 || SendAppearing() || IsBusy || worked)
                     quietSince = DateTime.UtcNow;
                 else if (HasDialog || (DateTime.UtcNow - quietSince).TotalMilliseconds > quietMilliseconds)
                     return;

@@ -273,7 +273,7 @@ namespace AndroidHost.Screen
         public TextProgress(TextScreen screen, string title)
         {
             mScreen = screen;
-            mTitle = title;
+            mTitle = title?.Trim();
         }
 
         public string Title
@@ -281,8 +281,8 @@ namespace AndroidHost.Screen
             get => mTitle;
             set
             {
-                if (mTitle == value) return;
-                mTitle = value;
+                if (mTitle == value?.Trim()) return;
+                mTitle = value?.Trim();
                 if (IsShowing)
                     mScreen.Print($"(busy) {mTitle}");
             }
