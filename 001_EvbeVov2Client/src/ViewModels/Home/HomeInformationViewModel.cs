@@ -311,6 +311,9 @@ namespace EvbeVo.v2.Client.ViewModels.Home
             // short. Appointments without a service order add nothing here.
             var kenmerkIds = (await Extensions.Helper.Extensions.ProcessInBatchesAsync(appointmentsChucked.Where(x => x.ServiceOrderId.HasValue).Select(x => x.ServiceOrderId.Value), 20, async (b) =>
             {
+#if FOREIGN_CODE // another program's: DataService has no GetList(from:, where:) and the store no Bonnen table
+                return (await DataService.GetList<Domain.Entities.ServiceOrder>(x => x.TypeBon, q => q.TypeBon == q.TypeBon, from: "Bonnen ", where: @$" WHERE bonSoortId = {(int)BonSoort.Controle} and ControleVoltooid = 0 and Annuleer = 0 and bonId in('{String.Join("','", b)}') and KenmerkId is not null Group by KenmerkId")).Select(x => x.TypeBon).ToList();
+#endif
                 var ids = b.ToList();
                 return await DataService.GetList<Domain.Entities.ServiceOrder, Guid?>(q => ids.Contains(q.ServiceOrderId) && q.ControleVoltooid != true && q.TypeBon != null, x => x.TypeBon);
             }));
