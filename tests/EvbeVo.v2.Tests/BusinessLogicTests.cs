@@ -174,10 +174,11 @@ namespace EvbeVo.v2.Tests
         /// <summary>
         /// Login, the new database and a full sync against the server stand-in (started here on a
         /// free 127.0.0.1 port): the licence is pulled before the other tables, each pull leaving
-        /// its query's position in __config in the order of the pulls.
+        /// its query's position in __config in the order of the pulls; the next sync pushes a row
+        /// the device created.
         /// </summary>
         [Fact]
-        public async Task SyncPullsTheLicenceBeforeTheOtherTables()
+        public async Task SyncPullsTheLicenceFirstAndPushesWhatTheDeviceCreated()
         {
             var poort = new TcpListener(IPAddress.Loopback, 0);
             poort.Start();
@@ -224,6 +225,13 @@ namespace EvbeVo.v2.Tests
             var pulls = sync.Store.ExecuteQuery("SELECT id FROM __config WHERE id LIKE 'deltaToken|%' ORDER BY rowid").Select(r => r.Value<string>("id").Split('|')[1]).ToList();
             Assert.Equal(new[] { nameof(Medewerker), nameof(Licentie) }, pulls.Take(2));
             Assert.Contains(nameof(KeuringsObject), pulls);
+
+            var nieuw = Guid.NewGuid().ToString().ToUpperInvariant();
+            await mClient.InsertAsync(new Relatie { Id = nieuw, RelatieId = new Guid(nieuw), Naam = "Nieuwe Klant BV" });
+            Assert.True((await sync.SyncAsync()).success);
+            using var http = new System.Net.Http.HttpClient();
+            http.DefaultRequestHeaders.Add("X-ZUMO-AUTH", sync.UserConfig.Token);
+            Assert.Contains("Nieuwe Klant BV", await http.GetStringAsync(url + "tables/Relatie/" + nieuw));
         }
     }
 }

@@ -31,8 +31,8 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
         }
 
         /// <summary>
-        /// Only Update operations are sent here; Delete and Insert fall through and return null. An
-        /// update is tried at most three times, counted by att.
+        /// Deletes and inserts are sent as they are. An update is tried at most three times,
+        /// counted by att.
         /// </summary>
         public async Task<JObject> ExecuteTableOperationAsync(IMobileServiceTableOperation operation) {
             var att = 0;
@@ -48,7 +48,7 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
             switch (operation.Kind) {
                     case MobileServiceTableOperationKind.Delete:
                     case MobileServiceTableOperationKind.Insert:
-                        break;
+                        return await operation.ExecuteAsync();
                     case MobileServiceTableOperationKind.Update:
                         // Each catch below ends with break, so the loop leaves after the first
                         // failure whatever att holds.
