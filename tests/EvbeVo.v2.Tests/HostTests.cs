@@ -8,16 +8,7 @@ using Xunit;
 
 namespace EvbeVo.v2.Tests
 {
-    /// <summary>
-    /// Forms tests share the main-thread loop, and the host's start also the data folder: the
-    /// collection runs on its own.
-    /// </summary>
-    [CollectionDefinition("Forms", DisableParallelization = true)]
-    public class FormsCollection
-    {
-    }
-
-    [Collection("Forms")]
+    [Collection("Forms and EVBEVO_DATA")]
     public class HostTests : IDisposable
     {
         readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));

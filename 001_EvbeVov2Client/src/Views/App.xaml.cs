@@ -143,7 +143,7 @@ namespace EvbeVo.v2.Client.Views
                             if (customRenderer == null && kv?.Value != null)
                                 customRenderer = kv.Value.GetType().GetProperty("ImplementorType", BindingFlags.Public | BindingFlags.Instance);
 
-                            if (customRenderer != null)
+                            if (customRenderer != null && kv?.Value != null)
                             {
                                 var implementorType = customRenderer.GetValue(kv.Value) as Type;
                                 if (implementorType != null)

@@ -131,20 +131,17 @@ namespace AndroidHost.Screen
         }
 
         /// <summary>
-        /// Pumps until the app is quiet (nothing ran on the main thread or the thread pool for a moment
-        /// and nothing shows as busy), a dialog waits for an answer, or the limit has passed.
+        /// Pumps until the app is quiet (nothing ran on the main thread for a second, time for the work
+        /// it awaits on other threads, and nothing shows as busy), a dialog waits for an answer, or the
+        /// limit has passed.
         /// </summary>
         public void Settle(int quietMilliseconds = 1000, int limitSeconds = 120)
         {
             var end = DateTime.UtcNow.AddSeconds(limitSeconds);
             var quietSince = DateTime.UtcNow;
-            var background = ThreadPool.CompletedWorkItemCount;
             while (DateTime.UtcNow < end && !IsClosed)
             {
-                // Work on other threads (the store, the server) counts as not quiet too.
-                var worked = ThreadPool.CompletedWorkItemCount != background || ThreadPool.PendingWorkItemCount > 0;
-                background = ThreadPool.CompletedWorkItemCount;
-                if (Pump() > 0 || SendAppearing() || IsBusy || worked)
+                if (Pump() > 0 || SendAppearing() || IsBusy)
                     quietSince = DateTime.UtcNow;
                 else if (HasDialog || (DateTime.UtcNow - quietSince).TotalMilliseconds > quietMilliseconds)
                     return;
