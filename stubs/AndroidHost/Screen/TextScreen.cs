@@ -476,6 +476,9 @@ namespace AndroidHost.Screen
             {
                 var recognizers = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 var text = Texts(view);
+                // Without a text, the images it shows name it.
+                if (text.Length == 0)
+                    text = string.Join(" | ", Descendants(view).OfType<Image>().Where(i => i.IsVisible && i.Source != null).Select(i => $"({ImageName(i.Source)})"));
                 Add(indent, text.Length > 0 ? text : "(tap)", () => recognizers.ForEach(r => r.SendTapped(view)), null, view.IsEnabled);
                 WalkChildren(element, indent, false);
                 return;
