@@ -138,12 +138,18 @@ namespace AndroidHost.Screen
         public void Settle(int quietMilliseconds = 1000, int limitSeconds = 120)
         {
             var end = DateTime.UtcNow.AddSeconds(limitSeconds);
-            var quietSince = DateTime.UtcNow;
+            var start = DateTime.UtcNow;
+            var busy = new Queue<DateTime>();
             while (DateTime.UtcNow < end && !IsClosed)
             {
+                var now = DateTime.UtcNow;
                 if (Pump() > 0 || SendAppearing() || IsBusy)
-                    quietSince = DateTime.UtcNow;
-                else if (HasDialog || (DateTime.UtcNow - quietSince).TotalMilliseconds > quietMilliseconds)
+                    busy.Enqueue(now);
+                while (busy.Count > 0 && (now - busy.Peek()).TotalMilliseconds > quietMilliseconds)
+                    busy.Dequeue();
+                // A clock on the screen (a timer ticking each second) leaves a few busy moments in
+                // every window: that still counts as quiet.
+                if (HasDialog || ((now - start).TotalMilliseconds > quietMilliseconds && busy.Count <= 3))
                     return;
                 Thread.Sleep(10);
             }

@@ -152,7 +152,7 @@ namespace EvbeVo.v2.Client.ViewModels.BaseViewModels
                 // on the timetable overview.
                 if (!succesAction)
                 {
-                    await Navigator.NavigateToViewModelAsync<TimetableOverviewViewModel>(null, true);
+                    await Navigator.NavigateToViewModelAsync<TimetableOverviewViewModel>(parameter: null, animated: true);
                     return;
                 }
 

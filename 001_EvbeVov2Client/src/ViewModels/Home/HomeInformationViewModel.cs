@@ -262,7 +262,7 @@ namespace EvbeVo.v2.Client.ViewModels.Home
                 return "- " + x.text + " " + remaining;
             }));
 
-            AppointmentViewItem = new HomeInformationItemModel(AppResources.HomeInformationViewModel_Agenda, sb, new AsyncCommand(async () => await Navigator.NavigateToViewModelAsync<CalendarViewModel>(null, true)));
+            AppointmentViewItem = new HomeInformationItemModel(AppResources.HomeInformationViewModel_Agenda, sb, new AsyncCommand(async () => await Navigator.NavigateToViewModelAsync<CalendarViewModel>(parameter: null, animated: true)));
         }
 
         private async Task LoadWorkDescriptionToday()
@@ -283,7 +283,7 @@ namespace EvbeVo.v2.Client.ViewModels.Home
 
             string sb = string.Join(Environment.NewLine, (await Task.WhenAll(taskChunks)).Select(x => $"- {x.text} {x.Item2}x"));
 
-            this.WorkTodayViewItem = new HomeInformationItemModel(AppResources.HomeInformationViewModel_Werk, sb, new AsyncCommand(async () => await Navigator.NavigateToViewModelAsync<ServiceOrderListViewModel>(null, true)));
+            this.WorkTodayViewItem = new HomeInformationItemModel(AppResources.HomeInformationViewModel_Werk, sb, new AsyncCommand(async () => await Navigator.NavigateToViewModelAsync<ServiceOrderListViewModel>(parameter: null, animated: true)));
         }
 
         private async Task LoadToday()
@@ -344,7 +344,7 @@ namespace EvbeVo.v2.Client.ViewModels.Home
             s = Environment.NewLine;
             sb += string.Join(s, (await Task.WhenAll(chunks)).Select(x => $"- {x.text} {x.Item2}x"));
 
-            TodayViewItem = new HomeInformationItemModel(string.Format(AppResources.HomeInformationViewModel_Vandaag____0_, CurrentServiceman?.VolledigeNaam), sb, new AsyncCommand(async () => await Navigator.NavigateToViewModelAsync<ServiceOrderListViewModel>(null, true)));
+            TodayViewItem = new HomeInformationItemModel(string.Format(AppResources.HomeInformationViewModel_Vandaag____0_, CurrentServiceman?.VolledigeNaam), sb, new AsyncCommand(async () => await Navigator.NavigateToViewModelAsync<ServiceOrderListViewModel>(parameter: null, animated: true)));
         }
 
         private async Task AmountInspectionsToday()
@@ -450,7 +450,7 @@ namespace EvbeVo.v2.Client.ViewModels.Home
             var openedPage = this.Navigator.ListStack().FirstOrDefault(x => x.GetType() == typeof(ConfigurationViewModel));
             if (openedPage == null)
             {
-                await Navigator.NavigateToViewModelAsync<ConfigurationViewModel>(null, true);
+                await Navigator.NavigateToViewModelAsync<ConfigurationViewModel>(parameter: null, animated: true);
             }
             else
             {

@@ -133,7 +133,7 @@ namespace EvbeVo.v2.Client.Views.ServiceOrder
         // outside any XAML parse.
         return new FontImageSource
         {
-          FontFamily = (string)FindStaticResource("FASFontFamily"),
+          FontFamily = (string)(OnPlatform<string>)FindStaticResource("FASFontFamily"),
           Glyph = ((IMarkupExtension<string>)new IconResourceExtension { Icon = icon }).ProvideValue(null),
           Color = Color.Black,
           Size = 20
