@@ -40,6 +40,7 @@ namespace AndroidHost.Screen
         int mBusy;
         InputView mFocused;
         Page mAppeared;
+        Page mModal;
 
         public TextScreen(TextWriter output)
         {
@@ -325,11 +326,18 @@ namespace AndroidHost.Screen
         /// </summary>
         static Page Leaf(Page page, bool withFlyout, List<Page> containers)
         {
-            if (page == null)
-                return null;
-            page = page.Navigation.ModalStack.LastOrDefault() ?? page;
-            while (true)
+            var seen = new HashSet<Page>();
+            while (page != null && seen.Add(page))
             {
+                // A modal page covers the page whose navigation pushed it (no platform keeps one
+                // modal stack for the app).
+                var modal = page.Navigation.ModalStack.LastOrDefault();
+                if (modal != null && !seen.Contains(modal))
+                {
+                    containers?.Clear();
+                    page = modal;
+                    continue;
+                }
                 switch (page)
                 {
                     case FlyoutPage flyout:
@@ -347,9 +355,8 @@ namespace AndroidHost.Screen
                     default:
                         return page;
                 }
-                if (page == null)
-                    return null;
             }
+            return page;
         }
 
         /// <summary>
@@ -363,8 +370,6 @@ namespace AndroidHost.Screen
                 return;
             }
 
-            mLines = new List<string>();
-            mNewTargets = new List<Target>();
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
             var containers = new List<Page>();
             var page = popup ?? Leaf(Application.Current?.MainPage, true, containers);
@@ -374,9 +379,28 @@ namespace AndroidHost.Screen
                 return;
             }
 
-            mLines.Add($"=== {(popup != null ? "(popup) " : string.Empty)}{(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ===");
+            Render(page, popup != null ? "(popup) " : string.Empty, containers);
+            // A view inside a cell has no way up to the page's navigation, so a modal page it pushes
+            // stays on its own stack; it covers the page all the same.
+            if (mModal != null && mModal != page)
+                Render(mModal, "(modal) ", new List<Page>());
+
+            mTargets = mNewTargets;
+            lock (mLock)
+            {
+                foreach (var line in mLines)
+                    mOut.WriteLine(line);
+            }
+        }
+
+        void Render(Page page, string kind, List<Page> containers)
+        {
+            mLines = new List<string>();
+            mNewTargets = new List<Target>();
+            mModal = null;
+            mLines.Add($"=== {kind}{(string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title)} ===");
             var navigation = containers.OfType<NavigationPage>().LastOrDefault();
-            if (popup == null && navigation != null && NavigationPage.GetHasNavigationBar(page))
+            if (navigation != null && NavigationPage.GetHasNavigationBar(page))
             {
                 if (NavigationPage.GetTitleView(page) is View titleView)
                     Walk(titleView, string.Empty, true);
@@ -397,13 +421,6 @@ namespace AndroidHost.Screen
             }
             if (page is ContentPage content)
                 Walk(content.Content, string.Empty, true);
-
-            mTargets = mNewTargets;
-            lock (mLock)
-            {
-                foreach (var line in mLines)
-                    mOut.WriteLine(line);
-            }
         }
 
         static string Readable(string text)
@@ -477,6 +494,8 @@ namespace AndroidHost.Screen
         {
             if (element == null || element is VisualElement visual && !visual.IsVisible)
                 return;
+            if (element is View shown && shown.Navigation.ModalStack.LastOrDefault() is Page modal)
+                mModal = modal;
 
             if (element is View view && !(view is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
