@@ -173,7 +173,7 @@ namespace Caliburn.Micro.Xamarin.Forms
 
             MethodInfo FindMethod(Type type)
             {
-                var candidates = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                var candidates = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                     .Where(m => m.Name == mMethodName).ToList();
                 return candidates.FirstOrDefault(m => m.GetParameters().Length == mArguments.Length)
                     ?? candidates.FirstOrDefault(m => m.GetParameters().Count(p => !p.IsOptional) <= mArguments.Length
@@ -256,8 +256,9 @@ namespace Caliburn.Micro.Xamarin.Forms
                 if (double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
                     return argument.Contains(".") ? (object)number : (object)(long)number;
 
-                object value = mElement.BindingContext;
-                foreach (var name in argument.Split('.'))
+                // $this.Property: a property of the element itself; else a path on its BindingContext.
+                object value = argument.StartsWith("$this.", StringComparison.OrdinalIgnoreCase) ? mElement : mElement.BindingContext;
+                foreach (var name in argument.Split('.').Skip(value == mElement ? 1 : 0))
                     value = value?.GetType().GetProperty(name)?.GetValue(value);
                 return value;
             }
