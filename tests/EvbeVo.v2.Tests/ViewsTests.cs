@@ -46,7 +46,7 @@ namespace EvbeVo.v2.Tests
         }
     }
 
-    [Collection("Forms")]
+    [Collection("Forms and EVBEVO_DATA")]
     public class ViewsTests : IClassFixture<StartedApp>
     {
         // As the navigation service pushes a page: the view by the type mapping, its view model
