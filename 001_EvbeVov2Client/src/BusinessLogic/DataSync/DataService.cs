@@ -168,7 +168,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
                 // The values are cast to int? so Contains can compare them with the nullable
                 // Settingkey.
-                var settings = Enum.GetValues(typeof(SettingPropertyName)).OfType<SettingPropertyName>().Cast<int?>().ToArray();
+                var settings = Enum.GetValues(typeof(SettingPropertyName)).OfType<SettingPropertyName>().Select(q => (int?)q).ToArray();
                 // Only rows for this device's hashed id or for no device, and for the current
                 // engineer or for no user, count.
                 PDAInstellingenGD.Where(q => settings.Contains(q.Settingkey))
