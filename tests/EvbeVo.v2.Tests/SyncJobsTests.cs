@@ -56,6 +56,9 @@ namespace EvbeVo.v2.Tests
 
         public string Folder { get; }
 
+        /// <summary>A data folder after the first start and sync, copied by the tests that go on from there.</summary>
+        public string SyncedApp => Path.Combine(Folder, "app");
+
         /// <summary>Rows of the server's store.</summary>
         public JObject[] Rows(string sql)
         {
@@ -83,7 +86,7 @@ namespace EvbeVo.v2.Tests
     /// Log in, configure, synchronise and the pending-sync queue, typed on the host's text screen
     /// as a user would, against the server stand-in.
     /// </summary>
-    [Collection("Forms")]
+    [Collection("Forms and EVBEVO_DATA")]
     public class SyncJobsTests : IClassFixture<ServerProcess>, IDisposable
     {
         readonly ServerProcess mServer;
@@ -106,13 +109,7 @@ namespace EvbeVo.v2.Tests
 
         void StartApp()
         {
-            // A new process starts without the lookups the last start found no implementation for
-            // (Forms keeps them as null, and App copies every registration into its container).
-            var implementations = (System.Collections.IDictionary)typeof(DependencyService)
-                .GetField("DependencyImplementations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            foreach (var key in implementations.Keys.Cast<object>().Where(k => implementations[k] == null).ToList())
-                implementations.Remove(key);
-            // and without the last start's popups.
+            // A new process starts without the last start's popups.
             if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
                 _ = Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
             mOutput = new StringWriter();
@@ -147,10 +144,13 @@ namespace EvbeVo.v2.Tests
             Assert.True(done(), mOutput.ToString());
         }
 
-        /// <summary>The page in front is the sync page, at rest after the last sync.</summary>
-        bool Synced(int count) => mScreen.Top() is SyncView && !mScreen.IsBusy && CountOf("Succesvol.") >= count;
-
-        int CountOf(string text) => mOutput.ToString().Split(text).Length - 1;
+        /// <summary>Types the lines that start a sync and waits for its success on the sync page.</summary>
+        void Sync(params string[] lines)
+        {
+            mOutput.GetStringBuilder().Clear();
+            Type(lines);
+            Until(() => mScreen.Top() is SyncView && !mScreen.IsBusy && mOutput.ToString().Contains("Succesvol."));
+        }
 
         JObject[] Local(string sql)
         {
@@ -173,23 +173,35 @@ namespace EvbeVo.v2.Tests
             Until(() => mScreen.Top() is ConfigurationView);
             Type("type 6 " + mServer.Url, "back");
             Assert.IsType<SyncView>(mScreen.Top());
-            Type("tap Sync", "type 1 " + user, "type 2 " + password, "tap Login");
+            Type("tap Sync", "type 1 " + user, "type 2 " + password);
         }
 
         /// <summary>The next start of the app: the splash page's daily login.</summary>
         void DailyLogin(string password)
         {
-            FirstStart("jan", "welkom");
-            Until(() => Synced(1));
+            if (!Directory.Exists(mServer.SyncedApp))
+            {
+                FirstStart("jan", "welkom");
+                Sync("tap Login");
+                Copy(mFolder, mServer.SyncedApp);
+            }
+            else
+                Copy(mServer.SyncedApp, mFolder);
             StartApp();
             Type("type 1 jan", "type 2 " + password);
+        }
+
+        static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
         }
 
         [Fact]
         public void FirstStartLogsInWithTheServerAndTheFirstSyncFillsTheStore()
         {
             FirstStart("jan", "welkom");
-            Until(() => Synced(1));
+            Sync("tap Login");
 
             var user = JObject.Parse(File.ReadAllText(Path.Combine(mFolder, "User.config.json")));
             Assert.Equal("b0129f98-7a99-5b02-8961-641b23495ac0", (string)user["MedewerkerGuid"]);
@@ -207,6 +219,7 @@ namespace EvbeVo.v2.Tests
         public void FirstStartLoginRefusesWithTheAppsMessages()
         {
             FirstStart("jan", "fout");
+            Type("tap Login");
             Until(() => mScreen.HasDialog);
             Type("");
             Type("type 1 klaas", "type 2 welkom", "tap Login");
@@ -275,8 +288,8 @@ namespace EvbeVo.v2.Tests
             Type("menu", "tap " + AppResources.MenuSyncLabel);
             Assert.Equal("b0129f98-7a99-5b02-8961-641b23495ac0", Records().OperationItemList.Single().Key, StringComparer.OrdinalIgnoreCase);
 
-            Type("back", "tap Sync");
-            Until(() => Synced(2));
+            Type("back");
+            Sync("tap Sync");
             Assert.Empty(Records().OperationItemList);
         }
 
@@ -284,8 +297,7 @@ namespace EvbeVo.v2.Tests
         public void SyncPushesTheLocalChangeAndTheSupportMenuRunsItsEntries()
         {
             Configure();
-            Type("menu", "tap " + AppResources.MenuSyncLabel, "tap Sync");
-            Until(() => Synced(2));
+            Sync("menu", "tap " + AppResources.MenuSyncLabel, "tap Sync");
 
             Assert.Equal("1,2;3,4", (string)mServer.Rows("SELECT Handtekening FROM Medewerker WHERE Inlognaam = 'jan'").Single()["Handtekening"]);
             Assert.All(mServer.Rows("SELECT Einde FROM UserActivity"), row => Assert.NotNull((string)row["Einde"]));
@@ -295,8 +307,7 @@ namespace EvbeVo.v2.Tests
             Until(() => !mScreen.IsBusy && Directory.Exists(Path.Combine(mServer.Folder, "files")));
             Type("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncLogFileToBackoffice);
             Type("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel__Cleanup_database_of_stale_data);
-            Type("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data);
-            Until(() => Synced(3));
+            Sync("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data);
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "*", SearchOption.AllDirectories));
         }
     }
