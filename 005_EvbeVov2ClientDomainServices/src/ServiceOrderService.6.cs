@@ -97,31 +97,6 @@ namespace EvbeVo.v2.Client.Domain.Services
             }
         }
 
-        public async Task<List<TemporaryCount>> GetTemporaryReplacementOverview(Guid id, CancellationToken cancellationToken)
-        {
-            using (var pdaContext = new PdaContext())
-            {
-                // Only results flagged as a temporary replacement are listed, with a null flag
-                // counted as no. The list is ordered by object number.
-                var query = pdaContext.KeuringsResultaat
-                    .Where(i => i.ServiceOrderId == id && i.TijdelijkeVervanging != null && (bool)i.TijdelijkeVervanging)
-                    .OrderBy(i => i.InspectionObject.Nummmer)
-                    .Select(i => new TemporaryCount
-                    {
-                        Number = i.InspectionObject.Nummmer,
-                        Category = !Globals.UseThirdLanguage ? i.InspectionObject.ObjectCategory.Omschrijving : i.InspectionObject.ObjectCategory.ThirdLanguageDescription ??
-                                   i.InspectionObject.ObjectCategory.Omschrijving,
-                        Kind = !Globals.UseThirdLanguage ? i.InspectionObject.ObjectKind.Omschrijving : i.InspectionObject.ObjectKind.ThirdLanguageDescription ??
-                               i.InspectionObject.ObjectKind.Omschrijving,
-                        ServiceOrderId = i.ServiceOrderId.ToString(),
-                        TemporaryReplacement = i.TijdelijkeVervanging.ToString(),
-                        LocationPath = i.InspectionObject.Lokatiepad
-                    });
-
-                return await query.ToListAsync(cancellationToken);
-            }
-        }
-
         public async Task<List<ServiceOrderKeuringsObjectCategorie>> GetRealObjectCategoriesWithDescriptionAsync(Guid serviceOrderId)
         {
             using (var pdaContext = new PdaContext())
