@@ -435,6 +435,19 @@ string StoredFile(string folder, string name)
     return full.StartsWith(Path.GetFullPath(filesFolder)) ? full : throw new UnauthorizedAccessException(full);
 }
 
+// Files the seed carries (table __files: id = the path under files/, Content = base64) are laid out
+// where /api/files serves them.
+store.EnsureTable("__files", new[] { "Content" });
+foreach (var seeded in store.Query("SELECT id, Content FROM __files", null))
+{
+    var path = StoredFile(Path.GetDirectoryName(seeded.Value<string>("id")), Path.GetFileName(seeded.Value<string>("id")));
+    if (!File.Exists(path))
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, Convert.FromBase64String(seeded.Value<string>("Content")));
+    }
+}
+
 app.MapPost("/api/files", async (string fileName, string filePath, HttpRequest request) =>
 {
     var path = StoredFile(filePath, fileName);

@@ -198,7 +198,8 @@ namespace EvbeVo.v2.Client.ViewModels.Project
                     return;
                 }
 
-                // ValidationError is not reset here; only a change of Date clears it.
+                // Times without overlap clear an earlier warning, so the corrected entry is saved.
+                ValidationError = false;
                 ValidationMessage = "";
             }
         }
@@ -239,7 +240,7 @@ namespace EvbeVo.v2.Client.ViewModels.Project
         public static TimeSpan RoundToNearestMinutes(this TimeSpan input, int minutes)
         {
             // Adds half the step before truncating so the result rounds to nearest, e.g. 09:08
-            // with 15 gives 548 whole minutes, 548 - 8 = 540, so 09:00; 09:08 rounds up to 09:15.
+            // with 15 gives 555 whole minutes, so 09:15; 09:07 gives 554, 554 - 14 = 540, so 09:00.
             int minutesValue = (int)(input + new TimeSpan(0, minutes / 2, 0)).TotalMinutes;
             // Seconds are dropped, and an input near midnight can round to 24:00, a TimeSpan of
             // one whole day rather than 00:00.

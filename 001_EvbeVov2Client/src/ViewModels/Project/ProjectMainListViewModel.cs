@@ -77,6 +77,9 @@ namespace EvbeVo.v2.Client.ViewModels.Project
         {
             if (eventArgs?.ItemData is ProjectMainListModel project)
             {
+                // The project's screens (documents) work on its inspection address; the project
+                // screen clears it again when it closes.
+                StateManager.CurrentRelatie = project.InspectionAddressId;
                 Navigator.For<ProjectMainViewModel>()
                     .WithParam(x => x.Project, project)
                     .Navigate();
