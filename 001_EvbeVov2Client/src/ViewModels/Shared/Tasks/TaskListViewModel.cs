@@ -166,15 +166,17 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.Tasks
                     List<task> tasksFromWeb =
                         await mTaskService.GetTasks(TaskParentId);
 
-                    // Only UnfilteredTaskSource is filled here; TaskSource stays empty until one
-                    // of the filter options rebuilds it. A null list throws at this point, before
-                    // the null check below, and lands in the catch.
+                    // UnfilteredTaskSource keeps the loaded tasks for the filter options, which
+                    // rebuild TaskSource from it. A null list throws at this point, before the
+                    // null check below, and lands in the catch.
                     tasksFromWeb.ForEach(UnfilteredTaskSource.Add);
 
                     if (tasksFromWeb == null || tasksFromWeb.Count == 0)
                     {
                         return;
                     }
+
+                    tasksFromWeb.ForEach(AddToTaskSource);
                 }
                 catch (Exception ex)
                 {
