@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using AndroidHost;
+using AndroidHost.Screen;
+using EvbeVo.v2.Client.Localization;
+using Xunit;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// The service-order jobs from the start, on the host against the server stand-in (in-process,
+    /// free 127.0.0.1 port): after the first sync the dashboard's work tile opens the order list with
+    /// Jan's three orders; a colleague's order on which Jan is second mechanic refuses him its
+    /// signature tab, and his own order with an open task refuses the sign-off, each with the code's
+    /// own message; the list sorts on the chosen key and narrows to the search.
+    /// </summary>
+    [Collection("Forms and EVBEVO_DATA")]
+    public class ServiceOrderJobTests : IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+
+        public ServiceOrderJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        }
+
+        [Fact]
+        public void DashboardOpensTheOrderListAndTheSignOffRulesHold()
+        {
+            var poort = new TcpListener(IPAddress.Loopback, 0);
+            poort.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}";
+            poort.Stop();
+            var server = Path.Combine(mFolder, "server");
+            Directory.CreateDirectory(server);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(server, "seed.json"));
+            var serverMain = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
+            _ = Task.Run(() => serverMain.Invoke(null, new object[] { new[] { "--urls", url, "--data", server } }));
+            using (var http = new System.Net.Http.HttpClient())
+                for (var poging = 0; poging < 300; poging++)
+                    try { http.GetAsync(url).Wait(); break; } catch (AggregateException) { System.Threading.Thread.Sleep(100); }
+            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
+
+            var output = new StringWriter();
+            var screen = new TextScreen(output);
+            var application = new HostApplication();
+            application.OnCreate();
+            new HostActivity(application, screen).OnCreate();
+            screen.Settle();
+            screen.Show();
+            Run(screen, "tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
+            for (var poging = 0; poging < 60 && !output.ToString().Contains("Succesvol"); poging++)
+            {
+                screen.Settle();
+                screen.Show();
+            }
+            Run(screen, "back", "tap Work");
+            var lijst = output.ToString();
+            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Assert.Contains("SO-24001", lijst);
+            Assert.Contains("SO-24002", lijst);
+            Assert.Contains("SO-24003", lijst);
+
+            Run(screen, "tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Signature");
+            Assert.Contains(AppResources.OnlyMainServiceManIsAllowedToSign, output.ToString());
+
+            // Jan's own order with a task still open: configForceTasksOnServiceOrderToBeCompleted refuses the sign-off.
+            Run(screen, "", "back", "tap SO-24001", "Detail", "tap Signature", "tap switch off");
+            Assert.Contains(AppResources.TasksRequiredToCompleteMessage, output.ToString());
+
+            // Sorted by number descending, then searched on the place.
+            Run(screen, "", "back", "tap Sort menu", "3");
+            lijst = output.ToString();
+            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Assert.True(lijst.IndexOf("SO-24003") < lijst.IndexOf("SO-24002") && lijst.IndexOf("SO-24002") < lijst.IndexOf("SO-24001"), lijst);
+            Run(screen, "type 4 amersf");
+            lijst = output.ToString();
+            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Assert.Contains("SO-24002", lijst);
+            Assert.DoesNotContain("SO-24001", lijst);
+        }
+
+        static void Run(TextScreen screen, params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                screen.Execute(command);
+                screen.Settle();
+                screen.Show();
+            }
+        }
+    }
+}
