@@ -381,9 +381,8 @@ namespace EvbeVo.v2.Client.Domain.Services
         public async Task<List<Guid>> RemoveQuestionsBasedOnAnswer(List<Guid> currentQuestionIds, KeuringsResultaatCheckList currentQuestion, KeuringsCheckListAntwoord answer)
         {
             var qu = await mInspectionChecklistQuestionService.GetAsync(x => x.VraagId == currentQuestion.CheckListVraagId);
-            // Only questions that have a ParentId themselves take part. A top-level question
-            // returns an empty list even when it has children.
-            if (qu == null || qu.ParentId == null)
+            // An unknown question returns an empty list.
+            if (qu == null)
                 return new List<Guid>();
             
             var questions = await mInspectionChecklistQuestionService.GetAllAsync(x => x.ParentId == currentQuestion.CheckListVraagId);
@@ -412,9 +411,9 @@ namespace EvbeVo.v2.Client.Domain.Services
         public async Task<List<KeuringsResultaatCheckList>> AddQuestionsBasedOnAnswer(List<Guid> currentQuestionIds, KeuringsResultaatCheckList currentQuestion,   KeuringsCheckListAntwoord answer)
         {
             var qu = await mInspectionChecklistQuestionService.GetAsync(x => x.VraagId == currentQuestion.CheckListVraagId);
-            // Same rule as when removing questions: if the question is top level or unknown, no
-            // follow-up questions are added.
-            if (qu == null || qu.ParentId == null)
+            // Same rule as when removing questions: if the question is unknown, no follow-up
+            // questions are added.
+            if (qu == null)
                 return new List<KeuringsResultaatCheckList>();
             
             var questions = await mInspectionChecklistQuestionService.GetAllAsync(x => x.ParentId == currentQuestion.CheckListVraagId);
