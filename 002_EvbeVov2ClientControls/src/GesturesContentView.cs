@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.Controls
@@ -52,15 +53,20 @@ namespace EvbeVo.v2.Client.Controls
         }
 
         /// <summary>
-        /// One Forms recognizer per interest; each reports its own gesture type.
+        /// One Forms recognizer per interest; each reports its own gesture type. A tap is reported
+        /// whatever the interests name (the characteristic cells list only their swipes, and their
+        /// view model steps on with the tap).
         /// </summary>
         private void UpdateRecognizers()
         {
             GestureRecognizers.Clear();
+            var always = new TapGestureRecognizer();
+            always.Tapped += (s, e) => OnGestureRecognized(GestureType.Tap);
+            GestureRecognizers.Add(always);
             if (mInterests == null)
                 return;
 
-            foreach (var interest in mInterests)
+            foreach (var interest in mInterests.Where(i => i.GestureType != GestureType.Tap))
             {
                 var gestureType = interest.GestureType;
                 switch (gestureType)

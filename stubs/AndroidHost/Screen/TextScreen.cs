@@ -663,7 +663,11 @@ namespace AndroidHost.Screen
                     Walk(viewCell.View, indent, true);
                     return;
             }
-            Add(indent, CellText(cell), rowTapped ?? (() => sCellTapped.Invoke(cell, null)), null, cell.IsEnabled);
+            // A finger on the row also lands on the tap recognizers of the row's own view.
+            var rowView = (cell as ViewCell)?.View;
+            var recognizers = rowView?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
+            var tapped = rowTapped ?? (() => sCellTapped.Invoke(cell, null));
+            Add(indent, CellText(cell), () => { tapped(); recognizers.ForEach(r => r.SendTapped(rowView)); }, null, cell.IsEnabled);
             if (cell is ViewCell row && row.View != null)
                 WalkChildren(row.View, indent + "  ", false);
         }
