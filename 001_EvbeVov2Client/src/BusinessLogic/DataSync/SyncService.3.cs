@@ -60,6 +60,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             var st = Client.GetSyncTable<ContactPersoon>();
             await soRelIdList.Partition(50).ForEachExAsync(async (itm, count) =>
             {
+                var ids = itm.ToList();
+                await PullIdsAsync(st, st.Where(x => ids.Contains(x.RelatieId)), ids, false);
             });
         }
 
