@@ -15,7 +15,8 @@ namespace EvbeVo.v2.Tests
     /// free 127.0.0.1 port): after the first sync the dashboard's work tile opens the order list with
     /// Jan's three orders; a colleague's order on which Jan is second mechanic refuses him its
     /// signature tab, and his own order with an open task refuses the sign-off, each with the code's
-    /// own message; the list sorts on the chosen key and narrows to the search.
+    /// own message; a signed-off order moves to the signed-off tab; the list sorts on the chosen key and
+    /// narrows to the search.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
     public class ServiceOrderJobTests : IDisposable
@@ -74,15 +75,22 @@ namespace EvbeVo.v2.Tests
             Run(screen, "", "back", "tap SO-24001", "Detail", "tap Signature", "tap switch off");
             Assert.Contains(AppResources.TasksRequiredToCompleteMessage, output.ToString());
 
-            // Sorted by number descending, then searched on the place.
-            Run(screen, "", "back", "tap Sort menu", "3");
-            lijst = output.ToString();
-            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
-            Assert.True(lijst.IndexOf("SO-24003") < lijst.IndexOf("SO-24002") && lijst.IndexOf("SO-24002") < lijst.IndexOf("SO-24001"), lijst);
-            Run(screen, "type 4 amersf");
+            // Signed off (no signature drawn: the code asks, OK), the order moves to the signed-off tab.
+            Run(screen, "", "back", "tap SO-24002", "Detail", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
             lijst = output.ToString();
             lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
             Assert.Contains("SO-24002", lijst);
+            Assert.DoesNotContain("SO-24001", lijst);
+
+            // Sorted by number descending, then searched on the place.
+            Run(screen, "tap Detail", "tap Sort menu", "3");
+            lijst = output.ToString();
+            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Assert.True(lijst.IndexOf("SO-24003") < lijst.IndexOf("SO-24001"), lijst);
+            Run(screen, "type 4 amersf");
+            lijst = output.ToString();
+            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Assert.Contains("SO-24003", lijst);
             Assert.DoesNotContain("SO-24001", lijst);
         }
 

@@ -533,6 +533,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         /// Bound to the sign-off checkbox. The guard lets the setter run when there is no order,
         /// and the assignment then throws.
         /// </summary>
+        [PropertyChanged.DoNotCheckEquality]
         public bool Afgemeld
         {
             get => CurrentServiceOrder?.ControleVoltooid ?? false;
