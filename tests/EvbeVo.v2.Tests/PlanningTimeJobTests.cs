@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using AndroidHost;
+using AndroidHost.Screen;
+using EvbeVo.v2.Client.Localization;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// The agenda, contacts, time and drive registration from the start, on the host against the
+    /// server stand-in (in-process, free 127.0.0.1 port), each slip answered by the code's own message.
+    /// </summary>
+    [Collection("Forms and EVBEVO_DATA")]
+    public class PlanningTimeJobTests : IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+        readonly StringWriter mOutput = new StringWriter();
+        TextScreen mScreen;
+
+        public PlanningTimeJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", null);
+            SqliteConnection.ClearAllPools();
+        }
+
+        [Fact]
+        public void AgendaContactsShiftAndDrivesRunFromTheStart()
+        {
+            var server = Start();
+
+            // Contacts: the relation of today's order gets a mobile number and its place; a contact
+            // without e-mail is refused by the code's rule; the debtor's contacts are listed.
+            Run("menu", "tap Agenda", "tap Day", "tap SO-24002", "Contact", "type 11 06-98765432", "tap 15", "y", "tap Contact", "tap Smit", "type 8  ", "back");
+            Assert.Contains(string.Format(AppResources.XMayNotBeEmpty, AppResources.EmailLabel), mOutput.ToString());
+            Run("n", "type 8 ria.smit@vandijk.example", "back");
+            Assert.Contains("ria.smit@vandijk.example", Last("Contactpersonen"));
+            Run("back", "tap 4", "tap Contact");
+            Assert.Contains("Noordhuis", Last("Contactpersonen"));
+            Run("back", "back");
+            Assert.Equal("06-98765432", Scalar(Path.Combine(mFolder, "localstore.db"), "SELECT Mobiel FROM Relatie WHERE Naam = 'Garage Van Dijk'"));
+
+            // Agenda: the course two days ahead repeats on Monday to Saturday for a week: six dates,
+            // none on a Sunday; a repeat date is not opened.
+            Run("tap 7", "tap 7", "tap Cursus", "type 12 Cursus BHV deel 1", "tap Repeat appointment", "tap 4", "tap 6", "tap 8", "tap 10", "tap 12", "tap 18", "y", "back");
+            var local = Path.Combine(mFolder, "localstore.db");
+            Assert.Equal(6L, Scalar(local, "SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND deleted = 0"));
+            Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND strftime('%w', datumVan, 'unixepoch') = '0'"));
+            Run("tap 7");
+            if (!Last("CalendarView").Contains("Cursus"))
+                Run("tap 7");
+            Run("tap Cursus");
+            Assert.Contains("_Dit is een herhaaldatum", mOutput.ToString());
+
+            // Time registration: the shift starts with its drive; a drive without a from-address and
+            // a shift stopped with an open activity get the code's messages; the stop syncs.
+            Run("", "menu", "tap Time registration", "tap Start", "y", "tap OK");
+            Assert.Contains("Van adres niet ingevuld!", mOutput.ToString());
+            Run("ok", "tap 4", "Thuis Amersfoort", "type 7 12500", "tap OK", "tap 2", "tap 1", "Werk", "tap OK", "tap 6", "Stationsweg 5 Amersfoort", "type 10 12530", "tap OK", "tap 3");
+            Assert.Contains(AppResources.TimetableOverviewViewModel_Eerst_activeiten_afronden_, mOutput.ToString());
+            Run("ok", "tap 6", "tap 3", "y", "type 10 12545", "tap OK");
+            Login();
+            var store = Path.Combine(server, "server.db");
+            Assert.Equal(1L, Scalar(store, "SELECT COUNT(*) FROM WorkShift WHERE StopTime IS NOT NULL"));
+            Assert.Equal(3L, Scalar(store, "SELECT COUNT(*) FROM DriveRegistration"));
+            Assert.Equal(6L, Scalar(store, "SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND deleted = 0"));
+
+            // Drive registration: the day's drives, from home to the order and on.
+            Run("menu", "tap Mileage registration");
+            Assert.Contains("Thuis Amersfoort | Stationsweg 5 Amersfoort | 12500 | 12530", Last("DriveRegistrationOverviewView"));
+        }
+
+        string Start()
+        {
+            var poort = new TcpListener(IPAddress.Loopback, 0);
+            poort.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}";
+            poort.Stop();
+            var server = Path.Combine(mFolder, "server");
+            Directory.CreateDirectory(server);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(server, "seed.json"));
+            var serverMain = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
+            _ = Task.Run(() => serverMain.Invoke(null, new object[] { new[] { "--urls", url, "--data", server } }));
+            using (var http = new System.Net.Http.HttpClient())
+                for (var poging = 0; poging < 300; poging++)
+                    try { http.GetAsync(url).Wait(); break; } catch (AggregateException) { System.Threading.Thread.Sleep(100); }
+            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
+            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", "52.1558,5.3872");
+
+            mScreen = new TextScreen(mOutput);
+            var application = new HostApplication();
+            application.OnCreate();
+            new HostActivity(application, mScreen).OnCreate();
+            mScreen.Settle();
+            mScreen.Show();
+            Run("tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
+            Login();
+            return server;
+        }
+
+        /// <summary>Waits for the sync in front to end.</summary>
+        void Login()
+        {
+            var from = mOutput.ToString().Length;
+            for (var poging = 0; poging < 60 && !mOutput.ToString().Substring(from).Contains("Succesvol"); poging++)
+                Run("show");
+        }
+
+        string Last(string page)
+        {
+            var text = mOutput.ToString();
+            return text.Substring(text.LastIndexOf("=== " + page));
+        }
+
+        static object Scalar(string database, string sql)
+        {
+            using var connection = new SqliteConnection("Data Source=" + database);
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = sql;
+            return command.ExecuteScalar();
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                mScreen.Execute(command);
+                mScreen.Settle();
+                mScreen.Show();
+            }
+        }
+    }
+}
