@@ -579,10 +579,10 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 _inspectionStatuses = value;
 
                 // The selected status and its text are looked up in this list, so they are raised
-                // again when the list is replaced.
+                // again after the list (a picker given its selection before its items resets it).
+                NotifyOfPropertyChange(nameof(InspectionStatuses));
                 NotifyOfPropertyChange(nameof(SelectedInspectionStatus));
                 NotifyOfPropertyChange(nameof(CurrentStatusText));
-                NotifyOfPropertyChange(nameof(InspectionStatuses));
             }
         }
 
@@ -595,10 +595,10 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 _inspectionTypes = value;
 
-                // The selected type is resolved against this list, so it must be raised again when
+                // The selected type is resolved against this list, so it must be raised again after
                 // the list is replaced.
-                NotifyOfPropertyChange(nameof(SelectedInspectionType));
                 NotifyOfPropertyChange(nameof(InspectionTypes));
+                NotifyOfPropertyChange(nameof(SelectedInspectionType));
             }
         }
     }
