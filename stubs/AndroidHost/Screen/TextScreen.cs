@@ -566,6 +566,11 @@ namespace AndroidHost.Screen
                 case ZXingScannerView _:
                     Text(indent, "(camera scanner: scan <code>)");
                     return;
+                case Mapsui.UI.Forms.MapView map:
+                    // A pin is tapped as the map's renderer does: it becomes the selected pin.
+                    foreach (var pin in map.Pins.ToList())
+                        Add(indent, $"(pin) {pin.Label}", () => map.SelectedPin = pin, null, map.IsEnabled);
+                    return;
                 case ListView listView:
                     WalkList(listView, indent);
                     return;
