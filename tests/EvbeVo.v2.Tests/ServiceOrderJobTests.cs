@@ -14,7 +14,7 @@ namespace EvbeVo.v2.Tests
     /// The service-order jobs from the start, on the host against the server stand-in (in-process,
     /// free 127.0.0.1 port): after the first sync the dashboard's work tile opens the order list with
     /// Jan's three orders; a colleague's order on which Jan is second mechanic refuses him its
-    /// signature tab, and his own order with an open task refuses the sign-off, each with the code's
+    /// signature tab (opening an order first offers the drive registration, cancelled), and his own order with an open task refuses the sign-off, each with the code's
     /// own message; a signed-off order moves to the signed-off tab; the list sorts on the chosen key and
     /// narrows to the search.
     /// </summary>
@@ -68,15 +68,15 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("SO-24002", lijst);
             Assert.Contains("SO-24003", lijst);
 
-            Run(screen, "tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Signature");
+            Run(screen, "tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Cancel", "tap Signature");
             Assert.Contains(AppResources.OnlyMainServiceManIsAllowedToSign, output.ToString());
 
             // Jan's own order with a task still open: configForceTasksOnServiceOrderToBeCompleted refuses the sign-off.
-            Run(screen, "", "back", "tap SO-24001", "Detail", "tap Signature", "tap switch off");
+            Run(screen, "", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Signature", "tap switch off");
             Assert.Contains(AppResources.TasksRequiredToCompleteMessage, output.ToString());
 
             // Signed off (no signature drawn: the code asks, OK), the order moves to the signed-off tab.
-            Run(screen, "", "back", "tap SO-24002", "Detail", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
+            Run(screen, "", "back", "tap SO-24002", "Detail", "tap Cancel", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
             lijst = output.ToString();
             lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
             Assert.Contains("SO-24002", lijst);
