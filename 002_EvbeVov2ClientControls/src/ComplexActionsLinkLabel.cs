@@ -1,5 +1,7 @@
 using System.Collections;
 using System.Windows.Input;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace EvbeVo.v2.Client.Controls
@@ -8,7 +10,7 @@ namespace EvbeVo.v2.Client.Controls
     /// A label that acts as a picker: tapping it opens a list of ItemsSource, each item shown with
     /// ItemTemplate; picking one sets SelectedItem, closes the list and runs ItemSelectedCommand
     /// with the item. The label's Text is not changed here: callers bind it or set it from the
-    /// command.
+    /// command. Inside a popup the list opens as a popup above it (a modal page would stay below).
     /// </summary>
     public class ComplexActionsLinkLabel : Label
     {
@@ -29,10 +31,25 @@ namespace EvbeVo.v2.Client.Controls
             var tap = new TapGestureRecognizer();
             tap.Tapped += async (s, e) =>
             {
-                if (IsEnabled)
+                if (!IsEnabled)
+                    return;
+                mInPopup = InPopup();
+                if (mInPopup)
+                    await PopupNavigation.Instance.PushAsync(new PopupPage { Content = CreateItemsPage().Content });
+                else
                     await Navigation.PushModalAsync(CreateItemsPage());
             };
             GestureRecognizers.Add(tap);
+        }
+
+        private bool mInPopup;
+
+        private bool InPopup()
+        {
+            Element element = this;
+            while (element != null && !(element is PopupPage))
+                element = element.Parent;
+            return element != null;
         }
 
         public IEnumerable ItemsSource
@@ -87,7 +104,10 @@ namespace EvbeVo.v2.Client.Controls
         private async System.Threading.Tasks.Task SelectAsync(object item)
         {
             SelectedItem = item;
-            await Navigation.PopModalAsync();
+            if (mInPopup)
+                await PopupNavigation.Instance.PopAsync();
+            else
+                await Navigation.PopModalAsync();
             if (ItemSelectedCommand?.CanExecute(item) == true)
                 ItemSelectedCommand.Execute(item);
         }

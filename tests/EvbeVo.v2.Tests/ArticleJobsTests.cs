@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using AndroidHost;
+using AndroidHost.Screen;
+using Caliburn.Micro;
+using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Services.Interfaces;
+using EvbeVo.v2.Client.ViewModels.Article;
+using EvbeVo.v2.Client.Shared.Common;
+using Xunit;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>The server stand-in, started in this process on a free 127.0.0.1 port.</summary>
+    public sealed class ArticleServer
+    {
+        public ArticleServer()
+        {
+            var poort = new TcpListener(IPAddress.Loopback, 0);
+            poort.Start();
+            Url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}";
+            poort.Stop();
+            var folder = Path.Combine(Path.GetTempPath(), "evbevo-server-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(folder, "seed.json"));
+            var main = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
+            _ = Task.Run(() => main.Invoke(null, new object[] { new[] { "--urls", Url, "--data", folder } }));
+            using var http = new System.Net.Http.HttpClient();
+            for (var poging = 0; poging < 300; poging++, System.Threading.Thread.Sleep(100))
+                try { http.GetAsync(Url + "/api/Btw").Wait(); break; } catch (AggregateException) { }
+        }
+
+        public string Url { get; }
+    }
+
+    /// <summary>
+    /// Articles and cart, create an article and stock management, typed on the host's screen after
+    /// a first login and sync against the server stand-in.
+    /// </summary>
+    [Collection("Forms and EVBEVO_DATA")]
+    public class ArticleJobsTests : IClassFixture<ArticleServer>, IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+        readonly StringWriter mOutput = new StringWriter();
+        readonly TextScreen mScreen;
+
+        public ArticleJobsTests(ArticleServer server)
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+            mScreen = new TextScreen(mOutput);
+            var application = new HostApplication();
+            application.OnCreate();
+            new HostActivity(application, mScreen).OnCreate();
+            mScreen.Settle();
+            mScreen.Show();
+            Run("tap Start", "type 6 " + server.Url, "back", "tap 4", "type 1 jan", "type 2 welkom", "tap Login");
+            // The first sync has pauses on the server's side: the screen is left when it is done.
+            for (var poging = 0; poging < 60 && !Run("show").Contains("Succesvol"); poging++) System.Threading.Thread.Sleep(500);
+            Run("back");
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            if (Directory.Exists(mFolder)) Directory.Delete(mFolder, true);
+        }
+
+        /// <summary>Types the lines as the host reads them; gives what the screen printed.</summary>
+        string Run(params string[] lines)
+        {
+            mOutput.GetStringBuilder().Clear();
+            foreach (var line in lines)
+            {
+                mScreen.Execute(line);
+                mScreen.Settle();
+                mScreen.Show();
+            }
+            return mOutput.ToString();
+        }
+
+        /// <summary>A shift started, then SO-24001 (Bakkerij De Korenschoof, mandate 500) opened.</summary>
+        void OpenOrderArticles() => Run("menu", "tap Time registration", "tap Start service", "n", "menu", "tap Service orders", "type 4 SO-24001", "tap SO-24001", "1", "tap Cancel", "tap Articles", "type 6 a-100");
+
+        [Fact]
+        public void StockMovesBetweenWarehousesOnTheServerAndShowsInTheHistory()
+        {
+            Run("menu", "tap Stock management", "type 6 b-200");
+            Assert.Contains("The article is not a stock article!", Run("tap B-2002"));
+
+            Run("", "tap B-2001", "2", "tap 1", "tap Centraal magazijn", "type 3 5", "tap Save");
+            var history = Run("tap History");
+            Assert.Contains("| 7.0 | 5.0 | B-2001 | Manometer 0-25 bar", history);
+            Assert.Contains("| 20.0 | -5.0 | B-2001", history);
+        }
+
+        [Fact]
+        public void OrderArticlesGoToTheCartAtTheAgreedPriceLookupAndWarnAboveTheMandate()
+        {
+            OpenOrderArticles();
+            Assert.Contains("€ 19.95", Run("tap A-1002", "tap 2"));
+            Run("type 4 2", "tap 9", "tap A-1001", "type 4 6", "tap 9");
+
+            Assert.Contains("[7] 6 | Poederblusser 6 kg ABC | € 89,50", Run("tap Shopping cart"));
+            Assert.Contains("The mandate amount of € 500 is exceeded: total € 586.9", Run("back"));
+        }
+
+        [Fact]
+        public void PermissionsHidePriceAgreementAndDiscount()
+        {
+            OpenOrderArticles();
+            Assert.Contains("Discount", Run("tap A-1003"));
+            Run("tap 8");
+
+            IoC.Get<IDataService>().PdaPermissionsModels = new List<PdaPermissionProperty>
+            {
+                new PdaPermissionProperty { Id = (int)PdaPermissionsEnum.AgreementPrice, Value = true },
+                new PdaPermissionProperty { Id = (int)PdaPermissionsEnum.Discount, Value = true }
+            };
+            var popup = Run("tap A-1003");
+            Assert.DoesNotContain("Discount", popup);
+            Assert.DoesNotContain("fas-money-check-alt", popup);
+        }
+
+        /// <summary>Nothing in the program opens this screen: its view model is driven as IoC gives it.</summary>
+        [Fact]
+        public void CreateArticleLoadsVatAndSuppliersOnlineAndSavesANewArticle()
+        {
+            var model = IoC.Get<CreateArticleViewModel>();
+            IoC.BuildUp(model);
+            ((IActivate)model).ActivateAsync();
+            for (var poging = 0; poging < 50 && model.Suppliers.Count == 0; poging++) mScreen.Settle(100);
+            Assert.Equal(new[] { "Nul", "Laag", "Hoog" }, model.Vats.Select(v => v.Omschrijving));
+
+            mOutput.GetStringBuilder().Clear();
+            model.SaveCommand.Execute(null);
+            mScreen.Settle();
+            Assert.Contains("Failed to fill the field: VAT", mOutput.ToString());
+            Run("");
+
+            model.Article.Omschrijving = "Brandslang 20 m";
+            model.Vat = model.Vats.Last();
+            model.Supplier = model.Suppliers.Single(s => s.Display == "Technische Groothandel Noord");
+            model.SaveCommand.Execute(null);
+            mScreen.Settle();
+            var artikelen = IoC.Get<IGenericDataService<StamtabelArtikelen>>();
+            var nieuw = Task.Run(() => artikelen.GetAsync(a => a.Omschrijving == "Brandslang 20 m")).Result;
+            Assert.True(nieuw.TempArticle);
+            Assert.Equal((1, "217b95ff-0d36-5476-8e8b-c52787b8498b"), (nieuw.BtwId, nieuw.LeverancierRelatieId.ToString()));
+        }
+    }
+}
