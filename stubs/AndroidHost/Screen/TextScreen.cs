@@ -13,6 +13,8 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidHost.Headless;
+using EvbeVo.v2.Client.Controls.Canvas;
+using EvbeVo.v2.Client.Controls.LayoutAnnotation;
 using EvbeVo.v2.Client.Extensions.Icons;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -570,6 +572,13 @@ namespace AndroidHost.Screen
                     // A pin is tapped as the map's renderer does: it becomes the selected pin.
                     foreach (var pin in map.Pins.ToList())
                         Add(indent, $"(pin) {pin.Label}", () => map.SelectedPin = pin, null, map.IsEnabled);
+                    return;
+                case TornevelCanvas canvas:
+                    // The floor plan has no renderer here: its image size and markers are named, and
+                    // typing "x,y" touches it there (OnTouch, as the platform's touch handler would).
+                    Add(indent, $"canvas {(canvas.LayoutImage == null ? "(no image)" : $"{canvas.LayoutImage.Width}x{canvas.LayoutImage.Height}")}"
+                        + string.Concat((canvas.Annotations ?? Enumerable.Empty<AnnotationViewModel>()).Select(a => $" | {a.AnnotationIconViewModel?.AnnotationIcon?.Name} at {a.Annotation?.X},{a.Annotation?.Y}")) + " (type x,y)",
+                        null, t => canvas.OnTouch(new Point(double.Parse(t.Split(',')[0], CultureInfo.InvariantCulture), double.Parse(t.Split(',')[1], CultureInfo.InvariantCulture))), canvas.IsEnabled);
                     return;
                 case ListView listView:
                     WalkList(listView, indent);
