@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using AndroidHost;
 using AndroidHost.Screen;
@@ -22,18 +20,7 @@ namespace EvbeVo.v2.Tests
     {
         public ArticleServer()
         {
-            var poort = new TcpListener(IPAddress.Loopback, 0);
-            poort.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}";
-            poort.Stop();
-            var folder = Path.Combine(Path.GetTempPath(), "evbevo-server-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(folder, "seed.json"));
-            var main = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
-            _ = Task.Run(() => main.Invoke(null, new object[] { new[] { "--urls", Url, "--data", folder } }));
-            using var http = new System.Net.Http.HttpClient();
-            for (var poging = 0; poging < 300; poging++, System.Threading.Thread.Sleep(100))
-                try { http.GetAsync(Url + "/api/Btw").Wait(); break; } catch (AggregateException) { }
+            Url = StandInServer.Start(Path.Combine(Path.GetTempPath(), "evbevo-server-" + Guid.NewGuid().ToString("N")));
         }
 
         public string Url { get; }

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading.Tasks;
 using AndroidHost.Headless;
@@ -180,15 +178,7 @@ namespace EvbeVo.v2.Tests
         [Fact]
         public async Task SyncPullsTheLicenceFirstAndPushesWhatTheDeviceCreated()
         {
-            var poort = new TcpListener(IPAddress.Loopback, 0);
-            poort.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}/";
-            poort.Stop();
-            var server = Path.Combine(mFolder, "server");
-            Directory.CreateDirectory(server);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(server, "seed.json"));
-            var serverMain = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
-            _ = Task.Run(() => serverMain.Invoke(null, new object[] { new[] { "--urls", url, "--data", server } }));
+            var url = StandInServer.Start(Path.Combine(mFolder, "server")) + "/";
 
             var forms = new System.Threading.Thread(() => HeadlessForms.Init());
             forms.Start();
