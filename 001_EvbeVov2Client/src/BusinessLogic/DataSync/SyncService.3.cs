@@ -52,6 +52,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             // ids give batches of 50, 50 and 20.
             await afspraakRelIdArray.Partition(50).ForEachExAsync(async (itm, count) =>
             {
+                var ids = itm.ToList();
+                await PullIdsAsync(st, st.Where(x => ids.Contains(x.AfspraakId)), ids, false);
             });
         }
 
@@ -71,6 +73,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             // Task ids use larger batches of 150.
             await soTaskIdList.Partition(150).ForEachExAsync(async (itm, count) =>
             {
+                var ids = itm.Select(x => (Guid?)x).ToList();
+                await PullIdsAsync(st, st.Where(x => ids.Contains(x.Key)), itm, false);
             });
         }
         #endregion
@@ -181,6 +185,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             var st = Client.GetSyncTable<RelatieSoortnummer>();
             await soRelIdList.Partition(50).ForEachExAsync(async (itm, count) =>
             {
+                var ids = itm.ToList();
+                await st.SyncTableAsync(st.Where(x => ids.Contains(x.RelatieId)), mCancellationToken, key + count);
             });
         }
 
