@@ -141,6 +141,22 @@ namespace EvbeVo.v2.Tests
         }
 
         [Fact]
+        public void AnObjectIsPlacedOnTheFloorPlanFromTheServerAndPushedAtSync()
+        {
+            Login();
+            // A shift started, then the order's detail (its drive registration cancelled) and its object list.
+            Type("menu", "tap Service orders", "tap SO-24001", "1", "tap Start service", "n", "back", "tap SO-24001", "1", "tap Cancel", "tap Inspection object list", "tap BB-001", "Layout location", "tap 4", "Download map from document management");
+            Until(() => mOutput.ToString().Contains("canvas 64x48"));
+            Assert.Contains("canvas 64x48 | Blusser at 20,30", Screen("type 5 20,30"));
+            // One marker an object: a second touch places none.
+            Assert.DoesNotContain("at 40,10", Screen("type 5 40,10"));
+
+            Type("menu", "tap Menu sync", "tap Sync");
+            Until(() => mOutput.ToString().Contains("Succesvol."));
+            Assert.Single(mServer.Rows("SELECT * FROM Annotations WHERE X = 20 AND Y = 30 AND KeuringsobjectId = '51ea5a35-2bff-5166-b5bf-71513461b3a1'"));
+        }
+
+        [Fact]
         public void AnObjectIsLookedUpOnlineAndAnUnknownCodeGetsTheCodesMessage()
         {
             Login();

@@ -306,6 +306,8 @@ namespace EvbeVo.v2.Tests
             Type("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncDbToBackoffice);
             Until(() => !mScreen.IsBusy && Directory.Exists(Path.Combine(mServer.Folder, "files")));
             Type("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncLogFileToBackoffice);
+            // The logger's Tornevel.log goes up zipped.
+            Until(() => !mScreen.IsBusy && Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "Ignislog.zip", SearchOption.AllDirectories).Any());
             Type("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel__Cleanup_database_of_stale_data);
             Sync("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data);
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "*", SearchOption.AllDirectories));

@@ -100,6 +100,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
                     // above and nothing leaves the device.
                     o.Transport = new NoSendTransport();
                 });
+                // Tornevel.log in the app's files: the file that the support menu's "Send log file" sends.
+                config.AddRuleForAllLevels(new NLog.Targets.FileTarget("logfile") { FileName = System.IO.Path.Combine(FileSystem.AppDataDirectory, "Tornevel.log") });
                 // The old factory is flushed before it is disposed, so buffered events still leave
                 // under the old configuration.
                 logger.Factory.Flush();
