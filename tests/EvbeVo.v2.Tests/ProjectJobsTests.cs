@@ -144,8 +144,8 @@ namespace EvbeVo.v2.Tests
         public void AnObjectIsPlacedOnTheFloorPlanFromTheServerAndPushedAtSync()
         {
             Login();
-            // A shift started, then the order's detail (its drive registration cancelled) and its object list.
-            Type("menu", "tap Service orders", "tap SO-24001", "1", "tap Start service", "n", "back", "tap SO-24001", "1", "tap Cancel", "tap Inspection object list", "tap BB-001", "Layout location", "tap 4", "Download map from document management");
+            // A shift started, then the order's detail (its drive registration cancelled) and its object list (searched first: an earlier test's search may stay on the list).
+            Type("menu", "tap Service orders", "type 4 SO-24001", "tap SO-24001", "1", "tap Start service", "n", "back", "tap SO-24001", "1", "tap Cancel", "tap Inspection object list", "tap BB-001", "Layout location", "tap 4", "Download map from document management");
             Until(() => mOutput.ToString().Contains("canvas 64x48"));
             Assert.Contains("canvas 64x48 | Blusser at 20,30", Screen("type 5 20,30"));
             // One marker an object: a second touch places none.
