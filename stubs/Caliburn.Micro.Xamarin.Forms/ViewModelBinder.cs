@@ -7,12 +7,10 @@ namespace Caliburn.Micro.Xamarin.Forms
 {
     public static class ViewModelBinder
     {
-        static readonly BindableProperty ActivationHookedProperty =
-            BindableProperty.CreateAttached("ActivationHooked", typeof(bool), typeof(ViewModelBinder), false);
-
         /// <summary>
-        /// The view model becomes the view's BindingContext and learns its view; a page activates
-        /// its view model when it appears and deactivates it when it disappears.
+        /// The view model becomes the view's BindingContext and learns its view. Activation is the
+        /// navigation's part (the app's navigation adapters activate and deactivate the pages they
+        /// push and pop), not the binder's.
         /// </summary>
         public static void Bind(object viewModel, BindableObject view, object context = null)
         {
@@ -23,23 +21,6 @@ namespace Caliburn.Micro.Xamarin.Forms
                 viewAware.AttachView(view, context);
 
             view.BindingContext = viewModel;
-
-            if (view is Page page && !(bool)page.GetValue(ActivationHookedProperty))
-            {
-                page.SetValue(ActivationHookedProperty, true);
-                // The handlers read the page's model when the event comes, so binding the page
-                // again to another model needs no new handlers.
-                page.Appearing += async (s, e) =>
-                {
-                    if (page.BindingContext is IActivate activate)
-                        await activate.ActivateAsync(CancellationToken.None);
-                };
-                page.Disappearing += async (s, e) =>
-                {
-                    if (page.BindingContext is IDeactivate deactivate)
-                        await deactivate.DeactivateAsync(false, CancellationToken.None);
-                };
-            }
         }
     }
 }
