@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace EvbeVo.v2.Tests
@@ -36,18 +35,7 @@ namespace EvbeVo.v2.Tests
         [Fact]
         public void ObjectListDirectOkOfAParentAndTheCharacteristicPicker()
         {
-            var poort = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            poort.Start();
-            var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)poort.LocalEndpoint).Port}";
-            poort.Stop();
-            var server = Path.Combine(mFolder, "server");
-            Directory.CreateDirectory(server);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(server, "seed.json"));
-            var serverMain = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
-            _ = Task.Run(() => serverMain.Invoke(null, new object[] { new[] { "--urls", url, "--data", server } }));
-            using (var http = new System.Net.Http.HttpClient())
-                for (var poging = 0; poging < 300; poging++)
-                    try { http.GetAsync(url).Wait(); break; } catch (AggregateException) { System.Threading.Thread.Sleep(100); }
+            var url = StandInServer.Start(Path.Combine(mFolder, "server"));
             Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
 
             var output = new StringWriter();
