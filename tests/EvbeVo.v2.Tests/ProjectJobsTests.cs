@@ -125,6 +125,8 @@ namespace EvbeVo.v2.Tests
             Type("tap Werkinstructie blussers wisselen");
             var opened = new Uri(File.ReadAllLines(Path.Combine(mFolder, "opened.txt")).Last().Split(' ').Last()).LocalPath;
             Assert.StartsWith("Werkinstructie blussers wisselen", File.ReadAllText(opened));
+            // The manual has no file on the server: the code shows the server's reply.
+            Assert.Contains("(toast) File c1cdbbf1-e615-5074-8aad-2e89903468fb.pdf not found", Screen("tap Handleidingen", "tap Handleiding poederblusser PD6GA"));
         }
 
         [Fact]
