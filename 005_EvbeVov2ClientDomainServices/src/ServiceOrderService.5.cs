@@ -63,12 +63,15 @@ namespace EvbeVo.v2.Client.Domain.Services
             {
                 using (var context = new PdaContext(false))
                 {
-                    // This grouping runs in the database. A missing inspection date counts under
+                    // This grouping runs in memory: the dates are stored as unix seconds, whose year
+                    // the database can't take. A missing inspection date counts under
                     // year 0, and an empty description is replaced by the action Id as text. Only
                     // the count of each group's elements is used.
-                    var list = await context.KeuringsResultaat
+                    var list = (await context.KeuringsResultaat
                         .Where(k => k.ServiceOrderId == id &&
                             k.InspectionResultCheckList.AdditionalAction != null)
+                        .Include(k => k.InspectionResultCheckList.AdditionalAction)
+                        .ToListAsync())
                             .GroupBy(k =>
                                 new
                                 {
@@ -79,7 +82,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                                 k => k.Keuringsdatum.Value.Year,
                                 (g, y) => new FollowupCount() { Id = (Guid)g.Id, Omschrijving = (string.IsNullOrEmpty(g.Omschrijving) ? g.Id.ToString() : g.Omschrijving), Jaar = g.Year, Total = y.Count() })
                         .OrderBy(field => field.Omschrijving)
-                        .ToListAsync();
+                        .ToList();
 
                     return list;
                 }

@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion.SfDataGrid.XForms: a plain grid of rows, one label per column. With
-// AutoGenerateColumns the columns are the public properties of the first item; each cell is offered
+// AutoGenerateColumns the columns are the public properties of the first item (a property hiding
+// one of its base class's name counts once, as the hiding one); each cell is offered
 // to QueryCellStyle before it shows, and a tapped row raises GridTapped with its item.
 using System;
 using System.Collections;
@@ -115,6 +116,7 @@ namespace Syncfusion.SfDataGrid.XForms
 
             var columns = items[0].GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                .GroupBy(p => p.Name).Select(g => g.First())
                 .Select(p => new GridColumn { MappingName = p.Name, HeaderText = p.Name })
                 .ToList();
 
@@ -135,7 +137,7 @@ namespace Syncfusion.SfDataGrid.XForms
                 {
                     Text = rowData == null
                         ? column.HeaderText
-                        : rowData.GetType().GetProperty(column.MappingName)?.GetValue(rowData)?.ToString()
+                        : rowData.GetType().GetProperties().FirstOrDefault(p => p.Name == column.MappingName)?.GetValue(rowData)?.ToString()
                 };
                 if (rowData != null)
                 {
