@@ -18,6 +18,8 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService
             // Serialises writes made through this instance only; reads via GetTable are not
             // locked.
             CollisionLock = new ExclusiveLock();
+            // The online tables need the client to the configured sync URL (GetTable had none).
+            CreateClient();
         }
 
         private string mCurrentTable { get; set; }
@@ -32,6 +34,8 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService
         /// </summary>
         public IPdaMobileServiceTable<T> GetTable<T>() where T : IPdaEntity
         {
+            // Sets the stored user's credentials on the client, as the API calls do.
+            HasTokenExpired();
             return new OnlinzenbeRixServiceTable<T>(MobileServiceClient.GetTable<T>(), GetSerializer());
         }
 

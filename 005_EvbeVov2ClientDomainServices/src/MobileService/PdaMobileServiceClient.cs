@@ -85,7 +85,7 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService
         public void CreateViews() => new ViewQueries().GetViewQueries().ForEach(q => ExecuteQueryOnStore(q));
 
         // Prepare Client to initialize (or update) sync context/local storage
-        private async void CreateClient()
+        protected async void CreateClient()
         {
             // Check for needed storage permissions
             var readPermissionStatus = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
