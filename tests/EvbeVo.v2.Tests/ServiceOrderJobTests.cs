@@ -13,7 +13,9 @@ namespace EvbeVo.v2.Tests
     /// Jan's three orders; a colleague's order on which Jan is second mechanic refuses him its
     /// signature tab (opening an order first offers the drive registration, cancelled), and his own order with an open task refuses the sign-off, each with the code's
     /// own message; a signed-off order moves to the signed-off tab; the list sorts on the chosen key and
-    /// narrows to the search.
+    /// narrows to the search. The count shows the order's temporary replacement and the agreed
+    /// price; closing a screen a day after the last sync leads to a sync; a map pin's sheet emails the
+    /// report to the server's connector queue.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
     public class ServiceOrderJobTests : IDisposable
@@ -54,6 +56,20 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("SO-24002", lijst);
             Assert.Contains("SO-24003", lijst);
 
+            // The count of SO-24002: its temporary replacement, and its used material at the price
+            // the server's price agreement gives Garage Van Dijk.
+            Run(screen, "tap SO-24002", "Count", "tap Temporary");
+            Until(screen, output, "| BB-003 | Brandblusmiddelen");
+            Run(screen, "tap Used materials", "tap Price agreement");
+            Until(screen, output, "| Vulling poeder 6 kg | 43 | 2.0 | 0.0 | A-1002 | 21.5");
+
+            // Closed more than 24 hours after the last sync, the screen leads to a sync (FORCESYNC).
+            Xamarin.Essentials.Preferences.Set("LastSyncDateTime", DateTime.Now.AddHours(-25));
+            output.GetStringBuilder().Clear();
+            Run(screen, "back");
+            Until(screen, output, "Succesvol.", () => screen.Top() is EvbeVo.v2.Client.Views.Misc.SyncView);
+            Run(screen, "back");
+
             Run(screen, "tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Cancel", "tap Signature");
             Assert.Contains(AppResources.OnlyMainServiceManIsAllowedToSign, output.ToString());
 
@@ -78,6 +94,22 @@ namespace EvbeVo.v2.Tests
             lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
             Assert.Contains("SO-24003", lijst);
             Assert.DoesNotContain("SO-24001", lijst);
+
+            // A pin's action sheet on the map emails SO-24001's report: a full sync, then the
+            // ServiceOrderToPdf command in the server's connector queue.
+            Run(screen, "back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
+            using var store = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(server, "server.db"));
+            store.Open();
+            using var query = store.CreateCommand();
+            query.CommandText = "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'";
+            Until(screen, output, string.Empty, () => (long)query.ExecuteScalar() == 1);
+        }
+
+        static void Until(TextScreen screen, StringWriter output, string text, Func<bool> done = null)
+        {
+            for (var poging = 0; poging < 60 && !(output.ToString().Contains(text) && (done?.Invoke() ?? true)); poging++)
+                Run(screen, "show");
+            Assert.True(output.ToString().Contains(text) && (done?.Invoke() ?? true), output.ToString());
         }
 
         static void Run(TextScreen screen, params string[] commands)
