@@ -98,7 +98,7 @@ namespace EvbeVo.v2.Tests
             // A pin's action sheet on the map emails SO-24001's report: a full sync, then the
             // ServiceOrderToPdf command in the server's connector queue.
             Run(screen, "back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
-            using var store = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(server, "server.db"));
+            using var store = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(mFolder, "server", "server.db"));
             store.Open();
             using var query = store.CreateCommand();
             query.CommandText = "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'";
