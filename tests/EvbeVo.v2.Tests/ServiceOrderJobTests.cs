@@ -59,7 +59,7 @@ namespace EvbeVo.v2.Tests
             // The count of SO-24002: its temporary replacement, and its used material at the price
             // the server's price agreement gives Garage Van Dijk.
             Run(screen, "tap SO-24002", "Count", "tap Temporary");
-            Until(screen, output, "| BB-003 | Brandblusmiddelen");
+            Until(screen, output, "BB-003 | Brandblusmiddelen | Poederblusser");
             Run(screen, "tap Used materials", "tap Price agreement");
             Until(screen, output, "| Vulling poeder 6 kg | 43 | 2.0 | 0.0 | A-1002 | 21.5");
 
