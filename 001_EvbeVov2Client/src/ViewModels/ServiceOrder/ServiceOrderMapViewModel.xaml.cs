@@ -1125,6 +1125,12 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             }
 
             /// <summary>
+            /// The relation's name: what the relation search (SearchRelationViewModel.PinSelected)
+            /// searches for when a pin of the relation map is tapped.
+            /// </summary>
+            public override string ToString() => this.Relatie?.Naam;
+
+            /// <summary>
             /// Gets or sets the relation.
             /// </summary>
             /// <value>The relation.</value>
