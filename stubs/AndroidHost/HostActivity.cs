@@ -11,6 +11,7 @@ using AndroidHost.Screen;
 using Caliburn.Micro;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.BusinessLogic.Navigation;
+using EvbeVo.v2.Client.Controls.FastCell;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.Views;
@@ -54,6 +55,7 @@ namespace AndroidHost
             DependencyService.Register<ILocalize, HostLocalize>();
             DependencyService.Register<IKeyboardService, HostKeyboardService>();
             DependencyService.Register<ICloseApplication, HostCloseApplication>();
+            DependencyService.Register<IFastCellCache, HostFastCellCache>();
 
             var app = IoC.Get<App>();
             app.OnChangeTheme = () =>

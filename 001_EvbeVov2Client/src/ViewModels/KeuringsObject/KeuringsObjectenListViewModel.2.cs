@@ -175,16 +175,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             // photos, so it has no last result yet.
             newInspectionObjectListItem.Initialize(new List<KeuringsResultaat>(), new List<ReparatieStatus>(), new List<Keuzelijst>(), null);
 
-            // First throws when no listed object has the new object's Parentid as its id.
-            InspectionObjectSource.First(i => i.KeuringsObject.KeuringsObjectId == inspectionObject.Parentid)
-                .SubInspectionObjects
-                .Add(newInspectionObjectListItem);
-
-            // Both collections can be bound to the view, so the visible child list is changed on
-            // the main thread.
+            // A main object has no parent: it joins the main list itself, which is bound to the
+            // view, so it is changed on the main thread.
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                InspectionChildObjectSource.Add(newInspectionObjectListItem);
+                InspectionObjectSource.Add(newInspectionObjectListItem);
             });
 
             return newInspectionObjectListItem;
