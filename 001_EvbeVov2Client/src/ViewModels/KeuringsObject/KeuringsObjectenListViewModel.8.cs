@@ -77,15 +77,86 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             //ok, now handle the popup's result
             async Task OnOkButtonCommand()
             {
-                await PopupNavigation.PopAsync();
+                await CopyBulkForObject(context, true);
                 tlock.Set();
             };
 
             async Task OnCancelButtonCommand()
             {
-                await PopupNavigation.PopAsync();
+                await CopyBulkForObject(context, false);
                 tlock.Set();
             };
+        }
+
+        /// <summary>
+        /// Copies run only when reload is true and the user confirms; otherwise the popup is just
+        /// closed. When the user declines, the popup stays open and the event is never set.
+        /// </summary>
+        public async Task CopyBulkForObject(KeuringsObjectBulkCopyViewModel context, bool reload)
+        {
+            var tlock = new AsyncAutoResetEvent(false);
+
+            Func<Task> copyObjects = async () =>
+            {
+                if (await UserDialogs.ConfirmAsync(string.Format(AppResources.KeuringsObjectenListViewModel__Weet_u_zeker_dat_u__0__objecten_wilt_aanmaken_, context.Count), null, AppResources.Yes, AppResources.No))
+                {
+                    // A null cancelText gives a progress dialog with no cancel button, so the copy
+                    // always runs to completion.
+                    using (var progress = UserDialogs.Progress(AppResources.CreatingObjects, cancelText: null))
+                    {
+                        // Missing state ids are passed as Guid.Empty; progress is reported through
+                        // UpdateUserDialog and the progress dialog.
+                        await mInspectionObjectService.CopyBulkAsync(DataService.Licentie,
+                                                                     StateManager.CurrentKeuringsObject ?? Guid.Empty,
+                                                                     StateManager.CurrentServiceOrder ?? Guid.Empty,
+                                                                     StateManager.CurrentRelatie ?? Guid.Empty,
+                                                                     DataService.CurrentEngineer,
+                                                                     DataService.CurrentEngineer?.StandaardMagazijnid,
+                                                                     context.Count, context.SerialNumber, context.OnBasisOfChecklist, context.KrStatus.Key, new EventHandler<int>(UpdateUserDialog), progress);
+                        progress.Hide();
+                    }
+
+                    // The loading overlay covers the reload and child-view refresh, and is hidden
+                    // before the popup is popped.
+                    UserDialogs.ShowLoading(AppResources.KeuringsObjectenListViewModel__Is_Reloading_list);
+                    await ReloadAll();
+
+                    // The list is rebuilt by ReloadAll, so the child view is reopened for the
+                    // selected item's parent when that parent is still among the child objects.
+                    // First throws if the parent is absent from InspectionObjectSource.
+                    if (ShowChildObjects && InspectionChildObjectSource.Any(i => i.KeuringsObject.KeuringsObjectId == mSelectedItem.KeuringsObject.Parentid))
+                    {
+                        ShowChildren(InspectionObjectSource.First(i => i.KeuringsObject.KeuringsObjectId == mSelectedItem.KeuringsObject.Parentid));
+                    }
+
+                    UserDialogs.HideLoading();
+                    // The popup is popped before the view model is deactivated and closed;
+                    // closePopup follows the same order.
+                    await PopupNavigation.PopAsync(animate: true);
+                    await ((Caliburn.Micro.IDeactivate)context).DeactivateAsync(true);
+                    await context.TryCloseAsync();
+                    context = null;
+                    tlock.Set();
+                }
+            };
+
+            Func<Task> closePopup = async () =>
+            {
+                await PopupNavigation.PopAsync(animate: true);
+                await ((Caliburn.Micro.IDeactivate)context).DeactivateAsync(true);
+                await context.TryCloseAsync();
+                context = null;
+                tlock.Set();
+            };
+
+            if (reload)
+            {
+                await copyObjects();
+            }
+            else
+            {
+                await closePopup();
+            }
         }
 
         /// <summary>
