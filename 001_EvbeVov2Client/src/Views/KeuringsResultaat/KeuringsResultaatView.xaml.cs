@@ -1,3 +1,4 @@
+using EvbeVo.v2.Client.ViewModels.KeuringsResultaat;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
@@ -93,6 +94,10 @@ public partial class KeuringsResultaatView : ContentPage
         var hints = new Label { Text = "Kies het keuringstype, de status en de vervolgactie." };
         hints.SetBinding(VisualElement.IsVisibleProperty, "HintsVisible", BindingMode.TwoWay);
 
+        // The remarks the hints and the checklist actions are written into.
+        var remarks = new Editor { AutoSize = EditorAutoSizeOption.TextChanges, Placeholder = "Opmerkingen" };
+        remarks.SetBinding(Editor.TextProperty, "Opmerkingen", BindingMode.TwoWay);
+
         var form = new StackLayout
         {
             Padding = 10,
@@ -105,7 +110,8 @@ public partial class KeuringsResultaatView : ContentPage
                 temporaryReplacement,
                 nextDateSection,
                 hintsButton,
-                hints
+                hints,
+                remarks
             }
         };
 
@@ -113,8 +119,51 @@ public partial class KeuringsResultaatView : ContentPage
         viewOnlyTrigger.Setters.Add(new Setter { Property = VisualElement.IsEnabledProperty, Value = false });
         form.Triggers.Add(viewOnlyTrigger);
 
+        // Page 1: the checklist (its own view, located for the checklist view model) and the
+        // additional actions that can be added to it.
+        var checklist = new ContentView { VerticalOptions = LayoutOptions.FillAndExpand };
+        checklist.SetBinding(Caliburn.Micro.Xamarin.Forms.View.ModelProperty, "KeuringsResultaatChecklistViewModel");
+        var additionalActionsButton = new Button { Text = "Extra handelingen" };
+        additionalActionsButton.SetBinding(Button.CommandProperty, "AddAdditionalActionToCheckListCommand");
+        var checklistPage = new StackLayout { Children = { checklist, additionalActionsButton } };
+
+        // Page 2: the findings with their photos; a tapped finding offers its menu.
+        var bevindingen = new ListView { HasUnevenRows = true, RowHeight = 200, ItemTemplate = new DataTemplate(CreateBevindingImageCell) };
+        bevindingen.SetBinding(ListView.ItemsSourceProperty, "Bevindingen");
+        bevindingen.ItemTapped += (sender, e) => (BindingContext as KeuringsResultaatViewModel)?.OpenLongMenu(sender);
+        var newBevindingButton = new Button { Text = "Nieuwe bevinding" };
+        newBevindingButton.SetBinding(Button.CommandProperty, "NewBevindingCommand");
+        var photoButton = new Button { Text = "Foto" };
+        photoButton.SetBinding(Button.CommandProperty, "PickPhotoCommand");
+        var bevindingenPage = new StackLayout
+        {
+            Children = { new StackLayout { Orientation = StackOrientation.Horizontal, Children = { newBevindingButton, photoButton } }, bevindingen }
+        };
+
+        // Page 3: the two carts, the replaced parts and the advised parts, each with the button
+        // that opens the articles for it.
+        var vervangen = new ContentView();
+        vervangen.SetBinding(Caliburn.Micro.Xamarin.Forms.View.ModelProperty, "VervangenShoppingCartViewModel");
+        var articlesButton = new Button { Text = "Artikelen" };
+        articlesButton.SetBinding(Button.CommandProperty, "ArticlesCommand");
+        var advies = new ContentView();
+        advies.SetBinding(Caliburn.Micro.Xamarin.Forms.View.ModelProperty, "AdviesShoppingCartViewModel");
+        var adviceArticlesButton = new Button { Text = "Adviesartikelen" };
+        adviceArticlesButton.SetBinding(Button.CommandProperty, "AdviceArticlesCommand");
+        var articlesPage = new StackLayout { Children = { vervangen, articlesButton, advies, adviceArticlesButton } };
+
+        foreach (var page in new View[] { checklistPage, bevindingenPage, articlesPage })
+        {
+            var trigger = new DataTrigger(typeof(StackLayout)) { Binding = new Binding("ViewOnly"), Value = true };
+            trigger.Setters.Add(new Setter { Property = VisualElement.IsEnabledProperty, Value = false });
+            page.Triggers.Add(trigger);
+        }
+
         var tabView = new SfTabView();
         tabView.Items.Add(new SfTabItem { Title = "Resultaat", Content = new ScrollView { Content = form } });
+        tabView.Items.Add(new SfTabItem { Title = "Checklist", Content = checklistPage });
+        tabView.Items.Add(new SfTabItem { Title = "Bevindingen", Content = bevindingenPage });
+        tabView.Items.Add(new SfTabItem { Title = "Artikelen", Content = articlesPage });
         tabView.SetBinding(SfTabView.SelectedIndexProperty, "CurrentPageIndex", BindingMode.TwoWay);
 
         Content = tabView;
