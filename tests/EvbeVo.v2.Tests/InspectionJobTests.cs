@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using AndroidHost;
+using AndroidHost.Screen;
+using EvbeVo.v2.Client.Localization;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// Inspecting an object from the start, on the host against the server stand-in (in-process, free
+    /// 127.0.0.1 port): order SO-24001 → objects → BB-004 → Action with status Goedgekeurd; a rejected
+    /// seal brings its follow-up question and an approved one takes it away; a rejection without a
+    /// remark is refused with the code's message (configRemarkNotReadyForUse); an additional action, a
+    /// replaced part, an advice part and a follow-up action later, the saved result with its checklist
+    /// and parts reaches the server at the next sync.
+    /// </summary>
+    [Collection("Forms and EVBEVO_DATA")]
+    public class InspectionJobTests : IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+        readonly StringWriter mOutput = new StringWriter();
+        TextScreen mScreen;
+
+        public InspectionJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            SqliteConnection.ClearAllPools();
+        }
+
+        [Fact]
+        public void InspectionWithChecklistAndPartsReachesTheServer()
+        {
+            var server = Start();
+            Run("back", "tap Work", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel",
+                "tap Inspection object list", "tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap Checklist",
+                "tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save");
+            Assert.Contains("Verzegeling: reden afkeur", Last("KeuringsResultaatView"));
+            Run("tap Verzegeling intact", "tap Goed", "tap Save");
+            Assert.DoesNotContain("Verzegeling: reden afkeur", Last("KeuringsResultaatView"));
+            Run("tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save", "tap Druk", "type 1 6", "tap Save", "back");
+            Assert.Contains(AppResources.InspectionStatusNRUNoReason, mOutput.ToString());
+
+            Run("", "tap Extra handelingen", "1", "y", "tap Artikelen", "tap 6", "type 8 a-100", "tap A-1003", "type 4 2", "tap 9", "back",
+                "tap Adviesartikelen", "type 8 a-100", "tap A-1001", "tap 9", "back", "tap Resultaat", "type 9 Onderhoud uitvoeren");
+            Assert.Contains(": Afgekeurd (choose)", Last("KeuringsResultaatView"));
+            Run("back", "tap OK", "back", "back", "back", "menu", "tap Menu sync", "tap Sync");
+            Synced();
+
+            var store = Path.Combine(server, "server.db");
+            const string resultaat = "(SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05')";
+            Assert.Equal(20L, Scalar(store, "SELECT StatusId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05'"));
+            Assert.Equal("Afkeur", Scalar(store, $"SELECT Antwoord FROM KeuringsResultaatCheckList WHERE Vraag = 'Verzegeling intact' AND KeuringsResultaatId = {resultaat}"));
+            Assert.Equal(6L, Scalar(store, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = {resultaat}"));
+            Assert.Equal("A-1003", Scalar(store, $"SELECT Artikelnummer FROM KeuringsResultaatVervangenOnderdeel WHERE KeuringsResultaatId = {resultaat}"));
+            Assert.Equal("A-1001", Scalar(store, $"SELECT ArtNummer FROM PartsRequest WHERE TypeId = 45 AND KrId = {resultaat}"));
+        }
+
+        string Start()
+        {
+            var poort = new TcpListener(IPAddress.Loopback, 0);
+            poort.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}";
+            poort.Stop();
+            var server = Path.Combine(mFolder, "server");
+            Directory.CreateDirectory(server);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(server, "seed.json"));
+            var serverMain = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
+            _ = Task.Run(() => serverMain.Invoke(null, new object[] { new[] { "--urls", url, "--data", server } }));
+            using (var http = new System.Net.Http.HttpClient())
+                for (var poging = 0; poging < 300; poging++)
+                    try { http.GetAsync(url).Wait(); break; } catch (AggregateException) { System.Threading.Thread.Sleep(100); }
+            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
+
+            mScreen = new TextScreen(mOutput);
+            var application = new HostApplication();
+            application.OnCreate();
+            new HostActivity(application, mScreen).OnCreate();
+            mScreen.Settle();
+            mScreen.Show();
+            Run("tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
+            Synced();
+            return server;
+        }
+
+        /// <summary>Waits for the sync in front to end.</summary>
+        void Synced()
+        {
+            var from = mOutput.ToString().Length;
+            for (var poging = 0; poging < 60 && !mOutput.ToString().Substring(from).Contains("Succesvol"); poging++)
+                Run("show");
+        }
+
+        string Last(string page)
+        {
+            var text = mOutput.ToString();
+            return text.Substring(text.LastIndexOf("=== " + page));
+        }
+
+        static object Scalar(string database, string sql)
+        {
+            using var connection = new SqliteConnection("Data Source=" + database);
+            connection.Open();
+            using var command = connection.CreateCommand();
+            command.CommandText = sql;
+            return command.ExecuteScalar();
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                mScreen.Execute(command);
+                mScreen.Settle();
+                mScreen.Show();
+            }
+        }
+    }
+}
