@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using AndroidHost;
 using AndroidHost.Screen;
 using EvbeVo.v2.Client.Localization;
@@ -64,18 +61,8 @@ namespace EvbeVo.v2.Tests
 
         string Start()
         {
-            var poort = new TcpListener(IPAddress.Loopback, 0);
-            poort.Start();
-            var url = $"http://127.0.0.1:{((IPEndPoint)poort.LocalEndpoint).Port}";
-            poort.Stop();
             var server = Path.Combine(mFolder, "server");
-            Directory.CreateDirectory(server);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "seed.json"), Path.Combine(server, "seed.json"));
-            var serverMain = typeof(EvbeVo.v2.Server.ServerStore).Assembly.EntryPoint;
-            _ = Task.Run(() => serverMain.Invoke(null, new object[] { new[] { "--urls", url, "--data", server } }));
-            using (var http = new System.Net.Http.HttpClient())
-                for (var poging = 0; poging < 300; poging++)
-                    try { http.GetAsync(url).Wait(); break; } catch (AggregateException) { System.Threading.Thread.Sleep(100); }
+            var url = StandInServer.Start(server);
             Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
 
             mScreen = new TextScreen(mOutput);
