@@ -518,7 +518,8 @@ namespace AndroidHost.Screen
                         Text(indent, LabelText(label));
                     return;
                 case Button button:
-                    Add(indent, $"<{button.Text ?? ImageName(button.ImageSource)}>", button.SendClicked, null, button.IsEnabled);
+                    // A click also runs the LongPressedEffect's click command, as the Android head's platform effect does.
+                    Add(indent, $"<{button.Text ?? ImageName(button.ImageSource)}>", () => { button.SendClicked(); if (button.Effects.OfType<EvbeVo.v2.Client.Controls.LongPressedEffect>().Any()) EvbeVo.v2.Client.Controls.LongPressedEffect.GetClickCommand(button)?.Execute(EvbeVo.v2.Client.Controls.LongPressedEffect.GetClickCommandParameter(button)); }, null, button.IsEnabled);
                     return;
                 case ImageButton imageButton:
                     Add(indent, $"<{ImageName(imageButton.Source)}>", imageButton.SendClicked, null, imageButton.IsEnabled);

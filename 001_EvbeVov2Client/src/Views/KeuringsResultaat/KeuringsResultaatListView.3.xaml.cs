@@ -125,7 +125,7 @@ namespace EvbeVo.v2.Client.Views.KeuringsResultaat {
 			{
 				var source = new FontImageSource
 				{
-					FontFamily = (string) FindResource ("FASFontFamily"),
+					FontFamily = (string) (OnPlatform<string>) FindResource ("FASFontFamily"),
 					Glyph = ((IMarkupExtension<string>) new IconResourceExtension { Icon = icon }).ProvideValue (null)
 				};
 				// With a null color the glyph keeps the default color of FontImageSource.

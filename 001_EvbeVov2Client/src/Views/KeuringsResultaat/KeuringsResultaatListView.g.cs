@@ -50,7 +50,7 @@ namespace EvbeVo.v2.Client.Views.KeuringsResultaat {
                 itemLayout.Children.Add(itemLabel);
                 return new global::Xamarin.Forms.ViewCell { View = itemLayout };
             });
-            listView1.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, dataTemplate2);
+            listView1.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, new global::Xamarin.Forms.DataTemplate(() => new ExtraHandelingTemplate { parentValues = new object[] { listView1, stackLayout1, this } }.LoadDataTemplate()));
             stackLayout1.Children.Add(listView1);
             var button1 = new global::Xamarin.Forms.Button();
             button1.SetValue(global::Xamarin.Forms.Button.TextProperty, global::EvbeVo.v2.Client.Localization.AppResources.KrLvSkipHistory);
@@ -128,7 +128,7 @@ namespace EvbeVo.v2.Client.Views.KeuringsResultaat {
                 itemLayout.Children.Add(label3);
                 return new global::Xamarin.Forms.ViewCell { View = itemLayout };
             });
-            listView2.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, dataTemplate4);
+            listView2.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, new global::Xamarin.Forms.DataTemplate(() => new cn { parentValues = new object[] { listView2, stackLayout2, this } }.LoadDataTemplate()));
             stackLayout2.Children.Add(listView2);
             tabItem2.SetValue(global::Syncfusion.XForms.TabView.SfTabItem.ContentProperty, stackLayout2);
             tabView1.Items.Add(tabItem2);
@@ -172,7 +172,7 @@ namespace EvbeVo.v2.Client.Views.KeuringsResultaat {
                 itemLayout.Children.Add(label2);
                 return new global::Xamarin.Forms.ViewCell { View = itemLayout };
             });
-            listView3.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, dataTemplate6);
+            listView3.SetValue(global::Xamarin.Forms.ListView.ItemTemplateProperty, new global::Xamarin.Forms.DataTemplate(() => new PartRequestHistoryTemplate().LoadDataTemplate()));
             tabItem3.SetValue(global::Syncfusion.XForms.TabView.SfTabItem.ContentProperty, listView3);
             tabView1.Items.Add(tabItem3);
 
