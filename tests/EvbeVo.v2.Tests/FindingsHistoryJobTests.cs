@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidHost.Screen;
+using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Domain.Services;
+using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
+using EvbeVo.v2.Client.Domain.Services.MobileService;
+using EvbeVo.v2.Client.Localization;
+using EvbeVo.v2.Shared.Common.Models;
+using Xunit;
+
+namespace EvbeVo.v2.Tests
+{
+    /// <summary>
+    /// Findings (job 15) and an object's history with its photos (job 16) from the start, on the host
+    /// against the server stand-in (in-process, free 127.0.0.1 port); then the copy of a result.
+    /// </summary>
+    [Collection("Forms and EVBEVO_DATA")]
+    public class FindingsHistoryJobTests : IDisposable
+    {
+        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
+        StringWriter mOutput;
+        TextScreen mScreen;
+
+        public FindingsHistoryJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Environment.SetEnvironmentVariable("EVBEVO_CAMERA_IMAGE", null);
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        }
+
+        string Scherm() { var s = mOutput.ToString(); return s.Substring(s.LastIndexOf("=== ")); }
+
+        static string Eerste(string database, string sql)
+        {
+            using var verbinding = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + database);
+            verbinding.Open();
+            using var opdracht = verbinding.CreateCommand();
+            opdracht.CommandText = sql;
+            return opdracht.ExecuteScalar()?.ToString();
+        }
+
+        /// <summary>First start, sync as jan, then the object list of SO-24001.</summary>
+        void NaarObjectenlijst(string server)
+        {
+            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, StandInServer.Start(server));
+            mOutput = new StringWriter();
+            mScreen = new TextScreen(mOutput);
+            var application = new AndroidHost.HostApplication();
+            application.OnCreate();
+            new AndroidHost.HostActivity(application, mScreen).OnCreate();
+            mScreen.Settle();
+            mScreen.Show();
+            Run("tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
+            for (var poging = 0; poging < 60 && !mOutput.ToString().Contains("Succesvol"); poging++) { mScreen.Settle(); mScreen.Show(); }
+            Run("back");
+            for (var poging = 0; poging < 30 && !Scherm().Contains("Work |"); poging++) { mScreen.Settle(); mScreen.Show(); }
+            Run("tap Work", "type 4 SO-24001", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Inspection object list");
+        }
+
+        /// <summary>
+        /// BB-002's history: an additional action planned in a year before the build year gets the
+        /// code's message, in a later one it makes a result; the earlier result's photo comes from the
+        /// server; only a result of this order can be deleted (a copy, which goes with its checklist).
+        /// </summary>
+        [Fact]
+        public void HistoryPlansAnActionShowsPhotosCopiesAndDeletes()
+        {
+            NaarObjectenlijst(Path.Combine(mFolder, "server"));
+            Run("tap BB-002 |", "Detail", "tap BB-002 |", "History", "tap Extra actions", "tap Revisie", "type 2 2015", "tap Save");
+            Assert.Contains(AppResources.ActionYearLowerThenBuildYear, mOutput.ToString());
+            Run("", "type 2 2024", "tap Save", "tap Inspection");
+            Assert.Contains("01-01-2024", Scherm());
+
+            Run("tap Manometer in het rood");
+            Assert.DoesNotContain("Verwijder keuring", Scherm());
+            Run(AppResources.FetchInspectionPhotos, "tap 2");
+            Assert.Contains("208894b0-060f-51ee-beee-98d5f492e59f.jpg", Scherm());
+
+            Run("back", "back", "tap Manometer in het rood", "Kopieer keuring", "y");
+            Assert.Contains("=== KeuringsResultaatView", Scherm());
+            Run("back", "show");
+            var kopie = Scherm().Split('\n').Single(r => r.Contains("Afgekeurd") && !r.Contains("Manometer"));
+            var database = Path.Combine(mFolder, "localstore.db");
+            var krId = Eerste(database, "SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a' AND StatusId = 20");
+            Assert.Equal("2", Eerste(database, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}'"));
+            Run("tap " + kopie.Substring(kopie.IndexOf(']') + 1).Trim(), "Verwijder keuring", "y");
+            Assert.DoesNotContain(kopie, Scherm());
+            Assert.Equal("0", Eerste(database, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}' AND deleted = 0"));
+        }
+
+        /// <summary>
+        /// The copy of a result: a new result on this order, numbered after the object's highest, dated
+        /// now with the next date a frequency on, its remark cleared, status and checklist answers
+        /// carried over; its findings stay with the original.
+        /// </summary>
+        [Fact]
+        public async Task CopyOfAResultTakesItsChecklistButNotItsFindings()
+        {
+            var client = new LocalMobileServiceClient(null, new DomainServicesTests.HostLog(), new DomainServicesTests.HostFiles());
+            await client.UpdateSyncUrl("http://localhost/");
+            var tracker = new ActivityTracker();
+            await tracker.Init();
+            GenericDataService<T> Tabel<T>() where T : PdaEntity => new GenericDataService<T>(client, tracker);
+            try
+            {
+                var checklist = new ChecklistService(Tabel<KeuringsCheckListVraag>(), Tabel<KeuringsCheckListGroep>(), Tabel<KeuringsCheckListAntwoord>(), Tabel<KeuringsCheckListAntwoordEenheid>(), null, Tabel<KeuringsCheckListExtraHandelingen>(), client, tracker);
+                var service = new InspectionResultService(client, tracker, Tabel<Keuzelijst>(), null, checklist, null, null, null, null, null, null, null, null);
+                var ko = new KeuringsObject { KeuringsObjectId = Guid.NewGuid(), KeuringsFrequentie = 24 };
+                Guid order = Guid.NewGuid(), origineel = Guid.NewGuid();
+                var resultaat = new KeuringsResultaat { Id = origineel.ToString(), KeuringsResultaatId = origineel, KeuringsObjectId = ko.KeuringsObjectId, Nummer = 3, StatusId = 20, Opmerkingen = "Manometer in het rood", Keuringsdatum = DateTime.Today.AddYears(-1) };
+                await service.CreateAsync(resultaat);
+                foreach (var antwoord in new[] { "Goed", "Afkeur" })
+                    await checklist.CreateAsync(new KeuringsResultaatCheckList { Id = Guid.NewGuid().ToString(), KeuringsResultaatId = origineel, Vraag = "V " + antwoord, Antwoord = antwoord });
+                await Tabel<KeuringsResultaatBevindingen>().CreateAsync(new KeuringsResultaatBevindingen { Id = Guid.NewGuid().ToString(), BevindingId = Guid.NewGuid(), KeuringsResultaatId = origineel, Opmerking = "Foto" });
+
+                var kopie = await service.Copy(resultaat, ko, order);
+
+                Assert.NotEqual(origineel, kopie.KeuringsResultaatId);
+                Assert.Equal((order, 4, (short?)20, ""), (kopie.ServiceOrderId.Value, kopie.Nummer, kopie.StatusId, kopie.Opmerkingen));
+                Assert.Equal(DateTime.Today.AddMonths(24), kopie.Volgendekeuringsdatum.Value.Date);
+                Assert.Equal(new[] { "Afkeur", "Goed" }, (await checklist.GetAllAsync(x => x.KeuringsResultaatId == kopie.KeuringsResultaatId)).Select(x => x.Antwoord).OrderBy(x => x));
+                Assert.Equal(2, (await checklist.GetAllAsync(x => x.KeuringsResultaatId == origineel)).Count);
+                Assert.Empty(await Tabel<KeuringsResultaatBevindingen>().GetAllAsync(x => x.KeuringsResultaatId == kopie.KeuringsResultaatId));
+            }
+            finally
+            {
+                ((IDisposable)client.Store).Dispose();
+            }
+        }
+
+        void Run(params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                mScreen.Execute(command);
+                mScreen.Settle();
+                mScreen.Show();
+            }
+        }
+    }
+}
