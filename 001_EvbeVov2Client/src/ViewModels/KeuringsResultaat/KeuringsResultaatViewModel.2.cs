@@ -54,7 +54,8 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
             InspectionStatuses.FirstOrDefault(x => x.LijstId != null && (KeuringsStatus)x.LijstId == KeuringsStatus.Voltooid);
         set
         {
-            if (Equals(SelectedInspectionStatus, value))
+            // A picker emptied as its page is unbound on closing writes null back: nothing to select.
+            if (value == null || Equals(SelectedInspectionStatus, value))
             {
                 return;
             }
@@ -76,7 +77,8 @@ public partial class KeuringsResultaatViewModel : CYSANOScreen
                InspectionTypes.FirstOrDefault(x => x.Id == 1);
         set
         {
-            if (Equals(SelectedInspectionType, value))
+            // A picker emptied as its page is unbound on closing writes null back: nothing to select.
+            if (value == null || Equals(SelectedInspectionType, value))
             {
                 return;
             }
