@@ -544,9 +544,27 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             ServiceOrderFilterExpression = null;
         }
 
+        /// <summary>
+        /// Lets the user pick one of the listed objects' categories and keeps the objects of that
+        /// category.
+        /// </summary>
         private async Task FilterByCategories()
         {
-            
+            var categories = new List<StamtabelKeuringsObjectKenmerk>();
+            foreach (var categoryId in InspectionObjectSource.Select(x => x.KeuringsObject.Categorieid).Where(x => x.HasValue).Distinct().ToList())
+                if (await mRootTableInspectionObjectCharacteristicService.GetAsync(k => k.KenmerkId == categoryId) is { } category)
+                    categories.Add(category);
+
+            var result = await UserDialogs.ActionSheetAsync(AppResources.Category, AppResources.CANCEL, null, null,
+                categories.Select(x => x.Omschrijving).ToArray());
+
+            var chosen = categories.FirstOrDefault(x => x.Omschrijving == result);
+            if (chosen == null)
+            {
+                return;
+            }
+
+            ActiveStateFilter = item => item.KeuringsObject.Categorieid == chosen.KenmerkId;
         }
 
         private void FilterByInspected()
