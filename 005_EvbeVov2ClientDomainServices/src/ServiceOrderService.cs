@@ -151,9 +151,9 @@ namespace EvbeVo.v2.Client.Domain.Services
 
         /// <summary>
         /// Loads the page, then gives each order's Afspraak.Activity the descriptions of the
-        /// Keuzelijst entry whose Id equals the activity's Id. When no entry matches, the included
-        /// Activity stays as it is. This runs one extra query per order, so a page of 20 costs 20
-        /// lookups.
+        /// Keuzelijst entry whose Id equals the activity's Id. When no entry matches, or the order
+        /// has no appointment (a delivery order made on the device), the included Activity stays
+        /// as it is. This runs one extra query per order, so a page of 20 costs 20 lookups.
         /// </summary>
         private async Task<List<ServiceOrder>> JoinKeuzelijst<T>(IIncludableQueryable<ServiceOrder, T> query, PdaContext context)
         {
@@ -163,6 +163,7 @@ namespace EvbeVo.v2.Client.Domain.Services
             foreach (var like in likesList)
             {
                 //try to get the extra info from the keuzelijst
+                if (like.Afspraak?.Activity == null) continue;
                 var keuzelijst = await context.Keuzelijst.FirstOrDefaultAsync(k => k.Id == like.Afspraak.Activity.Id);
                 // Only taken over when found, so a missing Keuzelijst entry never clears the
                 // Activity.

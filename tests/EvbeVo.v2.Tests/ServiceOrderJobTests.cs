@@ -103,6 +103,21 @@ namespace EvbeVo.v2.Tests
             using var query = store.CreateCommand();
             query.CommandText = "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'";
             Until(screen, output, string.Empty, () => (long)query.ExecuteScalar() == 1);
+
+            // SO-24004's type is a delivery-order type (configOrderTypesBestelbon): its menu creates the
+            // delivery order, which opens as a sub-order offering its main order; back returns to the
+            // main order, and the sub-order reaches the server at the next sync.
+            Run(screen, "menu", "tap Service orders", "type 4 SO-24004", "tap SO-24004", "Detail", "tap Cancel", "tap Menu", AppResources.LabelCreateDeliveryOrder);
+            Until(screen, output, "SO-24004.01", () => screen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: true });
+            output.GetStringBuilder().Clear();
+            Run(screen, "tap Menu");
+            Assert.Contains(AppResources.LabelOpenMainOrder, output.ToString());
+            Run(screen, "Close", "back");
+            Until(screen, output, "Storing", () => screen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
+            output.GetStringBuilder().Clear();
+            Run(screen, "back", "menu", "tap Menu sync", "tap Sync");
+            query.CommandText = "SELECT COUNT(*) FROM ServiceOrder WHERE Nummer = 'SO-24004.01' AND MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601'";
+            Until(screen, output, "Succesvol.", () => (long)query.ExecuteScalar() == 1);
         }
 
         static void Until(TextScreen screen, StringWriter output, string text, Func<bool> done = null)
