@@ -63,6 +63,49 @@ namespace EvbeVo.v2.Tests
         }
 
         /// <summary>
+        /// A finding left without a photo gets the code's question and goes. A finding on BB-004's
+        /// inspection: the camera's photo stamped with object, number and date,
+        /// a hint text, the image editor's save; at the next sync its jpg reaches the server's files
+        /// and leaves the device, and the finding its table.
+        /// </summary>
+        [Fact]
+        public void FindingWithStampedPhotoIsUploadedAtSync()
+        {
+            var camera = Path.Combine(mFolder, "camera.png");
+            Directory.CreateDirectory(mFolder);
+            using (var beeld = new SkiaSharp.SKBitmap(320, 240))
+            using (var bestand = File.Create(camera))
+            {
+                beeld.Erase(SkiaSharp.SKColors.SkyBlue);
+                beeld.Encode(bestand, SkiaSharp.SKEncodedImageFormat.Png, 100);
+            }
+            var server = Path.Combine(mFolder, "server");
+            NaarObjectenlijst(server);
+
+            Run("tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap Bevindingen", "tap Nieuwe bevinding", "back");
+            Assert.Contains(AppResources.NotCompleteCancel, mOutput.ToString());
+            Run("y");
+            Assert.Equal("0", Eerste(Path.Combine(mFolder, "localstore.db"), "SELECT COUNT(*) FROM KeuringsResultaatBevindingen WHERE deleted = 0 AND KeuringsResultaatId IN (SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05')"));
+
+            Environment.SetEnvironmentVariable("EVBEVO_CAMERA_IMAGE", camera);
+            Run("tap Nieuwe bevinding", "tap (fas-comment)", "Plombe vervangen");
+            Assert.Contains("[Plombe vervangen", Scherm());
+            Run("type 4 Plombe vervangen, wijzer in het rood", "tap Save", "back");
+            Assert.Contains("Plombe vervangen, wijzer in het rood", Scherm());
+            var id = Eerste(Path.Combine(mFolder, "localstore.db"), "SELECT BevindingId FROM KeuringsResultaatBevindingen WHERE Opmerking LIKE 'Plombe%'");
+            var foto = Directory.GetFiles(Path.Combine(mFolder, "Documentbeheer"), id + ".jpg", SearchOption.AllDirectories).Single();
+            using (var gestempeld = SkiaSharp.SKBitmap.Decode(foto))
+                Assert.Equal((160, 120), (gestempeld.Width, gestempeld.Height));
+
+            Run("back", "menu", "tap Menu sync", "tap Sync");
+            for (var poging = 0; poging < 60 && File.Exists(foto); poging++) { mScreen.Settle(); mScreen.Show(); }
+            Assert.Single(Directory.GetFiles(Path.Combine(server, "files"), id + ".jpg", SearchOption.AllDirectories));
+            Assert.False(File.Exists(foto));
+            for (var poging = 0; poging < 60 && Eerste(Path.Combine(server, "server.db"), $"SELECT Opmerking FROM KeuringsResultaatBevindingen WHERE BevindingId = '{id}'") == null; poging++) { mScreen.Settle(); mScreen.Show(); }
+            Assert.Equal("Plombe vervangen, wijzer in het rood", Eerste(Path.Combine(server, "server.db"), $"SELECT Opmerking FROM KeuringsResultaatBevindingen WHERE BevindingId = '{id}'"));
+        }
+
+        /// <summary>
         /// BB-002's history: an additional action planned in a year before the build year gets the
         /// code's message, in a later one it makes a result; the earlier result's photo comes from the
         /// server; only a result of this order can be deleted (a copy, which goes with its checklist).
