@@ -82,7 +82,9 @@ namespace EvbeVo.v2.Tests
             var server = Path.Combine(mFolder, "server");
             NaarObjectenlijst(server);
 
-            Run("tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap Bevindingen", "tap Nieuwe bevinding", "back");
+            Run("tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd");
+            KeuringGeladen();
+            Run("tap Bevindingen", "tap Nieuwe bevinding", "back");
             Assert.Contains(AppResources.NotCompleteCancel, mOutput.ToString());
             Run("y");
             Assert.Equal("0", Eerste(Path.Combine(mFolder, "localstore.db"), "SELECT COUNT(*) FROM KeuringsResultaatBevindingen WHERE deleted = 0 AND KeuringsResultaatId IN (SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05')"));
@@ -97,7 +99,8 @@ namespace EvbeVo.v2.Tests
             using (var gestempeld = SkiaSharp.SKBitmap.Decode(foto))
                 Assert.Equal((160, 120), (gestempeld.Width, gestempeld.Height));
 
-            Run("back", "menu", "tap Menu sync", "tap Sync");
+            KeuringSluiten();
+            Run("menu", "tap Menu sync", "tap Sync");
             for (var poging = 0; poging < 60 && File.Exists(foto); poging++) { mScreen.Settle(); mScreen.Show(); }
             Assert.Single(Directory.GetFiles(Path.Combine(server, "files"), id + ".jpg", SearchOption.AllDirectories));
             Assert.False(File.Exists(foto));
@@ -108,7 +111,8 @@ namespace EvbeVo.v2.Tests
         /// <summary>
         /// BB-002's history: an additional action planned in a year before the build year gets the
         /// code's message, in a later one it makes a result; the earlier result's photo comes from the
-        /// server; only a result of this order can be deleted (a copy, which goes with its checklist).
+        /// server; only a result of this order can be deleted (a copy, which goes with its checklist). The
+        /// copy's cleared remark must be filled before its rejected status closes (configRemarkNotReadyForUse).
         /// </summary>
         [Fact]
         public void HistoryPlansAnActionShowsPhotosCopiesAndDeletes()
@@ -125,14 +129,17 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("208894b0-060f-51ee-beee-98d5f492e59f.jpg", Scherm());
 
             Run("back", "back", "tap Manometer in het rood", "Kopieer keuring", "y");
-            Assert.Contains("=== KeuringsResultaatView", Scherm());
-            Run("back", "show");
-            var kopie = Scherm().Split('\n').Single(r => r.Contains("Afgekeurd") && !r.Contains("Manometer"));
+            KeuringGeladen();
+            Run("back");
+            Assert.Contains(AppResources.InspectionStatusNRUNoReason, mOutput.ToString());
+            Run("", "type 15 Manometer nog in het rood");
+            KeuringSluiten();
+            Assert.Contains("Manometer nog in het rood", Scherm());
             var database = Path.Combine(mFolder, "localstore.db");
             var krId = Eerste(database, "SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a' AND StatusId = 20");
             Assert.Equal("2", Eerste(database, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}'"));
-            Run("tap " + kopie.Substring(kopie.IndexOf(']') + 1).Trim(), "Verwijder keuring", "y");
-            Assert.DoesNotContain(kopie, Scherm());
+            Run("tap Manometer nog", "Verwijder keuring", "y");
+            Assert.DoesNotContain("Manometer nog", Scherm());
             Assert.Equal("0", Eerste(database, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}' AND deleted = 0"));
         }
 
@@ -174,6 +181,19 @@ namespace EvbeVo.v2.Tests
             {
                 ((IDisposable)client.Store).Dispose();
             }
+        }
+
+        /// <summary>The inspection screen is up before its load ends (the next date is its last field).</summary>
+        void KeuringGeladen()
+        {
+            for (var poging = 0; poging < 30 && !Scherm().Contains(DateTime.Today.AddYears(1).ToString("dd-MM-yyyy")); poging++) { mScreen.Settle(); mScreen.Show(); }
+            Assert.Contains("=== KeuringsResultaatView", Scherm());
+        }
+
+        /// <summary>Back from the inspection, again while it still refuses (its close waits for its load).</summary>
+        void KeuringSluiten()
+        {
+            for (var poging = 0; poging < 10 && Scherm().StartsWith("=== KeuringsResultaatView"); poging++) Run("back");
         }
 
         void Run(params string[] commands)
