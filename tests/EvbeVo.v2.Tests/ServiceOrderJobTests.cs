@@ -10,12 +10,13 @@ namespace EvbeVo.v2.Tests
     /// <summary>
     /// The service-order jobs from the start, on the host against the server stand-in (in-process,
     /// free 127.0.0.1 port): after the first sync the dashboard's work tile opens the order list with
-    /// Jan's three orders; a colleague's order on which Jan is second mechanic refuses him its
+    /// Jan's orders; a colleague's order on which Jan is second mechanic refuses him its
     /// signature tab (opening an order first offers the drive registration, cancelled), and his own order with an open task refuses the sign-off, each with the code's
     /// own message; a signed-off order moves to the signed-off tab; the list sorts on the chosen key and
     /// narrows to the search. The count shows the order's temporary replacement and the agreed
     /// price; closing a screen a day after the last sync leads to a sync; a map pin's sheet emails the
-    /// report to the server's connector queue.
+    /// report to the server's connector queue. An order of a delivery-order type makes its delivery
+    /// order, which links back to it, takes the order's end product at the sign-off and reaches the server.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
     public class ServiceOrderJobTests : IDisposable
@@ -114,9 +115,11 @@ namespace EvbeVo.v2.Tests
             Assert.Contains(AppResources.LabelOpenMainOrder, output.ToString());
             Run(screen, "Close", "back");
             Until(screen, output, "Storing", () => screen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
+            // Signed off, the main order moves its new extinguisher (an end product) to the delivery order.
+            Run(screen, "tap Signature", "type 7 P. de Groot", "tap switch off", "y");
             output.GetStringBuilder().Clear();
             Run(screen, "back", "menu", "tap Menu sync", "tap Sync");
-            query.CommandText = "SELECT COUNT(*) FROM ServiceOrder WHERE Nummer = 'SO-24004.01' AND MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601'";
+            query.CommandText = "SELECT COUNT(*) FROM ServiceOrder s JOIN KeuringsResultaatVervangenOnderdeel p ON p.ServiceOrderId = s.ServiceOrderId WHERE s.Nummer = 'SO-24004.01' AND s.MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601' AND p.Artikelnummer = 'A-1001'";
             Until(screen, output, "Succesvol.", () => (long)query.ExecuteScalar() == 1);
         }
 
