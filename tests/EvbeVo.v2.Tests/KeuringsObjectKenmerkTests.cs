@@ -50,7 +50,14 @@ namespace EvbeVo.v2.Tests
         /// blocks every list.
         /// </summary>
         [Fact]
-        public async Task ALockedCategoryBlocksItsListsAndTheSwitchBlocksAll()
+        public void ALockedCategoryBlocksItsListsAndTheSwitchBlocksAll()
+        {
+            // The picker's property notices go to the main thread: this thread, pumped while waiting.
+            AndroidHost.Headless.HeadlessForms.Init();
+            AndroidHost.Headless.MainThreadLoop.Wait(Geblokkeerd());
+        }
+
+        async Task Geblokkeerd()
         {
             var kenmerken = new GenericDataService<StamtabelKeuringsObjectKenmerk>(mClient, mTracker);
             async Task<Guid> Kenmerk(Guid? parent)
@@ -67,17 +74,17 @@ namespace EvbeVo.v2.Tests
             await Instelling("configStamtabelKeuringsobjectKenmerkLocks", $"{{\"{blusser.ToString().ToUpper()}\": true}}");
 
             var picker = new KeuringsObjectKenmerkenConductorViewModel(null, null, null, instellingen, null, kenmerken, null, null, mTracker);
-            async Task<bool> Geblokkeerd(KenmerkSelectionStep stap, Guid parent)
+            async Task<bool> Lijst(KenmerkSelectionStep stap, Guid parent)
             {
                 var lijst = new KenmerkViewModel(null, kenmerken, stap, parent, null, picker.Filter);
                 await picker.ActivateItemAsync(lijst, default);
                 return lijst.BlockEditing;
             }
-            Assert.True(await Geblokkeerd(KenmerkSelectionStep.Merk, poeder));
-            Assert.False(await Geblokkeerd(KenmerkSelectionStep.Soort, haspel));
+            Assert.True(await Lijst(KenmerkSelectionStep.Merk, poeder));
+            Assert.False(await Lijst(KenmerkSelectionStep.Soort, haspel));
 
             await Instelling("configBlockStamtabelKeuringsobjectKenmerkEditing", "true");
-            Assert.True(await Geblokkeerd(KenmerkSelectionStep.Soort, haspel));
+            Assert.True(await Lijst(KenmerkSelectionStep.Soort, haspel));
         }
     }
 }
