@@ -58,9 +58,22 @@ namespace EvbeVo.v2.Tests
             for (var poging = 0; poging < 60 && !mOutput.ToString().Contains("Succesvol"); poging++)
                 Run("show");
             Run("back");
-            for (var poging = 0; poging < 30 && !Scherm().Contains("Work |"); poging++)
+            Wacht("Work |");
+            Run("tap Work");
+            Wacht("SO-24001 |");
+            Run("type 4 SO-24001");
+            Wacht("SO-24001 |");
+            Run("tap SO-24001", "Detail", "tap Start service", "n", "back");
+            Wacht("SO-24001 |");
+            Run("tap SO-24001", "Detail", "tap Cancel", "tap Inspection object list");
+            Wacht("BB-004 |");
+        }
+
+        /// <summary>Shows the screen again until it holds the text (a slow load under a busy machine).</summary>
+        void Wacht(string tekst)
+        {
+            for (var poging = 0; poging < 60 && !Scherm().Contains(tekst); poging++)
                 Run("show");
-            Run("tap Work", "type 4 SO-24001", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Inspection object list");
         }
 
         [Fact]
