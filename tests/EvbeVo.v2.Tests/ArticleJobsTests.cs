@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using AndroidHost;
-using AndroidHost.Screen;
 using Caliburn.Micro;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
@@ -15,61 +13,17 @@ using Xunit;
 
 namespace EvbeVo.v2.Tests
 {
-    /// <summary>The server stand-in, started in this process on a free 127.0.0.1 port.</summary>
-    public sealed class ArticleServer
-    {
-        public ArticleServer()
-        {
-            Url = StandInServer.Start(Path.Combine(Path.GetTempPath(), "evbevo-server-" + Guid.NewGuid().ToString("N")));
-        }
-
-        public string Url { get; }
-    }
-
     /// <summary>
     /// Articles and cart, create an article and stock management, typed on the host's screen after
     /// a first login and sync against the server stand-in.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
-    public class ArticleJobsTests : IClassFixture<ArticleServer>, IDisposable
+    public class ArticleJobsTests : HostJob, IClassFixture<StandInServerFixture>
     {
-        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
-        readonly StringWriter mOutput = new StringWriter();
-        readonly TextScreen mScreen;
-
-        public ArticleJobsTests(ArticleServer server)
+        public ArticleJobsTests(StandInServerFixture server)
         {
-            Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
-            mScreen = new TextScreen(mOutput);
-            var application = new HostApplication();
-            application.OnCreate();
-            new HostActivity(application, mScreen).OnCreate();
-            mScreen.Settle();
-            mScreen.Show();
-            Run("tap Start", "type 6 " + server.Url, "back", "tap 4", "type 1 jan", "type 2 welkom", "tap Login");
-            // The first sync has pauses on the server's side: the screen is left when it is done.
-            for (var poging = 0; poging < 60 && !Run("show").Contains("Succesvol"); poging++) System.Threading.Thread.Sleep(500);
+            FirstSync(server.Url);
             Run("back");
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
-            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-            if (Directory.Exists(mFolder)) Directory.Delete(mFolder, true);
-        }
-
-        /// <summary>Types the lines as the host reads them; gives what the screen printed.</summary>
-        string Run(params string[] lines)
-        {
-            mOutput.GetStringBuilder().Clear();
-            foreach (var line in lines)
-            {
-                mScreen.Execute(line);
-                mScreen.Settle();
-                mScreen.Show();
-            }
-            return mOutput.ToString();
         }
 
         /// <summary>A shift started, then SO-24001 (Bakkerij De Korenschoof, mandate 500) opened.</summary>
@@ -79,10 +33,10 @@ namespace EvbeVo.v2.Tests
         public void StockMovesBetweenWarehousesOnTheServerAndShowsInTheHistory()
         {
             Run("menu", "tap Stock management", "type 6 b-200");
-            Assert.Contains("The article is not a stock article!", Run("tap B-2002"));
+            Assert.Contains("The article is not a stock article!", Screen("tap B-2002"));
 
             Run("", "tap B-2001", "2", "tap 1", "tap Centraal magazijn", "type 3 5", "tap Save");
-            var history = Run("tap History");
+            var history = Screen("tap History");
             Assert.Contains("| 7.0 | 5.0 | B-2001 | Manometer 0-25 bar", history);
             Assert.Contains("| 20.0 | -5.0 | B-2001", history);
         }
@@ -91,18 +45,18 @@ namespace EvbeVo.v2.Tests
         public void OrderArticlesGoToTheCartAtTheAgreedPriceLookupAndWarnAboveTheMandate()
         {
             OpenOrderArticles();
-            Assert.Contains("€ 19.95", Run("tap A-1002", "tap 2"));
+            Assert.Contains("€ 19.95", Screen("tap A-1002", "tap 2"));
             Run("type 4 2", "tap 9", "tap A-1001", "type 4 6", "tap 9");
 
-            Assert.Contains("[7] 6 | Poederblusser 6 kg ABC | € 89,50", Run("tap Shopping cart"));
-            Assert.Contains("The mandate amount of € 500 is exceeded: total € 586.9", Run("back"));
+            Assert.Contains("[7] 6 | Poederblusser 6 kg ABC | € 89,50", Screen("tap Shopping cart"));
+            Assert.Contains("The mandate amount of € 500 is exceeded: total € 586.9", Screen("back"));
         }
 
         [Fact]
         public void PermissionsHidePriceAgreementAndDiscount()
         {
             OpenOrderArticles();
-            Assert.Contains("Discount", Run("tap A-1003"));
+            Assert.Contains("Discount", Screen("tap A-1003"));
             Run("tap 8");
 
             IoC.Get<IDataService>().PdaPermissionsModels = new List<PdaPermissionProperty>
@@ -110,7 +64,7 @@ namespace EvbeVo.v2.Tests
                 new PdaPermissionProperty { Id = (int)PdaPermissionsEnum.AgreementPrice, Value = true },
                 new PdaPermissionProperty { Id = (int)PdaPermissionsEnum.Discount, Value = true }
             };
-            var popup = Run("tap A-1003");
+            var popup = Screen("tap A-1003");
             Assert.DoesNotContain("Discount", popup);
             Assert.DoesNotContain("fas-money-check-alt", popup);
         }

@@ -53,18 +53,6 @@ namespace EvbeVo.v2.Tests
         readonly SimpleContainer mContainer = new SimpleContainer();
         LocalMobileServiceClient mClient;
 
-        class HostFiles : IFileHelper
-        {
-            public Task<string> GetLocalFilePath(string filename) => Task.FromResult(Path.Combine(FileSystem.AppDataDirectory, filename));
-            public string GetDirectory(string folder) => Path.Combine(FileSystem.AppDataDirectory, folder);
-            public bool Exists(string path) => File.Exists(path);
-            public void WriteBytes(string path, byte[] bytes) => File.WriteAllBytes(path, bytes);
-            public void Copy(string fromFilePath, string toFilePath) => File.Copy(fromFilePath, toFilePath);
-            public void Delete(string path) => File.Delete(path);
-            public Task<string> ReadAllText(string path) => File.ReadAllTextAsync(path);
-            public Task WriteAllText(string path, string text) => File.WriteAllTextAsync(path, text);
-        }
-
         /// <summary>
         /// The device and the dialogs of the host, answering every call with a plain value.
         /// </summary>
@@ -119,7 +107,7 @@ namespace EvbeVo.v2.Tests
         [Fact]
         public async Task OperationsExportHoldsOnlyTheRowsWaitingToBePushed()
         {
-            var files = new HostFiles();
+            var files = new DomainServicesTests.HostFiles();
             var log = new LogHelper();
             mClient = new LocalMobileServiceClient(null, log, files);
             await mClient.UpdateSyncUrl("http://localhost/");
@@ -183,7 +171,7 @@ namespace EvbeVo.v2.Tests
             var forms = new System.Threading.Thread(() => HeadlessForms.Init());
             forms.Start();
             forms.Join();
-            var files = new HostFiles();
+            var files = new DomainServicesTests.HostFiles();
             var log = new LogHelper();
             mClient = new LocalMobileServiceClient(new LocalConfigService(files, log), log, files);
             mContainer.Instance<IFileHelper>(files).Instance<IAPKLogger>(log).Instance<IPdaMobileServiceClient>(mClient)

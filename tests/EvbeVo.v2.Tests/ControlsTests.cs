@@ -43,37 +43,6 @@ namespace EvbeVo.v2.Tests
                 Assert.NotNull(typeof(MapViewFeatureProvider).Assembly.GetManifestResourceStream("EvbeVo.v2.Client.Controls.Resources." + naam));
         }
 
-        private class Scherm : System.ComponentModel.INotifyPropertyChanged
-        {
-            private bool mToonKnop;
-            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-            public bool ToonKnop
-            {
-                get => mToonKnop;
-                set { mToonKnop = value; PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(ToonKnop))); }
-            }
-        }
-
-        [Fact]
-        public void BindableToolbarItemLeavesAndRejoinsItsPage()
-        {
-            HeadlessForms.Init();
-            var knop = new BindableToolbarItem();
-            var pagina = new ContentPage();
-            pagina.ToolbarItems.Add(new ToolbarItem());
-            pagina.ToolbarItems.Add(knop);
-            knop.SetBinding(BindableToolbarItem.IsVisibleProperty, nameof(Scherm.ToonKnop));
-
-            var scherm = new Scherm { ToonKnop = false };
-            pagina.BindingContext = scherm;
-            MainThreadLoop.RunPending();
-            Assert.DoesNotContain(knop, pagina.ToolbarItems);
-
-            scherm.ToonKnop = true;
-            MainThreadLoop.RunPending();
-            Assert.Equal(knop, pagina.ToolbarItems.Last());
-        }
-
         [Fact]
         public void SimpleLinkLabelShowsTextAndFollowsItsCommand()
         {

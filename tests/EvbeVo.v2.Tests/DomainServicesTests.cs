@@ -34,7 +34,7 @@ namespace EvbeVo.v2.Tests
         internal class HostFiles : IFileHelper
         {
             public Task<string> GetLocalFilePath(string filename) => Task.FromResult(Path.Combine(FileSystem.AppDataDirectory, filename));
-            public string GetDirectory(string folder) => throw new NotSupportedException();
+            public string GetDirectory(string folder) => Path.Combine(FileSystem.AppDataDirectory, folder);
             public bool Exists(string path) => File.Exists(path);
             public void WriteBytes(string path, byte[] bytes) => File.WriteAllBytes(path, bytes);
             public void Copy(string fromFilePath, string toFilePath) => File.Copy(fromFilePath, toFilePath);

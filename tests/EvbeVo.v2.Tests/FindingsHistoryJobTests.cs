@@ -18,48 +18,22 @@ namespace EvbeVo.v2.Tests
     /// against the server stand-in (in-process, free 127.0.0.1 port); then the copy of a result.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
-    public class FindingsHistoryJobTests : IDisposable
+    public class FindingsHistoryJobTests : HostJob
     {
-        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
-        StringWriter mOutput;
-        TextScreen mScreen;
-
-        public FindingsHistoryJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
-
-        public void Dispose()
+        public override void Dispose()
         {
-            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            base.Dispose();
             Environment.SetEnvironmentVariable("EVBEVO_CAMERA_IMAGE", null);
-            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        }
-
-        string Scherm() { var s = mOutput.ToString(); return s.Substring(s.LastIndexOf("=== ")); }
-
-        static string Eerste(string database, string sql)
-        {
-            using var verbinding = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + database);
-            verbinding.Open();
-            using var opdracht = verbinding.CreateCommand();
-            opdracht.CommandText = sql;
-            return opdracht.ExecuteScalar()?.ToString();
         }
 
         /// <summary>First start, sync as jan, then the object list of SO-24001.</summary>
-        void NaarObjectenlijst(string server)
+        string NaarObjectenlijst()
         {
-            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, StandInServer.Start(server));
-            mOutput = new StringWriter();
-            mScreen = new TextScreen(mOutput);
-            var application = new AndroidHost.HostApplication();
-            application.OnCreate();
-            new AndroidHost.HostActivity(application, mScreen).OnCreate();
-            mScreen.Settle();
-            mScreen.Show();
-            Run("tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
-            for (var poging = 0; poging < 60 && !mOutput.ToString().Contains("Succesvol"); poging++) { mScreen.Settle(); mScreen.Show(); }
+            var server = FirstSync();
             Run("back");
-            for (var poging = 0; poging < 30 && !Scherm().Contains("Work |"); poging++) { mScreen.Settle(); mScreen.Show(); }
+            Until(() => Last().Contains("Work |"));
             Run("tap Work", "type 4 SO-24001", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Inspection object list");
+            return server;
         }
 
         /// <summary>
@@ -79,33 +53,32 @@ namespace EvbeVo.v2.Tests
                 beeld.Erase(SkiaSharp.SKColors.SkyBlue);
                 beeld.Encode(bestand, SkiaSharp.SKEncodedImageFormat.Png, 100);
             }
-            var server = Path.Combine(mFolder, "server");
-            NaarObjectenlijst(server);
+            var server = NaarObjectenlijst();
 
             Run("tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd");
             KeuringGeladen();
             Run("tap Bevindingen", "tap Nieuwe bevinding", "back");
             Assert.Contains(AppResources.NotCompleteCancel, mOutput.ToString());
             Run("y");
-            Assert.Equal("0", Eerste(Path.Combine(mFolder, "localstore.db"), "SELECT COUNT(*) FROM KeuringsResultaatBevindingen WHERE deleted = 0 AND KeuringsResultaatId IN (SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05')"));
+            Assert.Equal(0L, Local("SELECT COUNT(*) FROM KeuringsResultaatBevindingen WHERE deleted = 0 AND KeuringsResultaatId IN (SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05')"));
 
             Environment.SetEnvironmentVariable("EVBEVO_CAMERA_IMAGE", camera);
             Run("tap Nieuwe bevinding", "tap (fas-comment)", "Plombe vervangen");
-            Assert.Contains("[Plombe vervangen", Scherm());
+            Assert.Contains("[Plombe vervangen", Last());
             Run("type 4 Plombe vervangen, wijzer in het rood", "tap Save", "back");
-            Assert.Contains("Plombe vervangen, wijzer in het rood", Scherm());
-            var id = Eerste(Path.Combine(mFolder, "localstore.db"), "SELECT BevindingId FROM KeuringsResultaatBevindingen WHERE Opmerking LIKE 'Plombe%'");
+            Assert.Contains("Plombe vervangen, wijzer in het rood", Last());
+            var id = Local("SELECT BevindingId FROM KeuringsResultaatBevindingen WHERE Opmerking LIKE 'Plombe%'");
             var foto = Directory.GetFiles(Path.Combine(mFolder, "Documentbeheer"), id + ".jpg", SearchOption.AllDirectories).Single();
             using (var gestempeld = SkiaSharp.SKBitmap.Decode(foto))
                 Assert.Equal((160, 120), (gestempeld.Width, gestempeld.Height));
 
             KeuringSluiten();
             Run("menu", "tap Menu sync", "tap Sync");
-            for (var poging = 0; poging < 60 && File.Exists(foto); poging++) { mScreen.Settle(); mScreen.Show(); }
+            Until(() => !File.Exists(foto));
             Assert.Single(Directory.GetFiles(Path.Combine(server, "files"), id + ".jpg", SearchOption.AllDirectories));
             Assert.False(File.Exists(foto));
-            for (var poging = 0; poging < 60 && Eerste(Path.Combine(server, "server.db"), $"SELECT Opmerking FROM KeuringsResultaatBevindingen WHERE BevindingId = '{id}'") == null; poging++) { mScreen.Settle(); mScreen.Show(); }
-            Assert.Equal("Plombe vervangen, wijzer in het rood", Eerste(Path.Combine(server, "server.db"), $"SELECT Opmerking FROM KeuringsResultaatBevindingen WHERE BevindingId = '{id}'"));
+            Until(() => Scalar(Path.Combine(server, "server.db"), $"SELECT Opmerking FROM KeuringsResultaatBevindingen WHERE BevindingId = '{id}'") != null);
+            Assert.Equal("Plombe vervangen, wijzer in het rood", Scalar(Path.Combine(server, "server.db"), $"SELECT Opmerking FROM KeuringsResultaatBevindingen WHERE BevindingId = '{id}'"));
         }
 
         /// <summary>
@@ -117,16 +90,16 @@ namespace EvbeVo.v2.Tests
         [Fact]
         public void HistoryPlansAnActionShowsPhotosCopiesAndDeletes()
         {
-            NaarObjectenlijst(Path.Combine(mFolder, "server"));
+            NaarObjectenlijst();
             Run("tap BB-002 |", "Detail", "tap BB-002 |", "History", "tap Extra actions", "tap Revisie", "type 2 2015", "tap Save");
             Assert.Contains(AppResources.ActionYearLowerThenBuildYear, mOutput.ToString());
             Run("", "type 2 2024", "tap Save", "tap Inspection");
-            Assert.Contains("01-01-2024", Scherm());
+            Assert.Contains("01-01-2024", Last());
 
             Run("tap Manometer in het rood");
-            Assert.DoesNotContain("Verwijder keuring", Scherm());
+            Assert.DoesNotContain("Verwijder keuring", Last());
             Run(AppResources.FetchInspectionPhotos, "tap 2");
-            Assert.Contains("208894b0-060f-51ee-beee-98d5f492e59f.jpg", Scherm());
+            Assert.Contains("208894b0-060f-51ee-beee-98d5f492e59f.jpg", Last());
 
             Run("back", "back", "tap Manometer in het rood", "Kopieer keuring", "y");
             KeuringGeladen();
@@ -134,13 +107,12 @@ namespace EvbeVo.v2.Tests
             Assert.Contains(AppResources.InspectionStatusNRUNoReason, mOutput.ToString());
             Run("", "type 15 Manometer nog in het rood");
             KeuringSluiten();
-            Assert.Contains("Manometer nog in het rood", Scherm());
-            var database = Path.Combine(mFolder, "localstore.db");
-            var krId = Eerste(database, "SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a' AND StatusId = 20");
-            Assert.Equal("2", Eerste(database, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}'"));
+            Assert.Contains("Manometer nog in het rood", Last());
+            var krId = Local("SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a' AND StatusId = 20");
+            Assert.Equal(2L, Local($"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}'"));
             Run("tap Manometer nog", "Verwijder keuring", "y");
-            Assert.DoesNotContain("Manometer nog", Scherm());
-            Assert.Equal("0", Eerste(database, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}' AND deleted = 0"));
+            Assert.DoesNotContain("Manometer nog", Last());
+            Assert.Equal(0L, Local($"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = '{krId}' AND deleted = 0"));
         }
 
         /// <summary>
@@ -186,24 +158,14 @@ namespace EvbeVo.v2.Tests
         /// <summary>The inspection screen is up before its load ends (the next date is its last field).</summary>
         void KeuringGeladen()
         {
-            for (var poging = 0; poging < 30 && !Scherm().Contains(DateTime.Today.AddYears(1).ToString("dd-MM-yyyy")); poging++) { mScreen.Settle(); mScreen.Show(); }
-            Assert.Contains("=== KeuringsResultaatView", Scherm());
+            Until(() => Last().Contains(DateTime.Today.AddYears(1).ToString("dd-MM-yyyy")));
+            Assert.Contains("=== KeuringsResultaatView", Last());
         }
 
         /// <summary>Back from the inspection, again while it still refuses (its close waits for its load).</summary>
         void KeuringSluiten()
         {
-            for (var poging = 0; poging < 10 && Scherm().StartsWith("=== KeuringsResultaatView"); poging++) Run("back");
-        }
-
-        void Run(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                mScreen.Execute(command);
-                mScreen.Settle();
-                mScreen.Show();
-            }
+            for (var poging = 0; poging < 10 && Last().StartsWith("=== KeuringsResultaatView"); poging++) Run("back");
         }
     }
 }

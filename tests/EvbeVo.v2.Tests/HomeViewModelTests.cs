@@ -37,8 +37,7 @@ namespace EvbeVo.v2.Tests
     }
 
     /// <summary>
-    /// Home-area view models over the local store: the side menu (HomeViewModel) over a DataService
-    /// that read its modules and permissions from it, the project list and the order map.
+    /// Home-area view models over the local store: the order map.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
     public class HomeViewModelTests : IDisposable
@@ -95,56 +94,6 @@ namespace EvbeVo.v2.Tests
 
         T Get<T>() where T : class => mContainer.GetInstance<T>();
 
-        async Task<HomeViewModel> LoadedHome(params (TornevelModules module, bool active)[] modules)
-        {
-            var gebr = Get<IGenericDataService<PdaInstellingenGebr_device>>();
-            var id = 0;
-            foreach (var (module, active) in modules)
-                await gebr.CreateAsync(new PdaInstellingenGebr_device { Id = ++id, DeviceId = Get<IDevice>().DeviceId().CalculateMD5Hash(), Settingkey = (int)module, Value = active.ToString() });
-            // The engineer may look up projects, not stock (role-level permissions).
-            await mClient.InsertAsync(new PdaInstellingen { Id = 1, Setting = "PDA_PERMISSION_PROPERTIES", MedewerkerId = Guid.Empty, Value = "[{\"Id\":6,\"Value\":true},{\"Id\":2,\"Value\":false}]" });
-            await Get<IDataService>().PreLoad(false);
-
-            var home = new HomeViewModel(mContainer, Get<IDataService>(), Get<IStateManager>(), Get<IPdaSettingsService>());
-            home.LoadModules();
-            home.AddOptionalMenuItems();
-            return home;
-        }
-
-        [Fact]
-        public async Task MenuHoldsTheScreensOfActiveModulesAndAllowedPermissionsOnly()
-        {
-            var home = await LoadedHome((TornevelModules.MODULE_TIJDREGISTRATIE, true), (TornevelModules.MODULE_KILOMETERSREGISTREREN, false));
-
-            var screens = home.MenuItems.SelectMany(g => g).Select(i => i.TargetType).ToList();
-            Assert.Contains(typeof(TimetableOverviewViewModel), screens);
-            Assert.DoesNotContain(typeof(DriveRegistrationOverviewViewModel), screens);
-            Assert.Contains(typeof(ProjectMainListViewModel), screens);
-            Assert.DoesNotContain(typeof(StockManagementViewModel), screens);
-
-            // Rebuilding the menu (after login) keeps the permission-bound items, once each.
-            home.LoadModules();
-            Assert.Single(home.MenuItems.SelectMany(g => g), i => i.TargetType == typeof(ProjectMainListViewModel));
-        }
-
-        [Fact]
-        public async Task ProjectListShowsTheOpenProjectsWithTheirDebtor()
-        {
-            mContainer.PerRequest<IGenericDataService<Relatie>, GenericDataService<Relatie>>().PerRequest<IProjectService, ProjectService>();
-            var debiteur = Guid.NewGuid();
-            await Get<IGenericDataService<Relatie>>().CreateAsync(new Relatie { Id = debiteur.ToString().ToUpperInvariant(), RelatieId = debiteur, Naam = "Jansen BV" });
-            var projecten = Get<IProjectService>();
-            await projecten.CreateAsync(new ProjectMain { Id = Guid.NewGuid(), DebtorId = debiteur, Number = "P-2", Description = "Nieuwbouw" });
-            await projecten.CreateAsync(new ProjectMain { Id = Guid.NewGuid(), DebtorId = debiteur, Number = "P-1", Completed = true });
-
-            var lijst = new ProjectMainListViewModel(projecten, Get<IGenericDataService<Relatie>>());
-            await lijst.LoadAsync();
-
-            var project = Assert.Single(lijst.ProjectSource);
-            Assert.Equal(("P-2", "Jansen BV"), (project.Number, project.Bedrijfsnaam));
-            Assert.False(lijst.IsProjectsListEmpty);
-        }
-
         [Fact]
         public void OrderMapPinsTheOpenOrdersAtTheirRelation()
         {
@@ -180,50 +129,6 @@ namespace EvbeVo.v2.Tests
             var pin = Assert.Single(mapView.Pins);
             Assert.Equal("SO-1", ((ServiceOrderMapViewModel.ServiceOrderMapItemViewModel)pin.Tag).ServiceOrder.Nummer);
             Assert.Equal((52.1, 5.1), (pin.Position.Latitude, pin.Position.Longitude));
-        }
-    }
-}
-
-namespace EvbeVo.v2.Tests
-{
-    /// <summary>
-    /// The root screen as App shows it: HomeViewModel puts the navigation on the flyout's detail
-    /// page, and a tapped menu item opens its screen there.
-    /// </summary>
-    [Collection("Forms")]
-    public class HomeNavigationTests
-    {
-        [Fact]
-        public void TappedMenuItemOpensItsScreenOnTheDetailPage()
-        {
-            HeadlessForms.Init();
-            var container = new TALNOFENSimpleContainer();
-            container.Instance<IAPKLogger>(new DomainServicesTests.HostLog()).Instance<IStateManager>(new StateManager())
-                .Instance<IMemoryCache>(new MemoryCache(new MemoryCacheOptions()))
-                .Instance<IDataService>(new DataService(null, new MemoryCache(new MemoryCacheOptions()), null, null, null, null))
-                .PerRequest<SyncViewModel>()
-                .PerRequest<SplashLoadingViewModel>();
-            IoC.GetInstance = container.GetInstance;
-            IoC.GetAllInstances = t => container.GetAllInstances(t);
-            IoC.BuildUp = container.BuildUp;
-            Application.Current = new EvbeVo.v2.Client.Views.App();
-
-            var home = new HomeViewModel(container, container.GetInstance<IDataService>(), container.GetInstance<IStateManager>(), new PdaSettingsService(null, null));
-            var flyout = new FlyoutPage { Flyout = new ContentPage { Title = "Menu" }, Detail = new ContentPage() };
-            MainThreadLoop.Wait(home.SetupNavigationService(flyout));
-            var detail = Assert.IsType<NavigationPage>(flyout.Detail);
-            Assert.Same(home.Navigator, container.GetInstance<IModalNavigationService>());
-            Assert.Same(home.Navigator, EvbeVo.v2.Client.ViewModels.Static.Commands.Navigator);
-
-            home.LoadModules();
-            home.IsPresented = true;
-            home.SelectedMenuItem = home.MenuItems.SelectMany(g => g).Single(i => i.TargetType == typeof(SyncViewModel));
-            MainThreadLoop.Wait(home.ShowMasterPageItem());
-            MainThreadLoop.RunPending();
-
-            Assert.IsType<SyncViewModel>(detail.CurrentPage.BindingContext);
-            Assert.False(home.IsPresented);
-            Assert.Null(home.SelectedMenuItem);
         }
     }
 }

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using AndroidHost;
-using AndroidHost.Screen;
 using EvbeVo.v2.Client.Localization;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace EvbeVo.v2.Tests
@@ -17,24 +14,12 @@ namespace EvbeVo.v2.Tests
     /// and parts reaches the server at the next sync.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
-    public class InspectionJobTests : IDisposable
+    public class InspectionJobTests : HostJob
     {
-        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
-        readonly StringWriter mOutput = new StringWriter();
-        TextScreen mScreen;
-
-        public InspectionJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
-            SqliteConnection.ClearAllPools();
-        }
-
         [Fact]
         public void InspectionWithChecklistAndPartsReachesTheServer()
         {
-            var server = Start();
+            var server = FirstSync();
             Run("back", "tap Work", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel",
                 "tap Inspection object list", "tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap Checklist",
                 "tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save");
@@ -47,8 +32,7 @@ namespace EvbeVo.v2.Tests
             Run("", "tap Extra handelingen", "1", "y", "tap Artikelen", "tap 6", "type 8 a-100", "tap A-1003", "type 4 2", "tap 9", "back",
                 "tap Adviesartikelen", "type 8 a-100", "tap A-1001", "tap 9", "back", "tap Resultaat", "type 9 Onderhoud uitvoeren");
             Assert.Contains(": Afgekeurd (choose)", Last("KeuringsResultaatView"));
-            Run("back", "tap OK", "back", "back", "back", "menu", "tap Menu sync", "tap Sync");
-            Synced();
+            Synced("back", "tap OK", "back", "back", "back", "menu", "tap Menu sync", "tap Sync");
 
             var store = Path.Combine(server, "server.db");
             const string resultaat = "(SELECT KeuringsResultaatId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05')";
@@ -57,56 +41,6 @@ namespace EvbeVo.v2.Tests
             Assert.Equal(6L, Scalar(store, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = {resultaat}"));
             Assert.Equal("A-1003", Scalar(store, $"SELECT Artikelnummer FROM KeuringsResultaatVervangenOnderdeel WHERE KeuringsResultaatId = {resultaat}"));
             Assert.Equal("A-1001", Scalar(store, $"SELECT ArtNummer FROM PartsRequest WHERE TypeId = 45 AND KrId = {resultaat}"));
-        }
-
-        string Start()
-        {
-            var server = Path.Combine(mFolder, "server");
-            var url = StandInServer.Start(server);
-            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
-
-            mScreen = new TextScreen(mOutput);
-            var application = new HostApplication();
-            application.OnCreate();
-            new HostActivity(application, mScreen).OnCreate();
-            mScreen.Settle();
-            mScreen.Show();
-            Run("tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
-            Synced();
-            return server;
-        }
-
-        /// <summary>Waits for the sync in front to end.</summary>
-        void Synced()
-        {
-            var from = mOutput.ToString().Length;
-            for (var poging = 0; poging < 60 && !mOutput.ToString().Substring(from).Contains("Succesvol"); poging++)
-                Run("show");
-        }
-
-        string Last(string page)
-        {
-            var text = mOutput.ToString();
-            return text.Substring(text.LastIndexOf("=== " + page));
-        }
-
-        static object Scalar(string database, string sql)
-        {
-            using var connection = new SqliteConnection("Data Source=" + database);
-            connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = sql;
-            return command.ExecuteScalar();
-        }
-
-        void Run(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                mScreen.Execute(command);
-                mScreen.Settle();
-                mScreen.Show();
-            }
         }
     }
 }

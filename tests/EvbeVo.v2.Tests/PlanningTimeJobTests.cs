@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using AndroidHost;
-using AndroidHost.Screen;
 using EvbeVo.v2.Client.Localization;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace EvbeVo.v2.Tests
@@ -13,25 +10,19 @@ namespace EvbeVo.v2.Tests
     /// server stand-in (in-process, free 127.0.0.1 port), each slip answered by the code's own message.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
-    public class PlanningTimeJobTests : IDisposable
+    public class PlanningTimeJobTests : HostJob
     {
-        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
-        readonly StringWriter mOutput = new StringWriter();
-        TextScreen mScreen;
-
-        public PlanningTimeJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
-
-        public void Dispose()
+        public override void Dispose()
         {
-            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            base.Dispose();
             Environment.SetEnvironmentVariable("EVBEVO_LOCATION", null);
-            SqliteConnection.ClearAllPools();
         }
 
         [Fact]
         public void AgendaContactsShiftAndDrivesRunFromTheStart()
         {
-            var server = Start();
+            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", "52.1558,5.3872");
+            var server = FirstSync();
 
             // Contacts: the relation of today's order gets a mobile number and its place; a contact
             // without e-mail is refused by the code's rule; the debtor's contacts are listed.
@@ -42,14 +33,13 @@ namespace EvbeVo.v2.Tests
             Run("back", "tap 4", "tap Contact");
             Assert.Contains("Noordhuis", Last("Contactpersonen"));
             Run("back", "back");
-            Assert.Equal("06-98765432", Scalar(Path.Combine(mFolder, "localstore.db"), "SELECT Mobiel FROM Relatie WHERE Naam = 'Garage Van Dijk'"));
+            Assert.Equal("06-98765432", Local("SELECT Mobiel FROM Relatie WHERE Naam = 'Garage Van Dijk'"));
 
             // Agenda: the course two days ahead repeats on Monday to Saturday for a week: six dates,
             // none on a Sunday; a repeat date is not opened.
             Run("tap 7", "tap 7", "tap Cursus", "type 12 Cursus BHV deel 1", "tap Repeat appointment", "tap 4", "tap 6", "tap 8", "tap 10", "tap 12", "tap 18", "y", "back");
-            var local = Path.Combine(mFolder, "localstore.db");
-            Assert.Equal(6L, Scalar(local, "SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND deleted = 0"));
-            Assert.Equal(0L, Scalar(local, "SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND strftime('%w', datumVan, 'unixepoch') = '0'"));
+            Assert.Equal(6L, Local("SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND deleted = 0"));
+            Assert.Equal(0L, Local("SELECT COUNT(*) FROM AfspraakDatum WHERE AfspraakId LIKE '4f1e8a90-2c3b-5d7e-9f60-1a2b3c4d5e02' AND strftime('%w', datumVan, 'unixepoch') = '0'"));
             Run("tap 7");
             if (!Last("CalendarView").Contains("Cursus"))
                 Run("tap 7");
@@ -62,8 +52,7 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("Van adres niet ingevuld!", mOutput.ToString());
             Run("ok", "tap 4", "Thuis Amersfoort", "type 7 12500", "tap OK", "tap 2", "tap 1", "Werk", "tap OK", "tap 6", "Stationsweg 5 Amersfoort", "type 10 12530", "tap OK", "tap 3");
             Assert.Contains(AppResources.TimetableOverviewViewModel_Eerst_activeiten_afronden_, mOutput.ToString());
-            Run("ok", "tap 6", "tap 3", "y", "type 10 12545", "tap OK");
-            Login();
+            Synced("ok", "tap 6", "tap 3", "y", "type 10 12545", "tap OK");
             var store = Path.Combine(server, "server.db");
             Assert.Equal(1L, Scalar(store, "SELECT COUNT(*) FROM WorkShift WHERE StopTime IS NOT NULL"));
             Assert.Equal(3L, Scalar(store, "SELECT COUNT(*) FROM DriveRegistration"));
@@ -72,57 +61,6 @@ namespace EvbeVo.v2.Tests
             // Drive registration: the day's drives, from home to the order and on.
             Run("menu", "tap Mileage registration");
             Assert.Contains("Thuis Amersfoort | Stationsweg 5 Amersfoort | 12500 | 12530", Last("DriveRegistrationOverviewView"));
-        }
-
-        string Start()
-        {
-            var server = Path.Combine(mFolder, "server");
-            var url = StandInServer.Start(server);
-            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
-            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", "52.1558,5.3872");
-
-            mScreen = new TextScreen(mOutput);
-            var application = new HostApplication();
-            application.OnCreate();
-            new HostActivity(application, mScreen).OnCreate();
-            mScreen.Settle();
-            mScreen.Show();
-            Run("tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
-            Login();
-            return server;
-        }
-
-        /// <summary>Waits for the sync in front to end.</summary>
-        void Login()
-        {
-            var from = mOutput.ToString().Length;
-            for (var poging = 0; poging < 60 && !mOutput.ToString().Substring(from).Contains("Succesvol"); poging++)
-                Run("show");
-        }
-
-        string Last(string page)
-        {
-            var text = mOutput.ToString();
-            return text.Substring(text.LastIndexOf("=== " + page));
-        }
-
-        static object Scalar(string database, string sql)
-        {
-            using var connection = new SqliteConnection("Data Source=" + database);
-            connection.Open();
-            using var command = connection.CreateCommand();
-            command.CommandText = sql;
-            return command.ExecuteScalar();
-        }
-
-        void Run(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                mScreen.Execute(command);
-                mScreen.Settle();
-                mScreen.Show();
-            }
         }
     }
 }

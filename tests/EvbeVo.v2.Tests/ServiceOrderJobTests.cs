@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using AndroidHost;
-using AndroidHost.Screen;
 using EvbeVo.v2.Client.Localization;
 using Xunit;
 
@@ -19,125 +17,73 @@ namespace EvbeVo.v2.Tests
     /// order, which links back to it, takes the order's end product at the sign-off and reaches the server.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]
-    public class ServiceOrderJobTests : IDisposable
+    public class ServiceOrderJobTests : HostJob
     {
-        readonly string mFolder = Path.Combine(Path.GetTempPath(), "evbevo-" + Guid.NewGuid().ToString("N"));
-
-        public ServiceOrderJobTests() => Environment.SetEnvironmentVariable("EVBEVO_DATA", mFolder);
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
-            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
-        }
-
         [Fact]
         public void DashboardOpensTheOrderListAndTheSignOffRulesHold()
         {
-            var url = StandInServer.Start(Path.Combine(mFolder, "server"));
-            Xamarin.Essentials.Preferences.Set(EvbeVo.v2.Shared.Common.Constantes.cPdaSyncUrl, url);
-
-            var output = new StringWriter();
-            var screen = new TextScreen(output);
-            var application = new HostApplication();
-            application.OnCreate();
-            new HostActivity(application, screen).OnCreate();
-            screen.Settle();
-            screen.Show();
-            Run(screen, "tap Start", "back", "menu", "tap 5", "tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
-            for (var poging = 0; poging < 60 && !output.ToString().Contains("Succesvol"); poging++)
-            {
-                screen.Settle();
-                screen.Show();
-            }
-            Run(screen, "back", "tap Work");
-            var lijst = output.ToString();
-            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            var server = FirstSync();
+            Run("back", "tap Work");
+            var lijst = Last("ServiceOrderListView");
             Assert.Contains("SO-24001", lijst);
             Assert.Contains("SO-24002", lijst);
             Assert.Contains("SO-24003", lijst);
 
             // The count of SO-24002: its temporary replacement, and its used material at the price
             // the server's price agreement gives Garage Van Dijk.
-            Run(screen, "tap SO-24002", "Count", "tap Temporary");
-            Until(screen, output, "BB-003 | Brandblusmiddelen | Poederblusser");
-            Run(screen, "tap Used materials", "tap Price agreement");
-            Until(screen, output, "| Vulling poeder 6 kg | 43 | 2.0 | 0.0 | A-1002 | 21.5");
+            Run("tap SO-24002", "Count", "tap Temporary");
+            Until(() => mOutput.ToString().Contains("BB-003 | Brandblusmiddelen | Poederblusser"));
+            Run("tap Used materials", "tap Price agreement");
+            Until(() => mOutput.ToString().Contains("| Vulling poeder 6 kg | 43 | 2.0 | 0.0 | A-1002 | 21.5"));
 
             // Closed more than 24 hours after the last sync, the screen leads to a sync (FORCESYNC).
             Xamarin.Essentials.Preferences.Set("LastSyncDateTime", DateTime.Now.AddHours(-25));
-            output.GetStringBuilder().Clear();
-            Run(screen, "back");
-            Until(screen, output, "Succesvol.", () => screen.Top() is EvbeVo.v2.Client.Views.Misc.SyncView);
-            Run(screen, "back");
+            Synced("back");
+            Assert.IsType<EvbeVo.v2.Client.Views.Misc.SyncView>(mScreen.Top());
+            Run("back");
 
-            Run(screen, "tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Cancel", "tap Signature");
-            Assert.Contains(AppResources.OnlyMainServiceManIsAllowedToSign, output.ToString());
+            Run("tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Cancel", "tap Signature");
+            Assert.Contains(AppResources.OnlyMainServiceManIsAllowedToSign, mOutput.ToString());
 
             // Jan's own order with a task still open: configForceTasksOnServiceOrderToBeCompleted refuses the sign-off.
-            Run(screen, "", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Signature", "tap switch off");
-            Assert.Contains(AppResources.TasksRequiredToCompleteMessage, output.ToString());
+            Run("", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Signature", "tap switch off");
+            Assert.Contains(AppResources.TasksRequiredToCompleteMessage, mOutput.ToString());
 
             // Signed off (no signature drawn: the code asks, OK), the order moves to the signed-off tab.
-            Run(screen, "", "back", "tap SO-24002", "Detail", "tap Cancel", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
-            lijst = output.ToString();
-            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Run("", "back", "tap SO-24002", "Detail", "tap Cancel", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
+            lijst = Last("ServiceOrderListView");
             Assert.Contains("SO-24002", lijst);
             Assert.DoesNotContain("SO-24001", lijst);
 
             // Sorted by number descending, then searched on the place.
-            Run(screen, "tap Detail", "tap Sort menu", "3");
-            lijst = output.ToString();
-            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Run("tap Detail", "tap Sort menu", "3");
+            lijst = Last("ServiceOrderListView");
             Assert.True(lijst.IndexOf("SO-24003") < lijst.IndexOf("SO-24001"), lijst);
-            Run(screen, "type 4 amersf");
-            lijst = output.ToString();
-            lijst = lijst.Substring(lijst.LastIndexOf("=== ServiceOrderListView"));
+            Run("type 4 amersf");
+            lijst = Last("ServiceOrderListView");
             Assert.Contains("SO-24003", lijst);
             Assert.DoesNotContain("SO-24001", lijst);
 
             // A pin's action sheet on the map emails SO-24001's report: a full sync, then the
             // ServiceOrderToPdf command in the server's connector queue.
-            Run(screen, "back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
-            using var store = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(mFolder, "server", "server.db"));
-            store.Open();
-            using var query = store.CreateCommand();
-            query.CommandText = "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'";
-            Until(screen, output, string.Empty, () => (long)query.ExecuteScalar() == 1);
+            Run("back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
+            var store = Path.Combine(server, "server.db");
+            Until(() => (long)Scalar(store, "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'") == 1);
 
             // SO-24004's type is a delivery-order type (configOrderTypesBestelbon): its menu creates the
             // delivery order, which opens as a sub-order offering its main order; back returns to the
             // main order, and the sub-order reaches the server at the next sync.
-            Run(screen, "menu", "tap Service orders", "type 4 SO-24004", "tap SO-24004", "Detail", "tap Cancel", "tap Menu", AppResources.LabelCreateDeliveryOrder);
-            Until(screen, output, "SO-24004.01", () => screen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: true });
-            output.GetStringBuilder().Clear();
-            Run(screen, "tap Menu");
-            Assert.Contains(AppResources.LabelOpenMainOrder, output.ToString());
-            Run(screen, "Close", "back");
-            Until(screen, output, "Storing", () => screen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
+            Run("menu", "tap Service orders", "type 4 SO-24004", "tap SO-24004", "Detail", "tap Cancel", "tap Menu", AppResources.LabelCreateDeliveryOrder);
+            Until(() => mOutput.ToString().Contains("SO-24004.01") && mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: true });
+            mOutput.GetStringBuilder().Clear();
+            Run("tap Menu");
+            Assert.Contains(AppResources.LabelOpenMainOrder, mOutput.ToString());
+            Run("Close", "back");
+            Until(() => mOutput.ToString().Contains("Storing") && mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
             // Signed off, the main order moves its new extinguisher (an end product) to the delivery order.
-            Run(screen, "tap Signature", "type 7 P. de Groot", "tap switch off", "y");
-            output.GetStringBuilder().Clear();
-            Run(screen, "back", "menu", "tap Menu sync", "tap Sync");
-            query.CommandText = "SELECT COUNT(*) FROM ServiceOrder s JOIN KeuringsResultaatVervangenOnderdeel p ON p.ServiceOrderId = s.ServiceOrderId WHERE s.Nummer = 'SO-24004.01' AND s.MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601' AND p.Artikelnummer = 'A-1001'";
-            Until(screen, output, "Succesvol.", () => (long)query.ExecuteScalar() == 1);
-        }
-
-        static void Until(TextScreen screen, StringWriter output, string text, Func<bool> done = null)
-        {
-            for (var poging = 0; poging < 60 && !(output.ToString().Contains(text) && (done?.Invoke() ?? true)); poging++)
-                Run(screen, "show");
-            Assert.True(output.ToString().Contains(text) && (done?.Invoke() ?? true), output.ToString());
-        }
-
-        static void Run(TextScreen screen, params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                screen.Execute(command);
-                screen.Settle();
-                screen.Show();
-            }
+            Run("tap Signature", "type 7 P. de Groot", "tap switch off", "y");
+            Synced("back", "menu", "tap Menu sync", "tap Sync");
+            Assert.Equal(1L, Scalar(store, "SELECT COUNT(*) FROM ServiceOrder s JOIN KeuringsResultaatVervangenOnderdeel p ON p.ServiceOrderId = s.ServiceOrderId WHERE s.Nummer = 'SO-24004.01' AND s.MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601' AND p.Artikelnummer = 'A-1001'"));
         }
     }
 }

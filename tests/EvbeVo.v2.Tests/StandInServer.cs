@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 
 namespace EvbeVo.v2.Tests
 {
@@ -27,5 +28,21 @@ namespace EvbeVo.v2.Tests
                 try { http.GetAsync(url).Wait(); break; } catch (AggregateException) { }
             return url;
         }
+    }
+
+    /// <summary>One server stand-in for a test class's tests.</summary>
+    public sealed class StandInServerFixture
+    {
+        public StandInServerFixture() => Url = StandInServer.Start(Folder);
+
+        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "evbevo-server-" + Guid.NewGuid().ToString("N"));
+
+        public string Url { get; }
+
+        /// <summary>A data folder after the first start and sync, copied by the tests that go on from there.</summary>
+        public string SyncedApp => Path.Combine(Folder, "app");
+
+        /// <summary>Rows of the server's store.</summary>
+        public JObject[] Rows(string sql) => HostJob.Rows(Path.Combine(Folder, "server.db"), sql);
     }
 }
