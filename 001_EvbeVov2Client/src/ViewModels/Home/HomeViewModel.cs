@@ -181,7 +181,10 @@ namespace EvbeVo.v2.Client.ViewModels.Home
                 optional.Add(new MasterPageItemViewModel(AppResources.MenuProjectMain, AppResources.SERVICEORDERS, "far-folder", typeof(ProjectMainListViewModel)));
 
             if (mPdaSettingsService.AllowedToAccess(permissions, PdaPermissionsEnum.Voorraadbeheer))
+            {
                 optional.Add(new MasterPageItemViewModel(AppResources.VOORRAADBEHEER, AppResources.TOOLS, "fas-people-carry", typeof(StockManagementViewModel)));
+                optional.Add(new MasterPageItemViewModel(AppResources.LabelCreateArticle, AppResources.TOOLS, "fas-plus", typeof(CreateArticleViewModel)));
+            }
 
             // An item already in the menu is not added twice.
             optional = optional.Where(o => !items.Any(i => i.TargetType == o.TargetType)).ToList();
