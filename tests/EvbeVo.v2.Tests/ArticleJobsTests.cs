@@ -6,8 +6,7 @@ using System.Threading.Tasks;
 using Caliburn.Micro;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
-using EvbeVo.v2.Client.Domain.Services.Interfaces;
-using EvbeVo.v2.Client.ViewModels.Article;
+using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.Shared.Common;
 using Xunit;
 
@@ -20,8 +19,11 @@ namespace EvbeVo.v2.Tests
     [Collection("Forms and EVBEVO_DATA")]
     public class ArticleJobsTests : HostJob, IClassFixture<StandInServerFixture>
     {
+        readonly StandInServerFixture mServer;
+
         public ArticleJobsTests(StandInServerFixture server)
         {
+            mServer = server;
             FirstSync(server.Url);
             Run("back");
         }
@@ -69,31 +71,20 @@ namespace EvbeVo.v2.Tests
             Assert.DoesNotContain("fas-money-check-alt", popup);
         }
 
-        /// <summary>Nothing in the program opens this screen: its view model is driven as IoC gives it.</summary>
+        /// <summary>Menu, Create article: the server's VAT rates and suppliers, a missing VAT refused, the saved article on the server at the next sync.</summary>
         [Fact]
         public void CreateArticleLoadsVatAndSuppliersOnlineAndSavesANewArticle()
         {
-            var model = IoC.Get<CreateArticleViewModel>();
-            IoC.BuildUp(model);
-            ((IActivate)model).ActivateAsync();
-            for (var poging = 0; poging < 50 && model.Suppliers.Count == 0; poging++) mScreen.Settle(100);
-            Assert.Equal(new[] { "Nul", "Laag", "Hoog" }, model.Vats.Select(v => v.Omschrijving));
-
-            mOutput.GetStringBuilder().Clear();
-            model.SaveCommand.Execute(null);
-            mScreen.Settle();
-            Assert.Contains("Failed to fill the field: VAT", mOutput.ToString());
+            Run("menu", "tap Create article");
+            Until(() => Screen("type 9 Technische Groothandel Noord").Contains("Supplier: Technische Groothandel Noord"));
+            Assert.Contains($"{AppResources.FailedFillField}: {AppResources.LabelVAT}", Screen("tap Save"));
             Run("");
+            Assert.Contains("1) Nul\n  2) Laag\n  3) Hoog", Screen("tap 8").Replace("\r", ""));
 
-            model.Article.Omschrijving = "Brandslang 20 m";
-            model.Vat = model.Vats.Last();
-            model.Supplier = model.Suppliers.Single(s => s.Display == "Technische Groothandel Noord");
-            model.SaveCommand.Execute(null);
-            mScreen.Settle();
-            var artikelen = IoC.Get<IGenericDataService<StamtabelArtikelen>>();
-            var nieuw = Task.Run(() => artikelen.GetAsync(a => a.Omschrijving == "Brandslang 20 m")).Result;
-            Assert.True(nieuw.TempArticle);
-            Assert.Equal((1, "217b95ff-0d36-5476-8e8b-c52787b8498b"), (nieuw.BtwId, nieuw.LeverancierRelatieId.ToString()));
+            Run("3", "type 5 Brandslang 20 m", "tap Save");
+            Synced("back", "menu", "tap Menu sync", "tap Sync");
+            var artikel = mServer.Rows("SELECT BtwId, LeverancierRelatieId, TempArticle FROM StamtabelArtikelen WHERE Omschrijving = 'Brandslang 20 m'").Single();
+            Assert.Equal("1 217b95ff-0d36-5476-8e8b-c52787b8498b 1", $"{artikel["BtwId"]} {artikel["LeverancierRelatieId"]} {artikel["TempArticle"]}");
         }
     }
 }
