@@ -46,7 +46,9 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         public static async Task<Tuple<bool, string, string>> ApplicationFileToBackofficeAsync(ISyncService syncService, Medewerker currentServiceman, string pZipFile)
         {
-            return await ApplicationFileToBackofficeAsync(syncService, currentServiceman, pZipFile, string.Empty);
+            // The zip is made already (OperationsTableToXml), so it is uploaded as it is.
+            var tempfolder = "Docstemp/" + Guid.NewGuid();
+            return new Tuple<bool, string, string>(await RemoteService.UploadLargeFiles(syncService.AuthToken, pZipFile, "", tempfolder, File.ReadAllBytes(await IoC.Get<IFileHelper>().GetLocalFilePath(pZipFile))), pZipFile, tempfolder);
         }
 
         public static Task<Tuple<bool, string, string>> ApplicationFileToBackofficeAsync(ISyncService syncService, Medewerker currentServiceman, string pZipFile, string pFile)
@@ -54,8 +56,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
             try
             {
-                // Wraps the single name in an array so the params overload zips it; an empty name
-                // there is skipped, giving an empty zip.
+                // Wraps the single name in an array so the params overload zips it.
                 return ApplicationFileToBackofficeAsync(syncService, currentServiceman, pZipFile, new string[] { pFile });
             }
             catch (Exception exception)
