@@ -529,6 +529,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             if (cancel)
             {
                 await mInspectionObjectService.DeleteAsync(CurrentKeuringsObject);
+                // GoBackAsync asks CanCloseAsync again; OverrideError lets it close without asking
+                // (Save stores nothing while HasError).
+                OverrideError = true;
                 await Navigator.GoBackAsync();
             }
         }
