@@ -592,13 +592,14 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             try
             {
                 var pag = Navigator.GetPageForViewModel(typeof(ScannerViewModel), null);
-                if (pag.BindingContext is ScannerViewModel vm)
-                    vm.ScanObservable.Subscribe(OnScanResult);
 
                 if (PopupNavigation.PopupStack.Count > 0)
                     await PopupNavigation.PopAllAsync(false);
 
                 await PopupNavigation.PushAsync(pag as Rg.Plugins.Popup.Pages.PopupPage);
+                // The scanner makes its ScanObservable when the push activates it.
+                if (pag.BindingContext is ScannerViewModel vm)
+                    vm.ScanObservable.Subscribe(OnScanResult);
             }
             catch (Exception e)
             {

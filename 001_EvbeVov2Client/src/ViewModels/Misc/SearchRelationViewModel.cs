@@ -192,13 +192,14 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
             try
             {
                 var page = Navigator.GetPageForViewModel(typeof(ScannerViewModel));
-                if (page.BindingContext is ScannerViewModel model)
-                    model.ScanObservable.Subscribe(OnScanResult);
 
                 if (PopupNavigation.PopupStack.Count > 0)
                     await PopupNavigation.PopAllAsync(false);
 
                 await PopupNavigation.PushAsync(page as PopupPage);
+                // The scanner makes its ScanObservable when the push activates it.
+                if (page.BindingContext is ScannerViewModel model)
+                    model.ScanObservable.Subscribe(OnScanResult);
 
             }
             catch (Exception e)
