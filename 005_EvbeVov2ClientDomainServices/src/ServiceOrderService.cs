@@ -42,10 +42,11 @@ namespace EvbeVo.v2.Client.Domain.Services
                     //Filter op Text
                     if (!String.IsNullOrWhiteSpace(searchText))
                     {
-                        // Order number matches on its start only, while the relation's visiting
-                        // street and place match anywhere. Both sides are lowercased, so the match
-                        // ignores case.
+                        // Order number matches on its start only, while the relation's name,
+                        // visiting street and place match anywhere. Both sides are lowercased, so
+                        // the match ignores case.
                         result = result.Where(u => u.Nummer.ToLower().StartsWith(searchText.ToLower())
+                     || u.Relatie.Naam.ToLower().Contains(searchText.ToLower())
                      || u.Relatie.Bezoekadres.ToLower().Contains(searchText.ToLower())
                      || u.Relatie.Bezoekplaats.ToLower().Contains(searchText.ToLower()));
                     }
