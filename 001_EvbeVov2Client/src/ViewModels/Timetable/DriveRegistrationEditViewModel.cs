@@ -252,6 +252,9 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
             // Yields first so the caller continues before the service calls run.
             await Task.Yield();
             ListCars = await mDriveRegistrationService.GetCarsAsync();
+            // The drive's own car is read first: the default below writes Drive.CarId through
+            // OnSelectCarChanged.
+            var driveCarId = Drive?.CarId;
             // Defaults to the car whose standard driver is the current employee; null when there
             // is none.
             SelectCar = ListCars.FirstOrDefault(x => x.StandaardChauffeur == CurrentServiceman.MedewerkerId);
@@ -259,8 +262,8 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
             if (Drive != null)
             {
                 // A car already stored on the drive wins over the default driver car.
-                if (Drive.CarId != null)
-                    SelectCar = ListCars.FirstOrDefault(u => u.VoertuigId == Drive.CarId);
+                if (driveCarId != null)
+                    SelectCar = ListCars.FirstOrDefault(u => u.VoertuigId == driveCarId);
                 ToAddress = Drive.To;
                 FromAddress = Drive.From;
             }
