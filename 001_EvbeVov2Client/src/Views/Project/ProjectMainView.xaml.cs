@@ -78,8 +78,10 @@ namespace EvbeVo.v2.Client.Views.Project
             sfDataGridWorkshiftActivityList.GridTapped += (s, e) =>
             {
                 ProjectMainViewModel viewModel = BindingContext as ProjectMainViewModel;
-                if (viewModel?.WorkShiftActivityTappedCommand != null && viewModel.WorkShiftActivityTappedCommand.CanExecute(e.RowData))
-                    viewModel.WorkShiftActivityTappedCommand.Execute(e.RowData);
+                // The command takes the list's ItemTappedEventArgs, so the row goes in as its ItemData.
+                var args = new Syncfusion.ListView.XForms.ItemTappedEventArgs(e.RowData);
+                if (viewModel?.WorkShiftActivityTappedCommand != null && viewModel.WorkShiftActivityTappedCommand.CanExecute(args))
+                    viewModel.WorkShiftActivityTappedCommand.Execute(args);
             };
 
             sfBtnAddWorkShiftActivity = new SfButton { Text = "Werkzaamheid toevoegen" };
