@@ -34,7 +34,10 @@ namespace EvbeVo.v2.Tests
         [Fact]
         public void StockMovesBetweenWarehousesOnTheServerAndShowsInTheHistory()
         {
-            Run("menu", "tap Stock management", "type 6 b-200");
+            // The camera scanner's code fills the search; back closes the scanner.
+            Run("menu", "tap Stock management", "tap Scan", "scan B-2001", "back");
+            Assert.Contains("Search (search): [B-2001]", Last());
+            Run("type 6 b-200");
             Assert.Contains("The article is not a stock article!", Screen("tap B-2002"));
 
             Run("", "tap B-2001", "2", "tap 1", "tap Centraal magazijn", "type 3 5", "tap Save");

@@ -86,6 +86,10 @@ namespace EvbeVo.v2.Tests
             Assert.Contains(@"BB-200 |", Last());
             Assert.Contains(@"| Winkel\Kantoor |", Last());
 
+            // y on the code's question leaves the incomplete new object.
+            Run("tap BB-002 |", AppResources.NEW_OBJECT, "tap Inspection object detail", "type 6 BB-201", "back", "y", "Close");
+            Assert.IsType<EvbeVo.v2.Client.Views.KeuringsObject.KeuringsObjectenListView>(mScreen.Top());
+
             Run("tap BB-002 |", AppResources.NEW_SUB_OBJECT, "tap Slanghaspel", "tap Wandhaspel", "tap Gloria", "tap HS20", "back", "Close");
             Assert.Contains("BB-002.1 |", Last());
 

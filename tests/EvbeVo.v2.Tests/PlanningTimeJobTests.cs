@@ -61,6 +61,10 @@ namespace EvbeVo.v2.Tests
             // Drive registration: the day's drives, from home to the order and on.
             Run("menu", "tap Mileage registration");
             Assert.Contains("Thuis Amersfoort | Stationsweg 5 Amersfoort | 12500 | 12530", Last("DriveRegistrationOverviewView"));
+
+            // The trip given the other car keeps it when only its note is edited.
+            Run("tap | 12500 | 12530", "tap 1", "tap VZ-456-K", "tap OK", "tap | 12500 | 12530", "type 13 Via de groothandel", "tap OK");
+            Assert.Equal("VZ-456-K", Local("SELECT LicensePlate FROM DriveRegistration WHERE Remarks = 'Via de groothandel'"));
         }
     }
 }

@@ -41,6 +41,13 @@ namespace EvbeVo.v2.Tests
             Assert.DoesNotContain("Starttijd", Screen("tap OK"));
 
             Assert.Equal(2L, Local("SELECT COUNT(*) FROM WorkShiftActivity WHERE ProjectId = 'fab4f932-e234-5d7a-b8aa-8eae8e7960a6'"));
+
+            // The 10:00 entry edited (its overlap refused first), the 09:00 entry deleted; the sync has one entry, 11:00-12:00.
+            Run("tap | 11:00 | 01:00", "Edit", "type 2 09:30", "type 3 10:30");
+            Assert.Contains("Starttijd moet voor 09:00 zijn of na 11:00 zijn!", Screen("tap OK"));
+            Run("type 2 11:00", "type 3 12:00", "tap OK", "tap | 10:00 | 01:00", "Delete", "y");
+            Synced("menu", "tap Menu sync", "tap Sync");
+            Assert.Equal("11:00-12:00", (string)mServer.Rows("SELECT group_concat(substr(StartTime, 12, 5) || '-' || substr(StopTime, 12, 5)) AS t FROM WorkShiftActivity WHERE ProjectId = 'fab4f932-e234-5d7a-b8aa-8eae8e7960a6' AND deleted = 0").Single()["t"]);
         }
 
         [Fact]
@@ -105,6 +112,13 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("2) Storing", Screen("type 4 garage"));
             Synced("2", "y");
             Assert.Contains("<TypeBon>9477fd08-c26b-5604-bf1a-584b7e401cdf</TypeBon>", (string)mServer.Rows("SELECT Command FROM APKconnectorQueue").Single()["Command"]);
+
+            // Back, the relation's order list; back again, a camera scan finds the relation.
+            Run("back", "y");
+            Until(() => mOutput.ToString().Contains("SO-24002 | (fas-phone) | Garage Van Dijk"));
+            var scan = Screen("back", "tap Scan", "scan garage");
+            Assert.Contains("(popup) ScannerView", scan);
+            Assert.Contains("2) Storing", scan);
         }
 
         /// <summary>The hours popup: the start rounded to the nearest quarter, an overlap on the day refused until the times are corrected.</summary>

@@ -134,7 +134,12 @@ namespace EvbeVo.v2.Tests
         public void SyncPushesTheLocalChangeAndTheSupportMenuRunsItsEntries()
         {
             Configure();
-            Synced("menu", "tap " + AppResources.MenuSyncLabel, "tap Sync");
+            // The queued change goes up as the operations XML first.
+            Run("menu", "tap " + AppResources.MenuSyncLabel, "tap Menu", AppResources.SyncSupportMenu, AppResources.SyncXmlToBackOffice);
+            Until(() => !mScreen.IsBusy && Directory.Exists(Path.Combine(mServer.Folder, "files")) && Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "Backup.Operations.zip", SearchOption.AllDirectories).Any());
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "Backup.Operations.zip", SearchOption.AllDirectories).Single()))
+                Assert.Contains("<Handtekening>1,2;3,4</Handtekening>", new StreamReader(zip.GetEntry("Backup.Operations.xml").Open()).ReadToEnd());
+            Synced("tap Sync");
 
             Assert.Equal("1,2;3,4", (string)mServer.Rows("SELECT Handtekening FROM Medewerker WHERE Inlognaam = 'jan'").Single()["Handtekening"]);
             Assert.All(mServer.Rows("SELECT Einde FROM UserActivity"), row => Assert.NotNull((string)row["Einde"]));
