@@ -1343,7 +1343,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             
             // When configured, every task of the order must be completed before sign-off is
             // accepted.
-            if (TasksRequiredToComplete)
+            if (checkObj && TasksRequiredToComplete)
             {
                 var tasks = await mTaskService.GetTasks(CurrentServiceOrder.ServiceOrderId);
                 if (tasks.Any(t => !t.Completed))
