@@ -140,7 +140,10 @@ namespace EvbeVo.v2.Client.ViewModels.Home
                 new MasterPageItemViewModel(AppResources.HomeViewModel_Title_Home, AppResources.Algemeen, "fas-info-circle", typeof(HomeInformationViewModel)),
                 new MasterPageItemViewModel(AppResources.AGENDA, AppResources.Algemeen, "fas-calendar-alt", typeof(CalendarViewModel)),
                 new MasterPageItemViewModel(AppResources.SERVICEORDERS, AppResources.SERVICEORDERS, "fas-tasks", typeof(ServiceOrderListViewModel)),
-                new MasterPageItemViewModel(AppResources.ServiceOrderMapViewModel__service_order_map, AppResources.SERVICEORDERS, "fas-map", typeof(ServiceOrderMapViewModel)),
+                // The map's view and model are shared with the relation search's map and the object's map,
+                // so the order map sets its own mode again: today's orders, with their sheet.
+                new MasterPageItemViewModel(AppResources.ServiceOrderMapViewModel__service_order_map, AppResources.SERVICEORDERS, "fas-map", typeof(ServiceOrderMapViewModel),
+                    new Dictionary<string, object> { { nameof(ServiceOrderMapViewModel.RelatieKaart), false }, { nameof(ServiceOrderMapViewModel.PinSelectedAction), null }, { nameof(ServiceOrderMapViewModel.ShowSingleServiceOrder), null } }),
             };
 
             if (modules.Contains(TornevelModules.TimetableGeneral))
