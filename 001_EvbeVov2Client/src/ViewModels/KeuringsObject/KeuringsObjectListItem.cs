@@ -134,7 +134,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             // If the object is no longer found, KeuringsObject becomes null. The display fields
             // and the result then keep their previous values, and the status is recomputed from
             // the old result.
-            var keuringsObject = await mInspectionObjectService.GetByIdAsync(KeuringsObject.KeuringsObjectId, k => k.ObjectKind, k => k.ObjectType, k => k.ObjectBrand);
+            var keuringsObject = await mInspectionObjectService.GetByIdAsync(KeuringsObject.KeuringsObjectId, k => k.ObjectCategory, k => k.ObjectKind, k => k.ObjectType, k => k.ObjectBrand);
             KeuringsObject = keuringsObject;
 
             if (KeuringsObject != null)
