@@ -72,6 +72,8 @@ public partial class KeuringsResultaatView : ContentPage
         var nextDatePicker = new DatePicker();
         nextDatePicker.SetBinding(DatePicker.DateProperty, "NextInspectionDate", BindingMode.TwoWay);
         nextDatePicker.SetBinding(VisualElement.IsVisibleProperty, "PickerIsOpen", BindingMode.TwoWay);
+        // A picked date goes through SetNextInspectionDateCommand, which refreshes the date shown above.
+        nextDatePicker.DateSelected += (sender, e) => (BindingContext as KeuringsResultaatViewModel)?.SetNextInspectionDateCommand.Execute(null);
 
         var nextDateSection = new StackLayout
         {
