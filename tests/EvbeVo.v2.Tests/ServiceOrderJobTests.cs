@@ -48,9 +48,13 @@ namespace EvbeVo.v2.Tests
             // Jan's own order with a task still open: configForceTasksOnServiceOrderToBeCompleted refuses the sign-off.
             Run("", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Signature", "tap switch off");
             Assert.Contains(AppResources.TasksRequiredToCompleteMessage, mOutput.ToString());
+            // The refused switch shows the order not signed off.
+            var order = Screen("");
+            Assert.Contains("switch off", order);
+            Assert.DoesNotContain("switch on", order);
 
             // Signed off (no signature drawn: the code asks, OK), the order moves to the signed-off tab.
-            Run("", "back", "tap SO-24002", "Detail", "tap Cancel", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
+            Run("back", "tap SO-24002", "Detail", "tap Cancel", "tap Signature", "type 7 K. van Dijk", "tap switch off", "y", "back", "tap Signed off");
             lijst = Last("ServiceOrderListView");
             Assert.Contains("SO-24002", lijst);
             Assert.DoesNotContain("SO-24001", lijst);
@@ -65,14 +69,16 @@ namespace EvbeVo.v2.Tests
             Assert.DoesNotContain("SO-24001", lijst);
 
             // A pin's action sheet on the map emails SO-24001's report: a full sync, then the
-            // ServiceOrderToPdf command in the server's connector queue.
-            Run("back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
+            // ServiceOrderToPdf command in the server's connector queue; the same map after the relation search's map.
+            Run("back", "menu", "tap Create service order online", "tap (fas-map)", "back", "back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
             var store = Path.Combine(server, "server.db");
             Until(() => (long)Scalar(store, "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'") == 1);
 
             // SO-24004's type is a delivery-order type (configOrderTypesBestelbon): its menu creates the
             // delivery order, which opens as a sub-order offering its main order; back returns to the
-            // main order, and the sub-order reaches the server at the next sync.
+            // main order, and the sub-order reaches the server at the next sync. From here configForceSignoffOrder is on (pulled at a sync).
+            Scalar(store, "UPDATE PdaInstellingen SET Value = 'true', updatedAt = strftime('%Y-%m-%dT%H:%M:%fZ', 'now') WHERE Setting = 'configForceSignoffOrder'");
+            Synced("menu", "tap Menu sync", "tap Sync");
             Run("menu", "tap Service orders", "type 4 SO-24004", "tap SO-24004", "Detail", "tap Cancel", "tap Menu", AppResources.LabelCreateDeliveryOrder);
             Until(() => mOutput.ToString().Contains("SO-24004.01") && mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: true });
             mOutput.GetStringBuilder().Clear();
@@ -80,8 +86,15 @@ namespace EvbeVo.v2.Tests
             Assert.Contains(AppResources.LabelOpenMainOrder, mOutput.ToString());
             Run("Close", "back");
             Until(() => mOutput.ToString().Contains("Storing") && mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
-            // Signed off, the main order moves its new extinguisher (an end product) to the delivery order.
+            // Forced, the main order's sign-off opens its delivery order and is refused until that is signed
+            // off; then the main order moves its new extinguisher (an end product) to the delivery order.
+            Run("tap Signature", "type 7 P. de Groot", "tap switch off");
+            Until(() => mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: true });
+            Assert.Equal(0L, Local("SELECT ControleVoltooid FROM ServiceOrder WHERE Nummer = 'SO-24004'"));
+            Run("tap Signature", "type 7 P. de Groot", "tap switch off", "y", "back");
+            Until(() => mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
             Run("tap Signature", "type 7 P. de Groot", "tap switch off", "y");
+            Assert.Equal(1L, Local("SELECT ControleVoltooid FROM ServiceOrder WHERE Nummer = 'SO-24004'"));
             Synced("back", "menu", "tap Menu sync", "tap Sync");
             Assert.Equal(1L, Scalar(store, "SELECT COUNT(*) FROM ServiceOrder s JOIN KeuringsResultaatVervangenOnderdeel p ON p.ServiceOrderId = s.ServiceOrderId WHERE s.Nummer = 'SO-24004.01' AND s.MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601' AND p.Artikelnummer = 'A-1001'"));
         }
