@@ -21,8 +21,10 @@ namespace EvbeVo.v2.Tests
         {
             var server = FirstSync();
             Run("back", "tap Work", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel",
-                "tap Inspection object list", "tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap Checklist",
-                "tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save");
+                "tap Inspection object list", "tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap 12", "type 14 2027-06-30");
+            // The picked next inspection date is the one shown.
+            Assert.Contains("[12] 30-06-2027", Last("KeuringsResultaatView"));
+            Run("tap Checklist", "tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save");
             Assert.Contains("Verzegeling: reden afkeur", Last("KeuringsResultaatView"));
             Run("tap Verzegeling intact", "tap Goed", "tap Save");
             Assert.DoesNotContain("Verzegeling: reden afkeur", Last("KeuringsResultaatView"));

@@ -85,6 +85,12 @@ namespace EvbeVo.v2.Tests
             Run("tap CO5", "tap Inspection object detail", "tap 22", "tap 4", "tap 8", "Kantoor", "tap 16", "back", "Close");
             Assert.Contains(@"BB-200 |", Last());
             Assert.Contains(@"| Winkel\Kantoor |", Last());
+            // A new Slanghaspel on the floor plan: its category has no icon, the code's message.
+            Run("tap BB-002 |", AppResources.NEW_OBJECT, "tap Inspection object detail", "type 6 BB-201", "tap 11", "tap Slanghaspel", "tap Wandhaspel", "tap Gloria", "tap HS20",
+                "back", "Close", "tap BB-201 |", "Layout location", "tap 4", "Download map from document management");
+            Until(() => mOutput.ToString().Contains("canvas 64x48"));
+            Assert.Contains(string.Format(AppResources.AnnotationIconNotFoundErrorMessage, "Slanghaspel"), Screen("type 5 20,30"));
+            Run("", "back", "Close");
 
             // y on the code's question leaves the incomplete new object.
             Run("tap BB-002 |", AppResources.NEW_OBJECT, "tap Inspection object detail", "type 6 BB-201", "back", "y", "Close");
