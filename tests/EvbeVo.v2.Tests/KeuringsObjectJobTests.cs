@@ -22,7 +22,7 @@ namespace EvbeVo.v2.Tests
             Run("back");
             Until(() => Last().Contains("Work |"));
             Run("tap Work");
-            Until(() => Last().Contains("SO-24001 |"));
+            Until(() => Last().Contains("SO-2400"));
             Run("type 4 SO-24001");
             Until(() => Last().Contains("SO-24001 |"));
             Run("tap SO-24001", "Detail", "tap Start service", "n", "back");
