@@ -153,6 +153,12 @@ namespace EvbeVo.v2.Tests
             Run("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel__Cleanup_database_of_stale_data);
             Synced("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data);
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "*", SearchOption.AllDirectories));
+
+            // Delete database: the sync after it logs in again and makes a new localstore.db.
+            Run("tap Menu", AppResources.SyncSupportMenu, AppResources.DeleteDB, "y", "y", "y");
+            Assert.False(File.Exists(Path.Combine(mFolder, "localstore.db")));
+            Synced("tap Sync", "type 1 jan", "type 2 welkom", "tap Login");
+            Assert.NotEqual(0L, Local("SELECT COUNT(*) FROM ServiceOrder"));
         }
     }
 }

@@ -451,6 +451,10 @@ namespace Microsoft.WindowsAzure.MobileServices.SQLiteStore
         {
             lock (mLock)
             {
+                // Out of the pool: the file may be deleted or moved, and a new store on the same
+                // path must open the new file rather than get this handle back.
+                if (mConnection != null)
+                    SqliteConnection.ClearPool(mConnection);
                 mConnection?.Dispose();
                 mConnection = null;
                 mInitialized = false;
