@@ -17,11 +17,15 @@ using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.Views;
 using Rg.Plugins.Popup;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 namespace AndroidHost
 {
     public class HostActivity
     {
+        // The subscriber of Forms' page alerts: one for the process, each start takes them over.
+        private static readonly object sAlerts = new object();
+
         private readonly HostApplication mApplication;
 
         public HostActivity(HostApplication application, TextScreen screen)
@@ -44,6 +48,19 @@ namespace AndroidHost
             // Popup.Init: the popup stand-in keeps its stack without a platform.
 
             Acr.UserDialogs.UserDialogs.Instance = new TextUserDialogs(Screen);
+            // Page.DisplayAlert sends "Xamarin.SendAlert" to the platform, which shows it as a dialog.
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(sAlerts, Page.AlertSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(sAlerts, Page.AlertSignalName, async (page, alert) =>
+            {
+                var dialogs = Acr.UserDialogs.UserDialogs.Instance;
+                if (alert.Accept != null)
+                    alert.SetResult(await dialogs.ConfirmAsync(alert.Message, alert.Title, alert.Accept, alert.Cancel));
+                else
+                {
+                    await dialogs.AlertAsync(alert.Message, alert.Title, alert.Cancel);
+                    alert.SetResult(false);
+                }
+            });
             Screen.BackPressed = OnBackPressed;
             Screen.KeyWedgeScan = OnKeyDown;
             Screen.UnhandledException = mApplication.OnMainLoopException;

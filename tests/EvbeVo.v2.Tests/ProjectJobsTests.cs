@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using EvbeVo.v2.Client.BusinessLogic.Shared.Datamodels;
 using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Project;
 using EvbeVo.v2.Client.Views.Home;
 using Xunit;
@@ -35,7 +36,9 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("P-2024-02 | - | Garage Van Dijk", Screen("menu", "tap Projects"));
             Assert.Contains("Anja de Korte", Screen("tap P-2024-01", "tap 3"));
 
-            Run("tap Werkzaamheden", "tap Werkzaamheid toevoegen", "type 2 09:00", "type 3 10:00", "tap OK", "tap Werkzaamheid toevoegen", "type 2 09:30", "type 3 10:30");
+            // The view's reminder (Page.DisplayAlert) shows at each add and takes the next line.
+            Assert.Contains(AppResources.ProjectMainAddWorkshiftActivity, Screen("tap Werkzaamheden", "tap Werkzaamheid toevoegen"));
+            Run("", "type 2 09:00", "type 3 10:00", "tap OK", "tap Werkzaamheid toevoegen", "", "type 2 09:30", "type 3 10:30");
             Assert.Contains("Starttijd moet voor 09:00 zijn of na 10:00 zijn!", Screen("tap OK"));
             Run("type 2 10:00", "type 3 11:00");
             Assert.DoesNotContain("Starttijd", Screen("tap OK"));

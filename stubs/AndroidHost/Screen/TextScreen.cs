@@ -381,6 +381,8 @@ namespace AndroidHost.Screen
                 return;
             }
 
+            // Shown, the page has its renderer: Forms now sends the platform what it held back (its alerts).
+            page.IsPlatformEnabled = true;
             Render(page, popup != null ? "(popup) " : string.Empty, containers);
             // A view inside a cell has no way up to the page's navigation, so a modal page it pushes
             // stays on its own stack; it covers the page all the same.
