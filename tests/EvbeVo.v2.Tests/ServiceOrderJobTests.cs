@@ -44,9 +44,12 @@ namespace EvbeVo.v2.Tests
 
             Run("tap SO-24003", "Detail", "tap Start service", "n", "back", "tap SO-24003", "Detail", "tap Cancel", "tap Signature");
             Assert.Contains(AppResources.OnlyMainServiceManIsAllowedToSign, mOutput.ToString());
+            // The Signature panel is disabled for Jan: its name field and switch take no input.
+            Assert.Contains("([8] is disabled)", Screen("", "type 7 Jan Jansen", "tap switch off"));
+            Assert.Contains("[7] [] (disabled)", Last());
 
             // Jan's own order with a task still open: configForceTasksOnServiceOrderToBeCompleted refuses the sign-off.
-            Run("", "back", "tap SO-24001", "Detail", "tap Cancel", "tap Signature", "tap switch off");
+            Run("back", "tap SO-24001", "Detail", "tap Cancel", "tap Signature", "tap switch off");
             Assert.Contains(AppResources.TasksRequiredToCompleteMessage, mOutput.ToString());
             // The refused switch shows the order not signed off.
             var order = Screen("");

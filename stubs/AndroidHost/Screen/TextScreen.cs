@@ -245,6 +245,8 @@ namespace AndroidHost.Screen
             var target = Find(argument);
             if (target == null)
                 Print($"(nothing to tap: {argument})");
+            else if (!target.Enabled)
+                Print($"([{target.Number}] is disabled)");
             else if (target.Tap == null)
                 Print($"(can't tap [{target.Number}]; type into it)");
             else
@@ -259,6 +261,8 @@ namespace AndroidHost.Screen
             var target = int.TryParse(which, out var number) && number >= 1 && number <= mTargets.Count ? mTargets[number - 1] : null;
             if (target == null)
                 Print($"(no field {which})");
+            else if (!target.Enabled)
+                Print($"([{target.Number}] is disabled)");
             else if (target.Type == null)
                 Print($"(can't type into [{target.Number}])");
             else
@@ -439,7 +443,7 @@ namespace AndroidHost.Screen
 
         void Add(string indent, string text, Action tap, Action<string> type, bool enabled = true)
         {
-            var target = new Target { Number = mNewTargets.Count + 1, Text = Readable(text), Tap = tap, Type = type };
+            var target = new Target { Number = mNewTargets.Count + 1, Text = Readable(text), Tap = tap, Type = type, Enabled = enabled };
             mNewTargets.Add(target);
             mLines.Add($"{indent}[{target.Number}] {target.Text}{(enabled ? string.Empty : " (disabled)")}");
         }
@@ -454,6 +458,13 @@ namespace AndroidHost.Screen
                 default: return "image";
             }
         }
+
+        /// <summary>
+        /// Enabled, and so is each layout above it: on Android a disabled layout passes no touch to
+        /// its children.
+        /// </summary>
+        static bool Enabled(Element element)
+            => element == null || (!(element is VisualElement visual) || visual.IsEnabled) && Enabled(element.Parent);
 
         static string Label(string label) => string.IsNullOrEmpty(label) ? string.Empty : label + ": ";
 
@@ -508,7 +519,7 @@ namespace AndroidHost.Screen
                 // Without a text, the images it shows name it.
                 if (text.Length == 0)
                     text = string.Join(" | ", Descendants(view).OfType<Image>().Where(i => i.IsVisible && i.Source != null).Select(i => $"({ImageName(i.Source)})"));
-                Add(indent, text.Length > 0 ? text : "(tap)", () => recognizers.ForEach(r => r.SendTapped(view)), null, view.IsEnabled);
+                Add(indent, text.Length > 0 ? text : "(tap)", () => recognizers.ForEach(r => r.SendTapped(view)), null, Enabled(view));
                 WalkChildren(element, indent, false);
                 return;
             }
@@ -521,48 +532,48 @@ namespace AndroidHost.Screen
                     return;
                 case Button button:
                     // A click also runs the LongPressedEffect's click command, as the Android head's platform effect does.
-                    Add(indent, $"<{button.Text ?? ImageName(button.ImageSource)}>", () => { button.SendClicked(); if (button.Effects.OfType<EvbeVo.v2.Client.Controls.LongPressedEffect>().Any()) EvbeVo.v2.Client.Controls.LongPressedEffect.GetClickCommand(button)?.Execute(EvbeVo.v2.Client.Controls.LongPressedEffect.GetClickCommandParameter(button)); }, null, button.IsEnabled);
+                    Add(indent, $"<{button.Text ?? ImageName(button.ImageSource)}>", () => { button.SendClicked(); if (button.Effects.OfType<EvbeVo.v2.Client.Controls.LongPressedEffect>().Any()) EvbeVo.v2.Client.Controls.LongPressedEffect.GetClickCommand(button)?.Execute(EvbeVo.v2.Client.Controls.LongPressedEffect.GetClickCommandParameter(button)); }, null, Enabled(button));
                     return;
                 case ImageButton imageButton:
-                    Add(indent, $"<{ImageName(imageButton.Source)}>", imageButton.SendClicked, null, imageButton.IsEnabled);
+                    Add(indent, $"<{ImageName(imageButton.Source)}>", imageButton.SendClicked, null, Enabled(imageButton));
                     return;
                 case Entry entry:
                     Add(indent, $"{Label(entry.Placeholder)}[{(entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text)}]", null,
-                        t => { mFocused = entry; entry.Text = t; entry.SendCompleted(); }, entry.IsEnabled && !entry.IsReadOnly);
+                        t => { mFocused = entry; entry.Text = t; entry.SendCompleted(); }, Enabled(entry) && !entry.IsReadOnly);
                     return;
                 case Editor editor:
                     Add(indent, $"{Label(editor.Placeholder)}[{editor.Text}]", null,
-                        t => { mFocused = editor; editor.Text = t; editor.SendCompleted(); }, editor.IsEnabled && !editor.IsReadOnly);
+                        t => { mFocused = editor; editor.Text = t; editor.SendCompleted(); }, Enabled(editor) && !editor.IsReadOnly);
                     return;
                 case SearchBar searchBar:
                     Add(indent, $"{searchBar.Placeholder} (search): [{searchBar.Text}]", null,
-                        t => { mFocused = searchBar; searchBar.Text = t; searchBar.OnSearchButtonPressed(); }, searchBar.IsEnabled);
+                        t => { mFocused = searchBar; searchBar.Text = t; searchBar.OnSearchButtonPressed(); }, Enabled(searchBar));
                     return;
                 case Switch toggle:
-                    Add(indent, $"switch {(toggle.IsToggled ? "on" : "off")}", () => toggle.IsToggled = !toggle.IsToggled, null, toggle.IsEnabled);
+                    Add(indent, $"switch {(toggle.IsToggled ? "on" : "off")}", () => toggle.IsToggled = !toggle.IsToggled, null, Enabled(toggle));
                     return;
                 case CheckBox checkBox:
-                    Add(indent, $"[{(checkBox.IsChecked ? "x" : " ")}]", () => checkBox.IsChecked = !checkBox.IsChecked, null, checkBox.IsEnabled);
+                    Add(indent, $"[{(checkBox.IsChecked ? "x" : " ")}]", () => checkBox.IsChecked = !checkBox.IsChecked, null, Enabled(checkBox));
                     return;
                 case Picker picker:
                     Add(indent, $"{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-")} (choose)",
-                        () => Choose(picker), t => Select(picker, t), picker.IsEnabled);
+                        () => Choose(picker), t => Select(picker, t), Enabled(picker));
                     return;
                 case DatePicker datePicker:
                     Add(indent, $"date {datePicker.Date:yyyy-MM-dd}", null,
-                        t => datePicker.Date = DateTime.Parse(t, CultureInfo.InvariantCulture), datePicker.IsEnabled);
+                        t => datePicker.Date = DateTime.Parse(t, CultureInfo.InvariantCulture), Enabled(datePicker));
                     return;
                 case TimePicker timePicker:
                     Add(indent, $"time {timePicker.Time:hh\\:mm}", null,
-                        t => timePicker.Time = TimeSpan.Parse(t, CultureInfo.InvariantCulture), timePicker.IsEnabled);
+                        t => timePicker.Time = TimeSpan.Parse(t, CultureInfo.InvariantCulture), Enabled(timePicker));
                     return;
                 case Stepper stepper:
                     Add(indent, $"number {stepper.Value.ToString(CultureInfo.InvariantCulture)}", null,
-                        t => stepper.Value = double.Parse(t, CultureInfo.InvariantCulture), stepper.IsEnabled);
+                        t => stepper.Value = double.Parse(t, CultureInfo.InvariantCulture), Enabled(stepper));
                     return;
                 case Slider slider:
                     Add(indent, $"slider {slider.Value.ToString(CultureInfo.InvariantCulture)}", null,
-                        t => slider.Value = double.Parse(t, CultureInfo.InvariantCulture), slider.IsEnabled);
+                        t => slider.Value = double.Parse(t, CultureInfo.InvariantCulture), Enabled(slider));
                     return;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -574,14 +585,14 @@ namespace AndroidHost.Screen
                 case Mapsui.UI.Forms.MapView map:
                     // A pin is tapped as the map's renderer does: it becomes the selected pin.
                     foreach (var pin in map.Pins.ToList())
-                        Add(indent, $"(pin) {pin.Label}", () => map.SelectedPin = pin, null, map.IsEnabled);
+                        Add(indent, $"(pin) {pin.Label}", () => map.SelectedPin = pin, null, Enabled(map));
                     return;
                 case TornevelCanvas canvas:
                     // The floor plan has no renderer here: its image size and markers are named, and
                     // typing "x,y" touches it there (OnTouch, as the platform's touch handler would).
                     Add(indent, $"canvas {(canvas.LayoutImage == null ? "(no image)" : $"{canvas.LayoutImage.Width}x{canvas.LayoutImage.Height}")}"
                         + string.Concat((canvas.Annotations ?? Enumerable.Empty<AnnotationViewModel>()).Select(a => $" | {a.AnnotationIconViewModel?.AnnotationIcon?.Name} at {a.Annotation?.X},{a.Annotation?.Y}")) + " (type x,y)",
-                        null, t => canvas.OnTouch(new Point(double.Parse(t.Split(',')[0], CultureInfo.InvariantCulture), double.Parse(t.Split(',')[1], CultureInfo.InvariantCulture))), canvas.IsEnabled);
+                        null, t => canvas.OnTouch(new Point(double.Parse(t.Split(',')[0], CultureInfo.InvariantCulture), double.Parse(t.Split(',')[1], CultureInfo.InvariantCulture))), Enabled(canvas));
                     return;
                 case ListView listView:
                     WalkList(listView, indent);
@@ -670,10 +681,10 @@ namespace AndroidHost.Screen
             switch (cell)
             {
                 case SwitchCell switchCell:
-                    Add(indent, $"{switchCell.Text}: switch {(switchCell.On ? "on" : "off")}", () => switchCell.On = !switchCell.On, null, switchCell.IsEnabled);
+                    Add(indent, $"{switchCell.Text}: switch {(switchCell.On ? "on" : "off")}", () => switchCell.On = !switchCell.On, null, switchCell.IsEnabled && Enabled(switchCell));
                     return;
                 case EntryCell entryCell:
-                    Add(indent, $"{Label(entryCell.Label)}[{entryCell.Text}]", null, t => { entryCell.Text = t; entryCell.SendCompleted(); }, entryCell.IsEnabled);
+                    Add(indent, $"{Label(entryCell.Label)}[{entryCell.Text}]", null, t => { entryCell.Text = t; entryCell.SendCompleted(); }, entryCell.IsEnabled && Enabled(entryCell));
                     return;
                 case ViewCell viewCell when rowTapped == null:
                     // A table's view cell: its view as it stands.
@@ -684,7 +695,7 @@ namespace AndroidHost.Screen
             var rowView = (cell as ViewCell)?.View;
             var recognizers = rowView?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? new List<TapGestureRecognizer>();
             var tapped = rowTapped ?? (() => sCellTapped.Invoke(cell, null));
-            Add(indent, CellText(cell), () => { tapped(); recognizers.ForEach(r => r.SendTapped(rowView)); }, null, cell.IsEnabled);
+            Add(indent, CellText(cell), () => { tapped(); recognizers.ForEach(r => r.SendTapped(rowView)); }, null, cell.IsEnabled && Enabled(cell));
             if (cell is ViewCell row && row.View != null)
                 WalkChildren(row.View, indent + "  ", false);
         }
@@ -746,7 +757,7 @@ namespace AndroidHost.Screen
                     }
                 }
                 recognizers.ForEach(r => r.SendTapped(view));
-            }, null);
+            }, null, Enabled(itemsView));
             if (view != null)
                 WalkChildren(view, indent + "  ", false);
         }
@@ -771,6 +782,7 @@ namespace AndroidHost.Screen
             public string Text;
             public Action Tap;
             public Action<string> Type;
+            public bool Enabled;
         }
     }
 }
