@@ -616,9 +616,10 @@ namespace AndroidHost.Screen
         void Choose(Picker picker)
         {
             var items = picker.Items.ToList();
+            // Cancel leaves the choice as it was, as the platform's picker dialog does (also one with no items).
             ShowDialog(new TextDialog(this,
-                string.Join(Environment.NewLine, new[] { picker.Title ?? string.Empty }.Concat(items.Select((t, i) => $"  {i + 1}) {t}")).Concat(new[] { "(number or text)" })),
-                line => Select(picker, line)));
+                string.Join(Environment.NewLine, new[] { picker.Title ?? string.Empty }.Concat(items.Select((t, i) => $"  {i + 1}) {t}")).Concat(new[] { "(number or text, or cancel)" })),
+                line => Select(picker, line) || string.Equals(line.Trim(), "cancel", StringComparison.OrdinalIgnoreCase)));
         }
 
         static bool Select(Picker picker, string text)
