@@ -51,7 +51,11 @@ namespace EvbeVo.v2.Tests
         {
             OpenOrderArticles();
             Assert.Contains("€ 19.95", Screen("tap A-1002", "tap 2"));
-            Run("type 4 2", "tap 9", "tap A-1001", "type 4 6", "tap 9");
+            // The follow-up action (Keuzelijst group 1039): the picker cancelled leaves none, then Bestellen.
+            Assert.Contains("3) Offerte", Screen("tap 7"));
+            Assert.Contains("[7] : - (choose)", Screen("cancel"));
+            Run("tap 7", "Bestellen", "type 4 2", "tap 9", "tap A-1001", "type 4 6", "tap 9");
+            Assert.Equal(1L, Local("SELECT COUNT(*) FROM KeuringsResultaatVervangenOnderdeel WHERE Artikelnummer = 'A-1002' AND VervolgActieId = 2"));
 
             Assert.Contains("[7] 6 | Poederblusser 6 kg ABC | € 89,50", Screen("tap Shopping cart"));
             Assert.Contains("The mandate amount of € 500 is exceeded: total € 586.9", Screen("back"));
