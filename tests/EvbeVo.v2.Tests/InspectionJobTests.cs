@@ -28,7 +28,7 @@ namespace EvbeVo.v2.Tests
             Assert.Contains("Verzegeling: reden afkeur", Last("KeuringsResultaatView"));
             Run("tap Verzegeling intact", "tap Goed", "tap Save");
             Assert.DoesNotContain("Verzegeling: reden afkeur", Last("KeuringsResultaatView"));
-            Run("tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save", "tap Druk", "type 1 6", "tap Save", "back");
+            Run("tap Verzegeling intact", "tap Afkeur", "tap Geen", "tap Save", "tap 5 | Druk", "type 1 4", "tap Save", "back");
             Assert.Contains(AppResources.InspectionStatusNRUNoReason, mOutput.ToString());
 
             Run("", "tap Extra handelingen", "1", "y", "tap Artikelen", "tap 6", "type 8 a-100", "tap A-1003", "type 4 2", "tap 9", "back",
@@ -41,6 +41,8 @@ namespace EvbeVo.v2.Tests
             Assert.Equal(20L, Scalar(store, "SELECT StatusId FROM KeuringsResultaat WHERE KeuringsObjectId = '2a53a5d9-0a4b-5f8a-98f7-d363b7271e05'"));
             Assert.Equal("Afkeur", Scalar(store, $"SELECT Antwoord FROM KeuringsResultaatCheckList WHERE Vraag = 'Verzegeling intact' AND KeuringsResultaatId = {resultaat}"));
             Assert.Equal(6L, Scalar(store, $"SELECT COUNT(*) FROM KeuringsResultaatCheckList WHERE KeuringsResultaatId = {resultaat}"));
+            // Druk below its >= 5 (its default answer replaced) is rejected.
+            Assert.Equal("4|20", Scalar(store, $"SELECT Antwoord || '|' || StatusId FROM KeuringsResultaatCheckList WHERE Vraag = 'Druk' AND KeuringsResultaatId = {resultaat}"));
             Assert.Equal("A-1003", Scalar(store, $"SELECT Artikelnummer FROM KeuringsResultaatVervangenOnderdeel WHERE KeuringsResultaatId = {resultaat}"));
             Assert.Equal("A-1001", Scalar(store, $"SELECT ArtNummer FROM PartsRequest WHERE TypeId = 45 AND KrId = {resultaat}"));
         }

@@ -45,6 +45,8 @@ namespace EvbeVo.v2.Tests
             Run("tap BB-001 |", AppResources.KoLvDirectOK + AppResources.KeuringsObjectenListViewModel___alles);
             Assert.Contains("BB-001-1", Last());
             Assert.Equal(2L, Local("SELECT COUNT(*) FROM KeuringsResultaat r JOIN KeuringsObject o ON o.KeuringsObjectId = r.KeuringsObjectId WHERE o.Nummmer IN ('BB-001', 'BB-001-1') AND r.ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a'"));
+            // Without faults Goedgekeurd (10); BB-001's five-yearly revision is due, which rejects it (20).
+            Assert.Equal("BB-001 20, BB-001-1 10", Local("SELECT group_concat(s, ', ') FROM (SELECT o.Nummmer || ' ' || r.StatusId AS s FROM KeuringsResultaat r JOIN KeuringsObject o ON o.KeuringsObjectId = r.KeuringsObjectId WHERE o.Nummmer IN ('BB-001', 'BB-001-1') AND r.ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a' ORDER BY o.Nummmer)"));
 
             Run("back", "tap BB-002 |", "Detail", "tap BB-002 |", "Detail", "tap Inspection object detail", "tap Poederblusser");
             Assert.Contains("=== KIND", Last());
