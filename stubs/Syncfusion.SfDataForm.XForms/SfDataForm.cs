@@ -25,7 +25,7 @@ namespace Syncfusion.XForms.DataForm
     public class SfDataForm : ContentView
     {
         public static readonly BindableProperty DataObjectProperty =
-            BindableProperty.Create(nameof(DataObject), typeof(object), typeof(SfDataForm), null, propertyChanged: (b, o, n) => ((SfDataForm)b).RefreshLayout(true));
+            BindableProperty.Create(nameof(DataObject), typeof(object), typeof(SfDataForm), null, propertyChanged: (b, o, n) => ((SfDataForm)b).OnDataObjectChanged(o, n));
 
         public static readonly BindableProperty CommitModeProperty =
             BindableProperty.Create(nameof(CommitMode), typeof(CommitMode), typeof(SfDataForm), CommitMode.LostFocus);
@@ -114,6 +114,21 @@ namespace Syncfusion.XForms.DataForm
             var row = CreateRow(item);
             mRows.Children[index] = row;
             mRowViews[propertyName] = row;
+        }
+
+        /// <summary>The editors follow the object: a value the code changes shows in its row.</summary>
+        private void OnDataObjectChanged(object oldObject, object newObject)
+        {
+            if (oldObject is INotifyPropertyChanged oldNotifier)
+                oldNotifier.PropertyChanged -= OnDataObjectPropertyChanged;
+            if (newObject is INotifyPropertyChanged newNotifier)
+                newNotifier.PropertyChanged += OnDataObjectPropertyChanged;
+            RefreshLayout(true);
+        }
+
+        private void OnDataObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            UpdateEditor(e.PropertyName);
         }
 
         /// <summary>Shows the rows again; with generateItems the items are generated anew from the DataObject's type.</summary>

@@ -46,9 +46,16 @@ namespace EvbeVo.v2.Tests
             Run("tap Cursus");
             Assert.Contains("_Dit is een herhaaldatum", mOutput.ToString());
 
+            // A new appointment: a start after the end moves the end (the code's rule) and its editor
+            // shows it; a time typed there afterwards is saved.
+            Run("", "tap (toolbar) Add", "type 9 11:00", "type 8 12:00");
+            Assert.Contains("[9] time 13:00", Last("Agenda item"));
+            Run("type 9 14:00", "back");
+            Assert.Contains("12:00 - 14:00", Last("CalendarView"));
+
             // Time registration: the shift starts with its drive; a drive without a from-address and
             // a shift stopped with an open activity get the code's messages; the stop syncs.
-            Run("", "menu", "tap Time registration", "tap Start", "y", "tap OK");
+            Run("menu", "tap Time registration", "tap Start", "y", "tap OK");
             Assert.Contains("Van adres niet ingevuld!", mOutput.ToString());
             Run("ok", "tap 4", "Thuis Amersfoort", "type 7 12500", "tap OK", "tap 2", "tap 1", "Werk", "tap OK", "tap 6", "Stationsweg 5 Amersfoort", "type 10 12530", "tap OK", "tap 3");
             Assert.Contains(AppResources.TimetableOverviewViewModel_Eerst_activeiten_afronden_, mOutput.ToString());
