@@ -20,7 +20,7 @@ namespace EvbeVo.v2.Tests
         public void InspectionWithChecklistAndPartsReachesTheServer()
         {
             var server = FirstSync();
-            Run("back", "tap Work", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel",
+            Run("back", "tap Work", "type 4 SO-24001", "tap SO-24001", "Detail", "tap Start service", "n", "back", "tap SO-24001", "Detail", "tap Cancel",
                 "tap Inspection object list", "tap BB-004 |", "Detail", "tap BB-004 |", "Action", "Goedgekeurd", "tap 12", "type 14 2027-06-30");
             // The picked next inspection date is the one shown.
             Assert.Contains("[12] 30-06-2027", Last("KeuringsResultaatView"));
