@@ -25,6 +25,7 @@ namespace EvbeVo.v2.Tests
         public virtual void Dispose()
         {
             Environment.SetEnvironmentVariable("EVBEVO_DATA", null);
+            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", null);
             SqliteConnection.ClearAllPools();
         }
 

@@ -12,12 +12,6 @@ namespace EvbeVo.v2.Tests
     [Collection("Forms and EVBEVO_DATA")]
     public class PlanningTimeJobTests : HostJob
     {
-        public override void Dispose()
-        {
-            base.Dispose();
-            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", null);
-        }
-
         [Fact]
         public void AgendaContactsShiftAndDrivesRunFromTheStart()
         {

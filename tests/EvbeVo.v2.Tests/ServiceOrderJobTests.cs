@@ -72,8 +72,12 @@ namespace EvbeVo.v2.Tests
             Assert.DoesNotContain("SO-24001", lijst);
 
             // A pin's action sheet on the map emails SO-24001's report: a full sync, then the
-            // ServiceOrderToPdf command in the server's connector queue; the same map after the relation search's map.
-            Run("back", "menu", "tap Create service order online", "tap (fas-map)", "back", "back", "menu", "tap Service order map", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
+            // ServiceOrderToPdf command in the server's connector queue. The map had a pin's sheet closed on it, then
+            // the relation search's map showed the relations around the device only; opened again, it shows the last order's sheet first.
+            Environment.SetEnvironmentVariable("EVBEVO_LOCATION", "52.16,5.80");
+            Run("back", "menu", "tap Service order map", "tap (pin) (0) Garage Van", "Close", "back", "menu", "tap Create service order online");
+            Assert.DoesNotContain("(3) Bakkerij D", Screen("tap (fas-map)"));
+            Run("back", "back", "menu", "tap Service order map", "Close", "tap (pin) (3) Bakkerij D", "4", "tap info@korenschoof.example", "tap 6", "tap Send");
             var store = Path.Combine(server, "server.db");
             Until(() => (long)Scalar(store, "SELECT COUNT(*) FROM APKconnectorQueue WHERE Command LIKE '%ServiceOrderToPdf%2a6aff8a-384e-552f-9127-aa816746b31a%info@korenschoof.example%'") == 1);
 

@@ -148,8 +148,9 @@ namespace EvbeVo.v2.Tests
             Run("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncDbToBackoffice);
             Until(() => !mScreen.IsBusy && Directory.Exists(Path.Combine(mServer.Folder, "files")));
             Run("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncLogFileToBackoffice);
-            // The logger's Tornevel.log goes up zipped.
+            // The logger's Tornevel.log goes up zipped, and is gone from the data folder after it.
             Until(() => !mScreen.IsBusy && Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "Ignislog.zip", SearchOption.AllDirectories).Any());
+            Assert.False(File.Exists(Path.Combine(mFolder, "Tornevel.log")));
             Run("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel__Cleanup_database_of_stale_data);
             Synced("tap Menu", AppResources.SyncSupportMenu, AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data);
             Assert.NotEmpty(Directory.GetFiles(Path.Combine(mServer.Folder, "files"), "*", SearchOption.AllDirectories));

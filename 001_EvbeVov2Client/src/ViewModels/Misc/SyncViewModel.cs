@@ -352,7 +352,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
                             var res = await StoreOperations.SendEmailToHelpdesk(DataService, "Ignislog.zip", "Logfile", string.Empty);
                             syncDone = resultTuple2.Item1 && res;
                             if (syncDone)
-                                logFiles.ForEach(File.Delete);
+                                logFiles.ForEach(f => File.Delete(Path.Combine(FileSystem.AppDataDirectory, f)));
 
                             break;
                         }

@@ -578,6 +578,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             {
                 var allRelations = new List<Relatie>();
 
+                this.Pins.Clear();
+
                 // The last known location is used, so no fresh GPS fix is awaited. Without any
                 // known location, no relations are loaded.
                 var loc = await Xamarin.Essentials.Geolocation.GetLastKnownLocationAsync();
@@ -643,8 +645,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
                                 // map next to the green marker.
                                 pin.Feature.Styles.Add(new LabelStyle() { Text = mapItem.Title });
                                 // The key is the new map item, and each load creates a new item
-                                // per relation. Because of that, reloading adds new pins and does
-                                // not replace the ones from an earlier load.
+                                // per relation; the pins of an earlier load were cleared above.
                                 this.Pins.AddOrUpdate(pin);
                             }
                         }
@@ -895,15 +896,13 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         /// <param name="item">The item.</param>
         public void CurrentServiceOrderChanged(ServiceOrderMapItemViewModel item)
         {
-            // _soLock allows only one action sheet at a time. It is set here, and only the sheet's
-            // OnCancel or OnAny clears it. Every early return below leaves it set, which blocks
-            // later menus.
+            // _soLock allows only one action sheet at a time. It is set once no early return is
+            // left, and only the sheet's OnCancel or OnAny clears it.
             if (this._soLock)
             {
                 return;
             }
 
-            this._soLock = true;
             try
             {
                 this.UserDialogs.ShowLoading();
@@ -917,6 +916,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
                 {
                     return;
                 }
+
+                this._soLock = true;
 
                 var so = item;
 
