@@ -119,11 +119,11 @@ namespace Syncfusion.XForms.Pickers
             }
         }
 
-        /// <summary>A time set from outside shows as it is; only a picked time is rounded.</summary>
+        /// <summary>A time set from outside stays as it is and shows its time of day (24:00 shows as 00:00); only a picked time is rounded.</summary>
         private void ShowTime(TimeSpan time)
         {
             mShowingTime = true;
-            mPicker.Time = time;
+            mPicker.Time = TimeSpan.FromTicks(time.Ticks % TimeSpan.TicksPerDay);
             mShowingTime = false;
         }
 
