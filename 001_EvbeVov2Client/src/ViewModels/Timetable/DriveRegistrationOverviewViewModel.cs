@@ -92,9 +92,10 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
 
         private async Task LoadAsync()
         {
-            // Today's trips are matched by day, month and year of DateTime.Now, so the time of day
-            // in DriveDate does not matter.
-            var drives = await DataService.GetList<DriveRegistration>(x => x.DriveDate.Day == DateTime.Now.Day && x.DriveDate.Month == DateTime.Now.Month && x.DriveDate.Year == DateTime.Now.Year);
+            // Today's trips are matched by day, month and year of now in the zone DriveDate is
+            // written in, so the time of day in DriveDate does not matter.
+            var now = Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime();
+            var drives = await DataService.GetList<DriveRegistration>(x => x.DriveDate.Day == now.Day && x.DriveDate.Month == now.Month && x.DriveDate.Year == now.Year);
 
             // Dependencies for all drives load at the same time, and Task.WhenAll keeps the
             // results in the same order as the list.
