@@ -76,6 +76,14 @@ namespace EvbeVo.v2.Client.Android
         public void RemoveListener()
         {
             mChildOfContent.ViewTreeObserver.GlobalLayout -= possiblyResizeChildOfContent;
+            mChildOfContent.RootView.ViewTreeObserver.GlobalLayout -= possiblyResizeChildOfContent;
+            lock (syncLock)
+            {
+                if (mInstance == this)
+                {
+                    mInstance = null;
+                }
+            }
         }
 
         private void possiblyResizeChildOfContent(object sender, EventArgs args)
