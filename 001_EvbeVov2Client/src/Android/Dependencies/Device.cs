@@ -78,7 +78,7 @@ namespace EvbeVo.v2.Client.Android.Dependencies
         {
             using var connectivityManager = AndroidApp.Context.GetSystemService(global::Android.Content.Context.ConnectivityService) as global::Android.Net.ConnectivityManager;
             var info = connectivityManager.ActiveNetworkInfo;
-            return info.IsConnected ? (Constantes.ConnectivityType)info.Type : Constantes.ConnectivityType.None;
+            return info != null && info.IsConnected ? (Constantes.ConnectivityType)info.Type : Constantes.ConnectivityType.None;
         }
 
         public long AvgNanoTime
@@ -149,7 +149,15 @@ namespace EvbeVo.v2.Client.Android.Dependencies
             {
                 var uri = Path.GetDirectoryName(DownloadedUri) + "/Tornevel.talnofen";
                 using var file = new Java.IO.File(uri);
-                var result = await Unzip(DownloadedUri, Path.GetDirectoryName(DownloadedUri));
+                bool result;
+                try
+                {
+                    result = await Unzip(DownloadedUri, Path.GetDirectoryName(DownloadedUri));
+                }
+                catch (Exception)
+                {
+                    result = false;
+                }
                 if (!result)
                 {
                     context.UnregisterReceiver(this);
@@ -211,7 +219,7 @@ namespace EvbeVo.v2.Client.Android.Dependencies
 
         public void SetAwakeState(bool state)
         {
-            var window = (AndroidApp.Context as global::Android.App.Activity)?.Window;
+            var window = CrossCurrentActivity.Current.Activity?.Window;
             if (state)
             {
                 window?.AddFlags(WindowManagerFlags.KeepScreenOn);
@@ -299,7 +307,7 @@ namespace EvbeVo.v2.Client.Android.Dependencies
                 .Subscribe(c =>
                 {
                     IoC.Get<IScanner>()?.BroadcastScan(c);
-                });
+                }, ex => Acr.UserDialogs.UserDialogs.Instance.Toast(ex?.Message));
                 if (!Xamarin.Essentials.Preferences.ContainsKey("DEFAULT_SCANNER"))
                 {
                     if (await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync("Save?", null, AppResources.Yes, AppResources.No))
@@ -597,7 +605,8 @@ namespace EvbeVo.v2.Client.Android.Dependencies
         public async Task<string> ReadAllText(string path)
         {
             var hasStoragePermission = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.StorageRead>();
-            if (hasStoragePermission != Xamarin.Essentials.PermissionStatus.Granted)
+            if (hasStoragePermission != Xamarin.Essentials.PermissionStatus.Granted
+                && !path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)))
             {
                 return string.Empty;
             }
