@@ -56,13 +56,13 @@ namespace EvbeVo.v2.Client.Android
 
         void Control_LongClick(object sender, global::Android.Views.View.LongClickEventArgs e)
         {
-            // Reflection looks up a NotReallyHandled property on the sender; if it is missing or
-            // not a bool the long-press command is not run.
+            // Reflection looks up a NotReallyHandled property on the sender; only when it is
+            // true is the long-press command not run.
             var notReallyHandledValue = sender.GetType().GetProperties().FirstOrDefault(c => c.Name == "NotReallyHandled")?.GetValue(sender);
 
             bool notReallyHandled = 
                 (notReallyHandledValue is bool) && (bool)notReallyHandledValue;
-            if (notReallyHandled)
+            if (!notReallyHandled)
             {
                 var command = EvbeVo.v2.Client.Controls.LongPressedEffect.GetLongClickCommand(Element);
                 command?.Execute(EvbeVo.v2.Client.Controls.LongPressedEffect.GetLongClickCommandParameter(Element));
