@@ -54,7 +54,7 @@ namespace EvbeVo.v2.Client.Android
                 // If the callback rewrote Value, that text is written back into the field.
                 if (!txt.Text.Equals(promptArgs.Value))
                 {
-                    txt.Text = promptArgs.Value;
+                    txt.Text = String.Empty;
                     txt.Append(promptArgs.Value);
                 }
             };
