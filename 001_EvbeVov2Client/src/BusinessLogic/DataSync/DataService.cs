@@ -65,18 +65,17 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                     if (mActiveModules == null && PDAInstellingenGD != null) {
                         var activeModules = new List<TornevelModules>();
                         foreach (var module in ((TornevelModules[])Enum.GetValues(typeof(TornevelModules)))) {
-                            // Rows are matched on the MD5 hash of the device id. SingleOrDefault
-                            // throws if two rows match, and the catch then returns an empty array
-                            // while mActiveModules stays null.
-                            var result = PDAInstellingenGD?.SingleOrDefault((x) => x.Settingkey == (int)module && x.DeviceId == Functions.CalculateMD5Hash(mDevice.DeviceId()));
-                            if (result != null && bool.TryParse(result.Value, out bool isActive) && isActive) {
+                            // Rows are matched on the MD5 hash of the device id; several rows (one
+                            // per user) may match, and the module is on when any of them says true.
+                            if (PDAInstellingenGD.Any((x) => x.Settingkey == (int)module && x.DeviceId == Functions.CalculateMD5Hash(mDevice.DeviceId())
+                                && bool.TryParse(x.Value, out bool isActive) && isActive)) {
                                 activeModules.Add(module);
                             }
                         }
                         // Facturatie is also switched on by a matching row for any device.
                         if (!activeModules.Contains(TornevelModules.Facturatie) 
-                            && bool.TryParse(PDAInstellingenGD?.SingleOrDefault(x => x.Settingkey == TornevelModules.Facturatie.GetHashCode())?.Value, out bool isActiveFactuur) 
-                            && isActiveFactuur) {
+                            && (PDAInstellingenGD?.Any(x => x.Settingkey == TornevelModules.Facturatie.GetHashCode() 
+                                && bool.TryParse(x.Value, out bool isActiveFactuur) && isActiveFactuur) ?? false)) {
                             activeModules.Add(TornevelModules.Facturatie);
                         }
 
