@@ -109,18 +109,23 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         public static async Task<bool> BackupDbToServerAsync(ISyncService syncService, IDataService dataService)
         {
-            // HideLoading is skipped if BackupDb or the upload throws, leaving the loading dialog
-            // up.
+            // HideLoading runs in finally, so the loading dialog closes even if BackupDb or the
+            // upload throws.
             UserDialogs.Instance.ShowLoading(AppResources.BackupToServer);
+            try
+            {
+                //backup db naar backup zip.
+                await BackupDb(syncService, dataService);
 
-            //backup db naar backup zip.
-            await BackupDb(syncService, dataService);
+                //kopieer naar backoffice.
+                var orderFile = await SendBackupToBackoffice(syncService, dataService);
 
-            //kopieer naar backoffice.
-            var orderFile = await SendBackupToBackoffice(syncService, dataService);
-
-            UserDialogs.Instance.HideLoading();
-            return orderFile;
+                return orderFile;
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         private static async Task BackupDb(ISyncService syncService, IDataService dataService)
