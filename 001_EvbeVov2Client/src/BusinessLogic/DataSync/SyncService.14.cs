@@ -114,7 +114,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                     await Client.GetSyncTable<KeuringsObjectResult>().InsertAsync(koRa, mCancellationToken);
                     // The push is limited to the rows of this inspection object, so pending
                     // changes for other objects stay queued until they are pushed themselves.
-                    await Client.GetSyncTable<KeuringsObjectResult>().PushAsync("HASHAHSF", mCancellationToken, koRa.KeuringsObjectId, null);
+                    await Client.GetSyncTable<KeuringsObjectResult>().PushAsync(nameof(KeuringsObjectResult), mCancellationToken, koRa.KeuringsObjectId, null);
 
                     Device.BeginInvokeOnMainThread(() => _globalEventService.OnSyncSpecificMessage($"Uitgevoerde keuringen voor klant '{relatieId}' bijwerken... {koRa.ElementResult}"));                    
                 }
