@@ -682,7 +682,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         private IEnumerable<List<Guid>> GetBatches(IEnumerable<Guid> ids, int batchesLImit)
         {
-            var batches = Enumerable.Range(0, (ids.Count() / batchesLImit)+1)
+            var batches = Enumerable.Range(0, (ids.Count() + batchesLImit - 1) / batchesLImit)
                 .Select(n => ids.Skip(n * batchesLImit).Take(batchesLImit).ToList());
             return batches;
         }
