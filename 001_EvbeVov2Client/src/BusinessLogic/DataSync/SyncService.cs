@@ -253,10 +253,10 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
             LoadConfig();
 
-            // This branch runs when the database file is missing or a user configuration was
+            // This branch runs when the database file is missing or no user configuration was
             // loaded. It checks the tables, preloads the settings and returns early, so it skips
             // the file upload and the push below.
-            if (!File.Exists(path) || !NewDatabase)
+            if (!File.Exists(path) || NewDatabase)
             {
                 await CheckDatabaseTables(path);
 
