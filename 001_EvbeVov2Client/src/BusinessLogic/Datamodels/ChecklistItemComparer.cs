@@ -41,23 +41,23 @@ namespace EvbeVo.v2.Client.BusinessLogic.Datamodels
             }
 
             // An item with a status sorts before one without.
-            if (y.Item.StatusId == null)
-            {
-                return 1;
-            }
-
-            if (x.Item.StatusId == null)
+            if (y.Item.StatusId == null && x.Item.StatusId != null)
             {
                 return -1;
             }
 
-            // An item without a sort order sorts after one with.
-            if (x.Item.Sorteervolgorde == null)
+            if (x.Item.StatusId == null && y.Item.StatusId != null)
             {
                 return 1;
             }
 
-            if (y.Item.Sorteervolgorde == null)
+            // An item without a sort order sorts after one with.
+            if (x.Item.Sorteervolgorde == null && y.Item.Sorteervolgorde != null)
+            {
+                return 1;
+            }
+
+            if (y.Item.Sorteervolgorde == null && x.Item.Sorteervolgorde != null)
             {
                 return -1;
             }
