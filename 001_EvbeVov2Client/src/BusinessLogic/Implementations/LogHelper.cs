@@ -194,6 +194,10 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
                     lei.Properties.Add(c.Key, c.Value);
                 });
                 ConfigureScope();
+                SentrySdk.ConfigureScope(scope =>
+                {
+                    scope.Level = SentryLevel.Error;
+                });
 
                 lei.Exception = ex;
                 // The logger is named after the calling member, so NLog rules can filter by
@@ -282,6 +286,10 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
 
         public void Error(Exception exception)
         {
+            SentrySdk.ConfigureScope(scope =>
+            {
+                scope.Level = SentryLevel.Error;
+            });
             logger.Error(exception);
         }
 
