@@ -52,6 +52,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
                                                 .Synchronize()
                                                 .DistinctUntilChanged()
                                                 .Throttle(TimeSpan.FromMilliseconds(200))
+                                                .ObserveOn(mainTheadScheduler)
                                                 .Select((c) => c.Item2)
                                                 .Publish()
                                                 .AutoConnect();
