@@ -122,7 +122,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
                 return null;
             }
 
-            if (delegateType.GetTypeInfo().IsAssignableFrom(service.GetTypeInfo()))
+            if (delegateType.GetTypeInfo().IsAssignableFrom(service.GetTypeInfo()) && service.GetTypeInfo().IsGenericType && service.GetGenericTypeDefinition() == typeof(Func<>))
             {
                 var funcParamType = service.GetTypeInfo().GenericTypeArguments[0];
                 var factoryFactoryType = typeof(FactoryFactory<>).MakeGenericType(funcParamType);
@@ -144,7 +144,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Implementations
                     }
                     array.SetValue(items[i], i);
                 }
-                return array;
+                return service.GetTypeInfo().IsAssignableFrom(array.GetType().GetTypeInfo()) ? array : null;
             }
 
             return null;
