@@ -211,9 +211,8 @@ WHERE
 						if (eh.Uitgevoerd != null)
 						{
 							// If more than one period has passed since the last execution, the due
-							// date is moved forward by whole periods. EhFrequentie 0 on this path
-							// throws DivideByZeroException.
-							if (DateTime.Now.MonthDifference(eh.Uitgevoerd.Value) > eh.EhFrequentie)
+							// date is moved forward by whole periods; EhFrequentie 0 skips this.
+							if (eh.EhFrequentie > 0 && DateTime.Now.MonthDifference(eh.Uitgevoerd.Value) > eh.EhFrequentie)
 							{
 								// Integer division gives the number of whole periods. For example,
 								// 14 months elapsed with frequency 6 gives multi 2, so the due
@@ -233,7 +232,7 @@ WHERE
 
 					// A repeating task that was never performed counts its periods from 1 January
 					// of the Bouwjaar instead of from an execution date.
-					if (DateTime.Now.MonthDifference(new DateTime(eh.Bouwjaar, 1, 1)) > eh.EhFrequentie)
+					if (eh.EhFrequentie > 0 && DateTime.Now.MonthDifference(new DateTime(eh.Bouwjaar, 1, 1)) > eh.EhFrequentie)
 					{
 						var multi = DateTime.Now.MonthDifference(new DateTime(eh.Bouwjaar, 1, 1)) / eh.EhFrequentie;
 						eh.UitvoerenOp = new DateTime(eh.Bouwjaar, 1, 1).AddMonths(multi * eh.EhFrequentie);
