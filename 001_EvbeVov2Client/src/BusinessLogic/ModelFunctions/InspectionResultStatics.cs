@@ -283,7 +283,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.ModelFunctions
 
                 // The comma is replaced before parsing, and the stored answer itself is changed.
                 vraag.Antwoord = vraag.Antwoord?.Replace(",", ".");
-                if (!Decimal.TryParse(vraag.Antwoord, out var decAntwoord))
+                if (!Decimal.TryParse(vraag.Antwoord, NumberStyles.Number, CultureInfo.InvariantCulture, out var decAntwoord))
                 {
                     vraag.AntwoordIsGoed = "syntax fout";
                     vraag.StatusId = (int) KeuringsStatus.Unknown;
