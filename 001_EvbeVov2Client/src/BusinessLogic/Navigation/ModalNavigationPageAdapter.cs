@@ -350,7 +350,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.Navigation
                     }
 
                     int _viewModelPageIndex = NavigationPage.Navigation.NavigationStack.ToList().FindIndex(x => x.GetType().FullName == view.GetType().FullName);
-                    if (_viewModelPageIndex >= 0)
+                    if (_viewModelPageIndex >= 0 && (_subOrder || _viewModelPageIndex < NavigationPage.Navigation.NavigationStack.Count - 1))
                     {
                         // This removes the pages between the earlier page of the same type and the
                         // top page, so only those two remain at the end. For example, with 5 pages
