@@ -169,6 +169,10 @@ namespace EvbeVo.v2.Client.BusinessLogic
             {
                 if (_currentServiceOrder == value)
                 {
+                    if (CurrentSession == null && _currentServiceOrder.HasValue)
+                    {
+                        _sessions.Add(_currentServiceOrder.Value, new Session());
+                    }
                     return;
                 }
                 if (_currentServiceOrder != value) { 
