@@ -565,10 +565,14 @@ namespace EvbeVo.v2.Client.ViewModels.Article
 
         public async Task Save()
         {
-            // The parts request is sent as it stands, without UpdateCounts. The replaced-part path
-            // first copies the edits through UpdateCounts.
+            // The parts request gets the edited quantity and discount copied onto it before it is
+            // sent. The replaced-part path first copies the edits through UpdateCounts.
             if (CurrentArtikel.IsPartRequest)
+            {
+                PartRequest.ArtAantal = CurrentArtikel.Aantal;
+                PartRequest.Korting = CurrentArtikel.Korting;
                 await mArticleService.UpdatePartsRequest(PartRequest);
+            }
             else
             {
                 UpdateCounts();
