@@ -367,8 +367,8 @@ namespace EvbeVo.v2.Client.ViewModels.Article
 				DataExpression ??= q => false;
 				DataExpression = DataExpression.AndAll(x => x.Tonen);
 
-                // ConfigureAwait(false) lets the rest of this method resume off the UI thread.
-                var groepen = await mArticleGroupService.GetAllOrderByAsync(selectGroupOmschrijvingExpression, x => x.Tonen== true).ConfigureAwait(false);
+                // The rest of this method resumes on the calling thread, which owns the bound collections.
+                var groepen = await mArticleGroupService.GetAllOrderByAsync(selectGroupOmschrijvingExpression, x => x.Tonen== true);
 				Groepen.AddRange(groepen.Select(x => new ArticleGroupModel(x)));
 
 				this.Artikelen.Clear();
@@ -564,15 +564,15 @@ namespace EvbeVo.v2.Client.ViewModels.Article
 		private async Task OnTimerOnElapsed(string filter)
 		{
 			var filterToLower = filter?.ToLower();
+			// A load that is already running wins; this search is dropped, not queued, so a
+			// filter typed during a load is only applied by the next search.
+			if (this.ArticleRefreshLock)
+			{
+				return;
+			}
+
 			try
 			{
-				// A load that is already running wins; this search is dropped, not queued, so a
-				// filter typed during a load is only applied by the next search.
-				if (this.ArticleRefreshLock)
-				{
-					return;
-				}
-
 				// The finally block always clears the lock again, also when the query throws and
 				// the error is swallowed.
 				this.ArticleRefreshLock = true;
