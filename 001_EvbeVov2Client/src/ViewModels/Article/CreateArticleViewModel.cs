@@ -184,6 +184,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                 return;
             }
 
+            var saved = false;
             try
             {
                 // A fresh GUID per save; the entity Id is its upper-case string form, so both keys
@@ -197,6 +198,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                 this.Article.VoorraadArtikel = true;
 
                 await this.mArticleService.CreateAsync(this.Article);
+                saved = true;
             }
             catch (Exception ex)
             {
@@ -205,12 +207,15 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             }
             finally
             {
-                // Runs after success and after failure alike, so a failed article is dropped and
-                // the form always starts again with a new number.
-                this.Article = new StamtabelArtikelen();
-                this.Article.Nummer = this.GenerateNumber();
-                this.Vat = null;
-                this.Supplier = null;
+                // Only a saved article is cleared; after a failure the entered data stays so the
+                // user can try again.
+                if (saved)
+                {
+                    this.Article = new StamtabelArtikelen();
+                    this.Article.Nummer = this.GenerateNumber();
+                    this.Vat = null;
+                    this.Supplier = null;
+                }
             }
         }
 
