@@ -346,8 +346,8 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             ShoppingCart.Remove(item);
             if (!AdviesArtikelen) return;
             // In advice mode the first parts request with the same article is deleted as well.
-            // Requests are matched by article only, not by inspection result.
-            var adviesPart = ShoppingCartParts.FirstOrDefault(o => o.ArtikelId == item.ArtikelId);
+            // Requests are matched by article and by inspection result.
+            var adviesPart = ShoppingCartParts.FirstOrDefault(o => o.ArtikelId == item.ArtikelId && (o.KrId ?? Guid.Empty) == item.KeuringsResultaatId);
             if (adviesPart == null) return;
             await mArticleService.DeletePartsRequest(adviesPart);
             ShoppingCartParts.Remove(adviesPart);
@@ -404,12 +404,11 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                     var partRequests = await mArticleService.AddArticleToPartsRequest(artikelToAdd, CurrentServiceman.MedewerkerId,
                         CurrentServiceman.StandaardMagazijnid, StateManager.CurrentServiceOrder ?? Guid.Empty, StateManager.CurrentKeuringsResultaat ?? Guid.Empty, StateManager.CurrentRelatie, StateManager.CurrentKeuringsObject, amount, discount);
                     ShoppingCartParts?.AddRange(partRequests);
-                    // The async lambdas are not awaited, so the method can return and the cart can
-                    // update before CreatePartsRequest finishes. A request whose quantity and
+                    // Each CreatePartsRequest is awaited in turn before the method returns. A request whose quantity and
                     // article match a replaced part takes that part's VervangenOnderdeelId as its
                     // Id, which ties the two together. OpenDetail depends on this link to find the
                     // request.
-                    partRequests.ForEach(async x =>
+                    foreach (var x in partRequests)
                     {
                         var krvo = replacedParts.FirstOrDefault(q =>
                             q.Aantal == x.ArtAantal && q.ArtikelId == x.ArtikelId);
@@ -418,17 +417,17 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                             x.Id = krvo.VervangenOnderdeelId;
                         }
                         await mArticleService.CreatePartsRequest(x);
-                    });
+                    }
 
                 }
                 else
                 {
-                    // These create calls are not awaited either. The items are already in
+                    // These create calls are awaited in turn. The items are already in
                     // ShoppingCart before they are saved.
-                    replacedParts.ForEach(async x =>
+                    foreach (var x in replacedParts)
                     {
                         await mArticleService.CreateReplacedPart(x);
-                    });
+                    }
                 }
             }
             // Colours are recomputed only when a new line is added. The merge branches return
