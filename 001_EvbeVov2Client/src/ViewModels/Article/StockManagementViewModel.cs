@@ -62,6 +62,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
         private IDisposable _scannerdisposable;
         private CompositeDisposable mDisposable;
         private bool _disposed;
+        private DateTime _lastKeyPress;
 
         private string currentFilter;
         private bool isConnected;
@@ -453,10 +454,14 @@ namespace EvbeVo.v2.Client.ViewModels.Article
                 var amrse = new AsyncManualResetEvent();
 
                 var pop = new PopupPageViewModel(st);
-                // Both pickers need a selection, or the cast yields null and reading MagazijnId
-                // throws. The SfNumericUpDown value goes through double into decimal.
+                // Both pickers need a selection, otherwise OK does nothing. The popup stays open
+                // when saving fails. The SfNumericUpDown value goes through double into decimal.
                 pop.OkButtonCommand = new Command(async () =>{
-                    bool resultaat = await mSMService.SetAantal((callv.SelectedItem as StamtabelMagazijn).MagazijnId, (callt.SelectedItem as StamtabelMagazijn).MagazijnId, sm.articleid, (decimal)(double)sfnud.Value);
+                    var van = callv.SelectedItem as StamtabelMagazijn;
+                    var naar = callt.SelectedItem as StamtabelMagazijn;
+                    if (van == null || naar == null) return;
+                    bool resultaat = await mSMService.SetAantal(van.MagazijnId, naar.MagazijnId, sm.articleid, (decimal)(double)sfnud.Value);
+                    if (!resultaat) return;
                     if (PopupNavigation.PopupStack.Count > 0) await PopupNavigation.PopAllAsync();
                         // After saving, the overall history is reloaded, not the article-specific
                         // one.
@@ -493,8 +498,7 @@ namespace EvbeVo.v2.Client.ViewModels.Article
         {
             Groepen.Clear();
             var groeps = await mArticleGroupService
-                .GetAllOrderByAsync(x => x.Omschrijving, x => x.Tonen == true)
-                .ConfigureAwait(false);
+                .GetAllOrderByAsync(x => x.Omschrijving, x => x.Tonen == true);
             Groepen.AddRange(groeps.Select(x => new ArticleGroupModel(x)));
             Stockpiles = await DataService.GetEntityObservableCollection<StamtabelMagazijn>();
 
@@ -570,7 +574,8 @@ namespace EvbeVo.v2.Client.ViewModels.Article
 
         /// <summary>
         /// Key presses append to the filter character by character, and the throttle waits for the
-        /// whole barcode. Null, whitespace and NUL characters are ignored.
+        /// whole barcode. Null, whitespace and NUL characters are ignored. A key press after a
+        /// pause as long as the throttle starts a new filter.
         /// </summary>
         private void OnKeyPress(string input)
         {
@@ -580,7 +585,12 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             if (input == "\0")
                 return;
 
-            CurrentFilter += input;
+            var now = DateTime.UtcNow;
+            if (now - _lastKeyPress >= TimeSpan.FromSeconds(2))
+                CurrentFilter = input;
+            else
+                CurrentFilter += input;
+            _lastKeyPress = now;
         }
 
         /// <summary>
@@ -647,8 +657,11 @@ namespace EvbeVo.v2.Client.ViewModels.Article
             if (string.IsNullOrWhiteSpace(text))
             {
                 var lijst = await mArticleService.GetAllAsync(DataExpression);
-                Artikelen.Clear();
-                Artikelen.AddRange(lijst.Select(q => new ArticleModel(q)));
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Artikelen.Clear();
+                    Artikelen.AddRange(lijst.Select(q => new ArticleModel(q)));
+                });
                 return;
             }
             // Matching ignores case. Text is compared as a substring of number, search code or
