@@ -756,6 +756,7 @@ namespace EvbeVo.v2.Client.ViewModels.Conductors
             if (CurrentStep == KenmerkSelectionStep.None)
             {
                 await mNavigationService.PopAsync();
+                return;
             }
 
             // The shown list's parent is one level up; its own ParentId is the parent of the
