@@ -122,12 +122,12 @@ public sealed class RelatieViewModel : CYSANOScreen
     #region Methods
 
     /// <summary>
-    /// The segment list is loaded only on the first call; later calls just reselect the stored
+    /// The segment list is loaded on the first call, and again while no list is loaded; later calls just reselect the stored
     /// segment from the cached list, so CurrentRelatie should be set before calling.
     /// </summary>
     public async void Init()
 	{
-        if (mFirstLoad)
+        if (mFirstLoad || CustomerSegmentationItems is null)
         {
             mFirstLoad = false;
 			await Task.Run(async () =>
