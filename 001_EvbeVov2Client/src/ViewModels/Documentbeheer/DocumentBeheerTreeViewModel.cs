@@ -177,7 +177,7 @@ namespace EvbeVo.v2.Client.ViewModels.Documentbeheer
 				// Sorting by category order before Distinct keeps the first-seen order, so folders
 				// appear in category sort order.
 				var categoryItems = documents
-					.OrderBy(c => c.Soort.sortering)
+					.OrderBy(c => c.Soort?.sortering)
 					.Where(HasDocumentBeForm)
 					.Select(c => c.Group)
 					.Distinct()
