@@ -61,8 +61,8 @@ namespace EvbeVo.v2.Client.ViewModels.Generic
 
             var bytes = Convert.FromBase64String(Photo.Base64);
             Stream stream = new MemoryStream(bytes);
-            // The factory always returns the same stream instance.
-            Image = ImageSource.FromStream(() => stream);
+            // The factory returns a new stream over the same bytes on each call.
+            Image = ImageSource.FromStream(() => new MemoryStream(bytes));
             // The image title is shown as the remark.
             Opmerkingen = Photo.ImageTitle;
 
