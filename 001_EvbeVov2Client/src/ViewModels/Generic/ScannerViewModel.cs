@@ -102,10 +102,11 @@ namespace EvbeVo.v2.Client.ViewModels.Generic
 
         public Task<bool> OnScanResult(Result res)
         {
+            var isRepeat = string.Equals(LastScanResult, res.Text);
             LastScanResult = res.Text;
-            // Raises the change a second time so a repeated identical scan still reaches the
+            // Raises the change for a repeated identical scan so it still reaches the
             // stream, since the setter skips equal values.
-            NotifyOfPropertyChange(nameof(LastScanResult));
+            if (isRepeat) NotifyOfPropertyChange(nameof(LastScanResult));
             return Task.FromResult(true);
         }
 
