@@ -13,10 +13,10 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
 
         public Command<object> TapCommand
         {
-            get => (Command<object>)GetValue(TapCommandProperty);
+            get => GetValue(TapCommandProperty) as Command<object>;
             set
             {
-                if (Equals(TapCommand, value))
+                if (Equals(GetValue(TapCommandProperty), value))
                     return;
 
                 SetValue(TapCommandProperty, value);
@@ -36,7 +36,7 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
         private void Bindable_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             // Nothing happens when no command is bound; CanExecute is not consulted.
-            TapCommand?.Execute(e.Item);
+            (GetValue(TapCommandProperty) as ICommand)?.Execute(e.Item);
         }
 
         protected override void OnDetachingFrom(ListView bindable)
