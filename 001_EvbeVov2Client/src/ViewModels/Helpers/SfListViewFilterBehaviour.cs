@@ -21,16 +21,16 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
             BindableProperty.Create(nameof(ServiceOrderFilterExpression), typeof(object), typeof(SfListViewFilterBehaviour), null, BindingMode.OneWay, propertyChanged: OnServiceOrderFilterExpressionChanged);
 
         /// <summary>
-        /// These compiled predicates are static, so every instance of this behaviour reads and
-        /// writes the same three.
+        /// These compiled predicates belong to each instance of this behaviour, so every
+        /// instance reads and writes its own three.
         /// </summary>
-        private static Func<KeuringsObjectListItem, bool> mCompiledFilterExpression;
-        private static Func<KeuringsObjectListItem, bool> mCompiledSearchExpression;
-        private static Func<KeuringsObjectListItem, bool> mCompiledServiceOrderFilterExpression;
+        private Func<KeuringsObjectListItem, bool> mCompiledFilterExpression;
+        private Func<KeuringsObjectListItem, bool> mCompiledSearchExpression;
+        private Func<KeuringsObjectListItem, bool> mCompiledServiceOrderFilterExpression;
 
         public string SearchExpression
         {
-            get => (string)GetValue(SearchExpressionProperty);
+            get => GetValue(SearchExpressionProperty) as string;
             set
             {
                 if (string.Equals(SearchExpression, value, StringComparison.Ordinal))
@@ -56,7 +56,7 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
 
         public string ServiceOrderFilterExpression
         {
-            get => (string)GetValue(ServiceOrderFilterExpressionProperty);
+            get => GetValue(ServiceOrderFilterExpressionProperty) as string;
             set
             {
                 if (string.Equals(ServiceOrderFilterExpression, value, StringComparison.Ordinal))
@@ -80,10 +80,10 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
 
             // A value that is not an Expression<Func<KeuringsObjectListItem, bool>> clears this
             // predicate, removing its effect.
-            mCompiledFilterExpression = (newValue as Expression<Func<KeuringsObjectListItem, bool>>)?.Compile();
+            behavior.mCompiledFilterExpression = (newValue as Expression<Func<KeuringsObjectListItem, bool>>)?.Compile();
             // The filter is reassigned and refreshed so existing items are re-evaluated against
             // the new predicate.
-            listView.DataSource.Filter = FilterKeuringsObjectListItem;
+            listView.DataSource.Filter = behavior.FilterKeuringsObjectListItem;
             listView.DataSource.RefreshFilter();
         }
 
@@ -95,8 +95,8 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
 
             SfListView listView = behavior.AssociatedObject ?? throw new ArgumentException(nameof(AssociatedObject));
 
-            mCompiledSearchExpression = (newValue as Expression<Func<KeuringsObjectListItem, bool>>)?.Compile();
-            listView.DataSource.Filter = FilterKeuringsObjectListItem;
+            behavior.mCompiledSearchExpression = (newValue as Expression<Func<KeuringsObjectListItem, bool>>)?.Compile();
+            listView.DataSource.Filter = behavior.FilterKeuringsObjectListItem;
             listView.DataSource.RefreshFilter();
         }
 
@@ -108,15 +108,15 @@ namespace EvbeVo.v2.Client.ViewModels.Helpers
 
             SfListView listView = behavior.AssociatedObject ?? throw new ArgumentException(nameof(AssociatedObject));
 
-            mCompiledServiceOrderFilterExpression = (newValue as Expression<Func<KeuringsObjectListItem, bool>>)?.Compile();
-            listView.DataSource.Filter = FilterKeuringsObjectListItem;
+            behavior.mCompiledServiceOrderFilterExpression = (newValue as Expression<Func<KeuringsObjectListItem, bool>>)?.Compile();
+            listView.DataSource.Filter = behavior.FilterKeuringsObjectListItem;
             listView.DataSource.RefreshFilter();
         }
 
         /// <summary>
         /// A null predicate passes every item; with all three null nothing is hidden.
         /// </summary>
-        private static bool FilterKeuringsObjectListItem(object obj)
+        private bool FilterKeuringsObjectListItem(object obj)
         {
             if (mCompiledFilterExpression == null && mCompiledSearchExpression == null && mCompiledServiceOrderFilterExpression == null)
                 return true;
