@@ -213,7 +213,7 @@ public class KenmerkViewModel : CYSANOScreen
         }
     }
 
-    public void RemoveFavorite(StamtabelKeuringsObjectKenmerk item)
+    public async void RemoveFavorite(StamtabelKeuringsObjectKenmerk item)
     {
         try
         {
@@ -226,6 +226,7 @@ public class KenmerkViewModel : CYSANOScreen
                 dict.RemoveAll(x => x.Id == item.Id);
                 temp[_favoriteKey] = dict;
                 ConfigFile.Favorites = temp;
+                await ConfigMethods.Save(ConfigFile, _syncService.ConfigName);
             }
 
             LoadFavorites();
