@@ -103,7 +103,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
                         // The duplicate check runs only for this customization. The alert is a
                         // warning only; the number is still assigned below.
-                        if (CustomizationsService.IsTorvirixBE && await mInspectionObjectService.AnyAsync(q => q.Nummmer == CurrentKeuringsObject.Nummmer))
+                        if (CustomizationsService.IsTorvirixBE && await mInspectionObjectService.AnyAsync(q => q.Nummmer == result && q.KeuringsObjectId != CurrentKeuringsObject.KeuringsObjectId))
                         {
                             UserDialogs.Alert($"{AppResources.NumberLabel} {AppResources.KeuringsObjectKenmerkenConductorViewModel__Bestaat_al?.ToLower()}");
                         }
