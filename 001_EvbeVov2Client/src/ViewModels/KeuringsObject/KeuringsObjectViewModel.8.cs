@@ -148,11 +148,15 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                         !string.IsNullOrWhiteSpace(InitialKeuringsObject.Nummmer) &&
                         !string.IsNullOrWhiteSpace(CurrentKeuringsObject.Nummmer))
                     {
-                        // The old number is replaced wherever it occurs inside each child's
-                        // number, so a child "A1-03" under parent "A1" becomes "B7-03" when the
-                        // parent changes from "A1" to "B7". The change only runs when both old and
-                        // new numbers are non-blank.
-                        childObjects.ForEach(q => q.Nummmer = q.Nummmer.Replace(InitialKeuringsObject.Nummmer, CurrentKeuringsObject.Nummmer)
+                        // The old number is replaced where it starts each child's number, so a
+                        // child "A1-03" under parent "A1" becomes "B7-03" when the parent changes
+                        // from "A1" to "B7". The change only runs when both old and new numbers
+                        // are non-blank.
+                        childObjects.ForEach(q =>
+                        {
+                            if (q.Nummmer?.StartsWith(InitialKeuringsObject.Nummmer, StringComparison.Ordinal) == true)
+                                q.Nummmer = CurrentKeuringsObject.Nummmer + q.Nummmer.Substring(InitialKeuringsObject.Nummmer.Length);
+                        }
                         );
 
                         locationUpdate = true;
