@@ -55,7 +55,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 // The chosen label is matched back by the same language field used to build the
                 // buttons, so both must use the same Globals.UseThirdLanguage branch.
                 var statusItem = Globals.UseThirdLanguage ? mInspectionStatuses.FirstOrDefault(x => x.ThirdLanguageDescription == result) : mInspectionStatuses.FirstOrDefault(x => x.Omschrijving == result);
-                status = (Constantes.KeuringsStatus)statusItem?.LijstId.Value;
+                if (statusItem?.LijstId == null)
+                    return;
+                status = (Constantes.KeuringsStatus)statusItem.LijstId.Value;
                 helper.WithParam(x => x.FromPredeterminedStatus, true);
             }
             helper.WithParam(y => y.CurrentStatus, status);
