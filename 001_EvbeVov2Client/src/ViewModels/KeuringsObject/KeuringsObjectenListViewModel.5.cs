@@ -313,6 +313,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
 
             var viewModel = new LocationTreeViewModel(keuringsObjectLocatiesTask.Result);
+            locationTreeViewModel = viewModel;
 
             // The handler reacts only while the sender is still the current tree, so events from a
             // tree that was replaced or disposed are ignored.
@@ -417,18 +418,19 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                                                 .LokatieId);
 
                             // If we fetched child locationd we mutate our list
-                            if (childs?.Any() ?? false)
+                            var tree = locationTreeViewModel;
+                            if ((childs?.Any() ?? false) && tree != null)
                             {
                                 // Existing sub-items are cleared before AddSubItems, so the
                                 // rebuilt tree holds no duplicates.
-                                locationTreeViewModel
+                                tree
                                     .Items
                                     .ForEach(l => l.SubItems
                                         .Clear());
 
 
-                                locationTreeViewModel
-                                    .AddSubItems(keuringsObjectLocatiesTask.Result);
+                                tree
+                                    .AddSubItems(childs);
                             }
                         }),
                         Task.Run(() =>
@@ -449,6 +451,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 FilterByStatusCleanUpVariables();
             }
 
+            filteredBy = filter;
             FilterByStatusCheckedStatus();
         }
         void FilterByStatusCheckedStatus()
@@ -489,11 +492,12 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 
         void FilterByStatusCleanUpVariables()
         {
-            // This rebuild keeps only items whose category is a sub-object category. That differs
-            // from the initial load, which also keeps top-level items.
+            // This rebuild keeps top-level items and items whose category is a sub-object
+            // category, like the initial load.
             InspectionObjectSource =
                 new ObservableCollection<KeuringsObjectListItem>(inspectionObjectListItems
-                    .Where(i => subObjectCategories.Any(s => s.SubObjectCategorieId == i.KeuringsObject.Categorieid))
+                    .Where(i => !i.KeuringsObject.Parentid.HasValue ||
+                                subObjectCategories.Any(s => s.SubObjectCategorieId == i.KeuringsObject.Categorieid))
                     .ToList());
 
             keuringsResultaatActieID = -1;
@@ -535,7 +539,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 FilterByActionOnceOnly(filter);
                 InspectionObjectSource =
                     new ObservableCollection<KeuringsObjectListItem>(inspectionObjectListItems
-                        .Where(i => subObjectCategories.Any(s => s.SubObjectCategorieId == i.KeuringsObject.Categorieid))
+                        .Where(i => !i.KeuringsObject.Parentid.HasValue ||
+                                    subObjectCategories.Any(s => s.SubObjectCategorieId == i.KeuringsObject.Categorieid))
                         .ToList());
             }
 
@@ -550,6 +555,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 keuringsResultaatActieID = -1;
             }
 
+            filteredBy = filter;
             FilterByActionCheckedAction();
         }        
 
