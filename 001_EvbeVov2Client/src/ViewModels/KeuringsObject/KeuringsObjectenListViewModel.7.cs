@@ -92,9 +92,12 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 })
                 {
                     var popupPage = Navigator.GetPageForViewModel(popupVm) as Rg.Plugins.Popup.Pages.PopupPage;
+                    var popupClosed = new TaskCompletionSource<bool>();
+                    popupPage.Disappearing += (s, e) => popupClosed.TrySetResult(true);
                     // The popup is pushed with animation enabled. The OK button runs
                     // UpdateAnnotationMapAnnotations.
                     await PopupNavigation.PushAsync(popupPage, true);
+                    await popupClosed.Task;
                 }
             }
 
