@@ -236,7 +236,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 // The parent keeps its own list of sub-objects, which must drop the item too.
                 Parentitem?.SubInspectionObjects.Remove(item);
 
-                await Parentitem.ReloadAsync();
+                await (Parentitem?.ReloadAsync() ?? Task.CompletedTask);
 
             }
 
