@@ -186,6 +186,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                     await UserDialogs.AlertAsync(AppResources.ServiceOrderOrRelationCouldNotBeLoadedScreenWillBeClosed);
                     Logger.WriteError(new TornevelManualException(AppResources.ServiceOrderOrRelationCouldNotBeLoadedScreenWillBeClosed));
                     await Navigator.PopAsync();
+                    return;
                 }
 
                 // Set before loading, so scan and NFC handlers arriving during LoadAsync already
