@@ -253,10 +253,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             await CrossMedia.Current.Initialize();
             MediaFile file = null;
 
-            // Both modes stop here unless the camera is available and its permission is already
-            // granted; this method never requests the camera permission itself.
+            // Both modes stop here unless the camera is available and its permission is granted;
+            // the camera permission is requested when it is not yet granted.
             if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported ||
-                await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted)
+                (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted &&
+                 await Permissions.RequestAsync<Permissions.Camera>() != PermissionStatus.Granted))
             {
                 Logger.WriteError(new TornevelManualException(AppResources.NoCamera));
                 return;
