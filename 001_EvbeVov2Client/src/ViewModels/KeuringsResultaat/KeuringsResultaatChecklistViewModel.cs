@@ -334,7 +334,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             // map to Guid.Empty.
             SelectedChecklistItem.RelatedChecklistItems.Select(c => ChecklistDataSource.FirstOrDefault(
                                                                    q => (q.Item.CheckListVraagId ?? Guid.Empty) == c))
-                .ForEach(c => c.BepaalStatus());
+                .ForEach(c => c?.BepaalStatus());
 
             // Listeners receive the underlying checklist record, not the list item.
             ChecklistStatusChangedDelegate?.Invoke(SelectedChecklistItem.Item);
@@ -397,6 +397,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 }
             }
 
+            taskList.ForEach(t => t.Start());
             TaskUtilities.FireAndForgetSafeAsync(Task.WhenAll(taskList), Logger);
         }
 
@@ -452,6 +453,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                     }
                 }
 
+                taskList.ForEach(t => t.Start());
                 TaskUtilities.FireAndForgetSafeAsync(Task.WhenAll(taskList), Logger);
             }
             catch(Exception e)
