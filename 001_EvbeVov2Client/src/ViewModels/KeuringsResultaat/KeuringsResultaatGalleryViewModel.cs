@@ -131,15 +131,14 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 foreach (var eq in data)
                 {
                     var bytes = Convert.FromBase64String(eq.Base64);
-                    // Each item keeps its own stream, and the factory hands back that same
-                    // instance every time, so the image can be read from it more than once only if
-                    // the reader rewinds it.
+                    // Each item keeps its own bytes, and the factory opens a new stream over them
+                    // every time, so the image can be read more than once.
                     var stream = new MemoryStream(bytes);
 
                     var photoListItem = new PhotoListItem
                     {
                         ImageTitle = eq.ImageTitle,
-                        Image = ImageSource.FromStream(() => stream),
+                        Image = ImageSource.FromStream(() => new MemoryStream(bytes)),
                         Base64 = eq.Base64
                     };
 
