@@ -512,6 +512,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat {
                         var serviceOrders = await DataService.GetList<ServiceOrder>(x => x.RelatieId == StateManager.CurrentRelatie);
                         if (serviceOrders == null || !serviceOrders.Any()) {
                             SkipHistoryCommand?.Execute(null);
+                            return;
                         }
                         // The service decides whether the last additional action may go. A false
                         // result only shows an alert.
