@@ -124,6 +124,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 var task = KeuringsResultaatChecklistViewModel.AddItemToCheckItemsSource(additionalAction, antwoorden); //Fire en klaar
                 if (task != null)
                 {
+                    task.Start();
                     Task.WhenAny(task).FireAndForgetSafeAsync(Logger);
                 }
 
@@ -164,7 +165,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 var month = int.Parse(dateCollection[1].ToString());
                 var year = int.Parse(dateCollection[0].ToString());
 
-                var newDate = new DateTime(day, month, year);
+                var newDate = new DateTime(year, month, day);
 
                 return newDate;
             }
