@@ -82,10 +82,10 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                 this.UserDialogs.ShowLoading(AppResources.Saving);
                 // For the TorvirixBE customization with object number "0000", a follow-up action is
-                // required even when it is not otherwise mandatory. Here a null follow-up action
-                // is accepted, and only the explicit "none" value is rejected.
+                // required even when it is not otherwise mandatory. Both a missing follow-up action
+                // and the explicit "none" value are rejected.
                 if (CustomizationsService.IsTorvirixBE && this.mCurrentKeuringsobject.Nummmer == "0000" &&
-                    this.CurrentKeuringsResultaat.VervolgAktieId == Constantes.VERVOLGAKTIE_GEEN)
+                    (!this.CurrentKeuringsResultaat.VervolgAktieId.HasValue || this.CurrentKeuringsResultaat.VervolgAktieId == Constantes.VERVOLGAKTIE_GEEN))
                 {
                     await this.UserDialogs.AlertAsync(AppResources.FollowupNotSpecified);
                     return false;
