@@ -41,14 +41,16 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
         {
             return Task.Run(async () =>
             {
+                var ownsLoadLock = false;
                 try
                 {
                     // This guard makes a second LoadAsync call a no-op while one is running; it
-                    // does not queue the call. The finally block always clears it again, even
-                    // after an exception or an early alert.
+                    // does not queue the call. Only the call that took it clears it again in the
+                    // finally block, even after an exception or an early alert.
                     if (!mLoadLock)
                     {
                         mLoadLock = true;
+                        ownsLoadLock = true;
 
                         LoadCompleted = false;
                         var pdaInstellingen = await mPdaSettingsService.GetAllAsync(
@@ -87,11 +89,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                         mCurrentServiceOrder = currentSoResult.FirstOrDefault(x => x.ServiceOrderId == StateManager.CurrentServiceOrder);
                         mSubServiceOrder = currentSoResult.FirstOrDefault(x => x.MoederServiceOrderId == StateManager.CurrentServiceOrder);
-                        // mCurrentServiceOrder is dereferenced here without a null check, so the
-                        // current service order must be among the loaded results. The flag is true
+                        // When the current service order is not among the loaded results the flag
+                        // is false. The flag is true
                         // only when its TypeBon equals this fixed type id, and it is passed on to
                         // CreateInspectionResult.
-                        mIsExecuteProposal = mCurrentServiceOrder.TypeBon == new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199");
+                        mIsExecuteProposal = mCurrentServiceOrder?.TypeBon == new Guid("68ADA61C-13F1-41EA-AB67-69040FC0B199");
 
                         var serviceOrderId = StateManager.CurrentServiceOrder ?? Guid.Empty;
 
@@ -241,11 +243,15 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                     // Errors are only logged; the finally block still marks loading as complete so
                     // the screen does not stay busy.
                     Logger.WriteError(ex);
+                    UserDialogs.HideLoading();
                 }
                 finally
                 {
-                    LoadCompleted = true;
-                    mLoadLock = false;
+                    if (ownsLoadLock)
+                    {
+                        LoadCompleted = true;
+                        mLoadLock = false;
+                    }
                 }
             });
         }
