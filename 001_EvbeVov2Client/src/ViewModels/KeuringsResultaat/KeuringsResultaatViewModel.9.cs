@@ -31,9 +31,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
 
                     VervangenShoppingCartViewModel.ShoppingCart.Clear();
                     List<KeuringsResultaatVervangenOnderdeel> replacedParts = await mArticleService.GetReplacedPartsByInspectionIdOrServiceOrderId(CurrentKeuringsResultaat.KeuringsResultaatId, CurrentKeuringsResultaat.ServiceOrderId);
-                    // Only parts with an ArtikelId get article details, but once one has an id,
-                    // every replaced part is added, including those without article details.
-                    if (replacedParts != null && replacedParts.Any(x => x.ArtikelId.HasValue))
+                    // Only parts with an ArtikelId get article details; every replaced part is
+                    // added, including those without article details.
+                    if (replacedParts != null && replacedParts.Any())
                     {
                         List<Guid> articleIds = replacedParts.Where(x => x.ArtikelId.HasValue).Select(x => x.ArtikelId.Value).ToList();
                         var articles = await mArticleService.GetAllAsync(x => articleIds.Contains(x.ArtikelId));
@@ -62,12 +62,12 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                     {
                         foreach (var part in parts)
                         {
-                            // The article is fetched per part, one call each; its descriptions are
-                            // read without a null check.
+                            // The article is fetched per part, one call each; a missing article
+                            // leaves the description empty.
                             var article = await DataService.Get<StamtabelArtikelen>(part.ArtikelId);
                             var sc = new KeuringsResultaatVervangenOnderdeel
                             {
-                                Omschrijving = !Globals.UseThirdLanguage ? article.Omschrijving : article.ThirdLanguageDescription,
+                                Omschrijving = !Globals.UseThirdLanguage ? article?.Omschrijving : article?.ThirdLanguageDescription,
                                 ArtikelId = part.ArtikelId,
                                 Artikelnummer = part.ArtNummer,
                                 Datum = part.Datum,
