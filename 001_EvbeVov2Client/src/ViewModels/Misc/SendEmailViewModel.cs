@@ -354,8 +354,8 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                 // Lets the UI thread process pending updates before the state changes.
                 await Task.Yield();
 
-                // Done here reflects only the sync; it is set to Done again after the sends only
-                // when every requested report succeeded.
+                // Done here reflects only the sync; after the sends it becomes Done when every
+                // requested report succeeded, else Error.
                 StateEmailSend = syncDone ? (int)ECommandState.Done : (int)ECommandState.Error;
                 if (syncDone)
                 {
@@ -370,7 +370,7 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                     Guid taskGuid = Guid.NewGuid();
                     bool allDone = true;
                     // Each selected report must succeed for allDone to stay true; a false result
-                    // leaves the state at the post-sync value.
+                    // sets the state to Error.
                     if (EmailServicebon)
                     {
                         allDone &= await RemoteService.SendServiceOrderToPdfCommand(mSyncService.AuthToken, mPdaConfigService, taskGuid, CurrentServiceOrder.ServiceOrderId, SelectedEmailAddresses);
@@ -386,6 +386,10 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                     if (allDone)
                     {
                         StateEmailSend = (int)ECommandState.Done;
+                    }
+                    else
+                    {
+                        StateEmailSend = (int)ECommandState.Error;
                     }
                 }
                 progress.Hide();
