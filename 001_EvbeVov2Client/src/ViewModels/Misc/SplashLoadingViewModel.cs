@@ -290,8 +290,11 @@ namespace EvbeVo.v2.Client.ViewModels.Misc
                             }
                             else
                             {
-                                await Continue();
-                                await Navigator.NavigateToViewModelAsync<SyncViewModel>(new Dictionary<string, object> { { "DirectSync", true } });
+                                await Device.InvokeOnMainThreadAsync(async () =>
+                                {
+                                    await Continue();
+                                    await Navigator.NavigateToViewModelAsync<SyncViewModel>(new Dictionary<string, object> { { "DirectSync", true } });
+                                });
                             }
                         }
                     }
