@@ -421,6 +421,15 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
             }
         }
 
+        private async Task SyncDataFromMenu(SyncAction syncAction) {
+            try {
+                await SyncData(syncAction);
+            }
+            catch (Exception) {
+                // Already logged by SyncData; menu handlers have no awaiting caller.
+            }
+        }
+
         private void OpenOperationsView() {
             Navigator.For<OperationsViewModel>().Navigate();
         }
@@ -430,8 +439,8 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
             _disposable.Add(UserDialogs.ActionSheet(new ActionSheetConfig {
                 Title = title,
                 Options = new List<ActionSheetOption> {
-                        new ActionSheetOption(AppResources.SyncSendOnly, async () => { await SyncData(SyncAction.PushData); }, "fas-paper-plane"),
-                        new ActionSheetOption(AppResources.SyncSolveSyncErrors, async () => { await SyncData(SyncAction.OplossenSyncErrors); }, "fas-exclamation-triangle"),
+                        new ActionSheetOption(AppResources.SyncSendOnly, async () => { await SyncDataFromMenu(SyncAction.PushData); }, "fas-paper-plane"),
+                        new ActionSheetOption(AppResources.SyncSolveSyncErrors, async () => { await SyncDataFromMenu(SyncAction.OplossenSyncErrors); }, "fas-exclamation-triangle"),
                         new ActionSheetOption(AppResources.SyncSupportMenu, ShowSupportMenu, "fas-bars"),
                  },
                 Cancel = new ActionSheetOption(AppResources.CloseButton)
@@ -442,16 +451,16 @@ namespace EvbeVo.v2.Client.ViewModels.Misc {
             _disposable.Add(UserDialogs.ActionSheet(new ActionSheetConfig {
                 Title = title,
                 Options = new List<ActionSheetOption> {
-                        new ActionSheetOption(AppResources.SyncDbToBackoffice, async () =>  { await SyncData(SyncAction.DBtoBackoffice); }, "fas-database"),
+                        new ActionSheetOption(AppResources.SyncDbToBackoffice, async () =>  { await SyncDataFromMenu(SyncAction.DBtoBackoffice); }, "fas-database"),
                         new ActionSheetOption(AppResources.OptimizeDatabase,  OptimizeDatabase, "fas-database"),
                         new ActionSheetOption(AppResources.ReorganizeDatabase,  ReorganizeDatabase, "fas-database"),
                         new ActionSheetOption("Check sync", mSyncService.CheckOperations, "fas-database"),
-                        new ActionSheetOption(AppResources.SyncLogFileToBackoffice, async () =>  { await SyncData(SyncAction.LogfileToBackoffice); }, "far-file-code"),
-                        new ActionSheetOption(AppResources.SyncXmlToBackOffice, async () =>  { await SyncData(SyncAction.OperationsToXml); }, "fas-exchange-alt"),
+                        new ActionSheetOption(AppResources.SyncLogFileToBackoffice, async () =>  { await SyncDataFromMenu(SyncAction.LogfileToBackoffice); }, "far-file-code"),
+                        new ActionSheetOption(AppResources.SyncXmlToBackOffice, async () =>  { await SyncDataFromMenu(SyncAction.OperationsToXml); }, "fas-exchange-alt"),
                         new ActionSheetOption(AppResources.ShowSyncRecords, OpenOperationsView, "fas-database"),
-                        new ActionSheetOption(AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data, async () => { await SyncData(SyncAction.SyncMasterDataOnly); }, "fas-tree"),
-                        new ActionSheetOption(AppResources.SyncViewModel__Cleanup_database_of_stale_data, async () => { await SyncData(SyncAction.RemoveStaleData); }, "fas-empty"),
-                        new ActionSheetOption(AppResources.DeleteDB, async () => { await SyncData(SyncAction.DeleteDatabase); }, "fas-trash-alt"),
+                        new ActionSheetOption(AppResources.SyncViewModel_ShowSupportMenu__Force_resync_Master_Data, async () => { await SyncDataFromMenu(SyncAction.SyncMasterDataOnly); }, "fas-tree"),
+                        new ActionSheetOption(AppResources.SyncViewModel__Cleanup_database_of_stale_data, async () => { await SyncDataFromMenu(SyncAction.RemoveStaleData); }, "fas-empty"),
+                        new ActionSheetOption(AppResources.DeleteDB, async () => { await SyncDataFromMenu(SyncAction.DeleteDatabase); }, "fas-trash-alt"),
                  },
                 Cancel = new ActionSheetOption(AppResources.CloseButton)
             }));
