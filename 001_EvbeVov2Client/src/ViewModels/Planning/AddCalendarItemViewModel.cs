@@ -188,6 +188,7 @@ namespace EvbeVo.v2.Client.ViewModels.Planning
                         Nci.Datum = NewDateTime.Date;
                         Nci.TimeFrom = NewDateTime.TimeOfDay;
                         Nci.TimeTill = NewDateTime.AddMinutes(30).TimeOfDay;
+                        NewDateTime = DateTime.MinValue;
 
                         DataGridModel.UpdateEditor?.Invoke("Datum", false);
                         DataGridModel.UpdateEditor?.Invoke("TimeFrom", false);
@@ -290,6 +291,7 @@ namespace EvbeVo.v2.Client.ViewModels.Planning
                     Nci.Datum = NewDateTime.Date;
                     Nci.TimeFrom = NewDateTime.TimeOfDay;
                     Nci.TimeTill = NewDateTime.TimeOfDay.Add(new TimeSpan(0, 60, 0));
+                    NewDateTime = DateTime.MinValue;
                 }
             }
 
