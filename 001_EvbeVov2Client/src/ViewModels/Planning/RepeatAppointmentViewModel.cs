@@ -284,9 +284,14 @@ namespace EvbeVo.v2.Client.ViewModels.Planning
                     x.AfspraakId == CurrentAfspraak.AfspraakId);
                 HerhaalAfspraken = new ObservableCollection<AfspraakDatum>(afspraakDatums);
 
-                // This flag is only set here for an existing appointment. For any other
-                // appointment it keeps its previous value and HerhaalAfspraken stays as it was.
+                // This flag is set here for an existing appointment. For any other appointment
+                // the list and flag are cleared below.
                 HasHerhaalAfspraken = HerhaalAfspraken.Any();
+            }
+            else
+            {
+                HerhaalAfspraken = new ObservableCollection<AfspraakDatum>();
+                HasHerhaalAfspraken = false;
             }
 
             // The base initialization runs after the commands and repeat dates are in place.
@@ -374,7 +379,7 @@ namespace EvbeVo.v2.Client.ViewModels.Planning
             // Half a day is added before rounding so a partial trailing day counts as a whole one:
             // 5.25 becomes 5.75, which rounds to 6. Convert.ToInt16 throws OverflowException if
             // the result passes 32767.
-            var numberOfDays = Convert.ToInt16(Math.Round(difference.TotalDays + 0.5));
+            var numberOfDays = Convert.ToInt16(Math.Round(difference.TotalDays + 0.5, MidpointRounding.AwayFromZero));
 
             // The weekday mask, day count, every-other-week flag and both dates go to the service
             // in one call. The service receives the dates in end-then-start order.
