@@ -69,8 +69,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             UsedMaterialCount = new AsyncObservableCollection<MaterialCount>();
             VERVOLG = new AsyncObservableCollection<FollowupCount>();
             TIJD = new AsyncObservableCollection<TemporaryCount>();
-            // One token source serves the whole life of the view model, so every service call on
-            // this screen shares it.
+            // One token source is shared by every service call on this screen; a cancelled one is
+            // replaced when the screen activates again.
             mCancellationTokenSource = new CancellationTokenSource();
         }
 
@@ -280,6 +280,18 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
                 CurrentPageIndex = 3;
             }
 
+            if (mCancellationTokenSource.IsCancellationRequested)
+            {
+                mCancellationTokenSource = new CancellationTokenSource();
+            }
+
+            UsedMaterialCount.Clear();
+            VERVOLG.Clear();
+            TIJD.Clear();
+            ListPartRequestCountCount.Clear();
+            ListMaterialSpecificationtCount.Clear();
+            AdditionalActionsOverdue.Clear();
+
             // The task is kept in mLoadingTask so OnDeactivateAsync can tell whether loading is
             // still running and cancel it.
             TaskUtilities.FireAndForgetSafeAsync(mLoadingTask = LoadAsync(), Logger);
@@ -419,9 +431,18 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             {
                 // Blank to catch cancellation
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-                // Blank to catch exception
+                Logger.WriteError(exception);
+                Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    IsLoadingUsedMaterialCount = false;
+                    IsLoadingVERVOLG = false;
+                    IsLoadingTIJD = false;
+                    IsLoadingListPartRequestCountCount = false;
+                    IsLoadingListMaterialSpecificationtCount = false;
+                    IsLoadingAdditionalActionsPlanned = false;
+                });
             }
         }
 
@@ -456,9 +477,13 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             {
                 // Blank to catch cancellation
             }
-            catch
+            catch (Exception exception)
             {
-                // Blank to catch exception
+                Logger.WriteError(exception);
+                Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    IsLoadingServiceOrderCounts = false;
+                });
             }
           
         }
@@ -618,9 +643,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         {
             var returnList = new List<MaterialSpecificationtCount>();
             var replacedParts = await mServiceOrderService.GetReplacedPartsForServiceOrder(StateManager.CurrentServiceOrder ?? Guid.Empty, mCancellationTokenSource.Token);
-            // Null entries in the list are not skipped here. The later direct member access then
-            // throws, which stops the loading chain in LoadAsync.
-            foreach (var relatedReplacedParts in replacedParts)
+            // Null entries in the list are skipped, since they give no row.
+            foreach (var relatedReplacedParts in replacedParts.Where(p => p != null))
             {
                 returnList.Add(new MaterialSpecificationtCount
                 {
@@ -716,21 +740,22 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         }
 
         /// <summary>
-        /// Writes each returned price onto the grid row with the same article number. Results are
-        /// matched by request Id, so a returned item with an unknown Id is ignored. When several
-        /// rows share an article number, only the first row is updated.
+        /// Writes each returned price onto the grid row the request item was built from, at the
+        /// same position. Results are matched by request Id, so a returned item with an unknown Id
+        /// is ignored.
         /// </summary>
         private void ChangePrices<T>(List<GenericCountModel> list, List<GenericCountModel> result, AsyncObservableCollection<T> listToUpdate) where T : GenericCountModel
         {
-            foreach (var countItem in list)
+            for (int i = 0; i < list.Count; i++)
             {
+                var countItem = list[i];
                 // Linear search per item, so the cost is list size times result size; this is fine
                 // for one service order's list.
                 var apiResultItem = result.FirstOrDefault(x => x.Id == countItem.Id);
 
                 if (apiResultItem != null)
                 {
-                    var gridListItem = listToUpdate.FirstOrDefault(x => x.ArticleNumber == countItem.ArticleNumber);
+                    var gridListItem = listToUpdate.ElementAtOrDefault(i);
                     gridListItem.Price = apiResultItem.Price;
                 }
             }
@@ -780,9 +805,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         // NOTE: This is called when the user moves to a different page. Will need to cancel existing tasks.
         protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
         {
-            // Cancels only while the load is still running. The same token source is used for
-            // every later load, so once it is cancelled, every later call that passes its token
-            // sees it as cancelled.
+            // Cancels only while the load is still running. OnActivateAsync replaces a cancelled
+            // token source before the next load.
             if (mLoadingTask?.IsCompleted == false)
             {
                 mCancellationTokenSource.Cancel();
