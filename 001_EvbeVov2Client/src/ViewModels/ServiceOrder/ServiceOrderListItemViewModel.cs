@@ -154,8 +154,9 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         {
             get
             {
-                // Throws when the row was built from an appointment with no Relatie, because
-                // mRelatie is read without a null check.
+                // A row built from an appointment with no Relatie shows an empty name.
+                if (mRelatie == null)
+                    return "";
                 return mRelatie.Naam + " " + mRelatie.Naam2;
             }
         }
@@ -262,9 +263,9 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             {
                 string strMessage;
 
-                // A missing Relatie or a null AfspraakMaken counts as "Nee"; a null ServiceOrder
-                // throws, which an appointment-only row can hit.
-                if (this.ServiceOrder.Relatie?.AfspraakMaken ?? false)
+                // A missing ServiceOrder, a missing Relatie or a null AfspraakMaken counts as
+                // "Nee".
+                if (this.ServiceOrder?.Relatie?.AfspraakMaken ?? false)
                     strMessage = "Ja";
                 else
                     strMessage = "Nee";
