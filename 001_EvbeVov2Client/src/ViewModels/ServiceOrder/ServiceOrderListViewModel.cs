@@ -779,7 +779,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
 
         private async Task FilterByLocation()
         {
-            string filter = await UserDialogs.ActionSheetAsync(AppResources.Filter_By_Location_Label, AppResources.CANCEL, string.Empty, null, mAvailableRelations.Select(relation => relation.Bezoekplaats).Distinct().OrderBy(x => x).ToArray());
+            string filter = await UserDialogs.ActionSheetAsync(AppResources.Filter_By_Location_Label, AppResources.CANCEL, string.Empty, null, (mAvailableRelations ?? new List<Relatie>()).Select(relation => relation.Bezoekplaats).Distinct().OrderBy(x => x).ToArray());
             if (string.IsNullOrWhiteSpace(filter) || filter == AppResources.CANCEL)
                 return;
             // Only one extra filter is kept at a time, so choosing a location replaces a
@@ -796,7 +796,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             // If there are no orders, no menu is shown.
             if (ticketTypes.Count == 0)
                 return;
-            var typeTickets = mAvailableTicketTypes.Where(ticketType => ticketTypes.Contains($"{ticketType.KenmerkId}")).Select(
+            var typeTickets = (mAvailableTicketTypes ?? new List<StamtabelKeuringsObjectKenmerk>()).Where(ticketType => ticketTypes.Contains($"{ticketType.KenmerkId}")).Select(
                         ticketType => Globals.UseThirdLanguage == false
                                       ? ticketType.Omschrijving
                                       : ticketType.ThirdLanguageDescription).ToList();
@@ -1114,11 +1114,12 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             }
 
             // The plan-date option object is reused across taps. Each later tap swaps its text and
-            // command for the new order. Only the replacement command sets mReloadAppointments.
+            // command for the new order. Both commands set mReloadAppointments.
             if (mMenuActionSheetOptionAfspraak == null) {
                 mMenuActionSheetOptionAfspraak = new CustomActionSheetOption($"{AppResources.PlanDateLabel}{sMenuTitel}",
                                                 new Command(() =>
                                                 {
+                                                    mReloadAppointments = true;
                                                     _ = Navigator.For<AddCalendarItemViewModel>()
                                                         .WithParam(x => x.CurrentAfspraak, selectedSo.Afspraak)
                                                         .WithParam(x => x.GekoppeldAanServiceOrder, true)
