@@ -1739,11 +1739,15 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         /// <summary>
         /// Persists the screen state and, when the order is marked signed off, stamps the signing
         /// mechanic and time, records a location and stops time registration. Runs on every
-        /// deactivation as well as during sign-off. Dereferences CurrentServiceOrder before any
-        /// null check, so it must not run before LoadData has set an order.
+        /// deactivation as well as during sign-off. Does nothing while no order is loaded.
         /// </summary>
         public async Task SaveData()
         {
+            if (CurrentServiceOrder == null)
+            {
+                return;
+            }
+
             // Copied unconditionally so the follow-up action the user picked reaches the entity
             // even when nothing else changed. A default KeyValuePair gives a null key, which
             // clears VervolgActieId.
