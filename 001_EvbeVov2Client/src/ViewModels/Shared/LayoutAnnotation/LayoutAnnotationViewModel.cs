@@ -466,6 +466,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
         /// </summary>
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
+            this.AllowedToSave = true;
             await this.mSyncService.LoginAsync();
             await this.LoadAsync();
             await base.OnActivateAsync(cancellationToken);
@@ -718,8 +719,8 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
 
         /// <summary>
         /// Returns the id of a map to show when the current object already has at least one
-        /// annotation, otherwise null. The map is the first map of the current relatie; the
-        /// annotation's own AnnotationMapId is not used to choose it.
+        /// annotation, otherwise null. The map is the one that holds the object's first
+        /// annotation.
         /// </summary>
         private async Task<Guid?> GetMapForCurrentKO()
         {
@@ -736,6 +737,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
                 var annotation = await this.mAnnotationService.GetAllAsync(x => x.KeuringsobjectId == koId);
                 if(annotation.Any())
                 {
+                    var annotationMapId = annotation.First().AnnotationMapId;
                     return await this.mMobileServiceClient.CollisionLock.ExecuteLocked(async () =>
                     {
                         using(var mDbContext = new PdaContext())
@@ -745,7 +747,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.LayoutAnnotation
                                 .ThenInclude(a => a.KeuringsObject)
                                 .ThenInclude(k => k.ObjectCategory)
                                 .ThenInclude(q => q.AnnotationIcon)
-                                .Where(x => x.RelatieId == this.StateManager.CurrentRelatie).FirstOrDefaultAsync();
+                                .Where(x => x.AnnotationMapId == annotationMapId).FirstOrDefaultAsync();
 
                             return annotationMap?.AnnotationMapId;
                         }
