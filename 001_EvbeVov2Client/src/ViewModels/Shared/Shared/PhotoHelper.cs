@@ -17,7 +17,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.Shared
         {
             await Plugin.Media.CrossMedia.Current.Initialize();
 
-            if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported || (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted ))
+            if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported || (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted && await Permissions.RequestAsync<Permissions.Camera>() != PermissionStatus.Granted))
             {
                 throw new TornevelManualException("no camera!");
             }
@@ -25,7 +25,7 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.Shared
             Plugin.Media.Abstractions.MediaFile file = null;
             if (pickPhoto == true)
             {
-                if (!Plugin.Media.CrossMedia.Current.IsPickPhotoSupported)
+                if (Plugin.Media.CrossMedia.Current.IsPickPhotoSupported)
                 {
                     // The statuses are read before any request, so each permission is asked at
                     // most once per call.
