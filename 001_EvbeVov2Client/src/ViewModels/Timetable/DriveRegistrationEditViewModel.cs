@@ -200,11 +200,11 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
                             return;
                         }
 
-                        // The popup is closed before saving, so a failure in CreateAsync is logged
-                        // by the command but the form is already gone.
-                        await PopupNavigation.PopAsync();
-
+                        // The registration is saved before the popup is closed, so a failure in
+                        // CreateAsync is logged by the command and the form stays open.
                         await driveRegistrationService.CreateAsync(dr);
+
+                        await PopupNavigation.PopAsync();
 
                         // Runs only after CreateAsync has completed, so callers receive a
                         // registration that has already been stored.
@@ -312,9 +312,9 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
             PromptResult result = await UserDialogs.PromptAsync(new PromptConfig() { InputType = InputType.Default, OkText = AppResources.OK, CancelText = AppResources.CANCEL, Title = AppResources.DriveRegistrationEditViewModel_AddAddress__ADDRESS }, CancellationToken.None);
             if (result.Ok == true)
             {
-                // The new address is added to the shared list in place; the ListAddress setter is
-                // not called, so no change notification is raised for it.
-                ListAddress.Add(result.Text);
+                // The new address is added to a copy of the list that is assigned through the
+                // ListAddress setter, so a change notification is raised for it.
+                ListAddress = new List<string>(ListAddress) { result.Text };
                 // The command parameter must be exactly "FROM" or "TO"; any other value only adds
                 // the address to the list.
                 if (destination == "FROM")
