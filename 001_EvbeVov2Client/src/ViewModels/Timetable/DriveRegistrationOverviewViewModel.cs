@@ -284,12 +284,20 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
                         }
                     }
 
-                    // The popup is popped before the update is awaited, so the page closes even if
-                    // UpdateAsync then throws; that exception only reaches the command's
-                    // onException logger.
-                    await PopupNavigation.PopAsync();
+                    // The update is awaited before the popup is popped, so the page stays open with
+                    // the entered data if UpdateAsync throws; the error is logged and shown.
+                    try
+                    {
+                        await mDriveRegistrationService.UpdateAsync(dr);
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.WriteError(e);
+                        await UserDialogs.AlertAsync(e.Message);
+                        return;
+                    }
 
-                    await mDriveRegistrationService.UpdateAsync(dr);
+                    await PopupNavigation.PopAsync();
 
                     // Reload from the data service so the list reflects the saved registration,
                     // including a newly created one, rather than patching Drives in place.
