@@ -436,10 +436,12 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
                 if (!dialogbuttons)
                     return;
             }
-            // Without the Beheergroepen module the list is not reloaded here; only the
-            // CurrentWorkShift setter refreshes the bound state.
+            // Both branches reload the list after the new shift has been inserted.
             if (!ActiveModules.Contains(TornevelModules.Beheergroepen))
+            {
                 await WorkshiftInsert();
+                await LoadAsync();
+            }
             else
             {
                 var confirm = await UserDialogs.ConfirmAsync(AppResources.RegisterOdo, AppResources.KILOMETERREGISTRATIE + "?", AppResources.OK, AppResources.CANCEL);
@@ -454,6 +456,7 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
         public async Task StartActivityAsync()
         {
             var activity = new TimeTableActivity();
+            SelectedBookingType = null;
 
             // The popup edits a single "Activiteit" drop-down whose values are the booking type
             // names in the active language. The chosen name is mapped back to a type by text, so
@@ -504,11 +507,13 @@ namespace EvbeVo.v2.Client.ViewModels.Timetable
         }
 
         /// <summary>
-        /// Runs from the popup OK button. It uses SelectedBookingType as last set by the drop-down,
-        /// and that value can still be null or left over from an earlier popup.
+        /// Runs from the popup OK button. It uses SelectedBookingType as set by the drop-down in
+        /// this popup, and does nothing until a type has been chosen.
         /// </summary>
         private async Task StartActivityTask()
         {
+            if (SelectedBookingType == null)
+                return;
             var activity = await mWorkshiftService.WorkshiftActivityAanmaken(CurrentWorkShift.WorkShiftId, 
                 null, CurrentServiceman.MedewerkerId, 
                 SelectedBookingType, null);
@@ -706,6 +711,8 @@ new Command(()=> e.Set()));
                     var CurrentWorkshiftServiceOrder = w.ServiceOrderId;
 
                     var output = await mServiceOrderService.GetAsync(q => q.ServiceOrderId == CurrentWorkshiftServiceOrder);
+                    if (output == null)
+                        return;
                     StateManager.CurrentServiceOrder = output.ServiceOrderId;
                     StateManager.CurrentRelatie = output?.RelatieId;
                     await Navigator.NavigateToViewModelAsync<ServiceOrderViewModel>();
