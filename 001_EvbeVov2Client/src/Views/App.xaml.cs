@@ -177,7 +177,7 @@ namespace EvbeVo.v2.Client.Views
                     }
                 }
 
-                Locator.CurrentMutable.RegisterViewsForViewModels(Assembly.GetCallingAssembly());
+                Locator.CurrentMutable.RegisterViewsForViewModels(typeof(App).Assembly);
 
                 mContainer
                     .Instance<IMemoryCache>(new MemoryCache(new MemoryCacheOptions()))
