@@ -238,6 +238,7 @@ namespace EvbeVo.v2.Client.Controls
         {
             if (Command != null)
             {
+                Command.CanExecuteChanged -= CommandCanExecuteChanged;
                 Command.CanExecuteChanged += CommandCanExecuteChanged;
                 CommandCanExecuteChanged(this, EventArgs.Empty);
 
