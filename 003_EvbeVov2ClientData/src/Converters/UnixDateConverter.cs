@@ -51,9 +51,8 @@ namespace EvbeVo.v2.Client.Data.Converters
             if (dateTimeOffset == null)
                 return null;
 
-            // Only the DateTime part is used, so the offset is dropped and the clock time is
-            // stored as if it were UTC.
-            return ConvertDateToUnix(dateTimeOffset.Value.DateTime);
+            // The UTC instant is used, so the offset is applied before the value is stored.
+            return ConvertDateToUnix(dateTimeOffset.Value.UtcDateTime);
         }
 
         private static DateTimeOffset? ConvertUnixToDateTimeOffset(double? unix)
