@@ -7,12 +7,12 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
     {
         internal static void BuildModel(ModelBuilder modelBuilder)
         {
-			// The dependent is KeuringsResultaat, whose KeuringsResultaatId refers to the
-			// checklist's KeuringsResultaatId. This must agree with KeuringsResultaatModelBuilder.
+			// The dependent is KeuringsResultaatCheckList, whose KeuringsResultaatId refers to the
+			// result's KeuringsResultaatId. This must agree with KeuringsResultaatModelBuilder.
 			modelBuilder.Entity<KeuringsResultaatCheckList>().HasOne(c => c.InspectionResult)
 				.WithOne(k => k.InspectionResultCheckList)
-				.HasForeignKey<KeuringsResultaat>(k => k.KeuringsResultaatId)
-				.HasPrincipalKey<KeuringsResultaatCheckList>(c => c.KeuringsResultaatId);
+				.HasForeignKey<KeuringsResultaatCheckList>(c => c.KeuringsResultaatId)
+				.HasPrincipalKey<KeuringsResultaat>(k => k.KeuringsResultaatId);
 		}
     }
 }

@@ -19,8 +19,8 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
                 HasPrincipalKey(k => k.KeuringsObjectId).
                 HasForeignKey(k => k.KeuringsObjectId);
 
-            // The dependent is the checklist here, the reverse of
-            // KeuringsResultaatCheckListModelBuilder; both name the same one-to-one relationship.
+            // The dependent is the checklist, as in KeuringsResultaatCheckListModelBuilder; both name
+            // the same one-to-one relationship.
             modelBuilder.Entity<KeuringsResultaat>().
                 HasOne(k => k.InspectionResultCheckList).WithOne(c => c.InspectionResult).
                 HasForeignKey<KeuringsResultaatCheckList>(c => c.KeuringsResultaatId).
