@@ -18,9 +18,10 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
             // Each category points to one Kenmerk row, whose KenmerkId matches the category id.
             modelBuilder.Entity<ServiceOrderKeuringsObjectCategorie>().
                 HasOne(c => c.StamtabelKeuringsObjectKenmerk)
-                .WithOne()
-                .HasForeignKey<StamtabelKeuringsObjectKenmerk>(k => k.KenmerkId)
-                .HasPrincipalKey<ServiceOrderKeuringsObjectCategorie>(p => p.KeuringsObjectCategorieId);
+                .WithMany()
+                .HasForeignKey(p => p.KeuringsObjectCategorieId)
+                .IsRequired(false)
+                .HasPrincipalKey(k => k.KenmerkId);
 
             // Categories join their service order on ServiceOrderId, the same link configured from
             // the service order side.
