@@ -26,9 +26,10 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
             // set up in the Kenmerk model builder.
             modelBuilder.Entity<ServiceOrder>().
                 HasOne(s => s.TicketType)
-                .WithOne()
+                .WithMany()
+                .HasForeignKey("TypeBon")
                 .IsRequired(false)
-                .HasPrincipalKey<StamtabelKeuringsObjectKenmerk>(s => s.KenmerkId);
+                .HasPrincipalKey(s => s.KenmerkId);
 
 
             modelBuilder.Entity<ServiceOrder>().
