@@ -265,12 +265,12 @@ namespace EvbeVo.v2.Client.Domain.Entities
                     return;
                 }
 
-                // A blank value stores a copy of Omschrijving as it is now. Example: Omschrijving
-                // "Remmen", set "" gives a stored "Remmen"; if Omschrijving later becomes
-                // "Banden", this getter still returns "Remmen".
+                // A blank value is stored as given, so the getter falls back to Omschrijving and
+                // follows later changes to it. Example: Omschrijving "Remmen", set "" and later
+                // Omschrijving "Banden"; this getter then returns "Banden".
                 if(string.IsNullOrWhiteSpace(value))
                 {
-                    this.mThirdLanguageDescription = this.Omschrijving;
+                    this.mThirdLanguageDescription = value;
                 }
                 else
                 {
