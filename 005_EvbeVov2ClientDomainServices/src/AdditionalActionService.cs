@@ -117,7 +117,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                 {
                     if (eh.Uitgevoerd.HasValue)
                     {
-                        if (System.DateTime.Now.MonthDifference(eh.Uitgevoerd.Value) > eh.EhFrequentie)
+                        if (eh.EhFrequentie > 0 && System.DateTime.Now.MonthDifference(eh.Uitgevoerd.Value) > eh.EhFrequentie)
                         {
                             // Integer division counts the whole intervals passed since the last
                             // completion. Example: a 12-month frequency completed 30 months ago
@@ -143,7 +143,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                 // A repeating action that has never been completed falls through to here and is
                 // counted from 1 January of the build year. Example: build year 2010 with a
                 // 60-month frequency gives due dates at multiples of 60 months from 2010-01-01.
-                if (System.DateTime.Now.MonthDifference(new System.DateTime(eh.Bouwjaar, 1, 1)) > eh.EhFrequentie)
+                if (eh.EhFrequentie > 0 && System.DateTime.Now.MonthDifference(new System.DateTime(eh.Bouwjaar, 1, 1)) > eh.EhFrequentie)
                 {
                     var mod = System.DateTime.Now.MonthDifference(new System.DateTime(eh.Bouwjaar, 1, 1)) / eh.EhFrequentie;
                     eh.UitvoerenOp = new System.DateTime(eh.Bouwjaar, 1, 1).AddMonths(mod * eh.EhFrequentie);
@@ -219,10 +219,10 @@ namespace EvbeVo.v2.Client.Domain.Services
                 && ((x.InspectionResult.ServiceOrderId == null || x.InspectionResult.ServiceOrderId == System.Guid.Empty)
                     || (x.InspectionResult.ServiceOrderId != null && x.InspectionResult.ServiceOrderId != System.Guid.Empty && serviceOrderIds.Contains(x.InspectionResult.ServiceOrderId.Value))));
 
-            // Ascending order makes FirstOrDefault pick the earliest inspection date. Items whose
-            // inspection or date is null sort first.
+            // Descending order makes FirstOrDefault pick the latest inspection date. Items whose
+            // inspection or date is null sort last.
             var last = checklistItems
-                .OrderBy(x => x.InspectionResult?.Keuringsdatum).FirstOrDefault();
+                .OrderByDescending(x => x.InspectionResult?.Keuringsdatum).FirstOrDefault();
 
             if (last is null)
                 return false;
