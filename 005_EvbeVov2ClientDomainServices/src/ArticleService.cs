@@ -79,8 +79,9 @@ public class ArticleService : GenericDataService<StamtabelArtikelen>, IArticleSe
             // Only customer-type articles without a matching line get new lines. The others are
             // covered by the quantity increase below.
             foreach (var articleWithSubCode in articlesWithSubCode.Where(x => !existing.Select(q => q.ArtikelId).Contains(x.ArtikelId))) {
-                (await GetArticleAsReplacedParts(articleWithSubCode, warehouseId, serviceOrderId, Guid.Empty, engineerId, amount, discount, price)).ForEach(
-                    async x => await _inspectionResultReplacedPartsService.CreateAsync(x));
+                foreach (var replacedPart in await GetArticleAsReplacedParts(articleWithSubCode, warehouseId, serviceOrderId, Guid.Empty, engineerId, amount, discount, price)) {
+                    await _inspectionResultReplacedPartsService.CreateAsync(replacedPart);
+                }
             }
 
             // Every matched line is raised by amount, including a line for the article itself. For
@@ -99,8 +100,9 @@ public class ArticleService : GenericDataService<StamtabelArtikelen>, IArticleSe
             return;
         }
 
-        (await GetArticleAsReplacedParts(article, warehouseId, serviceOrderId, Guid.Empty, engineerId, amount, discount, price)).ForEach(
-            async x => await _inspectionResultReplacedPartsService.CreateAsync(x));
+        foreach (var replacedPart in await GetArticleAsReplacedParts(article, warehouseId, serviceOrderId, Guid.Empty, engineerId, amount, discount, price)) {
+            await _inspectionResultReplacedPartsService.CreateAsync(replacedPart);
+        }
     }
 
     public async Task<List<KeuringsResultaatVervangenOnderdeel>> GetArticleAsReplacedParts(StamtabelArtikelen articleToAdd, Guid? warehouseId, Guid serviceOrderId, Guid? inspectionResultId, Guid engineerId, decimal amount = 1, decimal discount = 0, decimal? price = null, int? vervolgActieId = null) {
