@@ -6,6 +6,7 @@ using EvbeVo.v2.Client.Interfaces.MobileService;
 using EvbeVo.v2.Shared.Common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -217,12 +218,12 @@ namespace EvbeVo.v2.Client.Domain.Services
                 }
                 else
                 {
-                    // A decimal comma is turned into a point before parsing. decimal.TryParse uses
-                    // the current culture, so whether "1.5" parses depends on the device's
-                    // culture. A null answer reaches this line and fails to parse, which gives
+                    // A decimal comma is turned into a point before parsing. The value is parsed
+                    // with the invariant culture, so the point is always the decimal separator.
+                    // A null answer reaches this line and fails to parse, which gives
                     // status 30.
                     question.Antwoord = (question.Antwoord)?.Replace(",", ".");
-                    bool success = decimal.TryParse(question.Antwoord, out var answeredValue);
+                    bool success = decimal.TryParse(question.Antwoord, NumberStyles.Number, CultureInfo.InvariantCulture, out var answeredValue);
                     if (!success)
                     {
                         question.AntwoordIsGoed = "syntax fout";
@@ -316,9 +317,8 @@ namespace EvbeVo.v2.Client.Domain.Services
             KeuringsCheckListAntwoord defaultAnswer = await mChecklistAnswerService
                 .GetAsync(x =>x.AntwoordId == additionalAction.StandaardAntwoordId);
          
-            // If no default answer is found, the list holds a single null. FirstOrDefault over
-            // that list would then dereference null, so StandaardAntwoordId needs to point at an
-            // existing answer.
+            // If no default answer is found, the list holds a single null. The lookup in the
+            // overload below skips null entries, so the approved answer then stays null.
             await CreateAdditionalActionAsync(additionalAction, new List<KeuringsCheckListAntwoord> { defaultAnswer }, inspectionResultId, actionRequired, answerAlwaysCorrect);
         }
         public async Task CreateAdditionalActionAsync(KeuringsCheckListExtraHandelingen additionalAction, List<KeuringsCheckListAntwoord> defaultAnswers, Guid inspectionResultId, bool actionRequired, bool answerAlwaysCorrect)
@@ -343,7 +343,7 @@ namespace EvbeVo.v2.Client.Domain.Services
             };
 
             
-            KeuringsCheckListAntwoord dac = defaultAnswers.FirstOrDefault(x => x.AntwoordId == additionalAction.StandaardAntwoordId);
+            KeuringsCheckListAntwoord dac = defaultAnswers.FirstOrDefault(x => x != null && x.AntwoordId == additionalAction.StandaardAntwoordId);
             
             string antwoordOmschr = Globals.UseThirdLanguage ? (dac?.ThirdLanguageDescription ?? dac?.Omschrijving) : dac?.Omschrijving;
 
@@ -400,10 +400,9 @@ namespace EvbeVo.v2.Client.Domain.Services
             if (!cqids.Any())
                 return new List<Guid>();
             
-            // The async lambda becomes async void, so ForEach does not wait for the deletes. The
-            // ids are returned before the deletes finish, and a failed delete is not reported
-            // here.
-            cqids.ForEach(async x =>{ await DeleteAsync(q => q.CheckListVraagId == x); });
+            // Each delete is awaited in turn, so the ids are returned only after the deletes
+            // finish, and a failed delete is reported to the caller.
+            foreach (var x in cqids) { await DeleteAsync(q => q.CheckListVraagId == x); }
 
             return cqids;
         }
