@@ -31,10 +31,10 @@ namespace EvbeVo.v2.Client.Domain.Services
 
 
         public virtual Task<bool> AnyAsync(Expression<Func<T, bool>> predicate) =>
-            mMobileServiceClient.CollisionLock.ExecuteLocked(() =>
+            mMobileServiceClient.CollisionLock.ExecuteLocked(async () =>
             {
                 using var context = new PdaContext();
-                return context.Set<T>().AnyAsync(predicate);
+                return await context.Set<T>().AnyAsync(predicate);
             });
 
         public virtual async Task CreateAsync(T entity)
@@ -145,15 +145,15 @@ namespace EvbeVo.v2.Client.Domain.Services
             (await GetAllAsync(predicate, includes)).FirstOrDefault();
 
         public Task<List<T>> GetAllAsync(Expression<Func<T, bool>> predicate) =>
-            mMobileServiceClient.CollisionLock.ExecuteLocked(() =>
+            mMobileServiceClient.CollisionLock.ExecuteLocked(async () =>
             {
                 using var context = new PdaContext();
-                return context.Set<T>().Where(predicate).AsNoTracking()
+                return await context.Set<T>().Where(predicate).AsNoTracking()
                     .ToListAsync();
             });
 
         public Task<List<T>> GetAllAsync<TKey>(Expression<Func<T, bool>> predicate,params Expression<Func<T, TKey>>[] includes) =>
-            mMobileServiceClient.CollisionLock.ExecuteLocked(() =>
+            mMobileServiceClient.CollisionLock.ExecuteLocked(async () =>
             {
                 using var context = new PdaContext();
                 IQueryable<T> query = context.Set<T>().Where(predicate);
@@ -163,7 +163,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                     query = query.Include(includeExpression);
                 }
 
-                return query.AsNoTracking().ToListAsync();
+                return await query.AsNoTracking().ToListAsync();
             });
 
         public async Task<List<T>> GetAllAsync() =>
