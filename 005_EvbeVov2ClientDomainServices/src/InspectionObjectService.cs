@@ -343,10 +343,11 @@ namespace EvbeVo.v2.Client.Domain.Services
 				string mostRecent;
 				using (var context = new PdaContext())
 				{
-					mostRecent = await context.KeuringsObject.Where(i => i.Actief && i.Parentid == parentId)
-						.OrderByDescending(i => i.Cilindernummer)
+					mostRecent = (await context.KeuringsObject.Where(i => i.Actief && i.Parentid == parentId)
 						.Select(i => i.Cilindernummer)
-						.FirstOrDefaultAsync();
+						.ToListAsync())
+						.OrderByDescending(x => int.TryParse(x, out var n) ? n : 0)
+						.FirstOrDefault();
 				}
 
 				// Set cylinder number to '1'
@@ -505,9 +506,9 @@ namespace EvbeVo.v2.Client.Domain.Services
 					// been saved. A blank or non-numeric value restarts the sequence at "1", so
 					// the first copied child gets "1" or the next number after an existing child.
 					// Unlike a newly created sub-object, this value is not padded.
-					var most = (context.KeuringsObject.Where(x => x.Parentid == newObject.KeuringsObjectId && x.Actief).Max(x => x.Cilindernummer));
+					var most = (context.KeuringsObject.Where(x => x.Parentid == newObject.KeuringsObjectId && x.Actief).Select(x => x.Cilindernummer).AsEnumerable().OrderByDescending(x => int.TryParse(x, out var n) ? n : 0).FirstOrDefault());
 					if (string.IsNullOrWhiteSpace(most))
-						most = "1";
+						most = "0";
 
 					newSub.Cilindernummer = string.IsNullOrWhiteSpace(most) ? "1" : (int.TryParse(most, out var count)) ? (count + 1).ToString() : "1";
 				});
