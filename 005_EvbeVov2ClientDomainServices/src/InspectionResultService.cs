@@ -185,9 +185,9 @@ namespace EvbeVo.v2.Client.Domain.Services
             }
             else
             {
-                // Unlike Copy, this uses the current maximum number as is, without adding 1.
+                // Like Copy, the number is one above the highest number for this inspection object.
                 var max = await this.MaxAsync(x => x.KeuringsObjectId == inspectionObject.KeuringsObjectId, x => x.Nummer);
-                inspectionResult.Nummer = max;
+                inspectionResult.Nummer = max + 1;
                 inspectionResult.Keuringsdatum = inspectionDate.DateTime;
                 inspectionResult.Volgendekeuringsdatum = inspectionObject.KeuringsFrequentie.HasValue
                     ? inspectionDate.AddMonths((int)inspectionObject.KeuringsFrequentie.Value).DateTime
