@@ -135,11 +135,11 @@ namespace EvbeVo.v2.Client.Domain.Services
                     })
                     .ToListAsync(cancellationToken);
 
-                // The grouping runs in memory after the load, and Amount is part of the key. Rows
-                // with the same number, description and group but different amounts stay apart.
-                // For example, amounts 2, 2 and 3 give two lines, 4 and 3.
+                // The grouping runs in memory after the load. Rows with the same number,
+                // description and group are summed into one line, whatever their amounts.
+                // For example, amounts 2, 2 and 3 give one line of 7.
                 var query = from currMat in usedMaterialGroup
-                            group currMat by new { currMat.Number, currMat.Description, currMat.ArticleGroupDescription, currMat.Amount } into g
+                            group currMat by new { currMat.Number, currMat.Description, currMat.ArticleGroupDescription } into g
                             select new MaterialCount()
                             {
                                 Number = g.Key.Number,
