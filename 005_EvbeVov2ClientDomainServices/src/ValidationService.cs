@@ -68,11 +68,11 @@ namespace EvbeVo.v2.Client.Domain.Services
                     errorMessageList.Add(string.Format(AppResources.XMayNotBeEmpty, rule.PropertyName) ?? "");
                 }
 
-                // This is a substring match on the key, so with value "ab" the key "xaby" blocks
-                // it and the first such pair's text is shown.
-                if (value != null && !string.IsNullOrWhiteSpace(value.ToString()) && blockValues.Any(q => q.Key.Contains(value.ToString())))
+                // This is a substring match on the value, so with key "ab" the value "xaby" is
+                // blocked and the first such pair's text is shown.
+                if (value != null && !string.IsNullOrWhiteSpace(value.ToString()) && blockValues.Any(q => value.ToString().Contains(q.Key)))
                 {
-                    errorMessageList.Add(rule.PropertyName + " " + AppResources.Contains.ToLower() + " " + blockValues.FirstOrDefault(q => q.Key.Contains(value.ToString())).Value);
+                    errorMessageList.Add(rule.PropertyName + " " + AppResources.Contains.ToLower() + " " + blockValues.FirstOrDefault(q => value.ToString().Contains(q.Key)).Value);
                 }
             }
 
@@ -121,7 +121,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                     return true;
                 }
 
-                if (value != null && !string.IsNullOrWhiteSpace(value.ToString()) && blockValues.Any(q => q.Key.Contains(value.ToString())))
+                if (value != null && !string.IsNullOrWhiteSpace(value.ToString()) && blockValues.Any(q => value.ToString().Contains(q.Key)))
                 {
                     return true;
                 }
