@@ -193,7 +193,7 @@ namespace EvbeVo.v2.Client.Domain.Services
                 var traveTimeIn = decimal.TryParse(traveTimeInSetting?.Value, out decimal min) ? min * 60 : decimal.Zero;
 
                 //Mobiele aanmelding (startTime Workshift) + ondergrens (Mobiele aanmelding minuten)  heen > huidige Starttijd  
-                if (listWorkShiftActities[0].BookingTypeId != 30 && (Decimal)(workShiftActivity.StartTime.Subtract(workShift.StartTime).TotalSeconds) >= traveTimeIn)
+                if (listWorkShiftActities[0].WorkShiftActivityId == workShiftActivity.WorkShiftActivityId && listWorkShiftActities[0].BookingTypeId != 30 && (Decimal)(workShiftActivity.StartTime.Subtract(workShift.StartTime).TotalSeconds) >= traveTimeIn)
                 {
                     currentWorkShiftActivity.BookingTypeId = 30;
                     currentWorkShiftActivity.StartTime = workShift.StartTime;
