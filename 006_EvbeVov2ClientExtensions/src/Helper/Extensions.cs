@@ -122,7 +122,10 @@ namespace EvbeVo.v2.Client.Extensions.Helper
             {
                 // After each step, positions 0..i already hold the sorted order, so the current
                 // index of the next item is always at i or later.
-                collection.Move(collection.IndexOf(sortableList[i]), i);
+                int j = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[j], sortableList[i]))
+                    j++;
+                collection.Move(j, i);
             }
         }
 
@@ -241,7 +244,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
 
         public static Color ConvertColor(this Xamarin.Forms.Color color)
         {
-            return Color.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B);
+            return Color.FromArgb((color.A * 255).ToInt32(), (color.R * 255).ToInt32(), (color.G * 255).ToInt32(), (color.B * 255).ToInt32());
         }
 
         public static bool IsNullOrEmpty<T>(this IEnumerable<T> enumerable)
@@ -257,7 +260,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
 
         public static string HexConverter(this Xamarin.Forms.Color c)
         {
-            string hex = $"#{c.R.ToInt32():X2}{c.G.ToInt32():X2}{c.B.ToInt32():X2}";
+            string hex = $"#{(c.R * 255).ToInt32():X2}{(c.G * 255).ToInt32():X2}{(c.B * 255).ToInt32():X2}";
             return hex;
         }
 
