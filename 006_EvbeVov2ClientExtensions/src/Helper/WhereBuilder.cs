@@ -62,8 +62,8 @@ namespace EvbeVo.v2.Client.Extensions.Helper
             {
                 var memberInfo = member.Member;
 
-                // Any property becomes a column name, whichever object it is read from.
-                if (memberInfo is PropertyInfo prop)
+                // A property read from the lambda parameter becomes a column name.
+                if (memberInfo is PropertyInfo prop && RefersToParameter(member.Expression))
                 {
                     var propName = prop.Name;
                     if (isUnary && member.Type == typeof(bool))
@@ -73,9 +73,10 @@ namespace EvbeVo.v2.Client.Extensions.Helper
                     return '[' + propName + ']';
                 }
 
-                // Fields are captured locals. Their current value is evaluated and inlined, so a
-                // local holding O'Neil becomes 'O''Neil'.
-                if (memberInfo is FieldInfo)
+                // Fields are captured locals, and other properties are read from captured or static
+                // objects. Their current value is evaluated and inlined, so a local holding O'Neil
+                // becomes 'O''Neil'.
+                if (memberInfo is FieldInfo || memberInfo is PropertyInfo)
                     return ValueToString(GetValue(member), isUnary, quote);
 
                 throw new Exception(string.Format("Expression does not refer to a property or field: {0}", expression));
@@ -136,7 +137,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
         }
 
         /// <summary>
-        /// Null becomes NULL and a bool becomes 1 or 0. Anything else is formatted with the current
+        /// Null becomes NULL and a bool becomes 1 or 0. Anything else is formatted with the invariant
         /// culture, has its single quotes doubled and is quoted when quote is set, so numbers come
         /// out as '18'.
         /// </summary>
@@ -159,8 +160,15 @@ namespace EvbeVo.v2.Client.Extensions.Helper
                     return flag ? "1" : "0";
                 }
             }
-            string str = $"{value}".Replace("'", "''");
+            string str = FormattableString.Invariant($"{value}").Replace("'", "''");
             return quote ? $"'{str}'" : str;
+        }
+
+        private static bool RefersToParameter(Expression? e)
+        {
+            while (e is MemberExpression || e is UnaryExpression)
+                e = e is MemberExpression m ? m.Expression : ((UnaryExpression)e).Operand;
+            return e is ParameterExpression;
         }
 
         private static object GetValue(Expression member)
