@@ -107,6 +107,9 @@ namespace EvbeVo.v2.Client.Extensions.Icons
                 case "far":
                     if (FontDictionary["FARFontFamily"] == "FARFontFamily") return "fa-regular-400.ttf#Font Awesome 5 Free Regular";
                     return FontDictionary["FARFontFamily"];
+                case "fab":
+                    if (FontDictionary["FABFontFamily"] == "FABFontFamily") return "fa-brands-400.ttf#Font Awesome 5 Brands Regular";
+                    return FontDictionary["FABFontFamily"];
             }
             return "";
         }
