@@ -46,11 +46,11 @@ namespace EvbeVo.v2.Shared.Common.Helpers
             while (!(acquired = await semaphore.WaitAsync(timeout.Value, cancellationToken)) && stopwatch.Elapsed.TotalSeconds < defaultWaitingTime) ;
             stopwatch.Stop();
 
-            // On timeout the function is never run and nothing is released. The caller sees a
-            // normally completed Task with no sign that the work was skipped.
+            // On timeout the function is never run and nothing is released. The caller gets a
+            // TimeoutException so that the skipped work is visible.
             if (!acquired)
             {//timeout pakken we niet meer vast als we te lang wachten op de lock
-                return;                
+                throw new TimeoutException("Could not acquire the lock within the waiting time.");
             }
 
             try
@@ -85,10 +85,9 @@ namespace EvbeVo.v2.Shared.Common.Helpers
 
             if (!acquired)
             {//timeout                
-                // On timeout this returns default(T), which is null for reference types and 0 or
-                // false for value types. Callers cannot tell this apart from a real result with
-                // that value.
-                return default;
+                // On timeout this throws a TimeoutException instead of returning a value, so
+                // callers cannot mistake it for a real result.
+                throw new TimeoutException("Could not acquire the lock within the waiting time.");
             }
 
             try
@@ -119,7 +118,7 @@ namespace EvbeVo.v2.Shared.Common.Helpers
 
             if (!acquired)
             {//timeout pakken we niet meer vast als we te lang wachten op de lock
-                return;
+                throw new TimeoutException("Could not acquire the lock within the waiting time.");
             }
 
             try
@@ -153,7 +152,7 @@ namespace EvbeVo.v2.Shared.Common.Helpers
 
             if (!acquired)
             {//timeout                
-                return default;
+                throw new TimeoutException("Could not acquire the lock within the waiting time.");
             }
 
             try
