@@ -60,8 +60,7 @@ namespace EvbeVo.v2.Shared.Common.Models
                                 toReturn.MergeConfig.Value.Blockades.AppointmentStateLocks = appointmentStateBlockades;
                             }
                             
-                            // Characteristic locks are read only when an AfspraakStatus section
-                            // exists, and stay null when the key is missing.
+                            // Characteristic locks stay null when the key is missing.
                             toReturn.MergeConfig.Value.Blockades.StamtabelKeuringsObjectkenmerkLocks = mergeConfigObject[BlockadesJsonName]?["stamtabelkeuringsobjectkenmerk"]?.ToObject<Dictionary<string, bool>>();
                         }
                         else
@@ -69,6 +68,7 @@ namespace EvbeVo.v2.Shared.Common.Models
                             // Without appointment-state locks an empty dictionary is stored, so
                             // readers get an empty map instead of null.
                             toReturn.MergeConfig.Value.Blockades.AppointmentStateLocks = new Dictionary<Guid, bool>();
+                            toReturn.MergeConfig.Value.Blockades.StamtabelKeuringsObjectkenmerkLocks = mergeConfigObject[BlockadesJsonName]?["stamtabelkeuringsobjectkenmerk"]?.ToObject<Dictionary<string, bool>>();
                         }
                     }
 
