@@ -36,8 +36,7 @@ namespace EvbeVo.v2.Client.Domain.Services.Helpers {
                     // When more than one period has passed since the last run, the date moves
                     // forward by whole periods. E.g. 25 months past with a 12-month frequency
                     // gives count 2, so 24 months on, and MultiFrequency is set.
-                    if (EvbeVo.v2.Client.Extensions.Helper.Extensions.MonthDifference(DateTime.Now, (DateTime)ExecutionDate) > AdditionalActionFrequency) {
-                        // A frequency of zero throws DivideByZeroException here.
+                    if (AdditionalActionFrequency > 0 && EvbeVo.v2.Client.Extensions.Helper.Extensions.MonthDifference(DateTime.Now, (DateTime)ExecutionDate) > AdditionalActionFrequency) {
                         var count = EvbeVo.v2.Client.Extensions.Helper.Extensions.MonthDifference(DateTime.Now, (DateTime)ExecutionDate) / AdditionalActionFrequency;
                         ExecuteOn = ((DateTime)ExecutionDate).AddMonths(count * AdditionalActionFrequency);
 
@@ -52,7 +51,7 @@ namespace EvbeVo.v2.Client.Domain.Services.Helpers {
 
                 // With no run recorded, periods are counted from 1 January of the build year
                 // instead.
-                if (EvbeVo.v2.Client.Extensions.Helper.Extensions.MonthDifference(DateTime.Now, new DateTime(BuildYear, 1, 1)) > AdditionalActionFrequency) {
+                if (AdditionalActionFrequency > 0 && EvbeVo.v2.Client.Extensions.Helper.Extensions.MonthDifference(DateTime.Now, new DateTime(BuildYear, 1, 1)) > AdditionalActionFrequency) {
                     var count = EvbeVo.v2.Client.Extensions.Helper.Extensions.MonthDifference(DateTime.Now, new DateTime(BuildYear, 1, 1)) / AdditionalActionFrequency;
                     ExecuteOn = new DateTime(BuildYear, 1, 1).AddMonths(count * AdditionalActionFrequency);
 
