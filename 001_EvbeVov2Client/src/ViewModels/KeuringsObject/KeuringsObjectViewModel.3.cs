@@ -178,7 +178,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
 			await CrossMedia.Current.Initialize();
 
 			if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported ||
-			    await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted)
+			    (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted && await Permissions.RequestAsync<Permissions.Camera>() != PermissionStatus.Granted))
 			{
 				Logger.WriteError(new TornevelManualException("no camera!"));
 				return;
