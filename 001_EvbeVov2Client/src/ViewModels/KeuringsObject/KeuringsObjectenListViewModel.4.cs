@@ -94,6 +94,8 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             }
         }
 
+        private DateTime mLastKeyPress;
+
         private void OnKeyPress(string input)
         {
             if (string.IsNullOrWhiteSpace(input))
@@ -109,7 +111,13 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
             }
 
 
-            SearchFilterQuery += input;
+            // A key press after a pause of 2 s starts a new search instead of adding to it.
+            var now = DateTime.UtcNow;
+            if (now - mLastKeyPress >= TimeSpan.FromSeconds(2))
+                SearchFilterQuery = input;
+            else
+                SearchFilterQuery += input;
+            mLastKeyPress = now;
         }
 
         private async Task OnScanResult(string input)
