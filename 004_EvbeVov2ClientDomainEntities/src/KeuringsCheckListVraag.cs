@@ -841,21 +841,19 @@ namespace EvbeVo.v2.Client.Domain.Entities
                     return;
                 }
 
-                // A blank value stores a copy of Omschrijving as it is now, after which the getter
-                // no longer follows later Omschrijving changes. Example: Omschrijving "Lampen",
-                // set " " gives a stored "Lampen"; a later Omschrijving "Spiegels" still yields
-                // "Lampen" here.
+                // A blank value is stored as given, so the getter falls back to Omschrijving and
+                // follows later changes to it. Example: Omschrijving "Lampen", set " " and later
+                // Omschrijving "Spiegels"; this getter then returns "Spiegels".
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    this.mThirdLanguageDescription = this.Omschrijving;
+                    this.mThirdLanguageDescription = value;
                 }
                 else
                 {
                     this.mThirdLanguageDescription = value;
                 }
 
-                // Raised only once the stored text has changed, whether it came from the value or
-                // the fallback copy.
+                // Raised only once the stored text has changed.
                 OnPropertyChanged(b.ThirdLanguageDescription);
             }
         }
