@@ -107,10 +107,10 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 // nothing.
                 if (ThirdLanguageDescription == value)
                     return;
-                // Blank input stores a snapshot of Omschrijving and does not clear it, which ends
-                // the live fallback until a non-blank value replaces it.
+                // Blank input is stored as given, so the getter keeps falling back to the live
+                // Omschrijving.
                 if (string.IsNullOrWhiteSpace(value))
-                    mThirdLanguageDescription = Omschrijving;
+                    mThirdLanguageDescription = value;
                 else
                     mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
