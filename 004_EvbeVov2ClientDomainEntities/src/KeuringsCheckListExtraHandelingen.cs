@@ -423,9 +423,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 }
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    // Stores a copy of Omschrijving as it is now; later changes to Omschrijving no
-                    // longer flow through, because the field is not blank any more.
-                    mThirdLanguageDescription = Omschrijving;
+                    // Stores the blank value as given; the field stays blank, so the getter keeps
+                    // falling back to Omschrijving and follows later changes to it.
+                    mThirdLanguageDescription = value;
                 }
                 else
                 {
