@@ -52,9 +52,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 }
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    // A blank input stores a copy of the current Omschrijving. Later edits to
-                    // Omschrijving do not reach this stored copy.
-                    mThirdLanguageDescription = this.Omschrijving;
+                    // A blank input is stored as given, so the getter keeps falling back to
+                    // Omschrijving and later edits to Omschrijving show through.
+                    mThirdLanguageDescription = value;
                 }
                 else
                 {
