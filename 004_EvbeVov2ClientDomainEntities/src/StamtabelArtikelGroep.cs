@@ -113,9 +113,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
         }
 
         /// <summary>
-        /// Same fallback rule as on articles: blank stored text reads as Omschrijving. Setting a
-        /// blank value copies Omschrijving into the field, and from then on the field no longer
-        /// follows Omschrijving.
+        /// Same fallback rule as on articles: blank stored text reads as Omschrijving.
         /// </summary>
         public string ThirdLanguageDescription
         {
@@ -136,7 +134,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 {
                     if (string.IsNullOrWhiteSpace(value))
                     {
-                        mThirdLanguageDescription = Omschrijving;
+                        mThirdLanguageDescription = value;
                     }
                     else
                     {
