@@ -51,10 +51,10 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 if (ThirdLanguageDescription == value)
                     return;
 
-                // Blank input stores a copy of the current Omschrijving; later Omschrijving edits
-                // then no longer show through this property.
+                // Blank input is stored as given, so the getter keeps falling back to Omschrijving;
+                // later Omschrijving edits then show through this property.
                 if (string.IsNullOrWhiteSpace(value))
-                    mThirdLanguageDescription = Omschrijving;
+                    mThirdLanguageDescription = value;
                 else
                     mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
