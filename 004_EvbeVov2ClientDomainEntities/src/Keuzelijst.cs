@@ -68,9 +68,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 }
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    // A blank input stores a snapshot of Omschrijving rather than clearing the
-                    // field. After this, the value no longer tracks later changes to Omschrijving.
-                    mThirdLanguageDescription = this.Omschrijving;
+                    // A blank input is stored as given, so the getter keeps falling back to
+                    // Omschrijving and the value tracks later changes to Omschrijving.
+                    mThirdLanguageDescription = value;
                 }
                 else
                 {
