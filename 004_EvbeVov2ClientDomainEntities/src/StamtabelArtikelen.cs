@@ -366,13 +366,11 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 // therefore treated as no change.
                 if (ThirdLanguageDescription != value)
                 {
-                    // A blank value stores a copy of the current Omschrijving rather than clearing
-                    // the field. After that the third-language text no longer follows later
-                    // changes to Omschrijving, even though Omschrijving still notifies this
-                    // property.
+                    // A blank value is stored as given, so the getter keeps falling back to
+                    // Omschrijving and the third-language text follows later changes to it.
                     if (string.IsNullOrWhiteSpace(value))
                     {
-                        mThirdLanguageDescription = Omschrijving;
+                        mThirdLanguageDescription = value;
                     }
                     else
                     {
