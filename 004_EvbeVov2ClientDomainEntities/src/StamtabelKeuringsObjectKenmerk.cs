@@ -203,12 +203,10 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 // the current Omschrijving while no own text is stored does nothing.
                 if (ThirdLanguageDescription == value)
                     return;
-                // An empty value stores a copy of the current Omschrijving instead of clearing.
-                // After that, later Omschrijving changes no longer show through until a non-blank
-                // value replaces the copy. If Omschrijving is itself blank, the stored text stays
-                // blank and the fallback keeps applying.
+                // An empty value is stored as given, so the getter keeps falling back to
+                // Omschrijving and later Omschrijving changes show through.
                 if (string.IsNullOrWhiteSpace(value))
-                    mThirdLanguageDescription = Omschrijving;
+                    mThirdLanguageDescription = value;
                 else
                     mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
