@@ -155,9 +155,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 }
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    // A blank value stores a copy of Omschrijving at this moment. Later edits to
-                    // Omschrijving do not update this copy, because the field is no longer blank.
-                    mThirdLanguageDescription = Omschrijving;
+                    // A blank value is stored as given. Later edits to Omschrijving still show
+                    // through, because the field stays blank and the getter falls back to it.
+                    mThirdLanguageDescription = value;
                 }
                 else
                 {
