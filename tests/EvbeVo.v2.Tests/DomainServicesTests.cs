@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.BusinessLogic.Services;
 using EvbeVo.v2.Client.Data;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services;
@@ -13,6 +14,7 @@ using EvbeVo.v2.Client.Domain.Services.Helpers.ActivityTracking;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.Domain.Services.MobileService;
 using EvbeVo.v2.Client.Interfaces.MobileService;
+using EvbeVo.v2.Shared.Common;
 using EvbeVo.v2.Shared.Common.Models;
 using Xamarin.Essentials;
 using Xunit;
@@ -66,7 +68,8 @@ namespace EvbeVo.v2.Tests
             mClient.CreateViews();
             var tracker = new ActivityTracker();
             tracker.Init().Wait();
-            mContainer.Instance<IPdaMobileServiceClient>(mClient).Instance<IActivityTracker>(tracker);
+            mContainer.Instance<IPdaMobileServiceClient>(mClient).Instance<IActivityTracker>(tracker)
+                .Instance<IFileHelper>(new HostFiles()).Instance<IAPKLogger>(new HostLog());
             foreach (var entity in typeof(Medewerker).Assembly.GetTypes().Where(t => typeof(PdaEntity).IsAssignableFrom(t) && !t.IsAbstract))
                 mContainer.RegisterPerRequest(typeof(IGenericDataService<>).MakeGenericType(entity), null, typeof(GenericDataService<>).MakeGenericType(entity));
             mContainer.PerRequest<IServiceOrderService, ServiceOrderService>()
@@ -77,7 +80,12 @@ namespace EvbeVo.v2.Tests
                 .PerRequest<IChecklistService, ChecklistService>()
                 .PerRequest<IBomListActionService, BomListActionService>()
                 .PerRequest<IArticleService, ArticleService>()
-                .PerRequest<ICustomizationsService, CustomizationsService>();
+                .PerRequest<ICustomizationsService, CustomizationsService>()
+                .PerRequest<ILocalConfigService, LocalConfigService>()
+                .PerRequest<IInspectionChecklistService, InspectionChecklistService>()
+                .PerRequest<IInspectionResultChecklistService, InspectionResultChecklistService>()
+                .PerRequest<IAdditionalActionService, AdditionalActionService>()
+                .PerRequest<IWorkShiftService, WorkShiftService>();
         }
 
         public void Dispose()
@@ -155,6 +163,94 @@ namespace EvbeVo.v2.Tests
 
             var telling = Assert.Single(await orders.GetPlannedObjectsForServiceOrder(orderId, relatieId, true));
             Assert.Equal(("Poederblusser", 1, 1), (telling.Soort, telling.Planned, telling.NumberExecuted));
+        }
+
+        /// <summary>
+        /// The copy of an object with sub-objects numbers the copies' cylinders from 1 again.
+        /// </summary>
+        [Fact]
+        public async Task CopiedObjectNumbersItsSubObjectsFromOne()
+        {
+            var objecten = Get<IInspectionObjectService>();
+            var relatieId = Guid.NewGuid();
+            var hoofd = await objecten.CreateNewMainObject(relatieId);
+            await objecten.CreateNewSubObject(hoofd);
+            await objecten.CreateNewSubObject(hoofd);
+
+            var (kopie, metSubs) = await objecten.Copy(hoofd, false, false, Guid.Empty, relatieId);
+
+            Assert.True(metSubs);
+            Assert.Equal(new[] { "1", "2" }, (await objecten.GetAllAsync(x => x.Parentid == kopie.KeuringsObjectId)).Select(x => x.Cilindernummer).OrderBy(x => x));
+        }
+
+        /// <summary>A new inspection result is numbered one above the object's highest result.</summary>
+        [Fact]
+        public async Task NewResultIsNumberedAfterTheObjectsHighest()
+        {
+            var resultaten = Get<IInspectionResultService>();
+            var blusser = await Get<IInspectionObjectService>().CreateNewMainObject(Guid.NewGuid());
+            await resultaten.CreateAsync(new KeuringsResultaat { Id = NewId(out var krId), KeuringsResultaatId = krId, KeuringsObjectId = blusser.KeuringsObjectId, Nummer = 3 });
+
+            var nieuw = await resultaten.CreateInspectionResult(new Licentie { Id = NewId(out _) }, blusser, new Medewerker { MedewerkerId = Guid.NewGuid() }, Guid.NewGuid(), null,
+                Constantes.KeuringsStatus.NotApplicable, false, DateTimeOffset.Now, Constantes.KeuringsType.Keuring);
+
+            Assert.Equal(4, nieuw.Nummer);
+        }
+
+        /// <summary>
+        /// A repeating additional action with frequency 0 is due on 1 January of the build year until
+        /// it is performed, then on its latest execution; deleting the last one takes the latest
+        /// execution's checklist row and keeps the earlier one.
+        /// </summary>
+        [Fact]
+        public async Task AdditionalActionWithoutFrequencyIsListedAndItsLatestExecutionDeleted()
+        {
+            var objecten = Get<IInspectionObjectService>();
+            var acties = Get<IAdditionalActionService>();
+            var regels = Get<IGenericDataService<KeuringsResultaatCheckList>>();
+            var blusser = await objecten.CreateNewMainObject(Guid.NewGuid());
+            (blusser.Categorieid, blusser.Soortid, blusser.Bouwjaar) = (Guid.NewGuid(), Guid.NewGuid(), 2010);
+            await objecten.UpdateAsync(blusser);
+            var ehId = Guid.NewGuid();
+            await Get<IGenericDataService<KeuringsCheckListExtraHandelingen>>().CreateAsync(new KeuringsCheckListExtraHandelingen { Id = ehId, Omschrijving = "Revisie", Frequentie = 0, Repeterend = true });
+            await Get<IGenericDataService<KeuringsCheckListExtraHandelingenPerSoortCategorie>>().CreateAsync(new KeuringsCheckListExtraHandelingenPerSoortCategorie { Id = Guid.NewGuid(), ExtraHandelingId = ehId, CategorieId = blusser.Categorieid, SoortId = blusser.Soortid });
+
+            Assert.Equal(new DateTime(2010, 1, 1), Assert.Single(await acties.GetList(blusser.KeuringsObjectId)).UitvoerenOp);
+
+            var uitgevoerd = new List<KeuringsResultaat>();
+            foreach (var jaar in new[] { 2023, 2024 })
+            {
+                uitgevoerd.Add(new KeuringsResultaat { Id = NewId(out var krId), KeuringsResultaatId = krId, KeuringsObjectId = blusser.KeuringsObjectId, Keuringsdatum = new DateTime(jaar, 3, 1) });
+                await Get<IGenericDataService<KeuringsResultaat>>().CreateAsync(uitgevoerd.Last());
+                await regels.CreateAsync(new KeuringsResultaatCheckList { Id = NewId(out _), KeuringsResultaatId = krId, ExtraHandelingId = ehId, Antwoord = "Ja", AntwoordGoedgekeurd = "Ja" });
+            }
+            Assert.Equal(new DateTime(2024, 3, 1), Assert.Single(await acties.GetList(blusser.KeuringsObjectId)).UitvoerenOp);
+
+            Assert.True(await acties.DeleteLastAdditionalActionFromObject(uitgevoerd, new List<ServiceOrder>(), ehId));
+            Assert.Equal(uitgevoerd[0].KeuringsResultaatId, Assert.Single(await regels.GetAllAsync(x => x.ExtraHandelingId == ehId)).KeuringsResultaatId);
+        }
+
+        /// <summary>
+        /// Travel time before a shift's second activity: a gap after the first one of at least
+        /// setting 21's 30 minutes becomes a type 20 entry; the outbound travel (type 30 from the
+        /// shift start) is only for the first activity.
+        /// </summary>
+        [Fact]
+        public async Task LaterActivityGetsTravelFromThePreviousStopNotFromTheShiftStart()
+        {
+            var diensten = Get<IWorkShiftService>();
+            var activiteiten = Get<IGenericDataService<WorkShiftActivity>>();
+            await Get<IGenericDataService<PdaInstellingenGebr_device>>().CreateAsync(new PdaInstellingenGebr_device { Id = 1, Settingkey = 21, Value = "30" });
+            var dag = new DateTime(2024, 3, 4);
+            await diensten.CreateAsync(new WorkShift { Id = NewId(out var dienstId), WorkShiftId = dienstId, UserId = Guid.NewGuid(), StartTime = dag.AddHours(8) });
+            var tweede = new WorkShiftActivity { Id = NewId(out var tweedeId), WorkShiftActivityId = tweedeId, WorkshiftId = dienstId, BookingTypeId = 10, StartTime = dag.AddHours(10) };
+            await activiteiten.CreateAsync(new WorkShiftActivity { Id = NewId(out var eersteId), WorkShiftActivityId = eersteId, WorkshiftId = dienstId, BookingTypeId = 10, StartTime = dag.AddHours(8).AddMinutes(10), StopTime = dag.AddHours(9) });
+            await activiteiten.CreateAsync(tweede);
+
+            Assert.True(await diensten.CalculatieTravelTime(tweede));
+
+            var reis = Assert.Single(await activiteiten.GetAllAsync(x => x.WorkshiftId == dienstId && x.BookingTypeId != 10));
+            Assert.Equal((20, dag.AddHours(9), (DateTime?)dag.AddHours(10)), (reis.BookingTypeId, reis.StartTime, reis.StopTime));
         }
     }
 }
