@@ -143,6 +143,13 @@ namespace EvbeVo.v2.Tests
             var pagina = Assert.IsType<Views.ProefView>(navigatie.CurrentPage);
             Assert.Same(proef, pagina.BindingContext);
             Assert.True(proef.IsActive);
+
+            // Opened again from its own page, a second ProefView is pushed over the first.
+            MainThreadLoop.Wait(adapter.For<ViewModels.ProefViewModel>().Navigate());
+            MainThreadLoop.RunPending();
+
+            Assert.Equal(3, navigatie.Navigation.NavigationStack.Count);
+            Assert.NotSame(pagina, Assert.IsType<Views.ProefView>(navigatie.CurrentPage));
         }
 
         [Fact]

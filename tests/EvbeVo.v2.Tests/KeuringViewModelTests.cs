@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
+using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Datamodels;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
 using EvbeVo.v2.Client.Domain.Entities;
@@ -19,17 +21,35 @@ namespace EvbeVo.v2.Tests
 {
     /// <summary>
     /// The rules the object list (job 12) and the inspection screen (job 14) rest on. The services
-    /// the view models take are not reached on these paths, so they get empty implementations.
+    /// the view models take get empty implementations; a list query answers with the rows a case gives.
     /// </summary>
     public class KeuringViewModelTests
     {
         public class Leeg : DispatchProxy
         {
-            protected override object Invoke(MethodInfo method, object[] args) =>
-                method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+            /// <summary>The rows a list query answers with (those of the list's type; none by default).</summary>
+            public object[] Rijen = Array.Empty<object>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                var type = method.ReturnType;
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>)
+                    && type.GetGenericArguments()[0] is { IsGenericType: true } lijst && lijst.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    var rijen = (System.Collections.IList)Activator.CreateInstance(lijst);
+                    foreach (var rij in Rijen.Where(lijst.GetGenericArguments()[0].IsInstanceOfType)) rijen.Add(rij);
+                    return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(lijst).Invoke(null, new object[] { rijen });
+                }
+                return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+            }
         }
 
-        static T Nep<T>() => DispatchProxy.Create<T, Leeg>();
+        static T Nep<T>(params object[] rijen)
+        {
+            var nep = DispatchProxy.Create<T, Leeg>();
+            ((Leeg)(object)nep).Rijen = rijen;
+            return nep;
+        }
 
         [Fact]
         public void ParentObjectShowsTheWorstStateOfItselfAndItsSubObjects()
@@ -87,6 +107,27 @@ namespace EvbeVo.v2.Tests
             Assert.Equal(KeuringsStatus.Defect, scherm.CurrentStatus);
             Assert.Equal((short)KeuringsStatus.Defect, scherm.CurrentKeuringsResultaat.StatusId);
             Assert.Equal("Slang Lek bar, Vervangen\r\n", scherm.Opmerkingen);
+        }
+
+        /// <summary>
+        /// A question whose bounds are formulas over another question's answer has them calculated,
+        /// and its answer judged against them, once the checklist has loaded.
+        /// </summary>
+        [Fact]
+        public async Task ChecklistCalculatesItsFormulasOnLoad()
+        {
+            var lengte = new KeuringsResultaatCheckList { CheckListVraagId = Guid.NewGuid(), RegelId = 1, Sorteervolgorde = 1, Vraag = "Lengte", Antwoord = "5" };
+            var druk = new KeuringsResultaatCheckList { CheckListVraagId = Guid.NewGuid(), RegelId = 2, Sorteervolgorde = 2, Vraag = "Druk", Antwoord = "9",
+                FormuleOndergrens = "[AW01]*2-1", FormuleBovengrens = "[AW01]*2+1" };
+            var checklist = new KeuringsResultaatChecklistViewModel(Nep<IInspectionResultChecklistService>(lengte, druk), Nep<IInspectionChecklistService>(),
+                Nep<IChecklistService>(), Nep<IGenericDataService<StamtabelKeuringsResultaatActie>>());
+            checklist.StateManager = new StateManager { CurrentServiceOrder = Guid.NewGuid() };
+            checklist.StateManager.CurrentKeuringsResultaat = Guid.NewGuid();
+
+            await checklist.LoadAsync();
+
+            Assert.True(SpinWait.SpinUntil(() => druk.StatusId == (short)KeuringsStatus.Ok, 5000), druk.AntwoordGoedgekeurd);
+            Assert.Equal("9.00 - 11.00", druk.AntwoordGoedgekeurd);
         }
     }
 }

@@ -102,7 +102,11 @@ namespace EvbeVo.v2.Tests
             Until(() => mScreen.Top().BindingContext is EvbeVo.v2.Client.ViewModels.ServiceOrder.ServiceOrderViewModel { IsSubServiceOrder: false, OrderNumber: "SO-24004" });
             Run("tap Signature", "type 7 P. de Groot", "tap switch off", "y");
             Assert.Equal(1L, Local("SELECT ControleVoltooid FROM ServiceOrder WHERE Nummer = 'SO-24004'"));
-            Synced("back", "menu", "tap Menu sync", "tap Sync");
+            // Signed off, the main order's back returns to the order list (the switches between the
+            // orders replaced the order's page, they left no copy of it below).
+            Run("back");
+            Assert.IsType<EvbeVo.v2.Client.Views.ServiceOrder.ServiceOrderListView>(mScreen.Top());
+            Synced("menu", "tap Menu sync", "tap Sync");
             Assert.Equal(1L, Scalar(store, "SELECT COUNT(*) FROM ServiceOrder s JOIN KeuringsResultaatVervangenOnderdeel p ON p.ServiceOrderId = s.ServiceOrderId WHERE s.Nummer = 'SO-24004.01' AND s.MoederServiceOrderId = 'a1d0c0de-0600-4000-8000-000000000601' AND p.Artikelnummer = 'A-1001'"));
         }
     }
