@@ -235,7 +235,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
         #region Public Methods
 
-#if LESSER_COPY // InitAsync: the fuller copy is in SyncService.9.cs
+#if LESSER_COPY // InitAsync: the fuller copy is in SyncService.InitAndLogin.cs
         public async Task InitAsync()
         {
             string path = string.Empty;
