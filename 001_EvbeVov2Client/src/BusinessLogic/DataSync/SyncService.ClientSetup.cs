@@ -34,7 +34,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 {
     public partial class SyncService : ISyncService
     {
-#if FOREIGN_CODE // another program's annotation sync (AzureServer, GetUpdatedItemsInStagingTable exist nowhere); SyncService.10.cs holds this program's SyncAnnotationIconsAsync
+#if FOREIGN_CODE // another program's annotation sync (AzureServer, GetUpdatedItemsInStagingTable exist nowhere); SyncService.HistoryAndAnnotations.cs holds this program's SyncAnnotationIconsAsync
         private async Task SyncAnnotationIconsAsync()
         {
             //Get the details of the service order that were recently changed

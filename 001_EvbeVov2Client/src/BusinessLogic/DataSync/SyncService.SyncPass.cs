@@ -173,7 +173,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                 if (!NewDatabase)
                 {
                     mCurrentProcessStep.OnNext(SyncProcessStep.CleaningUpExpiredCachedItems);
-#if FOREIGN_CODE // CleanupDbAsync is another program's (SyncService.2.cs)
+#if FOREIGN_CODE // CleanupDbAsync is another program's (SyncService.SyncSteps.cs)
                     await CleanupDbAsync();
 #endif
                 }

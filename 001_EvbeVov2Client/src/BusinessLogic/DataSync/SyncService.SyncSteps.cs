@@ -71,7 +71,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             return (true, "");
         }
 
-#if LESSER_COPY // SyncAsync: the fuller copy is in SyncService.11.cs
+#if LESSER_COPY // SyncAsync: the fuller copy is in SyncService.SyncPass.cs
         public async Task<(bool Result,string Message)> SyncAsync(bool pushOnly,
             List<UpdatedTableDefinition> tablesToUpdate = null)
         {
@@ -455,7 +455,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
-#if LESSER_COPY // LoginAsync(string, string): the fuller copy is in SyncService.9.cs
+#if LESSER_COPY // LoginAsync(string, string): the fuller copy is in SyncService.InitAndLogin.cs
         /// <summary>
         /// Login to MobileServices with Unserid and Password
         /// </summary>
@@ -616,7 +616,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
         }
 
-#if LESSER_COPY // CleanupStaleDataAsync: the fuller copy is in SyncService.8.cs
+#if LESSER_COPY // CleanupStaleDataAsync: the fuller copy is in SyncService.StaleData.cs
         /// <summary>
         /// Cleanup all Data and Push/Pull all ServiceOrder and InspectionObjects
         /// </summary>
