@@ -60,7 +60,6 @@ namespace EvbeVo.v2.Client.ViewModels.Generic
         {
 
             var bytes = Convert.FromBase64String(Photo.Base64);
-            Stream stream = new MemoryStream(bytes);
             // The factory returns a new stream over the same bytes on each call.
             Image = ImageSource.FromStream(() => new MemoryStream(bytes));
             // The image title is shown as the remark.

@@ -133,7 +133,6 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                     var bytes = Convert.FromBase64String(eq.Base64);
                     // Each item keeps its own bytes, and the factory opens a new stream over them
                     // every time, so the image can be read more than once.
-                    var stream = new MemoryStream(bytes);
 
                     var photoListItem = new PhotoListItem
                     {
