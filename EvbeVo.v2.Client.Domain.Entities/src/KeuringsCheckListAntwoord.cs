@@ -153,16 +153,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 {
                     return;
                 }
-                if (string.IsNullOrWhiteSpace(value))
-                {
-                    // A blank value is stored as given. Later edits to Omschrijving still show
-                    // through, because the field stays blank and the getter falls back to it.
-                    mThirdLanguageDescription = value;
-                }
-                else
-                {
-                    mThirdLanguageDescription = value;
-                }
+                // A blank value is stored as given. Later edits to Omschrijving still show
+                // through, because the field stays blank and the getter falls back to it.
+                mThirdLanguageDescription = value;
                 RaiseReportablePropertyChanged(ChangedProperties.ThirdLanguageDescription);
             }
         }

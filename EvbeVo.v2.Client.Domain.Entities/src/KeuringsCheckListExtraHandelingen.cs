@@ -421,16 +421,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 {
                     return;
                 }
-                if (string.IsNullOrWhiteSpace(value))
-                {
-                    // Stores the blank value as given; the field stays blank, so the getter keeps
-                    // falling back to Omschrijving and follows later changes to it.
-                    mThirdLanguageDescription = value;
-                }
-                else
-                {
-                    mThirdLanguageDescription = value;
-                }
+                // Stores the blank value as given; the field stays blank, so the getter keeps
+                // falling back to Omschrijving and follows later changes to it.
+                mThirdLanguageDescription = value;
                 this.RaiseReportablePropertyChanged(ChangedProperties.ThirdLanguageDescription);
             }
         }

@@ -268,14 +268,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 // A blank value is stored as given, so the getter falls back to Omschrijving and
                 // follows later changes to it. Example: Omschrijving "Remmen", set "" and later
                 // Omschrijving "Banden"; this getter then returns "Banden".
-                if(string.IsNullOrWhiteSpace(value))
-                {
-                    this.mThirdLanguageDescription = value;
-                }
-                else
-                {
-                    this.mThirdLanguageDescription = value;
-                }
+                this.mThirdLanguageDescription = value;
 
                 OnPropertyChanged(b.ThirdLanguageDescription);
             }

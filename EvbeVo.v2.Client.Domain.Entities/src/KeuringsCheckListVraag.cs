@@ -844,14 +844,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 // A blank value is stored as given, so the getter falls back to Omschrijving and
                 // follows later changes to it. Example: Omschrijving "Lampen", set " " and later
                 // Omschrijving "Spiegels"; this getter then returns "Spiegels".
-                if (string.IsNullOrWhiteSpace(value))
-                {
-                    this.mThirdLanguageDescription = value;
-                }
-                else
-                {
-                    this.mThirdLanguageDescription = value;
-                }
+                this.mThirdLanguageDescription = value;
 
                 // Raised only once the stored text has changed.
                 OnPropertyChanged(b.ThirdLanguageDescription);

@@ -50,16 +50,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 {
                     return;
                 }
-                if (string.IsNullOrWhiteSpace(value))
-                {
-                    // A blank input is stored as given, so the getter keeps falling back to
-                    // Omschrijving and later edits to Omschrijving show through.
-                    mThirdLanguageDescription = value;
-                }
-                else
-                {
-                    mThirdLanguageDescription = value;
-                }
+                // A blank input is stored as given, so the getter keeps falling back to
+                // Omschrijving and later edits to Omschrijving show through.
+                mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
             } 
         }

@@ -66,16 +66,9 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 {
                     return;
                 }
-                if (string.IsNullOrWhiteSpace(value))
-                {
-                    // A blank input is stored as given, so the getter keeps falling back to
-                    // Omschrijving and the value tracks later changes to Omschrijving.
-                    mThirdLanguageDescription = value;
-                }
-                else
-                {
-                    mThirdLanguageDescription = value;
-                }
+                // A blank input is stored as given, so the getter keeps falling back to
+                // Omschrijving and the value tracks later changes to Omschrijving.
+                mThirdLanguageDescription = value;
                 // The change event is raised by hand because the setter stores a possibly
                 // substituted value rather than calling SetProperty.
                 OnPropertyChanged(nameof(ThirdLanguageDescription));

@@ -132,14 +132,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 // equal to the shown description does nothing.
                 if (ThirdLanguageDescription != value)
                 {
-                    if (string.IsNullOrWhiteSpace(value))
-                    {
-                        mThirdLanguageDescription = value;
-                    }
-                    else
-                    {
-                        mThirdLanguageDescription = value;
-                    }
+                    mThirdLanguageDescription = value;
 
                     OnPropertyChanged(nameof(ThirdLanguageDescription));
                 }

@@ -368,14 +368,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                 {
                     // A blank value is stored as given, so the getter keeps falling back to
                     // Omschrijving and the third-language text follows later changes to it.
-                    if (string.IsNullOrWhiteSpace(value))
-                    {
-                        mThirdLanguageDescription = value;
-                    }
-                    else
-                    {
-                        mThirdLanguageDescription = value;
-                    }
+                    mThirdLanguageDescription = value;
 
                     OnPropertyChanged(nameof(ThirdLanguageDescription));
                 }

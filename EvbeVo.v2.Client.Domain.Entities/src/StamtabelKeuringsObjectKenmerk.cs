@@ -205,10 +205,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                     return;
                 // An empty value is stored as given, so the getter keeps falling back to
                 // Omschrijving and later Omschrijving changes show through.
-                if (string.IsNullOrWhiteSpace(value))
-                    mThirdLanguageDescription = value;
-                else
-                    mThirdLanguageDescription = value;
+                mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
             }
         }

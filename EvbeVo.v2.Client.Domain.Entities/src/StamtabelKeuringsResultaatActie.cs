@@ -53,10 +53,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
 
                 // Blank input is stored as given, so the getter keeps falling back to Omschrijving;
                 // later Omschrijving edits then show through this property.
-                if (string.IsNullOrWhiteSpace(value))
-                    mThirdLanguageDescription = value;
-                else
-                    mThirdLanguageDescription = value;
+                mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
             }
         }

@@ -109,10 +109,7 @@ namespace EvbeVo.v2.Client.Domain.Entities
                     return;
                 // Blank input is stored as given, so the getter keeps falling back to the live
                 // Omschrijving.
-                if (string.IsNullOrWhiteSpace(value))
-                    mThirdLanguageDescription = value;
-                else
-                    mThirdLanguageDescription = value;
+                mThirdLanguageDescription = value;
                 OnPropertyChanged(nameof(ThirdLanguageDescription));
             }
         }
