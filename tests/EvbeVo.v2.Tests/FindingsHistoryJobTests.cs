@@ -14,7 +14,7 @@ using Xunit;
 namespace EvbeVo.v2.Tests
 {
     /// <summary>
-    /// Findings (job 15) and an object's history with its photos (job 16) from the start, on the host
+    /// Findings and an object's history with its photos from the start, on the host
     /// against the server stand-in (in-process, free 127.0.0.1 port); then the copy of a result.
     /// </summary>
     [Collection("Forms and EVBEVO_DATA")]

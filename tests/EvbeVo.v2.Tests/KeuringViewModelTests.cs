@@ -20,7 +20,7 @@ using KeuringsResultaat = EvbeVo.v2.Client.Domain.Entities.KeuringsResultaat;
 namespace EvbeVo.v2.Tests
 {
     /// <summary>
-    /// The rules the object list (job 12) and the inspection screen (job 14) rest on. The services
+    /// The rules the object list and the inspection screen rest on. The services
     /// the view models take get empty implementations; a list query answers with the rows a case gives.
     /// </summary>
     public class KeuringViewModelTests
