@@ -140,12 +140,12 @@ namespace EvbeVo.v2.Client.BusinessLogic.ModelFunctions
 
                 // The answer is normalised to the current culture's decimal separator before
                 // conversion, so "1.5" and "1,5" both parse.
-                Decimal antwoord = Convert.ToDecimal(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "." ? item.Antwoord.Replace(',', '.') : item.Antwoord.Replace('.', ','));
+                bool isGetal = Decimal.TryParse(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == "." ? item.Antwoord.Replace(',', '.') : item.Antwoord.Replace('.', ','), out Decimal antwoord);
 
-                // A null bound makes the comparison false, so the item becomes Defect. Any
-                // exception in this method is swallowed, and the item keeps whatever values were
-                // already set.
-                if ((antwoord >= item.FoutMargeOndergrens) && (antwoord <= item.FoutMargeBovengrens))
+                // A null bound or an answer that is no number makes the comparison false, so the
+                // item becomes Defect. Any other exception in this method is swallowed, and the
+                // item keeps whatever values were already set.
+                if (isGetal && (antwoord >= item.FoutMargeOndergrens) && (antwoord <= item.FoutMargeBovengrens))
                 {
                     item.AntwoordIsGoed = KEURINGSRESULTAAT_STATUS_GOED;
                     item.StatusId = (int)KeuringsStatus.Ok;
