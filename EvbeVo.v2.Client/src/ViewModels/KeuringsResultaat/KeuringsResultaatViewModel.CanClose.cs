@@ -284,9 +284,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                 this.UserDialogs.HideLoading();
             }
 
-            // Reached only after an exception has been logged, so a failure while checking or
-            // saving never blocks closing the screen.
-            return true;
+            // Reached only after an exception has been logged: the screen stays open, so a
+            // failure while checking or saving loses no entered data.
+            return false;
         }
         #endregion
     }
