@@ -34,6 +34,10 @@ namespace EvbeVo.v2.Tests
             Run("", "tap Extra handelingen", "1", "y", "tap Artikelen", "tap 6", "type 8 a-100", "tap A-1003", "type 4 2", "tap 9", "back",
                 "tap Adviesartikelen", "type 8 a-100", "tap A-1001", "tap 9", "back", "tap Resultaat", "type 9 Onderhoud uitvoeren");
             Assert.Contains(": Afgekeurd (choose)", Last("KeuringsResultaatView"));
+            // The parts popup closed with back keeps the saved result open, as its Cancel does.
+            Run("back", "back");
+            Assert.False(mScreen.IsBusy, mOutput.ToString());
+            Assert.Contains(": Afgekeurd (choose)", Last("KeuringsResultaatView"));
             Synced("back", "tap OK", "back", "back", "back", "menu", "tap Menu sync", "tap Sync");
 
             var store = Path.Combine(server, "server.db");

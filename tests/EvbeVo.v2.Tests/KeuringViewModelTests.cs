@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,6 +9,7 @@ using Caliburn.Micro;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Datamodels;
 using EvbeVo.v2.Client.BusinessLogic.Interfaces;
+using EvbeVo.v2.Client.BusinessLogic.ModelFunctions;
 using EvbeVo.v2.Client.Domain.Entities;
 using EvbeVo.v2.Client.Domain.Services.Interfaces;
 using EvbeVo.v2.Client.ViewModels.KeuringsObject;
@@ -27,12 +29,17 @@ namespace EvbeVo.v2.Tests
     {
         public class Leeg : DispatchProxy
         {
-            /// <summary>The rows a list query answers with (those of the list's type; none by default).</summary>
+            /// <summary>The rows a list query answers with (those of the list's type; none by default); a single-row query answers with the first.</summary>
             public object[] Rijen = Array.Empty<object>();
+            /// <summary>The names of the methods called, in order.</summary>
+            public List<string> Aanroepen = new List<string>();
 
             protected override object Invoke(MethodInfo method, object[] args)
             {
+                Aanroepen.Add(method.Name);
                 var type = method.ReturnType;
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>) && Rijen.FirstOrDefault(type.GetGenericArguments()[0].IsInstanceOfType) is { } eerste)
+                    return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, new[] { eerste });
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>)
                     && type.GetGenericArguments()[0] is { IsGenericType: true } lijst && lijst.GetGenericTypeDefinition() == typeof(List<>))
                 {
@@ -92,6 +99,8 @@ namespace EvbeVo.v2.Tests
                 Nep<IGenericDataService<StamtabelKeuringsResultaatVervolgAktie>>(), Nep<IGenericDataService<Keuzelijst>>(),
                 Nep<IGenericDataService<EvbeVo.v2.Client.Domain.Entities.KeuringsType>>(), Nep<IArticleService>(), Nep<IBomListActionService>(), Nep<ICustomizationsService>(),
                 Nep<IGenericDataService<Keuzelijst>>(), Nep<IGenericDataService<KeuringsResultaatBevindingen>>());
+            // Before a result is set, a status change only shows the status.
+            await scherm.KeuringsResultaatChecklistViewModel.ChecklistStatusChangedDelegate(null);
             scherm.CurrentKeuringsResultaat = new KeuringsResultaat { Opmerkingen = "Slang Lek bar, Geen\r\n" };
             KeuringsResultaatCheckList Vraag(string vraag, KeuringsStatus status, string actie) =>
                 new KeuringsResultaatCheckList { Vraag = vraag, Antwoord = "Lek", Eenheid = "bar", Actie = actie, StatusId = (short)status, Optioneel = false, IsGroeperingsTitel = false };
@@ -107,6 +116,16 @@ namespace EvbeVo.v2.Tests
             Assert.Equal(KeuringsStatus.Defect, scherm.CurrentStatus);
             Assert.Equal((short)KeuringsStatus.Defect, scherm.CurrentKeuringsResultaat.StatusId);
             Assert.Equal("Slang Lek bar, Vervangen\r\n", scherm.Opmerkingen);
+
+            // A part of an earlier request whose quantity is no whole number is not added, and the
+            // loading indicator is hidden again.
+            var dialogen = Nep<IAPKUserDialogs>();
+            scherm.UserDialogs = dialogen;
+            scherm.Logger = Nep<IAPKLogger>();
+            scherm.DataService = Nep<IDataService>(new StamtabelArtikelen { ArtikelId = Guid.NewGuid() });
+            await ((ReactiveUI.ReactiveCommand<IList<object>, System.Reactive.Unit>)scherm.PreviousAdviesOkCommand).Execute(
+                new List<object> { new PartRequestHistoryObject("", "A-1003", "", "1,5", Guid.NewGuid()) });
+            Assert.Equal(nameof(IAPKUserDialogs.HideLoading), ((Leeg)(object)dialogen).Aanroepen.Last());
         }
 
         /// <summary>
@@ -128,6 +147,11 @@ namespace EvbeVo.v2.Tests
 
             Assert.True(SpinWait.SpinUntil(() => druk.StatusId == (short)KeuringsStatus.Ok, 5000), druk.AntwoordGoedgekeurd);
             Assert.Equal("9.00 - 11.00", druk.AntwoordGoedgekeurd);
+
+            // An answer that is no number is not within the bounds.
+            druk.Antwoord = "negen";
+            InspectionResultStatics.CalculateFormula(druk, checklist.ChecklistDataSource);
+            Assert.Equal((short)KeuringsStatus.Defect, druk.StatusId);
         }
     }
 }

@@ -86,9 +86,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                     }
                 }
 
-                // When no current result exists, the remarks were built from an empty string, and
-                // this assignment dereferences it.
-                CurrentKeuringsResultaat.Opmerkingen = opmerkingen;
+                // Without a current result the remarks are only built, not stored.
+                if (CurrentKeuringsResultaat != null)
+                    CurrentKeuringsResultaat.Opmerkingen = opmerkingen;
                 NotifyOfPropertyChange(() => Opmerkingen);
             }
         }
@@ -150,8 +150,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
                         }
                     }
                 }
-                // HideLoading runs only on success. If an exception is caught, the loading
-                // indicator is not hidden here.
+                // HideLoading runs here on success; the catch hides the loading indicator too.
                 UserDialogs.HideLoading();
                 if (isPrevious)
                 {
@@ -164,6 +163,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             }
             catch (Exception exception)
             {
+                UserDialogs.HideLoading();
                 Logger.WriteError(exception);
             }
         }
@@ -414,10 +414,11 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsResultaat
             {
                 if (Navigator.GetPageForViewModel(popupPageViewModel, null) is PopupPage popPage)
                 {
+                    // Closing the popup another way than with OK or Cancel counts as Cancel.
+                    popPage.Disappearing += (sender, e) => tcs.TrySetResult(false);
                     await PopupNavigation.PushAsync(popPage, true);
 
-                    // This waits until OK or Cancel is pressed. Closing the popup another way
-                    // leaves this task pending.
+                    // This waits until the popup is closed.
                     var result = await tcs.Task;
 
                     return result;
