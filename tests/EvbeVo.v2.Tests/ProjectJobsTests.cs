@@ -142,6 +142,12 @@ namespace EvbeVo.v2.Tests
             popup.StartTime = TimeSpan.FromHours(9);
             popup.Validate();
             Assert.False(popup.ValidationError);
+
+            // An entry opened for editing is not compared with itself.
+            var bewerk = new ProjectMainAddWorkShiftActivityViewModel(new[] { bestaand }.ToList());
+            bewerk.SetDateAndTime(bestaand);
+            bewerk.Validate();
+            Assert.False(bewerk.ValidationError);
         }
     }
 }

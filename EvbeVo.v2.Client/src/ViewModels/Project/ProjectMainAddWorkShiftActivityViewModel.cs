@@ -152,8 +152,7 @@ namespace EvbeVo.v2.Client.ViewModels.Project
         public void SetDateAndTime(WorkshiftActivityListModel workshiftActivity)
         {
             mCurrentWorkshiftActivity = workshiftActivity;
-            // The edited activity stays in the list, so it is compared with itself and an
-            // unchanged edit reports an overlap.
+            // The edited activity stays in the list; the overlap check skips it.
             mIsEditMode = true;
             // Date keeps the time part of the start; comparisons use Date.Date, so that part is
             // not used there.
@@ -207,8 +206,8 @@ namespace EvbeVo.v2.Client.ViewModels.Project
         private bool CheckForOverlap(TimeSpan start, TimeSpan stop)
         {
             // Only activities whose start falls on the chosen date are compared, so one that began
-            // the day before is ignored.
-            var activityList = mWorkshiftActivityListModels.Where(w => w.StartTime.Date == Date.Date).ToList();
+            // the day before is ignored, and never the activity being edited.
+            var activityList = mWorkshiftActivityListModels.Where(w => w.StartTime.Date == Date.Date && w != mCurrentWorkshiftActivity).ToList();
 
             if (activityList.Any())
             {
