@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using EvbeVo.v2.Client.BusinessLogic.Shared.Datamodels;
 using EvbeVo.v2.Client.Domain.Entities;
+using EvbeVo.v2.Client.Extensions.Helper;
 using EvbeVo.v2.Client.Localization;
 using EvbeVo.v2.Client.ViewModels.Project;
 using EvbeVo.v2.Client.Views.Home;
@@ -148,6 +149,13 @@ namespace EvbeVo.v2.Tests
             bewerk.SetDateAndTime(bestaand);
             bewerk.Validate();
             Assert.False(bewerk.ValidationError);
+
+            // A running entry, without a stop time, lasts until now.
+            var nu = Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime();
+            var lopend = new WorkshiftActivityListModel(new WorkShiftActivity { StartTime = nu.Date });
+            var nieuw = new ProjectMainAddWorkShiftActivityViewModel(new[] { lopend }.ToList()) { Date = nu.Date, StartTime = TimeSpan.Zero, StopTime = TimeSpan.FromMinutes(1) };
+            nieuw.Validate();
+            Assert.True(nieuw.ValidationError);
         }
     }
 }

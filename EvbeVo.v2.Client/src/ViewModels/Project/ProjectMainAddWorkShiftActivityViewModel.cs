@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using EvbeVo.v2.Client.BusinessLogic;
 using EvbeVo.v2.Client.BusinessLogic.Shared.Datamodels;
+using EvbeVo.v2.Client.Extensions.Helper;
 
 namespace EvbeVo.v2.Client.ViewModels.Project
 {
@@ -182,8 +183,9 @@ namespace EvbeVo.v2.Client.ViewModels.Project
 
             if (activityList.Any())
             {
-                // Every activity on the day must have a stop time; Value throws on one without it.
-                var totalToTime = activityList.Max(w => w.StopTime.Value).TimeOfDay;
+                // A running activity, without a stop time, counts as ending now, the stop time it
+                // gets when it is stopped.
+                var totalToTime = activityList.Max(w => w.StopTime ?? Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime()).TimeOfDay;
                 var totalFromTime = activityList.Min(w => w.StartTime).TimeOfDay;
 
                 // The message quotes the earliest start and latest stop of the day, but the check
@@ -217,7 +219,7 @@ namespace EvbeVo.v2.Client.ViewModels.Project
                 {
                     // Two ranges overlap when each starts before the other ends; touching ends,
                     // where stop equals an existing start, do not count.
-                    if (start < workshiftActivity.StopTime.Value.TimeOfDay)
+                    if (start < (workshiftActivity.StopTime ?? Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime()).TimeOfDay)
                     {
                         if (workshiftActivity.StartTime.TimeOfDay < stop)
                         {
