@@ -232,9 +232,10 @@ namespace EvbeVo.v2.Client.Domain.Services
         public async Task StopLastActivity(Guid currentServicemanId)
         {
             var currentWorkShiftPass = await GetCurrentWorkshift(currentServicemanId);
-            // Assumes an open shift with a running activity exists. With either missing, the
-            // chained lookups return null and this throws.
+            // Without an open shift today or a running activity there is nothing to stop.
+            if (currentWorkShiftPass == null) return;
             var currentWorkShiftActivity = await GetActiveWorkShiftActivity(currentWorkShiftPass.WorkShiftId);
+            if (currentWorkShiftActivity == null) return;
             currentWorkShiftActivity.StopTime = Functions.GetCurrentDateTimeIsh().ToUnspecifiedDateTime();
             await mWorkShiftActivityService.UpdateAsync(currentWorkShiftActivity);
         }

@@ -252,5 +252,17 @@ namespace EvbeVo.v2.Tests
             var reis = Assert.Single(await activiteiten.GetAllAsync(x => x.WorkshiftId == dienstId && x.BookingTypeId != 10));
             Assert.Equal((20, dag.AddHours(9), (DateTime?)dag.AddHours(10)), (reis.BookingTypeId, reis.StartTime, reis.StopTime));
         }
+
+        /// <summary>Stopping the last activity with no shift open today, or a shift with nothing running, changes nothing.</summary>
+        [Fact]
+        public async Task StoppingWithoutAnOpenShiftOrRunningActivityDoesNothing()
+        {
+            var diensten = Get<IWorkShiftService>();
+            var monteurId = Guid.NewGuid();
+            await diensten.StopLastActivity(monteurId);
+            await diensten.CreateAsync(new WorkShift { Id = NewId(out var dienstId), WorkShiftId = dienstId, UserId = monteurId, StartTime = DateTime.Now });
+            await diensten.StopLastActivity(monteurId);
+            Assert.Null((await diensten.GetCurrentWorkshift(monteurId)).StopTime);
+        }
     }
 }
