@@ -301,14 +301,21 @@ namespace EvbeVo.v2.Client.ViewModels.Shared.Tasks
         }
 
         /// <summary>
-        /// async void: exceptions from the update or the reload are not returned to the caller. The
-        /// flag is toggled in memory before the service call, so it stays changed even if the
-        /// update fails.
+        /// async void: nothing is returned to the caller. The flag is toggled in memory before the
+        /// service call; a failed update is logged and the flag is put back.
         /// </summary>
         private async void UpdateTornevelTask(TornevelTaskListModel tornevelTask)
         {
             tornevelTask.Task.Completed = !tornevelTask.Task.Completed;
-            await mTaskService.UpdateTask(tornevelTask.Task);
+            try
+            {
+                await mTaskService.UpdateTask(tornevelTask.Task);
+            }
+            catch (Exception ex)
+            {
+                tornevelTask.Task.Completed = !tornevelTask.Task.Completed;
+                Logger.WriteError(ex);
+            }
             // The reload clears TaskSource, so the visible list is empty again after a toggle
             // until a filter option is chosen.
             await LoadData();
