@@ -217,7 +217,7 @@ namespace EvbeVo.v2.Client.Extensions.Helper
 
             try
             {
-                // GetResponse throws WebException for error statuses. In that path only a 404
+                // GetResponse throws WebException for error statuses. In that path a 404 or 401
                 // counts as reachable, so timeouts and connection failures give false.
                 using (var response = (HttpWebResponse)request.GetResponse())
                     return response.StatusCode == HttpStatusCode.OK ||
@@ -226,8 +226,8 @@ namespace EvbeVo.v2.Client.Extensions.Helper
             }
             catch (WebException ex)
             {
-                // Http Status code 404 for URLS which dont exist for the server but the server it self exists
-                return ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound ? true : false);
+                // Http Status code 404 for URLS which dont exist for the server but the server it self exists, 401 for URLS that need a login
+                return (ex.Response as HttpWebResponse)?.StatusCode is HttpStatusCode.NotFound or HttpStatusCode.Unauthorized;
             }
         }
 
