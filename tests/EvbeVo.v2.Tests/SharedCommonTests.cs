@@ -42,6 +42,12 @@ namespace EvbeVo.v2.Tests
             Assert.True(config.MergeConfig.Value.Blockades.AppointmentStateLocks[Guid.Empty]);
             Assert.Equal((short)3, config.ConnectorConfig.CreateServiceOrder.ScheduleId);
             Assert.Equal("<x/>", config.ConnectorConfig.ServiceOrderToPdf.ConnectorXml);
+
+            // A connector config without the create-service-order command: that command stays null.
+            connector = "{\"ServiceOrderNaarPdf\":" + command + ",\"LooplijstNaarPdf\":" + command + ",\"PrintLabelServicebon\":" + command + "}";
+            config = OldConfigStringDeserializer.Deserialize(new Newtonsoft.Json.Linq.JObject { ["MergeConfig"] = merge, ["ConnectorConfig"] = connector }.ToString());
+            Assert.Null(config.ConnectorConfig.CreateServiceOrder);
+            Assert.Equal((short)3, config.ConnectorConfig.PrintLabelServicebon.ScheduleId);
         }
     
         [Fact]

@@ -83,9 +83,8 @@ namespace EvbeVo.v2.Shared.Common.Models
                     JObject connectorConfigJObj = JObject.Parse(connectorConfigString);
 
                     // Each command is stored as a pair with Item1 as schedule id and Item2 as XML
-                    // template. A missing property throws a NullReferenceException, so all four
-                    // commands must be present.
-                    toReturn.ConnectorConfig.ServiceOrderToPdf = new ConnectorCommand
+                    // template. A command the config lacks stays null.
+                    toReturn.ConnectorConfig.ServiceOrderToPdf = connectorConfigJObj.Property(ServiceOrderNaarPdfJsonName) == null ? null : new ConnectorCommand
                     {
                         ScheduleId = connectorConfigJObj.Property(ServiceOrderNaarPdfJsonName).Value
                             .Value<short?>("Item1"),
@@ -93,7 +92,7 @@ namespace EvbeVo.v2.Shared.Common.Models
                             .Value<string>("Item2"),
                     };
 
-                    toReturn.ConnectorConfig.LoopLijstToPdf = new ConnectorCommand
+                    toReturn.ConnectorConfig.LoopLijstToPdf = connectorConfigJObj.Property(LooplijstNaarPdfJsonName) == null ? null : new ConnectorCommand
                     {
                         ScheduleId = connectorConfigJObj.Property(LooplijstNaarPdfJsonName).Value
                             .Value<short?>("Item1"),
@@ -101,7 +100,7 @@ namespace EvbeVo.v2.Shared.Common.Models
                             .Value<string>("Item2"),
                     };
 
-                    toReturn.ConnectorConfig.PrintLabelServicebon = new ConnectorCommand
+                    toReturn.ConnectorConfig.PrintLabelServicebon = connectorConfigJObj.Property(PrintLabelServicebonJsonName) == null ? null : new ConnectorCommand
                     {
                         ScheduleId = connectorConfigJObj.Property(PrintLabelServicebonJsonName).Value
                             .Value<short?>("Item1"),
@@ -109,7 +108,7 @@ namespace EvbeVo.v2.Shared.Common.Models
                             .Value<string>("Item2"),
                     };
 
-                    toReturn.ConnectorConfig.CreateServiceOrder = new ConnectorCommand
+                    toReturn.ConnectorConfig.CreateServiceOrder = connectorConfigJObj.Property("ServiceOrderAanmaken") == null ? null : new ConnectorCommand
                     {
                         ScheduleId = connectorConfigJObj.Property("ServiceOrderAanmaken").Value
                             .Value<short?>("Item1"),
