@@ -42,6 +42,12 @@ namespace EvbeVo.v2.Tests
             Assert.DoesNotContain("BB-003", lijst);
             Assert.DoesNotContain("BB-001-1", lijst);
 
+            // With LoadObjectsOnSearch on, the search loads from the store: "winkel" finds the location path Winkel.
+            Xamarin.Essentials.Preferences.Set("LoadObjectsOnSearch", true);
+            Run("type 5 winkel");
+            Assert.Contains("BB-004 |", Last());
+            Xamarin.Essentials.Preferences.Set("LoadObjectsOnSearch", false);
+
             Run("tap BB-001 |", AppResources.KoLvDirectOK + AppResources.KeuringsObjectenListViewModel___alles);
             Assert.Contains("BB-001-1", Last());
             Assert.Equal(2L, Local("SELECT COUNT(*) FROM KeuringsResultaat r JOIN KeuringsObject o ON o.KeuringsObjectId = r.KeuringsObjectId WHERE o.Nummmer IN ('BB-001', 'BB-001-1') AND r.ServiceOrderId = '2a6aff8a-384e-552f-9127-aa816746b31a'"));

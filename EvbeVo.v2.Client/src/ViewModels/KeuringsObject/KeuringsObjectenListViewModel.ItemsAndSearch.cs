@@ -343,9 +343,7 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 return;
 
             var bouwjaar = int.TryParse(searchQuery, out var year) ? year : (int?)null;
-            // Only Nummmer is lowercased before the match. The other fields are matched against
-            // the lowercased query as they are, so for them the result depends on the letter case
-            // of the stored data.
+            // The fields are lowercased before the match, as the query is.
             var query = searchQuery.ToLower();
 
             // Without a current relation the id is Guid.Empty, so the search only finds objects
@@ -355,9 +353,9 @@ namespace EvbeVo.v2.Client.ViewModels.KeuringsObject
                 i => i.Actief && i.RelatieId == relationId
                     && (i.Nummmer.ToLower().Contains(query)
                         || (bouwjaar != null && i.Bouwjaar == bouwjaar)
-                        || i.Lokatiepad.Contains(query)
-                        || i.RijksTypeKeurnummer.Contains(query)
-                        || i.KlantReferentie.Contains(query));
+                        || i.Lokatiepad.ToLower().Contains(query)
+                        || i.RijksTypeKeurnummer.ToLower().Contains(query)
+                        || i.KlantReferentie.ToLower().Contains(query));
 
             mLoadOnSearchExpression = filterExpression;
         }
