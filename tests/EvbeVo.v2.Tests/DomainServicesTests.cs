@@ -16,6 +16,7 @@ using EvbeVo.v2.Client.Domain.Services.MobileService;
 using EvbeVo.v2.Client.Interfaces.MobileService;
 using EvbeVo.v2.Shared.Common;
 using EvbeVo.v2.Shared.Common.Models;
+using Microsoft.EntityFrameworkCore;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -114,6 +115,20 @@ namespace EvbeVo.v2.Tests
             Assert.Equal("Jansen BV", (await relaties.GetByIdAsync(relatieId)).Naam);
             using var context = new PdaContext();
             Assert.Equal(relatieId, context.Relatie.Single().RelatieId);
+        }
+
+        [Fact]
+        public void KenmerkIsSavedWithItsConfigThroughPdaContext()
+        {
+            var kenmerkId = Guid.NewGuid();
+            using (var context = new PdaContext())
+            {
+                context.Add(new StamtabelKeuringsObjectKenmerk { Id = kenmerkId.ToString(), KenmerkId = kenmerkId, Omschrijving = "CO5",
+                    StamtabelKeuringsObjectKenmerkConfig = new StamtabelKeuringsObjectKenmerkConfig { Id = Guid.NewGuid(), KenmerkId = kenmerkId, Levensduur = 120 } });
+                context.SaveChanges();
+            }
+            using var gelezen = new PdaContext();
+            Assert.Equal(120, gelezen.StamtabelKeuringsObjectKenmerk.Include(k => k.StamtabelKeuringsObjectKenmerkConfig).Single().StamtabelKeuringsObjectKenmerkConfig.Levensduur);
         }
 
         [Fact]

@@ -7,13 +7,13 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
     {
         internal static void BuildModel(ModelBuilder modelBuilder)
         {
-            // An optional one-to-one where the Kenmerk row depends on the config row via
+            // An optional one-to-one where the config row depends on the Kenmerk row via
             // KenmerkId.
             modelBuilder.Entity<StamtabelKeuringsObjectKenmerkConfig>()
                                 .HasOne(s => s.StamtabelKeuringsObjectKenmerk)
-                                .WithOne()
-                                .HasForeignKey<StamtabelKeuringsObjectKenmerk>(e => e.KenmerkId)
-                                .HasPrincipalKey<StamtabelKeuringsObjectKenmerkConfig>(s => s.KenmerkId)
+                                .WithOne(k => k.StamtabelKeuringsObjectKenmerkConfig)
+                                .HasForeignKey<StamtabelKeuringsObjectKenmerkConfig>(e => e.KenmerkId)
+                                .HasPrincipalKey<StamtabelKeuringsObjectKenmerk>(s => s.KenmerkId)
                                 .IsRequired(false);
         }
     }

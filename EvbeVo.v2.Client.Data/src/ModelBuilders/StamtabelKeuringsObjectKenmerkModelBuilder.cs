@@ -15,11 +15,11 @@ namespace EvbeVo.v2.Client.Data.ModelBuilders
                 .IsRequired(false)
                 .HasPrincipalKey(s => s.KenmerkId);
 
-            // The same pair is also configured here with the dependent side reversed, the config
-            // depending on the Kenmerk.
+            // An optional one-to-one, the config depending on the Kenmerk via KenmerkId; the
+            // config's builder names the same pair.
             modelBuilder.Entity<StamtabelKeuringsObjectKenmerk>()
                 .HasOne(s => s.StamtabelKeuringsObjectKenmerkConfig)
-                        .WithOne()
+                        .WithOne(c => c.StamtabelKeuringsObjectKenmerk)
                         .HasForeignKey<StamtabelKeuringsObjectKenmerkConfig>(e => e.KenmerkId)
                         .HasPrincipalKey<StamtabelKeuringsObjectKenmerk>(s => s.KenmerkId)
                         .IsRequired(false);
