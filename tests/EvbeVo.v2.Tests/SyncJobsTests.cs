@@ -88,6 +88,31 @@ namespace EvbeVo.v2.Tests
             Assert.Contains(AppResources.MenuSyncLabel, mOutput.ToString());
         }
 
+        [Fact]
+        public void TheFirstSyncPullsTheFloorPlansAnnotationsAndContractsOfEveryCustomer()
+        {
+            // A second floor plan of SO-24001's customer and one of SO-24002's, an annotation on
+            // each plan of the first and an active contract of each customer.
+            var server = Path.Combine(mFolder, "server");
+            var url = StandInServer.Start(server);
+            var db = Path.Combine(server, "server.db");
+            const string eerste = "9477090b-454e-58b5-8660-a1b496933cf4", tweede = "95c1ae01-2f72-5cc0-8919-033d10490738";
+            Rows(db, "INSERT INTO AnnotationMaps (id, AnnotationMapId, Description, RelatieId, updatedAt) VALUES " +
+                $"('A1000000-0000-4000-8000-000000000001', 'a1000000-0000-4000-8000-000000000001', 'Plattegrond magazijn', '{eerste}', '2024-01-01T00:00:00.000Z'), " +
+                $"('A1000000-0000-4000-8000-000000000002', 'a1000000-0000-4000-8000-000000000002', 'Plattegrond werkplaats', '{tweede}', '2024-01-01T00:00:00.000Z')");
+            Rows(db, "CREATE TABLE Annotations (id TEXT PRIMARY KEY, updatedAt TEXT, deleted INTEGER NOT NULL DEFAULT 0, AnnotationId TEXT, X INTEGER, Y INTEGER, AnnotationMapId TEXT)");
+            Rows(db, "INSERT INTO Annotations VALUES ('A2000000-0000-4000-8000-000000000001', '2024-01-01T00:00:00.000Z', 0, 'a2000000-0000-4000-8000-000000000001', 1, 2, 'e9621215-4208-5955-9488-21800476831d'), " +
+                "('A2000000-0000-4000-8000-000000000002', '2024-01-02T00:00:00.000Z', 0, 'a2000000-0000-4000-8000-000000000002', 3, 4, 'a1000000-0000-4000-8000-000000000001')");
+            Rows(db, "CREATE TABLE Contract (id TEXT PRIMARY KEY, updatedAt TEXT, deleted INTEGER NOT NULL DEFAULT 0, ContractId TEXT, RelatieId TEXT, Actief INTEGER)");
+            Rows(db, $"INSERT INTO Contract VALUES ('A3000000-0000-4000-8000-000000000001', '2024-01-01T00:00:00.000Z', 0, 'a3000000-0000-4000-8000-000000000001', '{eerste}', 1), " +
+                $"('A3000000-0000-4000-8000-000000000002', '2024-01-02T00:00:00.000Z', 0, 'a3000000-0000-4000-8000-000000000002', '{tweede}', 1)");
+            FirstSync(url);
+
+            Assert.Equal(3L, Local("SELECT COUNT(*) FROM AnnotationMaps"));
+            Assert.Equal(2L, Local("SELECT COUNT(*) FROM Annotations"));
+            Assert.Equal(2L, Local("SELECT COUNT(*) FROM Contract"));
+        }
+
         /// <summary>After the daily login: Configuration from the menu, an option switched on and a
         /// signature drawn; back saves them.</summary>
         void Configure()

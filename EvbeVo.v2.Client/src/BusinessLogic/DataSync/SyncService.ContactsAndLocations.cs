@@ -56,7 +56,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         private async Task SyncContractsAsync(ServiceOrder serviceOrder)
         {
             // Only active contracts of the order's relation are pulled.
-            await Client.GetSyncTable<Contract>().SyncTableAsync(x => x.RelatieId == serviceOrder.RelatieId && x.Actief == true, mCancellationToken);
+            await Client.GetSyncTable<Contract>().SyncTableAsync(x => x.RelatieId == serviceOrder.RelatieId && x.Actief == true, mCancellationToken, serviceOrder.Id);
         }
     }
 }

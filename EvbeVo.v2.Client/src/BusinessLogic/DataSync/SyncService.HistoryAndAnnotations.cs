@@ -52,13 +52,13 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         {
             var annotationMapTables = Client.GetSyncTable<AnnotationMaps>();
             var annotationsTable = Client.GetSyncTable<Annotations>();
-            await annotationMapTables.SyncTableAsync(annotationMapTables.Where(x => x.RelatieId == serviceOrder.RelatieId), mCancellationToken);
+            await annotationMapTables.SyncTableAsync(annotationMapTables.Where(x => x.RelatieId == serviceOrder.RelatieId), mCancellationToken, serviceOrder.Id);
             // Reads the maps from the local store after the pull, so annotations are fetched for
             // every map of this customer held locally.
             var annotationmaps = await annotationMapTables.Where(x => x.RelatieId == serviceOrder.RelatieId).ToListAsync();
             foreach (var annotationMap in annotationmaps)
             {
-                await annotationsTable.SyncTableAsync(annotationsTable.Where(x => x.AnnotationMapId == annotationMap.AnnotationMapId), mCancellationToken);
+                await annotationsTable.SyncTableAsync(annotationsTable.Where(x => x.AnnotationMapId == annotationMap.AnnotationMapId), mCancellationToken, annotationMap.AnnotationMapId.ToString());
             }
         }
     }
