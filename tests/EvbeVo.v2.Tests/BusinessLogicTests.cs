@@ -164,6 +164,18 @@ namespace EvbeVo.v2.Tests
             Assert.Equal(3, log.ExceptionCountDictionary["Verbinding weg"].Counter);
         }
     
+        /// <summary>The logger, keeping the debug lines written to it.</summary>
+        class Logboek : LogHelper, IAPKLogger
+        {
+            public readonly List<string> Regels = new List<string>();
+
+            public new void WriteDebug<T>(T de, [System.Runtime.CompilerServices.CallerMemberName] string memberName = "", [System.Runtime.CompilerServices.CallerFilePath] string sourceFilePath = "", [System.Runtime.CompilerServices.CallerLineNumber] int sourceLineNumber = 0)
+            {
+                lock (Regels) Regels.Add(de?.ToString());
+                base.WriteDebug(de, memberName, sourceFilePath, sourceLineNumber);
+            }
+        }
+
         /// <summary>
         /// Login, the new database and a full sync against the server stand-in (started here on a
         /// free 127.0.0.1 port): the licence is pulled before the other tables, each pull leaving
@@ -179,7 +191,7 @@ namespace EvbeVo.v2.Tests
             forms.Start();
             forms.Join();
             var files = new DomainServicesTests.HostFiles();
-            var log = new LogHelper();
+            var log = new Logboek();
             mClient = new LocalMobileServiceClient(new LocalConfigService(files, log), log, files);
             mContainer.Instance<IFileHelper>(files).Instance<IAPKLogger>(log).Instance<IPdaMobileServiceClient>(mClient)
                 .Instance<IActivityTracker>(new ActivityTracker()).Instance<IDevice>(Host.Of<IDevice>())
@@ -203,7 +215,11 @@ namespace EvbeVo.v2.Tests
             sync.UserConfig.Token = user.MobileServiceAuthenticationToken;
             sync.UserConfig.Password = wachtwoord;
             sync.UserConfig.MedewerkerGuid = Guid.Parse(user.UserId);
+            // Two calls at once make one pass: the second waits for the first and finds it done.
+            var eerste = sync.InitAsync();
             await sync.InitAsync();
+            await eerste;
+            Assert.Single(log.Regels, EvbeVo.v2.Client.Localization.AppResources.INITIALIZING_DATASERVICE);
             var (gelukt, melding) = await sync.SyncAsync();
 
             Assert.True(gelukt, melding);

@@ -27,6 +27,8 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
     {
         public async Task InitAsync()
         {
+            // Set once this call holds mInitializing; only that call frees it again.
+            var eigenPass = false;
             try
             {
                 if (Client == null || !Client.SyncContext.IsInitialized)
@@ -34,10 +36,13 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
 
                 if (Client != null)
                 {
-                    // A caller arriving while another pass is initializing waits on WaitHandle
-                    // instead of starting a second pass over the same store.
-                    if (mInitializing)
+                    // A caller arriving while another call holds the flag waits on WaitHandle
+                    // until that call has ended, instead of starting a second pass over the same
+                    // store. Taking the flag is one atomic step, so two callers cannot both pass.
+                    while (Interlocked.Exchange(ref mInitializing, true))
                         await WaitHandle.WaitAsync(mCancellationToken);
+                    eigenPass = true;
+                    WaitHandle.Reset();
 
                     // Initialization runs at most once per successful pass; an empty or blank
                     // SyncURL skips it entirely and leaves IsInitialized false.
@@ -46,16 +51,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
                         Device.BeginInvokeOnMainThread(() => mUserDialogService.ShowLoading(AppResources.INITIALIZING_DATASERVICE));
                         mLogger.WriteDebug(AppResources.INITIALIZING_DATASERVICE, nameof(InitAsync));
 
-                        // The flag and the handle are set before preloading and released straight
-                        // after it, so waiters are freed once config is loaded, before the
-                        // database check and engineer setup.
-                        mInitializing = true;
-                        WaitHandle.Reset();
-
                         PreloadConfigAsync(true);
-
-                        mInitializing = false;
-                        WaitHandle.Set();
 
                         mLogger.WriteDebug(AppResources.DATASERVICE_INITIALIZED, nameof(InitAsync));
 
@@ -132,10 +128,15 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
             }
             finally
             {
-                // The finally block always hides the dialog and clears the flag, even on an early
-                // return, so the loading overlay cannot stay up.
+                // The finally block always hides the dialog and, in the call that holds it, clears
+                // the flag and frees the waiters, even on an early return, so the loading overlay
+                // cannot stay up.
                 Device.BeginInvokeOnMainThread(mUserDialogService.HideLoading);
-                mInitializing = false;
+                if (eigenPass)
+                {
+                    mInitializing = false;
+                    WaitHandle.Set();
+                }
                 mLogger.WriteDebug(AppResources.DATASERVICE_INITIALIZED, nameof(InitAsync));
             }
         }
