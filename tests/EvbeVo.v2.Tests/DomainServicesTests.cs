@@ -101,6 +101,27 @@ namespace EvbeVo.v2.Tests
 
         static string NewId(out Guid guid) => (guid = Guid.NewGuid()).ToString().ToUpperInvariant();
 
+        /// <summary>The data folder, whose first look-up of a file's path fails.</summary>
+        class EersteKeerFout : HostFiles, IFileHelper
+        {
+            int mPogingen;
+
+            public new Task<string> GetLocalFilePath(string filename) => mPogingen++ == 0
+                ? Task.FromException<string>(new IOException("Opslag niet bereikbaar"))
+                : Task.FromResult(Path.Combine(FileSystem.AppDataDirectory, "tweede.db"));
+        }
+
+        [Fact]
+        public async Task AFailedClientCreationIsTriedAgainByTheNextSyncUrlUpdate()
+        {
+            var client = new LocalMobileServiceClient(null, new HostLog(), new EersteKeerFout());
+            await Assert.ThrowsAsync<IOException>(() => client.UpdateSyncUrl("http://localhost/"));
+
+            await client.UpdateSyncUrl("http://localhost/");
+            Assert.Empty(client.ExecuteQueryOnStore("SELECT * FROM __operations"));
+            ((IDisposable)client.Store).Dispose();
+        }
+
         [Fact]
         public async Task CreatedEntityIsQueuedAndReadBackThroughPdaContext()
         {

@@ -115,47 +115,51 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService
 
             mInitializingClient = true;
 
-            var client = new MobileServiceClient(
-               syncUrl, new LoggingHandler(), new EncodingExtensionHandler());
-
-            // Dates are sent in local time with a seven-digit fraction and offset, for example
-            // 2020-01-02T03:04:05.0000000+01:00.
-            client.SerializerSettings.DateTimeZoneHandling = DateTimeZoneHandling.Local;
-            client.SerializerSettings.DateFormatHandling = DateFormatHandling.MicrosoftDateFormat;
-            client.SerializerSettings.DateFormatString = "yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffzzz";
-            MobileServiceClient = client;
-            // The library's default ISO converter is swapped for the custom one so every date goes
-            // through the same format.
-            var isoDateTimeConverter = MobileServiceClient.SerializerSettings.Converters
-                .FirstOrDefault(x => x.GetType() == typeof(MobileServiceIsoDateTimeConverter));
-            if (isoDateTimeConverter != null)
+            try
             {
-                MobileServiceClient.SerializerSettings.Converters.Remove(isoDateTimeConverter);
+                var client = new MobileServiceClient(
+                   syncUrl, new LoggingHandler(), new EncodingExtensionHandler());
+
+                // Dates are sent in local time with a seven-digit fraction and offset, for example
+                // 2020-01-02T03:04:05.0000000+01:00.
+                client.SerializerSettings.DateTimeZoneHandling = DateTimeZoneHandling.Local;
+                client.SerializerSettings.DateFormatHandling = DateFormatHandling.MicrosoftDateFormat;
+                client.SerializerSettings.DateFormatString = "yyyy'-'MM'-'dd'T'HH':'mm':'ss.fffffffzzz";
+                MobileServiceClient = client;
+                // The library's default ISO converter is swapped for the custom one so every date goes
+                // through the same format.
+                var isoDateTimeConverter = MobileServiceClient.SerializerSettings.Converters
+                    .FirstOrDefault(x => x.GetType() == typeof(MobileServiceIsoDateTimeConverter));
+                if (isoDateTimeConverter != null)
+                {
+                    MobileServiceClient.SerializerSettings.Converters.Remove(isoDateTimeConverter);
+                }
+
+                MobileServiceClient.SerializerSettings.Converters.Add(new PdaMobileServiceDateTimeConverter());
+
+                // The store is rebuilt only when none exists or the new client's sync context is not
+                // yet initialised; a fresh client has an uninitialised context, so each new URL
+                // recreates the store.
+                if (mStore == null || !MobileServiceClient.SyncContext.IsInitialized)
+                {
+                    var path = await mFileHelper.GetLocalFilePath(cLocalDbName);
+                    mStore?.Dispose();
+                    mStore = new PdaMobileServiceSQLiteStore(path, mLogger);
+                    // Registers every IPdaEntity type in the namespace of Medewerker as a table before
+                    // the sync context is initialised.
+                    mStore.DefineAllInNameSpace(typeof(Medewerker), typeof(IPdaEntity));
+
+                    await MobileServiceClient.SyncContext.InitializeAsync(mStore, new SyncHandler(mLogger, mDebugMode), StoreTrackingOptions.NotifyLocalAndServerOperations);
+                    // Runs after InitializeAsync so the tables exist when default values are filled
+                    // in.
+                    mStore.FillNonNullableFields(typeof(Medewerker), typeof(IPdaEntity));
+                }
             }
-
-            MobileServiceClient.SerializerSettings.Converters.Add(new PdaMobileServiceDateTimeConverter());
-
-            // The store is rebuilt only when none exists or the new client's sync context is not
-            // yet initialised; a fresh client has an uninitialised context, so each new URL
-            // recreates the store.
-            if (mStore == null || !MobileServiceClient.SyncContext.IsInitialized)
+            finally
             {
-                var path = await mFileHelper.GetLocalFilePath(cLocalDbName);
-                mStore?.Dispose();
-                mStore = new PdaMobileServiceSQLiteStore(path, mLogger);
-                // Registers every IPdaEntity type in the namespace of Medewerker as a table before
-                // the sync context is initialised.
-                mStore.DefineAllInNameSpace(typeof(Medewerker), typeof(IPdaEntity));
-
-                await MobileServiceClient.SyncContext.InitializeAsync(mStore, new SyncHandler(mLogger, mDebugMode), StoreTrackingOptions.NotifyLocalAndServerOperations);
-                // Runs after InitializeAsync so the tables exist when default values are filled
-                // in.
-                mStore.FillNonNullableFields(typeof(Medewerker), typeof(IPdaEntity));
+                // Also when a step above throws, so a later call creates the client again.
+                mInitializingClient = false;
             }
-
-            // If any step above throws, this flag stays set and every later call returns without
-            // creating a client.
-            mInitializingClient = false;
         }
 
         public async Task<T> PostApiAsync<T>(string controller, object body)
