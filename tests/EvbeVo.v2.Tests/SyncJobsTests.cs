@@ -114,10 +114,10 @@ namespace EvbeVo.v2.Tests
         }
 
         /// <summary>After the daily login: Configuration from the menu, an option switched on and a
-        /// signature drawn; back saves them.</summary>
-        void Configure()
+        /// signature drawn; back saves them. On the class's server unless another is given.</summary>
+        void Configure(StandInServerFixture server = null)
         {
-            DailyLogin(mServer, "welkom");
+            DailyLogin(server ?? mServer, "welkom");
             Until(() => mScreen.Top() is HomeInformationView);
             Run("menu", "tap Configuration", "tap 4", "tap " + AppResources.NaAfmeldenRapportageEmailen, "tap 5");
             var pad = All(mScreen.Top()).OfType<SignaturePadView>().Single();
@@ -146,13 +146,50 @@ namespace EvbeVo.v2.Tests
         [Fact]
         public void TheSyncRecordsListTheQueuedChangeUntilItIsPushed()
         {
-            Configure();
+            // A server of its own: on the class's server another test may have pushed the same
+            // change already, and the push of this copy would then meet a version conflict.
+            Configure(new StandInServerFixture());
             Run("menu", "tap " + AppResources.MenuSyncLabel);
             Assert.Equal("b0129f98-7a99-5b02-8961-641b23495ac0", Records().OperationItemList.Single().Key, StringComparer.OrdinalIgnoreCase);
 
             Run("back");
             Synced("tap Sync");
             Assert.Empty(Records().OperationItemList);
+        }
+
+        /// <summary>Tap Sync and wait for it to fail at the push.</summary>
+        void PushFails()
+        {
+            var fails = mOutput.ToString().Split(AppResources.FailedToPushChanges).Length;
+            Run("tap Sync");
+            Until(() => mOutput.ToString().Split(AppResources.FailedToPushChanges).Length > fails && !mScreen.IsBusy);
+        }
+
+        [Fact]
+        public void AnUpdateTheServerRefusesStaysQueuedUntilTheServerTakesIt()
+        {
+            var db = Path.Combine(FirstSync(), "server.db");
+            Run("back", "menu", "tap Configuration", "tap 5");
+            All(mScreen.Top()).OfType<SignaturePadView>().Single().DrawStroke(new[] { new Point(1, 2), new Point(3, 4) });
+            Run("back", "menu", "tap " + AppResources.MenuSyncLabel);
+            var versie = (string)Rows(db, "SELECT version FROM Medewerker WHERE Inlognaam = 'jan'").Single()["version"];
+
+            // The engineer's row changed on the server since the pull: a version conflict.
+            Rows(db, "UPDATE Medewerker SET version = 'elders' WHERE Inlognaam = 'jan'");
+            PushFails();
+            Assert.Single(Records().OperationItemList);
+            // Then the server fails on every update of the row.
+            Rows(db, $"UPDATE Medewerker SET version = '{versie}' WHERE Inlognaam = 'jan'; CREATE TRIGGER weiger BEFORE UPDATE ON Medewerker BEGIN SELECT RAISE(ABORT, 'weiger'); END");
+            Run("back");
+            PushFails();
+            Assert.Single(Records().OperationItemList);
+            Assert.Null((string)Rows(db, "SELECT Handtekening FROM Medewerker WHERE Inlognaam = 'jan'").Single()["Handtekening"]);
+
+            Rows(db, "DROP TRIGGER weiger");
+            Run("back");
+            Synced("tap Sync");
+            Assert.Empty(Records().OperationItemList);
+            Assert.Equal("1,2;3,4", (string)Rows(db, "SELECT Handtekening FROM Medewerker WHERE Inlognaam = 'jan'").Single()["Handtekening"]);
         }
 
         [Fact]

@@ -41,8 +41,8 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
                 return await operation.Table.UpdateAsync(operation.Item) as JObject;
             };
 
-            // Conflicts are only logged as exceptions; the local item is not merged with the
-            // server value here.
+            // Conflicts are logged as exceptions; the local item is not merged with the server
+            // value here.
             Func<MobileServiceTableOperationError, Task> conflictHandler = x => Task.Run(() => mLogger.Error(new Exception($"{x}")));
 
             switch (operation.Kind) {
@@ -50,8 +50,8 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
                     case MobileServiceTableOperationKind.Insert:
                         return await operation.ExecuteAsync();
                     case MobileServiceTableOperationKind.Update:
-                        // Each catch below ends with break, so the loop leaves after the first
-                        // failure whatever att holds.
+                        // Each catch below ends with throw, so a failed update stays queued and
+                        // the push reports it.
                         while (att < 3) {
                             try {
                                 var sw = Stopwatch.StartNew();
@@ -62,11 +62,12 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
                                 // result of the operation.
                                 return serverVersion;
                             } catch (MobileServicePreconditionFailedException mspfe) {
-                                // A precondition failure (version mismatch) is logged and the loop
-                                // left without counting an attempt.
-                                try { await conflictHandler(mspfe.AsTableOperationError()); break; } catch(Exception e){ mLogger.Error(e); break; }
+                                // A precondition failure (version mismatch) is logged and rethrown.
+                                try { await conflictHandler(mspfe.AsTableOperationError()); } catch(Exception e){ mLogger.Error(e); }
+                                throw;
                             } catch (MobileServiceConflictException msce) {
-                                try { await conflictHandler(msce.AsTableOperationError()); break; } catch(Exception e){ mLogger.Error(e);att += 1; break; }
+                                try { await conflictHandler(msce.AsTableOperationError()); } catch(Exception e){ mLogger.Error(e);att += 1; }
+                                throw;
                             } catch(Exception e) {
                                 // Host lookup and page load errors trigger a fresh push of the
                                 // sync context; its own failure is logged and not rethrown.
@@ -79,10 +80,10 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
                                     mLogger.WriteDebug($"{e.Message} - Attempt sync {att + 1} for {operation.Table.TableName}");
                                     mLogger.Error(e);
                                     att += 1;
-                                    // Other errors wait three seconds before leaving, so a caller
+                                    // Other errors wait three seconds before failing, so a caller
                                     // retrying at once does not hit the backend immediately.
                                     await Task.Delay(3000);
-                                    break;
+                                    throw;
                                 }
                             }
                         };
