@@ -69,13 +69,12 @@ namespace EvbeVo.v2.Client.Domain.Services.MobileService.Sync{
                                 try { await conflictHandler(msce.AsTableOperationError()); } catch(Exception e){ mLogger.Error(e);att += 1; }
                                 throw;
                             } catch(Exception e) {
-                                // Host lookup and page load errors trigger a fresh push of the
-                                // sync context; its own failure is logged and not rethrown.
+                                // Host lookup and page load errors are logged and rethrown; the
+                                // operation stays queued for the next push.
                                 if(att <= 2 && (e.Message.Contains("Failed to resolve host") || e.Message.Contains("Page load error"))) {
                                     mLogger.Error(new Exception($"{ e.Message} - Attempt to resolve host (att {att + 1}) for {operation.Table.TableName} - Remove table, then pull and push schema", e));
-                                    try { await operation.Table.MobileServiceClient.SyncContext.PushAsync();} catch(Exception ex){ mLogger.Error(ex); }
                                     att += 1;
-                                    break;
+                                    throw;
                                 } else {
                                     mLogger.WriteDebug($"{e.Message} - Attempt sync {att + 1} for {operation.Table.TableName}");
                                     mLogger.Error(e);
