@@ -51,7 +51,7 @@ namespace EvbeVo.v2.Client.BusinessLogic.DataSync
         {
             var taskTable = Client.GetSyncTable<task>();
             // Only tasks still open for this service order are pulled.
-            await taskTable.SyncTableAsync(taskTable.Where(x => x.Key == serviceOrderId && !x.Completed), this.mCancellationToken);
+            await taskTable.SyncTableAsync(taskTable.Where(x => x.Key == serviceOrderId && !x.Completed), this.mCancellationToken, serviceOrderId.ToString());
         }
     }
 }
