@@ -24,8 +24,8 @@ namespace EvbeVo.v2.Tests
         {
             var server = FirstSync();
             Run("back", "tap Work");
+            Until(() => Last("ServiceOrderListView").Contains("SO-24001"));
             var lijst = Last("ServiceOrderListView");
-            Assert.Contains("SO-24001", lijst);
             Assert.Contains("SO-24002", lijst);
             Assert.Contains("SO-24003", lijst);
 
@@ -70,6 +70,10 @@ namespace EvbeVo.v2.Tests
             lijst = Last("ServiceOrderListView");
             Assert.Contains("SO-24003", lijst);
             Assert.DoesNotContain("SO-24001", lijst);
+            // A planned period (next month: none of the orders, planned this month) stays through the next search.
+            Run("tap Filter menu", "Planned period", "Volgende maand", "type 4 SO-2400");
+            Assert.DoesNotContain("SO-24003", Last("ServiceOrderListView"));
+            Run("tap Filter menu", "Clear filters");
 
             // A pin's action sheet on the map emails SO-24001's report: a full sync, then the
             // ServiceOrderToPdf command in the server's connector queue. The map had a pin's sheet closed on it, then

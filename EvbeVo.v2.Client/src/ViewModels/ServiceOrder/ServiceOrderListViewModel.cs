@@ -69,6 +69,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         private int mServiceOrderAddressTotalCount;
         private int mSignedOffServiceOrderTotalCount;
         private Expression<Func<ServiceOrder, bool>> mServiceOrderFilter;
+        private Expression<Func<ServiceOrder, bool>> mPlannedPeriodFilter;
         private Expression<Func<ServiceOrder, object>> mServiceOrderSortOrder;
         private ServiceOrderListItemViewModel mSelectedActiveServiceOrder;
         private ServiceOrderListItemViewModel mSelectedServiceOrderAddress;
@@ -767,6 +768,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
         private void ClearFilters()
         {
             mServiceOrderFilter = null;
+            mPlannedPeriodFilter = null;
             mActiveFromDate = mDefaultFromDate;
             mActiveToDate = mDefaultToDate;
             // With no search text the lists are reloaded here. Otherwise the search text is
@@ -922,7 +924,9 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             }
 
 
-            await LoadActiveServiceOrders(0, cPageSize, false, serviceOrdersFilter);
+            // The period filter is kept, so a later search, sort, refresh or load more keeps it.
+            mPlannedPeriodFilter = serviceOrdersFilter;
+            await LoadActiveServiceOrders(0, cPageSize);
         }
 
         private async Task FiltersChanged()
@@ -1326,8 +1330,8 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
             Expression<Func<ServiceOrder, bool>> filter = null)
         {
             // By default, active means not processed and not signed off, where a null sign-off
-            // counts as not signed off.
-            Expression<Func<ServiceOrder, bool>> serviceOrderFilter = filter ?? (serviceOrder =>
+            // counts as not signed off; a chosen planned period adds its range.
+            Expression<Func<ServiceOrder, bool>> serviceOrderFilter = filter ?? mPlannedPeriodFilter ?? (serviceOrder =>
                                                                           serviceOrder.Verwerkt == false
                                                                           && (serviceOrder.ControleVoltooid == false || serviceOrder.ControleVoltooid == null));
 
