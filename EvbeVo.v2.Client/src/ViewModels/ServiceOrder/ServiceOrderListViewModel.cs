@@ -926,7 +926,7 @@ namespace EvbeVo.v2.Client.ViewModels.ServiceOrder
 
             // The period filter is kept, so a later search, sort, refresh or load more keeps it.
             mPlannedPeriodFilter = serviceOrdersFilter;
-            await LoadActiveServiceOrders(0, cPageSize);
+            await LoadActiveServiceOrders(0, cPageSize, false, serviceOrdersFilter);
         }
 
         private async Task FiltersChanged()
